@@ -5,6 +5,7 @@ using Clocks;
 using CocosSharp;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

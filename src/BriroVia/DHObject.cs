@@ -11,7 +11,7 @@ using Levels;
 using Slots;
 using Storage;
 
-using static Nb4W4rDicAHvwKk6dq7.StringTable;
+using static Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

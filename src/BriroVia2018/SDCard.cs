@@ -15,6 +15,7 @@ using Levels;
 using qMiglTloP2Mgj3wnET;
 using dSUaZjJRRpiJy8GHNY;
 using Nb4W4rDicAHvwKk6dq7;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 
 namespace App.Sync

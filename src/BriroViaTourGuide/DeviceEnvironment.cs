@@ -13,6 +13,7 @@ using FFSfZwiZ2YPCeakbbT;
 using Nb4W4rDicAHvwKk6dq7;
 using AppUtilities;
 using Levels;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace App.Sync
 {

@@ -4,6 +4,7 @@ using App.Sync;
 using AppUtilities;
 using DelayedCallbacks;
 using Nb4W4rDicAHvwKk6dq7;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace GamePlacement
 {

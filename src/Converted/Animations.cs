@@ -9,6 +9,7 @@ using Effects2;
 using Effects.Expanding;
 using StreakParticles;
 using Nb4W4rDicAHvwKk6dq7;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

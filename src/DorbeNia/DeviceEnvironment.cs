@@ -12,6 +12,7 @@ using dSUaZjJRRpiJy8GHNY;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia;
 using qMiglTloP2Mgj3wnET;
+using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace App.Sync
 {

@@ -132,14 +132,14 @@ namespace App.Sync
             }
 
             string extension = Path.GetExtension(a);
-            if (!extension.IsEqualToString(Values.ReadResourceString(11892)))
+            if (!extension.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11892)))
             {
                 Frames.SpriteCache texture = LoadTexture(a);
                 pageSizes[a] = texture.GetContentSize();
                 return texture.GetContentSize();
             }
 
-            Stream stream = AppUtilities.AppHelper.OpenAsset(Values.ReadResourceString(35068) + a);
+            Stream stream = AppUtilities.AppHelper.OpenAsset(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(35068) + a);
             if (stream == null)
             {
                 CCSpriteFrame frame = CCSpriteFrameCache.SharedSpriteFrameCache[a];
@@ -157,7 +157,7 @@ namespace App.Sync
             stream.Close();
             stream.Dispose();
 
-            byte[] pngIHDR = System.Text.Encoding.ASCII.GetBytes(Values.ReadResourceString(35104));
+            byte[] pngIHDR = System.Text.Encoding.ASCII.GetBytes(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(35104));
             if (BytesMatch(head, 28, pngIHDR, 4))
             {
                 uint skinWidth = head[35] + ((uint)head[34] << 8);
@@ -190,7 +190,7 @@ namespace App.Sync
 
         private string GetVersionString()
         {
-            return Values.ReadResourceString(35116);
+            return Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(35116);
         }
 
         private static bool IsDisabled()

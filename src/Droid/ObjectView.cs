@@ -20,11 +20,11 @@ namespace BriroVia
 			if (GetIsHidden()) return null;
 			if (Object.Hidden)
 				return null;
-			bool is_held_directive = Object.Held && Object.Held_by.Bool(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(41244));
+			bool is_held_directive = Object.Held && Object.Held_by.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(41244));
 			bool check_children = true;
-			if (Object.StringValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(41278)) != null)
+			if (Object.StringValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(41278)) != null)
 			{
-				var directive = Object.StringValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(41278));
+				var directive = Object.StringValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(41278));
 				var method_info = typeof(Interactions).GetMethod(directive.Substring(0, 1).ToUpper() + directive.Substring(1));
 				if (method_info != null)
 					check_children = (bool)method_info.Invoke(null, new object[] { this, point });
@@ -54,7 +54,7 @@ namespace BriroVia
 					return biggest_result;
 			}
 
-			if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(28950)))
+			if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28950)))
 				return null;
 
 			CGRect test_rect;
@@ -71,7 +71,7 @@ namespace BriroVia
 			if (!CGRect.IntersectsRect (test_rect, GetContentBounds()))
 				return null;
 
-			if (!Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(11168)))
+			if (!Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11168)))
 				return this;
 
 			ViewSprite actor_result = HitTestPoint (point);
@@ -99,7 +99,7 @@ namespace BriroVia
 		{
 			if (!CGRect.ContainsPoint (GetContentBounds(), point))
 				return null;
-			if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(11168)))
+			if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11168)))
 			{
 				if (IsTransparentAtXAndY ((int)point.X, (int)point.Y))
 					return null;
@@ -118,10 +118,10 @@ namespace BriroVia
             if (!CGRect.ContainsPoint(GetContentBounds(), point))
                 return null;
 
-            if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(26524)))
+            if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(26524)))
                 return null;
 
-            if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(11168)))
+            if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11168)))
             {
                 if (IsTransparentAtXAndY ((int)point.X, (int)point.Y))
                     return null;
@@ -134,11 +134,11 @@ namespace BriroVia
 
 		public void SetFixedSideFrame(CCPoint location)
 		{
-			float side_fix = (float)Object.NumberValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(41314));
+			float side_fix = (float)Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(41314));
 			if (side_fix == 0)
 				side_fix = 60;
 			float x;
-			if (Object.StringValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(11094)).IsEqualToString(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(13354)))
+			if (Object.StringValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11094)).IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)))
 			{
 				x = location.X + 30;
 				if (x > CGRect.GetMaxX (Object.Rect))
@@ -179,9 +179,9 @@ namespace BriroVia
             CGRect intersection_rect = other.FindParentView().HitTestRect(other.GetFrameRect(), room_view);
             CGRect self_rect = self.FindParentView().HitTestRect(self.GetFrameRect(), room_view);
 
-            if (!self.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(11168)) && !other.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(11168)))
+            if (!self.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11168)) && !other.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11168)))
                 return CGRect.IntersectsRect(intersection_rect, self_rect);
-            if (self.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(41338)) || other.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(41338)))
+            if (self.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(41338)) || other.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(41338)))
                 return CGRect.IntersectsRect(intersection_rect, self_rect);
             if (self.CurrentImage == null || other.CurrentImage == null)
                 return CGRect.IntersectsRect(intersection_rect, self_rect);
@@ -220,7 +220,7 @@ namespace BriroVia
 				{
 					if (RoomView != null)
 						RoomView.RemoveSelectedView (this);
-					string directive = InteractingWithAction.GetName () + Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString (41368);
+					string directive = InteractingWithAction.GetName () + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (41368);
 					var method_info = typeof(Interactions).GetMethod (directive.Substring (0, 1).ToUpper () + directive.Substring (1));
 					if (method_info != null)
 						method_info.Invoke (null, new object[] { this });
@@ -278,12 +278,12 @@ namespace BriroVia
 			var result = new CCRawList<ObjectView> (false);
 			if (Object.Hidden)
 				return result;
-			if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(40944)))
+			if (Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40944)))
 				return result;
 			foreach (var child in GetSubviews ()) {
 				if (child is ObjectView) {
 					if (!child.GetIsHidden () && !((ObjectView)child).InteractionsDisabled && ((ObjectView)child).Ghost == null) {
-						if (!Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(40944)))
+						if (!Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40944)))
 							result.AddRange (((ObjectView)child).GetSubViewsForInteractions ());
 						result.Add ((ObjectView)child);
 					}

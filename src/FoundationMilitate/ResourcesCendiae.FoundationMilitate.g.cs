@@ -4,6 +4,7 @@ using AppUtilities;
 using CocosSharp;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia;
+using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace Effects.Rain
 {

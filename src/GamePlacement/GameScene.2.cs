@@ -9,21 +9,21 @@ namespace GamePlacement {
 			var zoom = ZoomSprite;
 
 			ButtonUp = new TouchInput.GestureNode();
-			var upImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(9688));
+			var upImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9688));
 			ButtonUp.ConfigureSprite(upImage, Layout.TextAlignment.Left);
 			zoom.AddSubview(ButtonUp);
 			ButtonUp.RegisterAction(CenterOnSelected, Input.TouchFlags.TouchUpInside);
 			ButtonUp.SetNormalizedOpacity(0f);
 
 			ButtonDown = new TouchInput.GestureNode();
-			var downImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(9718));
+			var downImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9718));
 			ButtonDown.ConfigureSprite(downImage, Layout.TextAlignment.Left);
 			zoom.AddSubview(ButtonDown);
 			ButtonDown.RegisterAction(ShowNextTile, Input.TouchFlags.TouchUpInside);
 			ButtonDown.SetNormalizedOpacity(0f);
 
 			ButtonLeft = new TouchInput.GestureNode();
-			var leftImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(9750));
+			var leftImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9750));
 			if( leftImage.GetContentSize().Width > 0f) {
 				ButtonLeft.ConfigureSprite(leftImage, Layout.TextAlignment.Left);
 				zoom.AddSubview(ButtonLeft);
@@ -32,7 +32,7 @@ namespace GamePlacement {
 			}
 
 			ButtonRight = new TouchInput.GestureNode();
-			var rightImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(9776));
+			var rightImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9776));
 			ButtonRight.ConfigureSprite(rightImage, Layout.TextAlignment.Left);
 			zoom.AddSubview(ButtonRight);
 			ButtonRight.RegisterAction(SelectPreviousTile, Input.TouchFlags.TouchUpInside);
@@ -69,7 +69,7 @@ namespace GamePlacement {
 			MoveItemBetweenLists();
 
 			ButtonRotate = new TouchInput.GestureNode();
-			var rotateImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(9804));
+			var rotateImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9804));
 			ButtonRotate.ConfigureSprite(rotateImage, Layout.TextAlignment.Left);
 			zoom.AddSubview(ButtonRotate);
 			ButtonRotate.SetLogicalPosition(new CCPoint(160f, 40f));

@@ -14,6 +14,7 @@ using Actions2;
 using SplashScreens;
 using SvYadlHETrTIlIkmouQ;
 using Nb4W4rDicAHvwKk6dq7;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace GamePlacement
 {

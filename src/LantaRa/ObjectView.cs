@@ -26,6 +26,7 @@ using Storage;
 using Nb4W4rDicAHvwKk6dq7;
 using static J.JMath;
 using static BriroVia.DHObject;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -6,6 +6,7 @@ using Effects.ReverseFade;
 using Nb4W4rDicAHvwKk6dq7;
 using Notification;
 using System;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -45,7 +45,7 @@ namespace BriroVia {
 			} else if (is_bed & is_pulled_up) {
 				blanket.Object.State="_half";
 			} else if (is_bed & !is_pulled_up) {
-				blanket.Object.State=Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(17602);
+				blanket.Object.State=Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(17602);
 			} else {
 				blanket.Object.State="";
 			}
@@ -78,7 +78,7 @@ namespace BriroVia {
 			}
 			string blanket_state=blanket.Object.State.Copy();
 			if (is_bed || is_pulled_up) {
-				blanket.Object.State=Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13824);
+				blanket.Object.State=Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13824);
 			} else {
 				blanket.Object.State="";
 			}
@@ -152,7 +152,7 @@ namespace BriroVia {
         }
       }
       if (is_bed) {
-        blanket.Object.State=Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13824);
+        blanket.Object.State=Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13824);
       } else {
         blanket.Object.State="";
       }
@@ -165,7 +165,7 @@ namespace BriroVia {
         return;
       }
       blanket.UpdateImage();
-      view.Object.StringValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13836), blanket.Object.CurrentImageFile());
+      view.Object.StringValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13836), blanket.Object.CurrentImageFile());
 			SpriteCache mask = SpriteCache.CreateFromName(blanket.Object.CurrentImageFile());
       	SpriteNode clip=new SpriteNode();
       	clip.Frame(CGRect.Make(0,0,mask.GetContentSize().Width,mask.GetContentSize().Height));

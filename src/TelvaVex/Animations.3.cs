@@ -14,6 +14,7 @@ using Nb4W4rDicAHvwKk6dq7;
 using Palette;
 using TextLabels;
 using Values;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -132,7 +132,7 @@ namespace BriroVia {
 			ObjectView put_product = view.RoomView.GetCView("put_product_dot");
 			put_product.AddSubview(positioner.View);
 			positioner.View.SetLogicalPosition(put_product.ConvertPointFrom(scaled.GetLogicalPosition(), scaled.GetParentView()));
-			put_product.Object.HoldOn(positioner.Target, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(24066));
+			put_product.Object.HoldOn(positioner.Target, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24066));
 			positioner.View.UpdateImage();
 			positioner.Target.Center = new CCPoint(positioner.View.GetLogicalPosition().X + AppHelper.NextRandomValue() % 10,
 				put_product.Object.Height - positioner.Target.Width / 2f + AppHelper.NextRandomValue() % 10 - 8f);
@@ -166,8 +166,8 @@ namespace BriroVia {
 			pe = view.GetSubviews()[0] as ParticleEmitter;
 
 			tipDHO = vind.Object.GetObjectOn("pos");
-			if (tipDHO != null && tipDHO.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(24194))) {
-				tipDHO = tipDHO.GetObjectOn(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(24210));
+			if (tipDHO != null && tipDHO.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24194))) {
+				tipDHO = tipDHO.GetObjectOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24210));
 			}
 
 			if (tipDHO == null) {
@@ -193,7 +193,7 @@ namespace BriroVia {
 				inc = 5;
 			}
 
-			if (tipDHO.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(24274))) {
+			if (tipDHO.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24274))) {
 				view.Presenter.SetZOrder(200);
 				height = 43;
 				inc = 0;
@@ -216,7 +216,7 @@ namespace BriroVia {
 			if (!view.Object.Bool("grace")) {
 				return;
 			}
-			tipDHO.State = Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(17170);
+			tipDHO.State = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(17170);
 		}
 
 		/// <summary>

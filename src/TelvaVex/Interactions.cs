@@ -7,6 +7,7 @@ using Easing;
 using AppUtilities;
 using Nb4W4rDicAHvwKk6dq7;
 using qMiglTloP2Mgj3wnET;
+using LookUpString = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -92,7 +92,7 @@ namespace TouchInput
             var touch = a.GetTouch() as TouchHandler;
             CCPoint point = touch.GetLocation(this);
 
-            AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(7830) + point.ToString());
+            AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7830) + point.ToString());
 
             if (CGRect.ContainsPoint(GetContentBounds(), point))
             {

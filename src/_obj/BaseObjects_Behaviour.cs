@@ -23,13 +23,13 @@ namespace BriroVia
             ObjectView cj3 = null;
             ObjectView cj4 = null;
             ObjectView cj5 = null;
-            if (car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14838)) == null)
+            if (car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14838)) == null)
             {
-                ObjectItem parts = car.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14852));
+                ObjectItem parts = car.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14852));
                 if (parts is ObjectMarker)
                 {
                     parts = new ObjectList(51);
-                    car.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14852), parts);
+                    car.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14852), parts);
                 }
                 else
                 {
@@ -38,17 +38,17 @@ namespace BriroVia
 
                 if (car.Object.Center.Y > 500F)
                 {
-                    car.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(8220), 1d);
+                    car.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8220), 1d);
                     car.SetUniformBaseScale(1F);
                 }
             }
 
-            AudioPlayer sound = car.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12740), true);
+            AudioPlayer sound = car.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), true);
             sound.SetVolume(0F);
 
             foreach (ObjectView x in carparts)
             {
-                if (x != null && x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14864)))
+                if (x != null && x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14864)))
                 {
                     particles = x;
                     particles.Object.Center = new CocosSharp.CCPoint(car.Object.Width / 2F, particles.Object.Height / 2F + 10F);
@@ -65,7 +65,7 @@ namespace BriroVia
                     continue;
                 }
 
-                if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14884)))
+                if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14884)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(275F, 195F);
                     x.SetLogicalPosition(x.Object.Center);
@@ -74,11 +74,11 @@ namespace BriroVia
                         particles.AddSubview(x);
                         x.SetLogicalPosition(new CocosSharp.CCPoint(x.GetLogicalPosition().X, x.GetLogicalPosition().Y - 10F));
                     }
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14838), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14838), x);
                     x.SetUniformBaseScale(0.9F);
                     x.Presenter.SetZOrder(190);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14908)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14908)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(140F, 200F);
                     x.SetLogicalPosition(x.Object.Center);
@@ -87,11 +87,11 @@ namespace BriroVia
                         particles.AddSubview(x);
                         x.SetLogicalPosition(new CocosSharp.CCPoint(x.GetLogicalPosition().X, x.GetLogicalPosition().Y - 10F));
                     }
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14932), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14932), x);
                     x.SetUniformBaseScale(0.9F);
                     x.Presenter.SetZOrder(190);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14946)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14946)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(315F, 165F);
                     x.SetLogicalPosition(x.Object.Center);
@@ -100,11 +100,11 @@ namespace BriroVia
                         particles.AddSubview(x);
                         x.SetLogicalPosition(new CocosSharp.CCPoint(x.GetLogicalPosition().X, x.GetLogicalPosition().Y - 10F));
                     }
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14970), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14970), x);
                     x.SetUniformBaseScale(0.8F);
                     x.Presenter.SetZOrder(170);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14984)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14984)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(185F, 160F);
                     x.SetLogicalPosition(x.Object.Center);
@@ -113,11 +113,11 @@ namespace BriroVia
                         particles.AddSubview(x);
                         x.SetLogicalPosition(new CocosSharp.CCPoint(x.GetLogicalPosition().X, x.GetLogicalPosition().Y - 10F));
                     }
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15008), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15008), x);
                     x.SetUniformBaseScale(0.8F);
                     x.Presenter.SetZOrder(170);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15022)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15022)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(170F, 160F);
                     x.SetLogicalPosition(x.Object.Center);
@@ -126,11 +126,11 @@ namespace BriroVia
                         particles.AddSubview(x);
                         x.SetLogicalPosition(new CocosSharp.CCPoint(x.GetLogicalPosition().X, x.GetLogicalPosition().Y - 10F));
                     }
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15052), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15052), x);
                     x.SetUniformBaseScale(0.85F);
                     x.Presenter.SetZOrder(180);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15072)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15072)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(170F, 160F);
                     x.SetLogicalPosition(x.Object.Center);
@@ -139,11 +139,11 @@ namespace BriroVia
                         particles.AddSubview(x);
                         x.SetLogicalPosition(new CocosSharp.CCPoint(x.GetLogicalPosition().X, x.GetLogicalPosition().Y - 10F));
                     }
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15100), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15100), x);
                     x.SetUniformBaseScale(0.85F);
                     x.Presenter.SetZOrder(180);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15118)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15118)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(170F, 100F);
                     x.SetLogicalPosition(x.Object.Center);
@@ -152,55 +152,55 @@ namespace BriroVia
                         particles.AddSubview(x);
                         x.SetLogicalPosition(new CocosSharp.CCPoint(x.GetLogicalPosition().X, x.GetLogicalPosition().Y - 10F));
                     }
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15138), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15138), x);
                     x.SetUniformBaseScale(0.85F);
                     x.Presenter.SetZOrder(181);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15156)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15156)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(90F, 228F);
                     x.SetLogicalPosition(x.Object.Center);
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15182), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15182), x);
                     x.Presenter.SetZOrder(800000);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15198)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15198)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(481F, 227F);
                     x.SetLogicalPosition(x.Object.Center);
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15224), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15224), x);
                     x.Presenter.SetZOrder(800000);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15240)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15240)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(65F, 127F);
                     x.SetLogicalPosition(x.Object.Center);
                     x.Presenter.SetZOrder(800000);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15262)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15262)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(375F, 120F);
                     x.SetLogicalPosition(x.Object.Center);
                 }
-                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15282)))
+                else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15282)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(34F, 110F);
                     x.SetLogicalPosition(x.Object.Center);
                     x.Presenter.SetZOrder(800000);
-                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15308), x);
+                    car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15308), x);
                 }
             }
 
-            if (!car.Object.Bool(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(13354)))
+            if (!car.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)))
             {
                 return;
             }
 
-            cj0 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14838)) as ObjectView;
-            cj1 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14932)) as ObjectView;
-            cj2 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(14970)) as ObjectView;
-            cj3 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15008)) as ObjectView;
-            cj4 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15052)) as ObjectView;
-            cj5 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15100)) as ObjectView;
+            cj0 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14838)) as ObjectView;
+            cj1 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14932)) as ObjectView;
+            cj2 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14970)) as ObjectView;
+            cj3 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15008)) as ObjectView;
+            cj4 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15052)) as ObjectView;
+            cj5 = car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15100)) as ObjectView;
 
             order = cj0.Presenter.GetZOrder();
             position = cj0.GetLogicalPosition();
@@ -228,12 +228,12 @@ namespace BriroVia
 
         public static void Fuel_intake(ObjectView tank)
         {
-            if (tank.Object.String(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15332)).Length < 1)
+            if (tank.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15332)).Length < 1)
             {
                 return;
             }
 
-            Box2D.Dynamics.Joints.b2MouseJoint mj = (Box2D.Dynamics.Joints.b2MouseJoint)tank.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15344));
+            Box2D.Dynamics.Joints.b2MouseJoint mj = (Box2D.Dynamics.Joints.b2MouseJoint)tank.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15344));
             if (mj == null)
             {
                 return;
@@ -244,9 +244,9 @@ namespace BriroVia
             if (body2.Object.Moving || closest_point.X * closest_point.X + closest_point.Y * closest_point.Y > 1000F)
             {
                 body2.B2Body.World.DestroyJoint(mj);
-                tank.Object.TempObject(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15344), null);
-                tank.Object.StringValue(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15332), null);
-                body2.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(15368), false);
+                tank.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15344), null);
+                tank.Object.StringValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15332), null);
+                body2.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15368), false);
             }
             else
             {

@@ -23,6 +23,7 @@ using Game.Sprites;
 using Nb4W4rDicAHvwKk6dq7;
 using Notification;
 using Timing;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -6,6 +6,7 @@ using Box2D.Dynamics.Joints;
 using CocosSharp;
 using Input;
 using Nb4W4rDicAHvwKk6dq7;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

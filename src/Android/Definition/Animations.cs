@@ -8,6 +8,7 @@ using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia;
 using static ExtensionMethods.MyExtensions;
+using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -13,6 +13,7 @@ using Counters;
 using Actions2;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -22,7 +22,7 @@ namespace BriroVia
 
 			bool Collided = false;
 			CGRect DragBounds = CGRect.Make(CGRect.GetMinX(CursorSprite.GetFrameRect()), CGRect.GetMinY(CursorSprite.GetFrameRect()) + CursorSprite.GetFrameRect().Size.Height - 50f, CursorSprite.GetFrameRect().Size.Width, 50f);
-			List<DHObject> Surfaces = CursorSprite.Object.Room.FindTopLevelByType(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33564));
+			List<DHObject> Surfaces = CursorSprite.Object.Room.FindTopLevelByType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33564));
 
 			foreach (DHObject Surface in Surfaces)
 			{
@@ -37,7 +37,7 @@ namespace BriroVia
 			if (TouchState == TouchPhase.TouchPhase.Began)
 			{
 				CursorSprite.Object.StartMoving();
-				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(25130), touch.PointInView(CursorSprite.RoomView).X);
+				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25130), touch.PointInView(CursorSprite.RoomView).X);
 
 				float GrabOffset = touch.PointInView(CursorSprite).X - CursorSprite.GetFrameRect().Size.Width / 2f;
 
@@ -46,7 +46,7 @@ namespace BriroVia
 					GrabOffset = -GrabOffset;
 				}
 
-				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33576), GrabOffset);
+				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33576), GrabOffset);
 
 				return true;
 			}
@@ -62,12 +62,12 @@ namespace BriroVia
 				bool OnShelf = false;
 
 				if (CursorSprite.InteractingWith != null &&
-				ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.InteractingWith.Object.Name, Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33606)) == true)
+				ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.InteractingWith.Object.Name, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33606)) == true)
 				{
 					OnRail = true;
 				}
 				else if (CursorSprite.InteractingWith != null &&
-				ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.InteractingWith.Object.Name, Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33626)) == true)
+				ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.InteractingWith.Object.Name, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33626)) == true)
 				{
 					OnShelf = true;
 				}
@@ -75,7 +75,7 @@ namespace BriroVia
 				CCPoint TouchPointPos = touch.PointInView(Layer);
 				CCPoint PreviousTouchPointPos = touch.PreviousPointInView(Layer);
 
-				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(25130), touch.PointInView(CursorSprite.RoomView).X);
+				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25130), touch.PointInView(CursorSprite.RoomView).X);
 
 				float DeltaY = TouchPointPos.Y - PreviousTouchPointPos.Y;
 				float DeltaX = TouchPointPos.X - PreviousTouchPointPos.X;
@@ -117,14 +117,14 @@ namespace BriroVia
 					}
 				}
 
-				CursorSprite.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33644), false);
+				CursorSprite.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33644), false);
 
 				if (OnRail == true)
 				{
 					if (CursorSprite.ScaleY < 1d)
 					{
 						CursorSprite.Object.Vector_x = 0f;
-						CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33576), 0d);
+						CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33576), 0d);
 						CursorSprite.SetLogicalPosition(new CCPoint(touch.PointInView(CursorSprite.RoomView).X, CursorSprite.GetLogicalPosition().Y));
 					}
 				}
@@ -133,7 +133,7 @@ namespace BriroVia
 					if (CursorSprite.ScaleY < 1d)
 					{
 						CursorSprite.Object.Vector_x = 0f;
-						CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33576), 0d);
+						CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33576), 0d);
 					}
 				}
 				else if (Collided == true)
@@ -164,7 +164,7 @@ namespace BriroVia
 								CursorSprite.SetLogicalPosition(new CCPoint(CursorSprite.GetLogicalPosition().X - DeltaX, CursorSprite.GetLogicalPosition().Y));
 							}
 
-							CursorSprite.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33644), true);
+							CursorSprite.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33644), true);
 						}
 					}
 
@@ -176,7 +176,7 @@ namespace BriroVia
 				CursorSprite.Presenter.SetZOrder((int)(200f * CursorSprite.Object.SurfaceElevation));
 				CursorSprite.Object.Center = CursorSprite.GetLogicalPosition();
 
-				if (CursorSprite.Object.Bool(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(13354)) == true)
+				if (CursorSprite.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)) == true)
 				{
 					CursorSprite.ScaleX = -Math.Abs(CursorSprite.ScaleY);
 				}
@@ -192,7 +192,7 @@ namespace BriroVia
 			TouchState == TouchPhase.TouchPhase.Canceled)
 			{
 				bool OnShelf = CursorSprite.InteractingWith != null &&
-				ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.InteractingWith.Object.Name, Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33626)) == true;
+				ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.InteractingWith.Object.Name, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33626)) == true;
 
 				Levels.Room2 Car = null;
 
@@ -205,7 +205,7 @@ namespace BriroVia
 				else if (CursorSprite.GetLogicalPosition().Y + CursorSprite.Object.Height / 2f < 820f ||
 				CursorSprite.GetLogicalPosition().Y + CursorSprite.Object.Height / 2f > 880f)
 				{
-					ObjectView Entrance = CursorSprite.RoomView.FindViewByType(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(33656));
+					ObjectView Entrance = CursorSprite.RoomView.FindViewByType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33656));
 
 					if (Entrance != null && CGRect.ContainsPoint(Entrance.GetFrameRect(), CursorSprite.GetLogicalPosition()) == true)
 					{
@@ -217,7 +217,7 @@ namespace BriroVia
 
 					if (Collided == false)
 					{
-						if (CursorSprite.Object.Bool(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(13354)) == true)
+						if (CursorSprite.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)) == true)
 						{
 							CursorSprite.ScaleX = -Math.Abs(CursorSprite.ScaleX);
 						}
@@ -227,7 +227,7 @@ namespace BriroVia
 					}
 				}
 
-				object Samples = CursorSprite.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(14852));
+				object Samples = CursorSprite.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14852));
 				Collections2.ObjectList SampleList = Samples as Collections2.ObjectList;
 				float Momentum = 0f;
 
@@ -266,13 +266,13 @@ namespace BriroVia
 
 				if (Car != null)
 				{
-					if (ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.Object.Name, Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(12740)) == true)
+					if (ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.Object.Name, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740)) == true)
 					{
-						CursorSprite.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(12740));
+						CursorSprite.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740));
 					}
 					else
 					{
-						CursorSprite.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.Strings.ReadResourceString(15554));
+						CursorSprite.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
 					}
 
 					CursorSprite.Object.Room.MoveObjectTo(CursorSprite.Object, Car);

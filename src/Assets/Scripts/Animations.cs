@@ -7,6 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Nb4W4rDicAHvwKk6dq7;
 using NativeBuffers;
 using System;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

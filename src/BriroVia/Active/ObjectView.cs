@@ -6,6 +6,7 @@ using Collections2;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia.Points;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

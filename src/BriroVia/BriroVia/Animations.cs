@@ -9,6 +9,7 @@ using BriroVia.ObjectProperties;
 using BriroVia.Utils;
 using Serilog;
 using WeakEvent;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

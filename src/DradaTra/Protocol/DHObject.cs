@@ -8,6 +8,7 @@ using Notification;
 using Levels;
 using BriroVia.Wrappers;
 using Nb4W4rDicAHvwKk6dq7;
+using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

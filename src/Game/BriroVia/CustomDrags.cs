@@ -11,6 +11,7 @@ using Easing;
 using Effects2;
 using Gameplay;
 using TouchPhases;
+using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

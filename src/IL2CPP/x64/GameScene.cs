@@ -23,6 +23,7 @@ using IftdU9HCdZidS3oR37a;
 using Behaviors;
 using App.Sync;
 using Lbis1SdFoarcsgxxJj;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace GamePlacement
 {

@@ -5,6 +5,7 @@ using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using qMiglTloP2Mgj3wnET;
 using c = ExtensionMethods.MyExtensions;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

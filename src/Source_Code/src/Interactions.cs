@@ -38,9 +38,9 @@ namespace BriroVia
 
         public static bool School_put_in_bag_test(DHObject item, DHObject bag)
         {
-            if (item.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(13538)) || item.IsType("book"))
+            if (item.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13538)) || item.IsType("book"))
             {
-                if (item.Bool(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(27622)))
+                if (item.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27622)))
                     return false;
                 if (bag.IsHeld && bag.held_by.IsType("school_bag"))
                     return false;
@@ -58,7 +58,7 @@ namespace BriroVia
 
             if (item.Object.Bool("IsSchoolBook"))
                 return false;
-            if (item.Object.Bool(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(27622)))
+            if (item.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27622)))
                 return false;
 
             if (item.Object.Width > 70)
@@ -83,12 +83,12 @@ namespace BriroVia
             if (newpos.Y > bag.Object.Height / 2)
                 return false;
 
-            bool narrowMargin = bag.Object.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(27654));
+            bool narrowMargin = bag.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27654));
             int min = narrowMargin ? 10 : 20;
             if (newpos.X < min)
                 return false;
 
-            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(27676));
+            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27676));
 
             if (item.Object.IsType("notebook"))
             {
@@ -113,7 +113,7 @@ namespace BriroVia
                     item.Object.Center = new CCPoint(item.Object.Width / 2 + min, 0);
             }
 
-            item.RoomView.UpdateLayer(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(27716), false);
+            item.RoomView.UpdateLayer(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27716), false);
 
             if (narrowMargin)
                 item.Object.Center = new CCPoint(item.Object.Center.X, item.Object.Height / 2 + AppHelper.NextRandomValue() % 4 - 4);
@@ -128,10 +128,10 @@ namespace BriroVia
 
             item.UpdatePosition();
 
-            if (bag.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(27676)).Count >= bag.Object.Value("space_number")
+            if (bag.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27676)).Count >= bag.Object.Value("space_number")
                 && !bag.Object.Moving
                 && bag.Object.IsHeld
-                && bag.Object.held_by.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(5042)))
+                && bag.Object.held_by.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5042)))
             {
                 DropSequence drop = new DropSequence();
                 drop.Lift = lift;
@@ -157,9 +157,9 @@ namespace BriroVia
             DismissStep dismiss = new DismissStep();
             dismiss.Target = person;
 
-            if (!person.Object.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(5042))
-                && !person.Object.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(10800))
-                && !person.Object.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12740)))
+            if (!person.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5042))
+                && !person.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(10800))
+                && !person.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740)))
                 return false;
 
             DHObject entranceObject = door.RoomView.GetRoom().FindObjectByName(door.Object.String("entrance_loc"));
@@ -173,8 +173,8 @@ namespace BriroVia
 
             DeviceEnvironment environment = DeviceEnvironment.GetInstance();
 
-            int tileY = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12148));
-            int offsetY = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12062));
+            int tileY = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12148));
+            int offsetY = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12062));
             if (offsetY != 0)
                 tileY = offsetY - door.Object.Room.GetOffsetY();
 
@@ -184,11 +184,11 @@ namespace BriroVia
                     return false;
             }
             else if (CGRect.GetMidY(person.GetFrameRect()) < CGRect.GetMaxY(door.GetFrameRect())
-                && !person.Object.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12740)))
+                && !person.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740)))
                 return false;
 
-            int tileX = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12106));
-            int offsetX = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12012));
+            int tileX = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12106));
+            int offsetX = (int)door.Object.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12012));
             if (offsetX != 0)
                 tileX = offsetX - door.Object.Room.GetOffsetX();
 
@@ -196,7 +196,7 @@ namespace BriroVia
 
             if (targetRoom.GetTag() != null && !DeviceEnvironment.IsEnabledWithDefault(targetRoom.GetTag(), true))
             {
-                AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(27758) + targetRoom.GetTag());
+                AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27758) + targetRoom.GetTag());
                 return false;
             }
 
@@ -209,7 +209,7 @@ namespace BriroVia
 
             person.Object.Center = new CCPoint(person.Object.Center.X + shift + AppHelper.NextRandomValue() % 100 - 50, 650 + AppHelper.NextRandomValue() % 100 - person.Object.Height / 2);
 
-            if (person.Object.IsType(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(12740)))
+            if (person.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740)))
                 person.Object.Center = new CCPoint(person.Object.Center.X, 830 - person.Object.Height / 2);
             person.Object.SurfaceElevation = person.Object.Center.Y + person.Object.Height / 2;
 

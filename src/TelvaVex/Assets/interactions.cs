@@ -197,7 +197,7 @@ namespace BriroVia
             {
                 return false;
             }
-            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(22482));
+            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(22482));
             if (item.Object.IsType("customer"))
             {
                 item.Object.Position_state = "";
@@ -227,7 +227,7 @@ namespace BriroVia
                 }
             }
             item.PlayDropSound();
-            item.RoomView.FindViewObject(bag.Object.String(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(13698)), false).SetOpacityLevel(0.6f);
+            item.RoomView.FindViewObject(bag.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13698)), false).SetOpacityLevel(0.6f);
             float n = AppUtilities.AppHelper.NextRandomValue() % 21;
             item.Object.Center = new CCPoint(item.Object.Center.X, -item.Object.Height / 2 + 105 + n);
             item.Presenter.SetOffsetZ((int)n);
@@ -249,7 +249,7 @@ namespace BriroVia
                 return false;
             }
             item.Object.Vector_x = 0;
-            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(30902));
+            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(30902));
             item.Object.Position_state = "";
             item.UpdateImage();
             item.PlayDropSound();
@@ -274,9 +274,9 @@ namespace BriroVia
                 item.Object.Center = new CCPoint(item.Object.Center.X, item.Object.Center.Y + 2);
                 return false;
             }
-            System.Console.WriteLine(Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(30920));
+            System.Console.WriteLine(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(30920));
             item.Object.Vector_x = 0;
-            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.Localization.ReadResourceString(30920));
+            bag.Hold(item, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(30920));
             item.Object.Position_state = "";
             item.UpdateImage();
             item.PlayDropSound();

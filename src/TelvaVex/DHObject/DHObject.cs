@@ -8,6 +8,7 @@ using Notification;
 using BriroVia.ExtensionMethods;
 using BriroVia.Points;
 using BriroVia.Wrappers;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

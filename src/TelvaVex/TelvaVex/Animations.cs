@@ -11,6 +11,7 @@ using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia.Activities;
 using Timing;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -68,7 +68,7 @@ namespace BriroVia
 
 			internal void OnFinished(bool finished)
 			{
-				if (AppUtilities.AppHelper.GetBool(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(6406)))
+				if (AppUtilities.AppHelper.GetBool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6406)))
 				{
 					ViewToCenter.Reset();
 				}
@@ -146,7 +146,7 @@ namespace BriroVia
 					return;
 				}
 
-				ObjectView seat = RoomHostView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(42460)));
+				ObjectView seat = RoomHostView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42460)));
 
 				SpawnTarget.Sit(seat);
 			}
@@ -162,7 +162,7 @@ namespace BriroVia
 				RoomHostView.Object.StopMoving();
 				RoomHostView.Object.Center = RoomHostView.GetLogicalPosition();
 
-				if (!RoomHostView.Object.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5042)))
+				if (!RoomHostView.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5042)))
 				{
 					RoomHostView.Object.Vector_x = 13f;
 					RoomHostView.SetUniformBaseScale(1f);
@@ -174,10 +174,10 @@ namespace BriroVia
 					return;
 				}
 
-				ObjectView seat = RoomHostView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(42460)));
+				ObjectView seat = RoomHostView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42460)));
 
 				RoomHostView.Sit(seat);
-				RoomHostView.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(8220), 1d);
+				RoomHostView.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8220), 1d);
 			}
 		}
 
@@ -215,7 +215,7 @@ namespace BriroVia
 				PopupView.Object.Center = PopupView.GetLogicalPosition();
 				PopupView.Object.StopMoving();
 
-				if (!PopupView.Object.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5042)))
+				if (!PopupView.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5042)))
 				{
 					PopupView.Object.Vector_x = -13f;
 					PopupView.SetUniformBaseScale(1f);
@@ -227,10 +227,10 @@ namespace BriroVia
 					return;
 				}
 
-				ObjectView seat = PopupView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(42496)));
+				ObjectView seat = PopupView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42496)));
 
 				PopupView.Sit(seat);
-				PopupView.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(8220), 1d);
+				PopupView.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8220), 1d);
 			}
 		}
 
@@ -377,7 +377,7 @@ namespace BriroVia
 
 				Effects2.ViewSprite.RunAnimation(0.1, FloatAction.Finish);
 
-				FloatAction.FloatingView.RoomView.PlayEffect(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(34106), false);
+				FloatAction.FloatingView.RoomView.PlayEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(34106), false);
 			}
 		}
 
@@ -407,7 +407,7 @@ namespace BriroVia
 			{
 				SlideView.Destroy();
 
-				TextView.Object.StringValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(17200), SlideView.Object.String(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(17200)));
+				TextView.Object.StringValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(17200), SlideView.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(17200)));
 
 				Animations.Fs_juicer(TextView);
 			}

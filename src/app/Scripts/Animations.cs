@@ -13,6 +13,7 @@ using GamePlacement;
 using App.Sync;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -124,7 +124,7 @@ namespace BriroVia
 			DragContext2 context = new DragContext2 ();
 			context.View = (ObjectView)touch.owner;
 			ObjectView seesaw = context.View.GetParent().GetParent() as ObjectView;
-			if (seesaw == null || !seesaw.Object.Name.IsEqualToString (Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString (34044))) {
+			if (seesaw == null || !seesaw.Object.Name.IsEqualToString (Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (34044))) {
 				context.View.Object.Drop_position_state = "";
 				context.View.Object.ObjectValue (pp.Default.A1_joint, null);
 				context.View.Object.StringValue (pp.Default.A1_center, null);
@@ -138,7 +138,7 @@ namespace BriroVia
 			{
 				case TouchPhase.TouchPhase.began:
 					context.View.Object.StartMoving();
-					context.View.Object.Position_state = Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString (13334) + ((ObjectView)context.View.GetParent()).Object.String (Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString (10824));
+					context.View.Object.Position_state = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (13334) + ((ObjectView)context.View.GetParent()).Object.String (Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (10824));
 					context.View.UpdateImage ();
 					b2BodyDef groundDef = new b2BodyDef();
 					b2Body ground = world.CreateBody (groundDef);

@@ -6,6 +6,7 @@ using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using ParticleEffects;
 using System;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

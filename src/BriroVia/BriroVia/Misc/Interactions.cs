@@ -9,6 +9,7 @@ using App.Rendering;
 using Conversion;
 using Storage;
 using Nb4W4rDicAHvwKk6dq7;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -5,6 +5,7 @@ using Effects2;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia.Model;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

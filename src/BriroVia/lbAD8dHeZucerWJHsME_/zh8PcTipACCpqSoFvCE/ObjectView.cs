@@ -10,6 +10,7 @@ using Effects2;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using Rooms;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

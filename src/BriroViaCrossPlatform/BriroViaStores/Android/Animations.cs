@@ -6,6 +6,7 @@ using ExtensionMethods;
 using Microsoft.Xna.Framework;
 using Nb4W4rDicAHvwKk6dq7;
 using RainParticles;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -11,6 +11,7 @@ using Nb4W4rDicAHvwKk6dq7;
 using Rooms;
 using SCeYmm1dt2RfUa27vK9;
 using sduPJoHk1QUkKI3DNG;
+using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia {
 	internal partial class CustomDrags {

@@ -12,6 +12,7 @@ using Easing;
 using Effects2;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

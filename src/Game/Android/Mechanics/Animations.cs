@@ -3,6 +3,7 @@ using System.Linq;
 using ExtensionMethods;
 using CocosSharp;
 using Nb4W4rDicAHvwKk6dq7;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -9,7 +9,7 @@ namespace BriroVia
 
 		public static bool Return_pencil(ObjectView pencil, ObjectView box)
 		{
-			pencil.Object.Position_state = Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5902);
+			pencil.Object.Position_state = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5902);
 			pencil.UpdateImage();
 			pencil.Object.Center = new CCPoint(box.GetLogicalPosition().X,box.GetLogicalPosition().Y);
 			pencil.Object.SurfaceElevation = box.Object.SurfaceElevation -1;
@@ -32,12 +32,12 @@ namespace BriroVia
 					return false;
 			}
 
-			if (person.Object.GetObjectOn(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13836)) != null)
+			if (person.Object.GetObjectOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13836)) != null)
 			{
 					return false;
 			}
 
-			int v = (int)person.Object.Value(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(27914));
+			int v = (int)person.Object.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27914));
 			if (v == 0)
 			{
 				v = 65;
@@ -55,7 +55,7 @@ namespace BriroVia
 			}
 
 			tissue.PlaySound();
-			tissue.Object.State = Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29712);
+			tissue.Object.State = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29712);
 			tissue.UpdateImage();
 		 	return true;
 		}
@@ -63,10 +63,10 @@ namespace BriroVia
 		public static bool Perspective_drag(ObjectView person, ObjectView v)
 		{
 			DHObject body = person.Object;
-			if (body.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5042)))
+			if (body.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5042)))
 			{
 			}
-			else if (body.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(10800)))
+			else if (body.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(10800)))
 			{
 			}
 			else
@@ -78,7 +78,7 @@ namespace BriroVia
 			body.Center = person.GetLogicalPosition();
 			DHObject subjectSurface = body.MoveToSurface();
 			float centerY = body.Center.Y;
-			float floorLevel = body.Value(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13488));
+			float floorLevel = body.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13488));
 			if (subjectSurface == null && floorLevel != 0 && floorLevel > centerY)// cannot be below the floor
 			{
 				body.SurfaceElevation = floorLevel;
@@ -86,7 +86,7 @@ namespace BriroVia
 			body.Center = cPoint;
 
 			float scale = 1;
-			if (subjectSurface == null || subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13556)) == 0)
+			if (subjectSurface == null || subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13556)) == 0)
 			{
 				person.Presenter.SetZOrder(400000);
 			}
@@ -98,8 +98,8 @@ namespace BriroVia
 					body.SurfaceElevation = minElevation + 1;
 				}
 
-				float ceiling = subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13556)); //projection variables
-				float floor = subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13602));
+				float ceiling = subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13556)); //projection variables
+				float floor = subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13602));
 				float surfaceTop = subjectSurface.Center.Y - subjectSurface.Height / 2;
 
 				scale = ceiling + (body.SurfaceElevation - surfaceTop) / subjectSurface.Height * (floor - ceiling);
@@ -114,19 +114,19 @@ namespace BriroVia
 			}
 
 			person.SetUniformBaseScale(scale);
-			body.ValueValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(8220), scale);
+			body.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8220), scale);
 			return false;
 		} 
 
 		public static bool Coffee_pot_dock(ObjectView phone, ObjectView dock)
 		{
-			dock.Hold(phone, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29724));
+			dock.Hold(phone, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29724));
 			phone.PlayDropSound();
 			return true;
 		}
 		public static bool Dock_phone(ObjectView phone, ObjectView dock)
 		{
-			dock.Hold(phone, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29746));
+			dock.Hold(phone, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29746));
 			dock.PlaySound();
 			return true;
 		}
@@ -138,11 +138,11 @@ namespace BriroVia
 			if (fork.GetSubviews().Count > 0)
 				return false;
 
-			DateTime? dropTime = fork.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29768)).UnwrapValue() as DateTime?;
+			DateTime? dropTime = fork.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29768)).UnwrapValue() as DateTime?;
 			if (!dropTime.HasValue)
 			{
 				dropTime = DateTime.UtcNow;
-				fork.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29768), (object)dropTime);
+				fork.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29768), (object)dropTime);
 			}
 
 			double secs = -dropTime.Value.Subtract(DateTime.UtcNow).TotalSeconds;
@@ -169,37 +169,37 @@ namespace BriroVia
 			qMiglTloP2Mgj3wnET.PropertyBag mutableDictionary = new qMiglTloP2Mgj3wnET.PropertyBag();
 
 			List<string> worDs = new List<string>();
-			worDs.Add(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29784));
-			worDs.Add(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29798));
-			worDs.Add(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29816));
+			worDs.Add(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29784));
+			worDs.Add(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29798));
+			worDs.Add(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29816));
 			string ana = worDs[AppUtilities.AppHelper.NextRandomValue() % worDs.Count];
 
-			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29840) + ana, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(14264));
-			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28838), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(2658));
-			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29866) + ana + Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(11892), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5206));
-			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28892), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28922));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5826));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28950));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(10746));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28110));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToNumberValue(-10L), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5290));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToNumberValue(-10L), Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(5296));
+			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29840) + ana, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14264));
+			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28838), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(2658));
+			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29866) + ana + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11892), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5206));
+			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28892), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28922));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5826));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28950));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(10746));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToNumberValue(-10L), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5290));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToNumberValue(-10L), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
 
 			DHObject vv = new DHObject(mutableDictionary, fork.Object.Room);
-			vv.State = Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(22060);
+			vv.State = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(22060);
 			fork.Object.Room.AddObject(vv);
 
 			ObjectView spoon = new ObjectView(vv);
 			fork.RoomView.AddObjectView(spoon);
 			spoon.SetLogicalPosition(fork.RoomView.ConvertPointFrom(new CCPoint(8, fork.Object.Height - 4f), fork));
 
-			fork.Hold(spoon, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(27974));
+			fork.Hold(spoon, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27974));
 
 			return true;
 		}
 		public static bool Spatula_rest_test(DHObject Object, DHObject subject)
 		{
-			if (Object.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28020))){
+			if (Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28020))){
 				return true;
 			}
 			return false;
@@ -207,9 +207,9 @@ namespace BriroVia
 
 		public static bool Scoop_food_stop(ObjectView Object){
 			if (Object.GetSubviews().Count > 0)
-				Object.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28184), true);
+				Object.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28184), true);
 
-			Object.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29960), false);
+			Object.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29960), false);
 
 			return true;
 		}
@@ -217,9 +217,9 @@ namespace BriroVia
 		public static bool Spatula_rest(ObjectView Object, ObjectView subject)
 		{
 
-			if (Object.Object.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28020)))
+			if (Object.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28020)))
 			{
-				Object.Object.Position_state = Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29918);
+				Object.Object.Position_state = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29918);
 
 			}
 			else
@@ -229,16 +229,16 @@ namespace BriroVia
 			Object.SetLogicalPosition(new CCPoint(Object.GetLogicalPosition().X,Object.GetLogicalPosition().Y + AppUtilities.AppHelper.NextRandomValue() % 5));
 			Object.SetRotationAngle(AppUtilities.AppHelper.NextRandomValue() % 10);
 
-			subject.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29934), false);
+			subject.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29934), false);
 			Object.UpdateImage();
 			return true;
 		}
 
 		public static bool Return_plate(ObjectView tray, ObjectView holder)
 		{
-			if (tray.Object.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(28006))){
+			if (tray.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28006))){
 
-				holder.Hold(tray, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(20054));
+				holder.Hold(tray, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20054));
 				tray.Object.Center = tray.GetLogicalPosition();
 			}
 			else
@@ -246,10 +246,10 @@ namespace BriroVia
 				return false;
 			}
 
-			if (((Collections2.ObjectList)holder.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(20054))).Count <= 2)
+			if (((Collections2.ObjectList)holder.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20054))).Count <= 2)
 				tray.PlayDropSound();
 			else
-				tray.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(20054), false);
+				tray.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20054), false);
 			
 			return true;
 
@@ -257,19 +257,19 @@ namespace BriroVia
 
 		public static bool Return_cup(ObjectView cup, ObjectView holder)
 		{
-			if (!cup.Object.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(16998)))
+			if (!cup.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(16998)))
 			{
 				return false;
 			}
 
-			if (cup.Object.Value(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(13824)) > 1)
+			if (cup.Object.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13824)) > 1)
 			{
 				return false;
 			}
 
-			holder.Hold(cup, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(20078));
+			holder.Hold(cup, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20078));
 			cup.Object.Center = cup.GetLogicalPosition();
-			cup.Object.Position_state = Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(20098);
+			cup.Object.Position_state = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20098);
 			cup.UpdateImage();
 
 			return true;
@@ -280,12 +280,12 @@ namespace BriroVia
 			ResetViewAction reset = new ResetViewAction();
 			reset.ResettingView = subject;
 
-			if (ExtensionMethods.MyExtensions.IsEqualToString(subject.Object.State, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(20164)))
+			if (ExtensionMethods.MyExtensions.IsEqualToString(subject.Object.State, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20164)))
 			{
 				return;
 			}
 
-			subject.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29768), (object)null);
+			subject.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29768), (object)null);
 			Effects2.ViewSprite.RunAnimation(0.2, reset.Execute);
 		}
 
@@ -295,7 +295,7 @@ namespace BriroVia
 			if (fork.GetSubviews().Count > 0)
 				return false;
 
-			if (!fork.Object.IsType(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(27956)))
+			if (!fork.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27956)))
 			{
 				return false;
 			}
@@ -306,8 +306,8 @@ namespace BriroVia
 				return false;
 			}
 
-			fork.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(29886), false);
-			holder.Hold(fork, Nb4W4rDicAHvwKk6dq7.StringTable.ReadResourceString(20116));
+			fork.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29886), false);
+			holder.Hold(fork, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20116));
 
 			return true;
 		}

@@ -10,6 +10,7 @@ using Gameplay;
 using Effects;
 using Timing;
 using AppUtilities;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -5,6 +5,7 @@ using Box2D.Dynamics.Joints;
 using CocosSharp;
 using System;
 using Nb4W4rDicAHvwKk6dq7;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

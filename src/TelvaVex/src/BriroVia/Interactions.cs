@@ -5,6 +5,7 @@ using Timing;
 using AppUtilities;
 using Collections2;
 using Nb4W4rDicAHvwKk6dq7;
+using LookUpString = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -5,6 +5,7 @@ using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia.Points;
 using BriroVia.Wrappers;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia {
 	internal partial class DHObject : ObjectItem {

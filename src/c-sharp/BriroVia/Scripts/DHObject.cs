@@ -6,6 +6,7 @@ using Serialization;
 using App.Sync;
 using Nb4W4rDicAHvwKk6dq7;
 using ExtensionMethods;
+using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -9,6 +9,7 @@ using Easing;
 using AppUtilities;
 using DelayedCallbacks;
 using Nb4W4rDicAHvwKk6dq7;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 namespace BriroVia
 {
 	internal partial class Interactions

@@ -353,42 +353,42 @@ namespace Gameplay
 			DeviceEnvironment.StartBackgroundThread();
 			DeviceEnvironment.GetProgressView().Dismiss();
 			int mode = 0;
-			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7046)))
+			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7046)))
 			{
 				mode = 1;
 			}
 			SlotPosition position = item.ReadPosition(item.GetTag());
 			string packageName = "";
-			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(6976)))
+			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6976)))
 			{
-				packageName = Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7086);
+				packageName = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7086);
 			}
-			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(5138)))
+			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5138)))
 			{
-				packageName = Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7156);
+				packageName = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7156);
 			}
-			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7010)))
+			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7010)))
 			{
-				packageName = Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7114);
+				packageName = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7114);
 			}
-			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7046)))
+			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7046)))
 			{
-				packageName = Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7198);
+				packageName = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7198);
 			}
 			if (packageName == null)
 			{
 				packageName = "";
 			}
-			string extras = Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(9388) + position.X.ToString() + Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(4786) + position.Y.ToString() + Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(4786) + mode;
-			AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(9402) + packageName + Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(7524) + extras);
+			string extras = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9388) + position.X.ToString() + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(4786) + position.Y.ToString() + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(4786) + mode;
+			AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9402) + packageName + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7524) + extras);
 			ClearViews();
 			ClearCurrentEntry();
-			AppHelper.SetInt(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(6588), 0);
-			AppHelper.SetInt(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(6568), 0);
+			AppHelper.SetInt(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6588), 0);
+			AppHelper.SetInt(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6568), 0);
 			Android.Content.Intent intent = DeviceEnvironment.CurrentActivity.PackageManager.GetLaunchIntentForPackage(packageName);
 			if (intent != null)
 			{
-				intent.PutExtra(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(6628), extras);
+				intent.PutExtra(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6628), extras);
 				intent.AddFlags(Android.Content.ActivityFlags.SingleTop);
 				DeviceEnvironment.CurrentActivity.StartActivity(intent);
 			}
@@ -412,9 +412,9 @@ namespace Gameplay
 			{
 				SetContentBounds(new BriroVia.CGRect(1024 * state.Item.GetOffsetX(), (float)(-768 * state.Item.GetOffsetY() + (state.Item.GetHeight() * state.Item.GetScale() - state.Item.GetHeight()) / 2.0), 1024f, 768f));
 			}
-			AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(9426));
-			AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(9516) + state.Item.GetTitle());
-			if (state.Item.GetTag() != null && !state.Item.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(5138)))
+			AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9426));
+			AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9516) + state.Item.GetTitle());
+			if (state.Item.GetTag() != null && !state.Item.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5138)))
 			{
 				HighlightEffect highlight = new HighlightEffect();
 				highlight.Target = FindItemView(SelectedItem);
@@ -545,7 +545,7 @@ namespace Gameplay
 					columnDistance--;
 				}
 			}
-			if (state.ItemView != null && (columnDistance + rowDistance > 1 || state.Target.GetGroup() != state.Item.GetGroup() || (rowDistance != 0 && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(6976)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(9550)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.StringResources.ReadResourceString(9582)) && !SelectedItem.GetReversed())))
+			if (state.ItemView != null && (columnDistance + rowDistance > 1 || state.Target.GetGroup() != state.Item.GetGroup() || (rowDistance != 0 && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6976)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9550)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9582)) && !SelectedItem.GetReversed())))
 			{
 				TransitionEffect transition = new TransitionEffect();
 				transition.State = state;

@@ -9,6 +9,7 @@ using ExtensionMethods;
 using Levels;
 using Nb4W4rDicAHvwKk6dq7;
 using Timing;
+using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -309,7 +309,7 @@ namespace BriroVia
 			
 			internal void ClearFlag(bool f)
 			{
-				this.flaggedView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(5902), false);
+				this.flaggedView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5902), false);
 			}
 			
 			internal void RecenterView()
@@ -319,7 +319,7 @@ namespace BriroVia
 			
 			internal void ClearFlagNow(bool f)
 			{
-				this.flaggedView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(5902), false);
+				this.flaggedView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5902), false);
 			}
 		}
 
@@ -396,10 +396,10 @@ namespace BriroVia
 			
 			internal void BounceVan()
 			{
-				if (this.vanView.Object.Bool(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(22134)))
+				if (this.vanView.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(22134)))
 				{
 					this.vanView.SetLogicalPosition(new CCPoint(this.vanView.GetLogicalPosition().X, this.vanView.GetLogicalPosition().Y - 8.0f));
-					this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(22134), false);
+					this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(22134), false);
 				}
 				this.vanView.SetRotationAngle(3.4377468f);
 			}
@@ -418,10 +418,10 @@ namespace BriroVia
 			{
 				if (!this.vanView.SoundPlaying)
 				{
-					this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(22114), true);
-					this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(5902), false);
+					this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(22114), true);
+					this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5902), false);
 				}
-				if (this.vanView.Object.Bool(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(22114)))
+				if (this.vanView.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(22114)))
 				{
 					ViewSprite.RunAnimationCore(1.3, 0.0, Easing.EaseType.AllowUserInteraction, new Action(this.SettleVan), new Action<bool>(this.ClearVanFlag));
 				}
@@ -439,7 +439,7 @@ namespace BriroVia
 			
 			internal void ClearVanFlag(bool f3)
 			{
-				this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.ResourceStrings.ReadResourceString(22114), false);
+				this.vanView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(22114), false);
 			}
 		}
 

@@ -19,6 +19,7 @@ using Nb4W4rDicAHvwKk6dq7;
 using Notification;
 using BriroVia.Wrappers;
 using Slots;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia {
 	partial class DHObject : ObjectItem {

@@ -4,6 +4,7 @@ using ExtensionMethods;
 using Behaviors;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
+using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {

@@ -9,6 +9,7 @@ using Actions;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using Timing;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 
 namespace BriroVia

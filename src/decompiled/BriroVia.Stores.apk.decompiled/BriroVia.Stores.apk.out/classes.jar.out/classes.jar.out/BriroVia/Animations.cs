@@ -1,6 +1,7 @@
 using System;
 using AudioPlayback;
 using Nb4W4rDicAHvwKk6dq7;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia;
 
