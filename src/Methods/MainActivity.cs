@@ -1,4 +1,5 @@
 using Android.App;
+using Activity = Android.App.Activity;
 using Android.Content.PM;
 using Android.OS;
 using CocosSharp;
@@ -107,7 +108,7 @@ namespace App.Host
                         return;
                     }
                     AppHelper.InitLogging(Strings.ReadResourceString(7788));
-                    Game.Activity.MoveTaskToBack(true);
+                    global::Microsoft.Xna.Framework.Game.Activity.MoveTaskToBack(true);
                     ((GameAppDelegate)application.ApplicationDelegate).ApplicationDidEnterBackground(application);
                 });
                 SetContentView(application.AndroidContentView);
