@@ -1,12 +1,9 @@
 using System;
 using System.Linq;
 using CocosSharp;
-using BriroVia.Model;
-using BriroVia.Helpers;
-using BriroVia.Dialogue;
-using BriroVia.Helpers.ExtensionMethods;
+using ExtensionMethods;
 using Timing;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using App.Sync;
 using Frames;
 using Counters;

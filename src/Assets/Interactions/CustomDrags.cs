@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 
 using CocosSharp;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
