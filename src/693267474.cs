@@ -351,7 +351,7 @@ namespace Levels
 			this.Config = config;
 			this.LoadSettings();
 			this.AllObjects = new System.Collections.Generic.List<BriroVia.DHObject>();
-			foreach (Lbis1SdFoarcsgxxJj.ObjectItem objectItem in (FFSfZwiZ2YPCeakbbT.ObjectList)plist.N4Ha6aWwOl(ReadResourceString(5108)))
+			foreach (Lbis1SdFoarcsgxxJj.ObjectItem objectItem in (FFSfZwiZ2YPCeakbbT.ObjectList)plist.ObjectForKey(ReadResourceString(5108)))
 			{
 				qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)objectItem;
 				BriroVia.DHObject dhobject = new BriroVia.DHObject(info, this);
@@ -384,18 +384,18 @@ namespace Levels
 			ShoHi3zfJgNkYT9S2h.SlotPosition position = this.ReadPosition(ReadResourceString(5138));
 			this.SetOffsetX(position.m3W1AkegEp);
 			this.SetOffsetY(position.z7J1QAt2Qm);
-			this.SetIndex(ExtensionMethods.MyExtensions.IntValue(info.N4Ha6aWwOl(ReadResourceString(5174))));
-			this.SetTag(this.GetSource().N4Ha6aWwOl(ReadResourceString(5180)).ToString());
-			this.SetLabel(this.GetSource().N4Ha6aWwOl(ReadResourceString(5190)).ToString());
-			this.Title = info.N4Ha6aWwOl(ReadResourceString(5206)).ToString();
-			this.Width = ExtensionMethods.MyExtensions.FloatValue(info.N4Ha6aWwOl(ReadResourceString(5220)));
-			this.Priority = ExtensionMethods.MyExtensions.IntValue(info.N4Ha6aWwOl(ReadResourceString(5226)));
+			this.SetIndex(ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5174))));
+			this.SetTag(this.GetSource().ObjectForKey(ReadResourceString(5180)).ToString());
+			this.SetLabel(this.GetSource().ObjectForKey(ReadResourceString(5190)).ToString());
+			this.Title = info.ObjectForKey(ReadResourceString(5206)).ToString();
+			this.Width = ExtensionMethods.MyExtensions.FloatValue(info.ObjectForKey(ReadResourceString(5220)));
+			this.Priority = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5226)));
 			if (this.GetWidth() == 0f)
 			{
 				this.Width = 1024f;
 			}
 			this.Height = 768f;
-			double num = ExtensionMethods.MyExtensions.FloatValue(info.N4Ha6aWwOl(ReadResourceString(5234)));
+			double num = ExtensionMethods.MyExtensions.FloatValue(info.ObjectForKey(ReadResourceString(5234)));
 			if (num == 0.0)
 			{
 				num = this.GetHeight();
@@ -404,44 +404,44 @@ namespace Levels
 			this.Width = (float)((double)this.GetWidth() / this.GetScale());
 			this.Height = (float)((double)this.GetHeight() / this.GetScale());
 			this.ExtraRects = new System.Collections.Generic.List<BriroVia.Wrappers.RectValue>();
-			using (System.Collections.Generic.IEnumerator<Lbis1SdFoarcsgxxJj.ObjectItem> enumerator = ((FFSfZwiZ2YPCeakbbT.ObjectList)info.N4Ha6aWwOl(ReadResourceString(5264))).GetEnumerator())
+			using (System.Collections.Generic.IEnumerator<Lbis1SdFoarcsgxxJj.ObjectItem> enumerator = ((FFSfZwiZ2YPCeakbbT.ObjectList)info.ObjectForKey(ReadResourceString(5264))).GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
 					qMiglTloP2Mgj3wnET.PropertyBag info2 = (qMiglTloP2Mgj3wnET.PropertyBag)enumerator.Current;
-					BriroVia.CGRect rect = BriroVia.CGRect.Make(ExtensionMethods.MyExtensions.FloatValue(info2.N4Ha6aWwOl(ReadResourceString(5290))), ExtensionMethods.MyExtensions.FloatValue(info2.N4Ha6aWwOl(ReadResourceString(5296))), ExtensionMethods.MyExtensions.FloatValue(info2.N4Ha6aWwOl(ReadResourceString(5220))), ExtensionMethods.MyExtensions.FloatValue(info2.N4Ha6aWwOl(ReadResourceString(5302))));
+					BriroVia.CGRect rect = BriroVia.CGRect.Make(ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5290))), ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5296))), ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5220))), ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5302))));
 					this.ExtraRects.Add(new BriroVia.Wrappers.RectValue(rect));
 				}
 			}
-			this.SetAnimated(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5308))));
-			this.SetVisible(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5326))));
-			this.SetLocked(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5348))));
-			this.SetEnabled(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5370))));
-			this.SetMuted(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5394))));
-			this.SetReversed(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5420))));
-			this.SetCapacity(ExtensionMethods.MyExtensions.IntValue(info.N4Ha6aWwOl(ReadResourceString(5456))));
-			this.SetLayer(ExtensionMethods.MyExtensions.IntValue(info.N4Ha6aWwOl(ReadResourceString(5482))));
-			if (ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5512))) && this.GetWidth() <= 1024f && this.GetLayer() == 0)
+			this.SetAnimated(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5308))));
+			this.SetVisible(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5326))));
+			this.SetLocked(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5348))));
+			this.SetEnabled(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5370))));
+			this.SetMuted(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5394))));
+			this.SetReversed(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5420))));
+			this.SetCapacity(ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5456))));
+			this.SetLayer(ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5482))));
+			if (ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5512))) && this.GetWidth() <= 1024f && this.GetLayer() == 0)
 			{
 				this.SetLayer(750);
 			}
-			this.SetDark(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5530))));
-			this.SetShaded(ExtensionMethods.MyExtensions.BoolValue(info.N4Ha6aWwOl(ReadResourceString(5546))));
+			this.SetDark(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5530))));
+			this.SetShaded(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5546))));
 		}
 
 		public ShoHi3zfJgNkYT9S2h.SlotPosition ReadPosition(string key)
 		{
 			ShoHi3zfJgNkYT9S2h.SlotPosition result = default(ShoHi3zfJgNkYT9S2h.SlotPosition);
-			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)this.GetSource().N4Ha6aWwOl(key).xbnEbNGoO5();
+			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)this.GetSource().ObjectForKey(key).xbnEbNGoO5();
 			if (info != null)
 			{
-				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(info.N4Ha6aWwOl(ReadResourceString(5566)));
-				result.z7J1QAt2Qm = ExtensionMethods.MyExtensions.IntValue(info.N4Ha6aWwOl(ReadResourceString(5592)));
+				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5566)));
+				result.z7J1QAt2Qm = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5592)));
 			}
 			else
 			{
-				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(this.GetSource().N4Ha6aWwOl(ReadResourceString(5566)));
-				result.z7J1QAt2Qm = ExtensionMethods.MyExtensions.IntValue(this.GetSource().N4Ha6aWwOl(ReadResourceString(5592)));
+				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(this.GetSource().ObjectForKey(ReadResourceString(5566)));
+				result.z7J1QAt2Qm = ExtensionMethods.MyExtensions.IntValue(this.GetSource().ObjectForKey(ReadResourceString(5592)));
 			}
 			return result;
 		}
@@ -453,7 +453,7 @@ namespace Levels
 			{
 				if (!text.IsEqualToString(ReadResourceString(5108)))
 				{
-					info.SetObjectForKey(this.GetSource().N4Ha6aWwOl(text).xbnEbNGoO5(), text);
+					info.SetObjectForKey(this.GetSource().ObjectForKey(text).xbnEbNGoO5(), text);
 				}
 			}
 			qMiglTloP2Mgj3wnET.PropertyBag info2 = new qMiglTloP2Mgj3wnET.PropertyBag();
@@ -800,7 +800,7 @@ namespace Levels
 				{
 					foreach (string key in dhobject2.Holding.Keys)
 					{
-						object obj = dhobject2.Holding.N4Ha6aWwOl(key);
+						object obj = dhobject2.Holding.ObjectForKey(key);
 						if (obj is BriroVia.DHObject)
 						{
 							BriroVia.DHObject dhobject3 = (BriroVia.DHObject)obj;
@@ -973,12 +973,12 @@ namespace Levels
 
 		public void InitWithPlist(qMiglTloP2Mgj3wnET.PropertyBag p)
 		{
-			FFSfZwiZ2YPCeakbbT.ObjectList injections = (FFSfZwiZ2YPCeakbbT.ObjectList)App.Sync.DeviceEnvironment.FromPlistValue(p.N4Ha6aWwOl(ReadResourceString(5108)));
-			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)App.Sync.DeviceEnvironment.FromPlistValue(p.N4Ha6aWwOl(ReadResourceString(5622)));
+			FFSfZwiZ2YPCeakbbT.ObjectList injections = (FFSfZwiZ2YPCeakbbT.ObjectList)App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5108)));
+			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5622)));
 			this.SetSource(ExtensionMethods.MyExtensions.Copy(info));
 			this.Config = App.Sync.DeviceEnvironment.GetInstance();
 			this.AllObjects = new System.Collections.Generic.List<BriroVia.DHObject>();
-			this.SavedHeldObjects = App.Sync.DeviceEnvironment.FromPlistValue(p.N4Ha6aWwOl(ReadResourceString(5634))) as FFSfZwiZ2YPCeakbbT.ObjectList;
+			this.SavedHeldObjects = App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5634))) as FFSfZwiZ2YPCeakbbT.ObjectList;
 			this.LoadSettings();
 			using (System.Collections.Generic.IEnumerator<Lbis1SdFoarcsgxxJj.ObjectItem> enumerator = injections.GetEnumerator())
 			{

@@ -1,7 +1,7 @@
 using System;
 using App.Sync;
 using AppUtilities;
-using Clocks;
+using lAnkUYRQmg1S2wxIBc;
 using CocosSharp;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
@@ -48,7 +48,7 @@ namespace BriroVia
             }
             else
             {
-                if (dog.Object.ObjectValue(Localization.ReadResourceString(25878)).GetValue() == null)
+                if (dog.Object.ObjectValue(Localization.ReadResourceString(25878)).ToObject() == null)
                 {
                     dog.Object.ObjectValue(Localization.ReadResourceString(25878), new ClockSource(DateTime.UtcNow));
                 }
@@ -71,7 +71,7 @@ namespace BriroVia
             //animation restoring
             if (dog.Object.Position_state.Contains(Localization.ReadResourceString(26056)))
             {
-                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue("__NOISETIMESTAMP").GetValue()).TotalSeconds < 0.3)
+                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue("__NOISETIMESTAMP").ToObject()).TotalSeconds < 0.3)
                 {
                     return;
                 }
@@ -143,7 +143,7 @@ namespace BriroVia
             }
             if (dog.Object.String(Localization.ReadResourceString(25842)).IsEqualToString(Localization.ReadResourceString(26174)))
             {
-                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(26194)).GetValue()).TotalSeconds > 5)
+                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(26194)).ToObject()).TotalSeconds > 5)
                 {
                     dog.Object.StringValue(Localization.ReadResourceString(25820), "");
                     dog.Object.StringValue(Localization.ReadResourceString(25842), "");
@@ -168,7 +168,7 @@ namespace BriroVia
                 {
                     if (dog.Object.Position_state.IsEqualToString(""))
                     {
-                        if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(25878)).GetValue()).TotalSeconds > 2)
+                        if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(25878)).ToObject()).TotalSeconds > 2)
                         {
                             if (DeviceEnvironment.IsMuted())
                             {
@@ -232,7 +232,7 @@ namespace BriroVia
             //timeout
             else
             {
-                var timer = dog.Object.ObjectValue(Localization.ReadResourceString(25912)).GetValue() as DateTime?;
+                var timer = dog.Object.ObjectValue(Localization.ReadResourceString(25912)).ToObject() as DateTime?;
                 if (timer.HasValue && timer.Value < DateTime.UtcNow)
                 {
                     if (dog.Object.String(Localization.ReadResourceString(25820)).IsEqualToString(Localization.ReadResourceString(26244)))
@@ -272,7 +272,7 @@ namespace BriroVia
                             if (Math.Abs(direct - food_point.X) < food_object.Width / 2 && Math.Abs(dog.Object.Z - food_object.Z) < 7)
                             {
                                 AppHelper.InitLogging(Localization.ReadResourceString(26272));
-                                if (Interactions.Eat(dog, dog.RoomView.GetView(food_object)))
+                                if (Interactions.Eat(dog, dog.RoomView.FindObjectViewByName(food_object)))
                                 {
                                     dog.Object.Position_state = Localization.ReadResourceString(25992);
                                     dog.UpdateImage();
@@ -347,7 +347,7 @@ namespace BriroVia
                 {
                     dog.Object.Position_state = Localization.ReadResourceString(26008);
                 }
-                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(26194)).GetValue()).TotalSeconds > 2)
+                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(26194)).ToObject()).TotalSeconds > 2)
                 {
                     dog.Object.Position_state = "";
                     dog.Object.StringValue(Localization.ReadResourceString(25842), "");

@@ -3,6 +3,7 @@ using AppUtilities;
 using CocosSharp;
 using Frames;
 using BriroVia;
+using Clocks = lAnkUYRQmg1S2wxIBc;
 
 namespace BouncingParticles
 {
@@ -45,7 +46,7 @@ namespace BouncingParticles
 			{
 				if (Cooldown == 0 && emitter.ParentObjectView.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25766)) is Clocks.ClockSource)
 				{
-					DateTime eventTime = ((Clocks.ClockSource)emitter.ParentObjectView.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25766))).DWgauR8eVe();
+					DateTime eventTime = ((Clocks.ClockSource)emitter.ParentObjectView.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25766))).GetTime();
 					TimeSpan timeSpan = eventTime.Subtract(DateTime.Now);
 					if (timeSpan.TotalSeconds > -10.0)
 					{
@@ -124,11 +125,11 @@ namespace BouncingParticles
 
 			if (Position.X + vector_x < 0f)
 				vector_x = -vector_x;
-			if (Position.X + vector_x > CGRect.GetMaxX(emitter?.GetContentBounds()))
+			if (Position.X + vector_x > CGRect.GetMaxX(emitter?.GetContentBounds() ?? default(CGRect)))
 				vector_x = -vector_x;
 			if (Position.Y + vector_y < 0f)
 				vector_y = -vector_y;
-			if (Position.Y + vector_y > CGRect.GetMaxY(emitter?.GetContentBounds()))
+			if (Position.Y + vector_y > CGRect.GetMaxY(emitter?.GetContentBounds() ?? default(CGRect)))
 				vector_y = -vector_y;
 
 			Position = new CCPoint(Position.X + vector_x, Position.Y + vector_y);

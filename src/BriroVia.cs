@@ -133,7 +133,7 @@ namespace BriroVia
                 return;
             }
             
-            fork.Presenter.CenterOn(new CCPoint(0.5f, 0.5f));
+            fork.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.5f));
             
             fork.RoomView.SetRecipe(DH.RecipeDatabase.FORK, false);
         }
@@ -157,7 +157,7 @@ namespace BriroVia
             Canteen_init_basket((ObjectView)item.GetHolder());
             
             var objlist = new System.Collections.Generic.List<DHObject>(
-                item.RoomView.GetRoom().GetObjects(item.Object.Name)
+                item.RoomView.Target.GetObjects(item.Object.Name)
                     .OrderBy(i => i.Objvar().Value("NR")).ToList()
             );
             
@@ -165,7 +165,7 @@ namespace BriroVia
             {
                 foreach(DHObject o in new List<DHObject>(objlist))
                 {
-                    if(o.Holding.GetObjectsOn("TABLE").Count>0)
+                    if(o.Holding.ObjectForKey("TABLE").Count>0)
                     {
                         objlist.Remove(o);
                     }

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using App.Sync;
 using Attachments;
 using CocosSharp;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 
@@ -38,7 +38,7 @@ namespace BriroVia
                 }
             }
 
-            var player = car.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), true);
+            var player = car.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), true);
             player.dKLvonvdAC(0f);
 
             ObjectView bus = null;
@@ -75,7 +75,7 @@ namespace BriroVia
 
                 car.Object.TempObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(key), (object) figure);
                 figure.SetUniformBaseScale(scale);
-                figure.Presenter.d7A3YCdc11(zOrder);
+                figure.Presenter.MoveToIndex(zOrder);
             }
 
             var descendants = new List<ViewSprite>((IEnumerable<ViewSprite>) car.CollectDescendants());
@@ -118,14 +118,14 @@ namespace BriroVia
                     figure.SetLogicalPosition(figure.Object.Center);
                     car.Object.TempObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(15182), (object) figure);
                     figure.SetUniformBaseScale(1.15f);
-                    figure.Presenter.d7A3YCdc11(800000);
+                    figure.Presenter.MoveToIndex(800000);
                 }
                 else if (ExtensionMethods.MyExtensions.IsEqualToString(name, RedK47D6Q0EhlUjlpLq.ReadResourceString(15198)))
                 {
                     figure.Object.Center = new CCPoint(505f, 334f);
                     figure.SetLogicalPosition(figure.Object.Center);
                     car.Object.TempObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(15224), (object) figure);
-                    figure.Presenter.d7A3YCdc11(800000);
+                    figure.Presenter.MoveToIndex(800000);
                 }
                 else if (ExtensionMethods.MyExtensions.IsEqualToString(name, RedK47D6Q0EhlUjlpLq.ReadResourceString(15262)))
                 {
@@ -141,14 +141,14 @@ namespace BriroVia
 
             void SwapSeats(ObjectView first, ObjectView second)
             {
-                var zOrder = first.Presenter.fGx3cZwddA();
+                var zOrder = first.Presenter.Index;
                 var position = first.GetLogicalPosition();
                 var scale = first.GetBaseScaleX();
                 first.SetLogicalPosition(second.GetLogicalPosition());
                 first.SetUniformBaseScale(second.GetBaseScaleX());
-                first.Presenter.d7A3YCdc11(second.Presenter.fGx3cZwddA());
+                first.Presenter.MoveToIndex(second.Presenter.Index);
                 second.SetLogicalPosition(position);
-                second.Presenter.d7A3YCdc11(zOrder);
+                second.Presenter.MoveToIndex(zOrder);
                 second.SetUniformBaseScale(scale);
             }
 

@@ -43,7 +43,7 @@ namespace BriroVia
                 fade.Target = null;
                 for (int i2 = 1; i2 < 6; i2++)
                 {
-                    ObjectView child = fade.Holder.View.RoomView.H857DvHqhy("POZIRALA" + i.ToString() + ":" + i2.ToString());
+                    ObjectView child = fade.Holder.View.RoomView.FindObjectViewByName("POZIRALA" + i.ToString() + ":" + i2.ToString());
                     child.SetNormalizedOpacity(0f);
                     if (i2 == osobaid)
                         previous = child;
@@ -61,11 +61,11 @@ namespace BriroVia
                 if (previous != null)
                 {
                     previous.SetNormalizedOpacity(1f);
-                    previous.Presenter.d7A3YCdc11(20000);
-                    previous.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27350), previous.Presenter.fGx3cZwddA());
+                    previous.Presenter.MoveToIndex(20000);
+                    previous.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27350), previous.Presenter.Index);
                 }
-                action.OpacityHolder.Target.Presenter.d7A3YCdc11(22000);
-                action.OpacityHolder.Target.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27350), action.OpacityHolder.Target.Presenter.fGx3cZwddA());
+                action.OpacityHolder.Target.Presenter.MoveToIndex(22000);
+                action.OpacityHolder.Target.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27350), action.OpacityHolder.Target.Presenter.Index);
                 action.OpacityHolder.Target.SetUniformBaseScale(0.5f);
                 action.PropertyKey = "OSOBA" + i.ToString();
                 ViewSprite.RunAnimationCore(1.5, AppHelper.NextRandomValue() % 7 + 4, Easing.EaseType.EaseIn, action.OpacityHolder.FadeIn, action.Apply);
@@ -126,34 +126,34 @@ namespace BriroVia
             internal void IgnoreFinished(bool f) { }
             internal void IgnoreFinished2(bool f3) { }
             internal object GameKey1(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal object GameKey2(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal void IgnoreFinished3(bool finished2) { }
             internal void IgnoreFinished4(bool f) { }
             internal object GameKey3(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal object GameKey4(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal object GameKey5(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal object GameKey6(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal object GameKey7(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal void IgnoreFinished5(bool f2) { }
             internal object GameKey8(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
             internal object GameKey9(DHObject a) {
-                return a.ObjectValue("game").xbnEbNGoO5();
+                return a.ObjectValue("game").ToObject();
             }
         }
 

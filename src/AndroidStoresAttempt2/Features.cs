@@ -8,16 +8,16 @@ using Behaviors;
 using CocosSharp;
 using Effects2;
 using FFSfZwiZ2YPCeakbbT;
-using IftdU9HCdZidS3oR37a;
+using Timing;
 using Input;
 using Lbis1SdFoarcsgxxJj;
 using Microsoft.AppCenter.Crashes;
 using Nb4W4rDicAHvwKk6dq7;
 using Notification;
 using BriroVia;
-using PPuJNfFoVGtGJdawLK;
 using qMiglTloP2Mgj3wnET;
-using sduPJoHk1QUkKI3DNG;
+using Easing;
+using Events;
 
 namespace GamePlacement
 {
@@ -28,11 +28,11 @@ namespace GamePlacement
             DragState drag = new DragState();
             drag.Owner = this;
             drag.Layout = touchEvent.OANEsFI1i0() as TouchHandler;
-            if (!(drag.Layout.AJY3VqWVUH is ObjectView))
+            if (!(drag.Layout.TargetView is ObjectView))
             {
                 return;
             }
-            drag.yPXiewamGh = (ObjectView)drag.Layout.AJY3VqWVUH;
+            drag.yPXiewamGh = (ObjectView)drag.Layout.TargetView;
             drag.Data = drag.yPXiewamGh.Object;
             ObjectView view = drag.yPXiewamGh;
 
@@ -128,7 +128,7 @@ namespace GamePlacement
             if (drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(5868)) != null)
             {
                 string handlerName = drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(5868));
-                Action<ObjectView> handler = GameClock.uLqOlvcNDt(handlerName);
+                Action<ObjectView> handler = GameClock.GetAnimationByName(handlerName);
                 try
                 {
                     if (handler != null)
@@ -187,7 +187,7 @@ namespace GamePlacement
                 if (drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10926)) != null)
                 {
                     DoorTransformUpdater linkedDoor = new DoorTransformUpdater();
-                    linkedDoor.View = view.RoomView.H857DvHqhy(drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10926)));
+                    linkedDoor.View = view.RoomView.FindObjectViewByName(drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10926)));
                     linkedDoor.View.Object.Open = drag.Data.Open;
                     double linkedDuration = drag.Data.Open ? 0.5 : 0.65;
                     ViewSprite.RunAnimationCore(linkedDuration, 0d, EaseType.QuadraticOut, new Action(linkedDoor.ApplyTransform), null);
@@ -196,7 +196,7 @@ namespace GamePlacement
                 if (drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10950)) != null && drag.Data.Open)
                 {
                     DoorTransformRelay opposingDoor = new DoorTransformRelay();
-                    opposingDoor.View = view.RoomView.H857DvHqhy(drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10950)));
+                    opposingDoor.View = view.RoomView.FindObjectViewByName(drag.Data.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10950)));
                     drag.Data.HitPriority = 10f;
                     opposingDoor.View.Object.HitPriority = 0f;
                     if (opposingDoor.View.Object.Open)
@@ -208,7 +208,7 @@ namespace GamePlacement
                         string linkedName = opposingDoor.View.Object.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10926));
                         if (linkedName != null)
                         {
-                            opposingDoor.View = view.RoomView.H857DvHqhy(linkedName);
+                            opposingDoor.View = view.RoomView.FindObjectViewByName(linkedName);
                             opposingDoor.View.Object.Open = false;
                             opposingDoor.View.Object.HitPriority = 0f;
                             ViewSprite.RunAnimationCore(0.5, 0d, EaseType.QuadraticOut, new Action(opposingDoor.ApplyTransformNow), null);
@@ -253,10 +253,10 @@ namespace GamePlacement
                 DHObject dropped = view.Object;
                 dropped.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10994), 0d);
                 double before = dropped.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11022));
-                view.SwingToPoint(drag.Layout.pMb3a0gGWj(view.RoomView));
+                view.SwingToPoint(drag.Layout.GetLocationInView(view.RoomView));
                 double offset = before - dropped.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11022));
                 dropped.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10994), offset);
-                view.SwingToPoint(drag.Layout.pMb3a0gGWj(view.RoomView));
+                view.SwingToPoint(drag.Layout.GetLocationInView(view.RoomView));
                 view.Object.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11036), 0d);
             }
             else if (view.Object.IsHeld && view.Object.held_by.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10974)))
@@ -269,10 +269,10 @@ namespace GamePlacement
                 ObjectView holderView = (ObjectView)view.FindParentView();
                 holder.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10994), 0d);
                 double before = holder.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11022));
-                holderView.SwingToPoint(drag.Layout.pMb3a0gGWj(view.RoomView));
+                holderView.SwingToPoint(drag.Layout.GetLocationInView(view.RoomView));
                 double offset = before - holder.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11022));
                 holder.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10994), offset);
-                holderView.SwingToPoint(drag.Layout.pMb3a0gGWj(view.RoomView));
+                holderView.SwingToPoint(drag.Layout.GetLocationInView(view.RoomView));
                 holder.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11036), 0d);
             }
             else if (view.Object.Movable)
@@ -296,7 +296,7 @@ namespace GamePlacement
                         view.SetLogicalPosition(CurrentRoom.ConvertPointFrom(view.GetLogicalPosition(), view.FindParentView()));
                         AudioService.upq78K9nq2(view);
                         view.Object.Center = view.GetLogicalPosition();
-                        view.Presenter.d7A3YCdc11(402000);
+                        view.Presenter.MoveToIndex(402000);
                         view.Object.SurfaceElevation = 2000f;
 
                         foreach (ObjectView descendant in view.CollectDescendants())
@@ -353,7 +353,7 @@ namespace GamePlacement
                 }
                 else
                 {
-                    CCPoint target = drag.Layout.pMb3a0gGWj(view.FindParentView());
+                    CCPoint target = drag.Layout.GetLocationInView(view.FindParentView());
                     drag.Data.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11224), (double)target.X);
                     drag.Data.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(11246), (double)target.Y);
                     view.SetFixedSideFrame(target);

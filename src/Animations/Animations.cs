@@ -114,7 +114,7 @@ namespace BriroVia
             {
                 return;
             }
-            float delta = (float)Timing.GameClock.GetFrameDuration() / 0.02f;
+            float delta = (float)Timing.GameClock.GetDeltaTime() / 0.02f;
 
             CCPoint oldCenter = o.Center;
             o.MoveToSurface();
@@ -242,7 +242,7 @@ namespace BriroVia
             o.Center = new CCPoint(o.Center.X + o.Vector_x * delta, o.Center.Y + o.Vector_y * delta);
             objectView.SetLogicalPosition(o.Center);
             o.SurfaceElevation = o.Center.Y + o.Height / 2f;
-            objectView.Presenter.SetZOrder((int)o.SurfaceElevation * 200);
+            objectView.Presenter.MoveToIndex((int)o.SurfaceElevation * 200);
             if (damaged)
             {
                 AudioPlayback.AudioPlayer sound = objectView.PlaySound();
@@ -261,7 +261,7 @@ namespace BriroVia
             {
                 return;
             }
-            DateTime? startTime = o.ObjectValue("lastTimeWatered").Unwrap() as DateTime?;
+            DateTime? startTime = o.ObjectValue("lastTimeWatered").ToObject() as DateTime?;
             if (startTime == null)
             {
                 startTime = new DateTime?(DateTime.UtcNow);

@@ -22,7 +22,7 @@ namespace BriroVia
 		public static bool Shoppingbag (TouchHandler touch)
 		{
 			CenterSnapper snapper = new CenterSnapper ();
-			snapper.View = (ObjectView)touch.Target;
+			snapper.View = (ObjectView)touch.TargetView;
 			PhysicsLayer room_view = snapper.View.RoomView;
 			if (snapper.View.Ghost != null)
 				snapper.View = snapper.View.Ghost;
@@ -34,14 +34,14 @@ namespace BriroVia
 			int minimum = (int)m.Object.Value (ReadResourceString (33436));
 			int maximum = (int)m.Object.Value (ReadResourceString (27736));
 			if (touch.GetPhase () == Phase.Moved && count >= minimum && count < maximum) {
-				CCPoint touch_point = touch.GetLocation (room_view);
-				CCPoint touch_prev = touch.GetPreviousLocation (room_view);
+				CCPoint touch_point = touch.GetLocationInView (room_view);
+				CCPoint touch_prev = touch.GetPreviousLocationInView (room_view);
 				count = count - minimum + 1;
 				float x = touch_point.Y - touch_prev.Y;
 				float y = (touch_point.X - touch_prev.X) / (1f + count / 5f);
 				if (x < 0f) {
 					x /= 1f + count / 2f;
-				} else if (touch.GetLocation (m.GetSuperview ()).Y < m.GetLogicalPosition ().Y + 40f) {
+				} else if (touch.GetLocationInView (m.FindParentView ()).Y < m.GetLogicalPosition ().Y + 40f) {
 					x /= 1 + count;
 				}
 				m.SetLogicalPosition (new CCPoint (m.GetLogicalPosition ().X + y, m.GetLogicalPosition ().Y + x));
@@ -58,8 +58,8 @@ namespace BriroVia
 			if (touch.GetPhase () == Phase.Began)
 				m.RoomView.GetOrCreateEffect (ReadResourceString (18138), true);
 			if (touch.GetPhase () == Phase.Moved) {
-				CCPoint touch_point = touch.GetLocation (room_view);
-				CCPoint touch_prev = touch.GetPreviousLocation (room_view);
+				CCPoint touch_point = touch.GetLocationInView (room_view);
+				CCPoint touch_prev = touch.GetPreviousLocationInView (room_view);
 				float y = (touch_point.Y - touch_prev.Y) / (3 + AppHelper.NextRandomValue () % 10);
 				float x = (touch_point.X - touch_prev.X) / 5f;
 				((CCNode)m).ScaleX = 1f - Math.Abs (m.GetLogicalPosition ().Y - m.Object.Center.Y) / 900f;
@@ -75,7 +75,7 @@ namespace BriroVia
 			AudioPlayer sound = m.RoomView.GetOrCreateEffect (ReadResourceString (18138), true);
 			if (sound != null)
 				sound.Stop ();
-			ViewSprite parent = m.GetSuperview ();
+			ViewSprite parent = m.FindParentView ();
 			m.RemoveFromSuperview ();
 			parent.AddSubview (m);
 			m.Object.Center = new CCPoint (m.GetLogicalPosition ().X, m.Object.Center.Y);
@@ -87,14 +87,14 @@ namespace BriroVia
 
 		public static bool Trolley (TouchHandler touch)
 		{
-			ObjectView m = (ObjectView)touch.Target;
-			HomeLayer layer = (HomeLayer)m.RoomView.GetSuperview ();
+			ObjectView m = (ObjectView)touch.TargetView;
+			HomeLayer layer = (HomeLayer)m.RoomView.FindParentView ();
 			if (touch.GetPhase () == Phase.Began) {
 				m.Object.StartMoving ();
 				return true;
 			} else if (touch.GetPhase () == Phase.Moved) {
-				CCPoint tp = touch.GetLocation (layer);
-				CCPoint td = touch.GetPreviousLocation (layer);
+				CCPoint tp = touch.GetLocationInView (layer);
+				CCPoint td = touch.GetPreviousLocationInView (layer);
 				float x = (tp.X - td.X);
 				float y = (tp.Y - td.Y);
 				m.SetLogicalPosition (new CCPoint (m.GetLogicalPosition ().X + x, m.GetLogicalPosition ().Y + y));
@@ -104,7 +104,7 @@ namespace BriroVia
 				CCPoint position = m.GetLogicalPosition ();
 				m.Object.MoveToSurface (m.Object.Value (ReadResourceString (16356)));
 				m.SetLogicalPosition (new CCPoint (position.X, m.Object.Center.Y));
-				m.Presenter.SetDrawOrder (200 * (int)(m.Object.Center.Y + m.Object.Height / 2f));
+				m.Presenter.MoveToIndex (200 * (int)(m.Object.Center.Y + m.Object.Height / 2f));
 				return true;
 			} else
 				return false;
@@ -112,11 +112,11 @@ namespace BriroVia
 
 		public static bool Phone (TouchHandler touch)
 		{
-			ObjectView m = (ObjectView)touch.Target;
+			ObjectView m = (ObjectView)touch.TargetView;
 			b2Body boyd = m.B2Body;
 			if (boyd == null)
 				return false;
-			CCPoint touch_point = touch.GetLocation (m.RoomView);
+			CCPoint touch_point = touch.GetLocationInView (m.RoomView);
 			if (touch.GetPhase () == Phase.Began) {
 				m.Object.ValueValue (ReadResourceString (23766), 0d);
 				if (m.Object.Held && m.Object.Held_by.IsType (ReadResourceString (23714)))
@@ -159,7 +159,7 @@ namespace BriroVia
 							fix = fix.Next;
 						}
 						ob.SurfaceElevation = 450f;
-						ov.Presenter.SetDrawOrder (200 * (int)ob.SurfaceElevation);
+						ov.Presenter.MoveToIndex (200 * (int)ob.SurfaceElevation);
 					}
 				}
 				m.Object.StopMoving ();
@@ -170,14 +170,14 @@ namespace BriroVia
 
 		public static bool Wheelchair (TouchHandler touch)
 		{
-			ObjectView m = (ObjectView)touch.Target;
-			HomeLayer layer = (HomeLayer)m.RoomView.GetSuperview ();
+			ObjectView m = (ObjectView)touch.TargetView;
+			HomeLayer layer = (HomeLayer)m.RoomView.FindParentView ();
 			if (touch.GetPhase () == Phase.Began) {
 				m.StartMoving ();
 				return true;
 			} else if (touch.GetPhase () == Phase.Moved) {
-				CCPoint touch_point = touch.GetLocation (layer);
-				CCPoint touch_diff = touch.GetPreviousLocation (layer);
+				CCPoint touch_point = touch.GetLocationInView (layer);
+				CCPoint touch_diff = touch.GetPreviousLocationInView (layer);
 				float x = touch_point.X - touch_diff.X;
 				float y = touch_point.Y - touch_diff.Y;
 				m.SetLogicalPosition (new CCPoint (m.GetLogicalPosition ().X + x, m.GetLogicalPosition ().Y + y));
@@ -185,7 +185,7 @@ namespace BriroVia
 				m.Object.Vector_x = x;
 				m.Object.Vector_y = y;
 				if (m.Object.Bool (ReadResourceString (32098))) {
-					m.Presenter.SetDrawOrder (400000);
+					m.Presenter.MoveToIndex (400000);
 				} else {
 					m.Object.MoveToSurface (0f);
 					float surface_y = m.Object.Center.Y;
@@ -197,7 +197,7 @@ namespace BriroVia
 								wheel.SetRotationAngle ((int)m.GetLogicalPosition ().X % 360);
 						}
 					}
-					m.Presenter.SetDrawOrder (200 * (int)(m.Object.Center.Y + m.Object.Height / 2f));
+					m.Presenter.MoveToIndex (200 * (int)(m.Object.Center.Y + m.Object.Height / 2f));
 				}
 				m.Object.Center = m.GetLogicalPosition ();
 				return true;

@@ -11,7 +11,7 @@ using App.Sync;
 using Values;
 using Palette;
 using TextLabels;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using ExtensionMethods;
@@ -43,13 +43,13 @@ namespace BriroVia
 
 			if (holding != null)
 			{
-				foreach (DHObject o in holding.GetItems())
+				foreach (DHObject o in holding.GetArray())
 				{
 					bucket.FindObjectView(o).Destroy();
 				}
 			}
 
-			var flowers = bucket.Object.Holding?.GetValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(22556))
+			var flowers = bucket.Object.Holding?.ObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(22556))
 				as ObjectList;
 
 			var flower = flowers[AppHelper.NextRandomValue() % flowers.Count] as DHObject;
@@ -64,7 +64,7 @@ namespace BriroVia
 
 		public static void Mouse_init(ObjectView mouseView)
 		{
-			var furniture = mouseView.RoomView.GetFurniture().Objectss("tag0");
+			var furniture = mouseView.RoomView.Target.Objectss("tag0");
 
 			foreach (var f in new List<DHObject>(furniture))
 			{
@@ -105,7 +105,7 @@ namespace BriroVia
 			mouseView.Object.SurfaceElevation = food.SurfaceElevation + 1f;
 
 			mouseView.SetLogicalPosition(mouseView.Object.Center);
-			mouseView.Presenter.SetZOrder((int)mouseView.Object.SurfaceElevation * 200);
+			mouseView.Presenter.MoveToIndex((int)mouseView.Object.SurfaceElevation * 200);
 
 			mouseView.SetIsHidden(false);
 		}
@@ -164,7 +164,7 @@ namespace BriroVia
 			}
 
 			state.View.SetTouchEnabled(false);
-			state.View.Presenter.SetZOrder(140000);
+			state.View.Presenter.MoveToIndex(140000);
 
 			state.View.Object.State = "mouseover";
 
@@ -192,13 +192,13 @@ namespace BriroVia
 
 			var pos = new CCPoint(0.5f, 0.5f);
 
-			if (pos.Equals(state.View.Presenter.GetAnchorPoint()))
+			if (pos.Equals(state.View.Presenter.EffectiveAnchorPoint))
 			{
 				state.View.AwaitingPlacing = false;
 
 				state.View.SetLogicalPosition(new CCPoint(state.View.GetLogicalPosition().X, state.View.GetLogicalPosition().Y - state.View.Object.Height / 2f));
 
-				state.View.Presenter.SetAnchorPoint(new CCPoint(0.99f, 0f));
+				state.View.Presenter.ApplyAnchor(new CCPoint(0.99f, 0f));
 			}
 
 			state.View.Object.BoolValue("opening_done", true);

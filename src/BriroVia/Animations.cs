@@ -117,7 +117,7 @@ namespace BriroVia
                     headView.SetLogicalPosition(headView.Object.Center);
                     headView.UpdateImage();
 
-                    headView.Presenter.AssignDefaultZLevel(0);
+                    headView.Presenter.MoveToIndex(0);
                 }
 
                 bedView.UpdateImage();    
@@ -126,8 +126,8 @@ namespace BriroVia
                 cursor3.SetLogicalPosition(cursor3.Object.Center);
 
                 cursor3.SetUniformBaseScale(0.85f);
-                cursor3.Presenter.AssignDefaultZLevel(-10);
-                personView.Presenter.AssignDefaultZLevel(1000);
+                cursor3.Presenter.MoveToIndex(-10);
+                personView.Presenter.MoveToIndex(1000);
 
                 foreach (ObjectView that in objView.FindParentView().GetSubviews())
                 {
@@ -199,7 +199,7 @@ namespace BriroVia
             if(!obj.Moving && (obj.IsHeld || obj.Hidden))
                 return;
 
-            time = GameClock.GetFrameInterval() / (double)(1 / 60f);
+            time = GameClock.GetDeltaTime() / (double)(1 / 60f);
 
             if(with_view)
             {
@@ -228,7 +228,7 @@ namespace BriroVia
                 }
             }
             float alpha = 1;
-            int roomHeight = objView.RoomView.LayoutGuide(objView.GetLogicalPosition());
+            int roomHeight = objView.RoomView.GetTopDepthAt(objView.GetLogicalPosition());
             if (!obj.BoolValue("held") && roomHeight != 0 && obj.SurfaceElevation < roomHeight + 2)
             {
                 if (with_view)
@@ -240,7 +240,7 @@ namespace BriroVia
 
                 obj.SurfaceElevation = roomHeight + 2;
 
-                objView.Presenter.AssignDefaultZLevel((int)(obj.SurfaceElevation*200));
+                objView.Presenter.MoveToIndex((int)(obj.SurfaceElevation*200));
             }
 
             if (surfaceObject != null)
@@ -298,7 +298,7 @@ namespace BriroVia
                     }
                     obj.Vector_y = -obj.Vector_y*bounciness;
                     obj.Vector_x = AppHelper.NextRandomValue() % 10 - 5;
-                    AudioPlayer soundInteraction = objView.RoomView.GetInteraction("play_random_sound", false);
+                    AudioPlayer soundInteraction = objView.RoomView.GetOrCreateEffect("play_random_sound", false);
                     soundInteraction.SetMaxPitchChange((float)Math.Sqrt(obj.Vector_squared)/50);
                     soundInteraction.Position = 0.85f + (float)(AppHelper.NextRandomValue() % 10 / 200d);
                     foreach (var interaction in surfaceObject.Interactions)
@@ -311,7 +311,7 @@ namespace BriroVia
                             if (a != null)
                             {
                                 var result = (bool)(a
-                                        .Invoke(null, new[] { objView, objView.RoomView.ResolveView(surfaceObject) }));
+                                        .Invoke(null, new[] { objView, objView.RoomView.FindObjectViewByObject(surfaceObject) }));
                             }
                         }
                     }
@@ -346,7 +346,7 @@ namespace BriroVia
                                     if (a != null)
                                     {
                                         var result = (bool)(a
-                                                .Invoke(null, new[] { objView, objView.RoomView.ResolveView(surfaceObject) }));
+                                                .Invoke(null, new[] { objView, objView.RoomView.FindObjectViewByObject(surfaceObject) }));
                                         if (result)
                                         {
 
@@ -473,7 +473,7 @@ namespace BriroVia
 
             if (!moving)
             {
-                objView.Presenter.AssignDefaultZLevel((int)(obj.SurfaceElevation*200));
+                objView.Presenter.MoveToIndex((int)(obj.SurfaceElevation*200));
             }
 
             objView.SetLogicalPosition(new CCPoint(obj.Center.X, obj.Center.Y + (obj.Value("verticalOffset"))));
@@ -498,12 +498,12 @@ namespace BriroVia
 
         static public void Blanket_init_purple(ObjectView view)
         {
-            ObjectView purple_blanket = view.RoomView.ViewWithName ("blanket_purple");
+            ObjectView purple_blanket = view.RoomView.FindObjectViewByName ("blanket_purple");
             if (purple_blanket != null) {
                 view.AddSubview (purple_blanket);
                 purple_blanket.SetLogicalPosition (new CCPoint (view.GetContentBounds().size.Width - purple_blanket.GetFrameRect().size.Width / 2,
                     view.GetContentBounds().size.Height / 2));
-                view.Presenter.AssignCenterZLevel (new CCPoint(0.5f, 1.0f));
+                view.Presenter.ApplyAnchor (new CCPoint(0.5f, 1.0f));
                 view.SetLogicalPosition (new CCPoint (view.GetLogicalPosition().X,
                     view.GetLogicalPosition().Y + view.GetContentBounds().size.Height / 2));
             }
@@ -511,12 +511,12 @@ namespace BriroVia
         
         static public void Blanket_init_blue(ObjectView view)
         {
-            ObjectView blue_blanket = view.RoomView.ViewWithName ("blanket_blue");
+            ObjectView blue_blanket = view.RoomView.FindObjectViewByName ("blanket_blue");
             if(blue_blanket != null) {
                 view.AddSubview (blue_blanket);
                 blue_blanket.SetLogicalPosition (new CCPoint (view.GetContentBounds().size.Width - blue_blanket.GetFrameRect().size.Width / 2,
                     view.GetContentBounds().size.Height / 2));
-                view.Presenter.AssignCenterZLevel (new CCPoint (0.5f, 1.0f));
+                view.Presenter.ApplyAnchor (new CCPoint (0.5f, 1.0f));
                 view.SetLogicalPosition (new CCPoint (view.GetLogicalPosition().X,
                     view.GetLogicalPosition().Y + view.GetContentBounds().size.Height / 2));
             }

@@ -5,11 +5,11 @@ using CocosSharp;
 using ExtensionMethods;
 using BriroVia;
 using App.Sync;
-using Conversion;
+using Lbis1SdFoarcsgxxJj;
 using Keys2;
 using Levels;
 using Slots;
-using Storage;
+using qMiglTloP2Mgj3wnET;
 
 using static Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -30,7 +30,7 @@ namespace BriroVia
                 var h = DeviceEnvironment.GetSceneObject(d[ReadResourceString(40146)].IntValue());
                 if (h != null)
                 {
-                    if (d[ReadResourceString(5302)].Unwrap() != null) h.HoldOn(this, d[ReadResourceString(5302)].ToString());
+                    if (d[ReadResourceString(5302)].ToObject() != null) h.HoldOn(this, d[ReadResourceString(5302)].ToString());
                     else h.Wear(this);
                 }
             }
@@ -39,7 +39,7 @@ namespace BriroVia
                 var h = DeviceEnvironment.FindObjectById(d[ReadResourceString(40156)].IntValue());
                 if (h != null)
                 {
-                    if (d[ReadResourceString(5302)].Unwrap() != null) h.HoldOn(this, d[ReadResourceString(5302)].ToString());
+                    if (d[ReadResourceString(5302)].ToObject() != null) h.HoldOn(this, d[ReadResourceString(5302)].ToString());
                     else h.Wear(this);
                 }
             }

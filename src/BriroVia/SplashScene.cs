@@ -1,3 +1,8 @@
+using b6ltOP1R8u5bMLCpNtK = Input;
+using oPmqfv1Qym4USQU1fV8 = TextLayout;
+using sduPJoHk1QUkKI3DNG = Easing;
+using Yw2A8J1sLORIOpV44UJ = TextLabels;
+
 namespace SplashScreens
 {
 	internal class SplashScene
@@ -77,7 +82,7 @@ namespace SplashScreens
 			this.isFirstShow = true;
 			Frames.SpriteCache signSprite = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8504));
 			this.signNode = new Actions2.SequenceNode(signSprite);
-			this.signNode.Presenter.Lr47r4mO6W(new CocosSharp.CCPoint(0.5f, 0f));
+			this.signNode.Presenter.ApplyAnchor(new CocosSharp.CCPoint(0.5f, 0f));
 			if (this.UseWideLayout())
 			{
 				this.signNode.SetFrameRect(new BriroVia.CGRect(386f, 110f, signSprite.GetContentSize().Width, signSprite.GetContentSize().Height));
@@ -557,7 +562,7 @@ namespace SplashScreens
 			infoButton.SetFrameRect(new BriroVia.CGRect(20f, 20f, infoSprite.GetContentSize().Width, infoSprite.GetContentSize().Height));
 			this.MainLayer.SetNormalizedOpacity(0f);
 			this.SceneRoot2.MoveToTop(this.MainLayer);
-			this.MainLayer.Presenter.d7A3YCdc11(1000);
+			this.MainLayer.Presenter.MoveToIndex(1000);
 			this.StartHintAnimation();
 			this.SceneRoot2.SetLogicalPosition(new CocosSharp.CCPoint(440f, 440f));
 			this.spinnerNode.SetNormalizedOpacity(0f);
@@ -587,7 +592,7 @@ namespace SplashScreens
 					this.contentContainer.AddSubview(view);
 				}
 				this.SceneRoot2.AddSubview(this.contentContainer);
-				this.contentContainer.Presenter.Lr47r4mO6W(new CocosSharp.CCPoint(1.067f, 1.09f));
+				this.contentContainer.Presenter.ApplyAnchor(new CocosSharp.CCPoint(1.067f, 1.09f));
 				this.contentContainer.SetUniformBaseScale(containerScale);
 				this.bannerNode.SetUniformBaseScale(0.75f);
 				this.bannerNode.SetLogicalPosition(new CocosSharp.CCPoint(this.bannerNode.GetLogicalPosition().X, this.bannerNode.GetLogicalPosition().Y - 20f));
@@ -595,7 +600,7 @@ namespace SplashScreens
 				this.SceneRoot2.MoveToTop(this.MainLayer);
 			}
 			this.spinnerNode.SetLogicalPosition(this.playButton.GetLogicalPosition());
-			this.holdProgressBar.qwHQVixy3d().SetLogicalPosition(new CocosSharp.CCPoint(this.parentGateButton.GetLogicalPosition().X - this.holdProgressBar.qwHQVixy3d().GetContentBounds().Size.Width / 2f - this.parentGateButton.GetContentBounds().Size.Width / 2f, this.parentGateButton.GetLogicalPosition().Y));
+			this.holdProgressBar.FindParentView().SetLogicalPosition(new CocosSharp.CCPoint(this.parentGateButton.GetLogicalPosition().X - this.holdProgressBar.FindParentView().GetContentBounds().Size.Width / 2f - this.parentGateButton.GetContentBounds().Size.Width / 2f, this.parentGateButton.GetLogicalPosition().Y));
 		}
 
 		private async void LoadRemoteBanner()
@@ -625,7 +630,7 @@ namespace SplashScreens
 			CocosSharp.CCSprite sprite = new CocosSharp.CCSprite(texture, null, false);
 			sprite.FlipY = true;
 			banner.AttachContentNode(sprite);
-			float width = this.SceneRoot2.qwHQVixy3d().GetContentBounds().Size.Width / this.SceneRoot2.qwHQVixy3d().GetBaseScaleX();
+			float width = this.SceneRoot2.FindParentView().GetContentBounds().Size.Width / this.SceneRoot2.FindParentView().GetBaseScaleX();
 			float height = ((CocosSharp.CCNode)sprite).ContentSize.Height;
 			banner.SetFrameRect(new BriroVia.CGRect(-width / 2f + 512f, banner.FindParentView().GetContentBounds().size.Height - height - (this.UseWideLayout() ? 0 : 66), ((CocosSharp.CCNode)sprite).ContentSize.Width, height));
 			banner.SetNormalizedOpacity(0f);
@@ -659,7 +664,7 @@ namespace SplashScreens
 				this.CancelHold();
 				return;
 			}
-			this.holdProgressBar.qwHQVixy3d().SetNormalizedOpacity(0f);
+			this.holdProgressBar.FindParentView().SetNormalizedOpacity(0f);
 			System.DateTime now = System.DateTime.Now;
 			System.TimeSpan heldFor = now.Subtract(this.holdStartTime.Value);
 			if (heldFor.TotalSeconds > 10.0)
@@ -695,24 +700,24 @@ namespace SplashScreens
 			float width = this.holdProgressBar.GetFrameRect().Size.Width;
 			if (this.holdStartTime.HasValue)
 			{
-				this.holdProgressBar.qwHQVixy3d().SetNormalizedOpacity(System.Math.Min(1f, this.holdProgressBar.qwHQVixy3d().GetNormalizedOpacity() + 0.1f));
+				this.holdProgressBar.FindParentView().SetNormalizedOpacity(System.Math.Min(1f, this.holdProgressBar.FindParentView().GetNormalizedOpacity() + 0.1f));
 				width -= 1.5f;
 				if (width < 1f)
 				{
 					width = 1f;
-					this.holdProgressBar.qwHQVixy3d().SetOutlineColor(Palette.ColorPalette.GetRed());
+					this.holdProgressBar.FindParentView().SetOutlineColor(Palette.ColorPalette.GetRed());
 					this.holdProgressBar.SetIsHidden(true);
 				}
 			}
 			else
 			{
-				this.holdProgressBar.qwHQVixy3d().SetNormalizedOpacity(System.Math.Max(0f, this.holdProgressBar.qwHQVixy3d().GetNormalizedOpacity() - 0.02f));
+				this.holdProgressBar.FindParentView().SetNormalizedOpacity(System.Math.Max(0f, this.holdProgressBar.FindParentView().GetNormalizedOpacity() - 0.02f));
 				width += 10f;
 				if (width > 150f)
 				{
 					width = 150f;
 				}
-				this.holdProgressBar.qwHQVixy3d().SetOutlineColor(Palette.ColorPalette.GetWhite());
+				this.holdProgressBar.FindParentView().SetOutlineColor(Palette.ColorPalette.GetWhite());
 				this.holdProgressBar.SetIsHidden(false);
 			}
 			this.holdProgressBar.SetFrameRect(new BriroVia.CGRect(this.holdProgressBar.GetFrameRect().origin.X, this.holdProgressBar.GetFrameRect().origin.Y, width, this.holdProgressBar.GetFrameRect().Size.Height));

@@ -41,7 +41,7 @@ namespace App.Sync
 					{
 						ObjectItem.ToNumberValue(item.Tempid),
 						ObjectItem.ToNumberValue(item.Copyofid),
-						ObjectItem.ToStringValue(item.Uuid)
+						ObjectItem.FromValue(item.Uuid)
 					}));
 				}
 				else
@@ -49,7 +49,7 @@ namespace App.Sync
 					ObjectList entry = new ObjectList(Array.Empty<ObjectItem>());
 					entry.Add(ObjectItem.ToNumberValue(item.Tempid));
 					entry.Add(item.GetStartValues());
-					entry.AddString(item.Uuid);
+					entry.Add(item.Uuid);
 					newObjects.Add(entry);
 				}
 			}
@@ -85,7 +85,7 @@ namespace App.Sync
 		public static void SaveStateToFile()
 		{
 			DeviceEnvironment environment = GetInstance();
-			string state = environment.dataStore.Serialize();
+			string state = environment.dataStore.ToXmlPropertyList();
 			AppHelper.InitLogging(ResourceStrings.ReadResourceString(38132));
 			string directory = ((Context)CurrentActivity).FilesDir.AbsolutePath + ResourceStrings.ReadResourceString(6954);
 			Directory.CreateDirectory(directory);

@@ -547,7 +547,7 @@ namespace Rooms
             int velocityIterations = 50;
             int positionIterations = 20;
 
-            PhysicsWorld.Step((float)GameClock.MawOwVl4Vc(), velocityIterations, positionIterations);
+            PhysicsWorld.Step((float)GameClock.GetDeltaTime(), velocityIterations, positionIterations);
 
             for (b2Body b = PhysicsWorld.BodyList; b != null; b = b.Next)
             {
@@ -620,7 +620,7 @@ namespace Rooms
 
                 BriroVia.ObjectView _rootObject = _tmp.InteractingWith;
                 BriroVia.ObjectView _current = _tmp;
-                if (_tmp.InteractingWithAction.KBtpiZAunY())
+                if (_tmp.InteractingWithAction.GetIsVisible())
                 {
                     BriroVia.ObjectView swap = _rootObject;
                     _rootObject = _current;
@@ -629,13 +629,13 @@ namespace Rooms
 
                 // cast interaction name to a method name and search for a method with such name
                 Func<BriroVia.ObjectView, BriroVia.ObjectView, bool> _d;
-                if (!Interactions.DelegateCache.TryGetValue(_tmp.InteractingWithAction.y2KpvLWjxe(), out _d))
+                if (!Interactions.DelegateCache.TryGetValue(_tmp.InteractingWithAction.GetName(), out _d))
                 {
-                    var method = typeof(Interactions).GetMethod(_tmp.InteractingWithAction.y2KpvLWjxe().Substring(0, 1).ToUpper() +
-                        _tmp.InteractingWithAction.y2KpvLWjxe().Substring(1), new Type[] { typeof(BriroVia.ObjectView), typeof(BriroVia.ObjectView) });
+                    var method = typeof(Interactions).GetMethod(_tmp.InteractingWithAction.GetName().Substring(0, 1).ToUpper() +
+                        _tmp.InteractingWithAction.GetName().Substring(1), new Type[] { typeof(BriroVia.ObjectView), typeof(BriroVia.ObjectView) });
                     if (method != null)
                         _d = (Func<BriroVia.ObjectView, BriroVia.ObjectView, bool>)Delegate.CreateDelegate(typeof(Func<BriroVia.ObjectView, BriroVia.ObjectView, bool>), method);
-                    Interactions.DelegateCache[_tmp.InteractingWithAction.y2KpvLWjxe()] = _d;
+                    Interactions.DelegateCache[_tmp.InteractingWithAction.GetName()] = _d;
                 }
 
                 if (_d == null || _d(_rootObject, _current))
@@ -684,7 +684,7 @@ namespace Rooms
 
                 foreach (BriroVia.ObjectView ObjectView in GetSubviews())
                 {
-                    GameClock.QeCOD7jW1P().kjHOsfMJ15(ObjectView);
+                    GameClock.GetInstance().kjHOsfMJ15(ObjectView);
                     ObjectView.StopSound();
                     ObjectView.Dispose();
                 }

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using App.Sync;
 using Attachments;
-using Clocks;
+using lAnkUYRQmg1S2wxIBc;
 using CocosSharp;
-using Conversion;
+using Lbis1SdFoarcsgxxJj;
 using Effects2;
 using ExtensionMethods;
 
@@ -137,7 +137,7 @@ namespace BriroVia {
 
             if (!plant.Object.BoolValue("wind")) return;
 
-            plant.Presenter.SetAnchorPoint(new CCPoint(0.5f, 1));
+            plant.Presenter.ApplyAnchor(new CCPoint(0.5f, 1));
 
             double cos = Math.Cos(DateTime.UtcNow.Ticks / 10000000.0 * 1.5) * .1;
             plant.SkewX = (float) (cos*180 / Math.PI);

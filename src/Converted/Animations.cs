@@ -23,14 +23,14 @@ namespace BriroVia
 			if (firstSlice == null && lastSlice == null) {
 				return;
 			}
-			if (toaster.Object.ObjectValue ("lastBuzzTime").GetValue () == null) {
+			if (toaster.Object.ObjectValue ("lastBuzzTime").ToObject () == null) {
 				return;
 			}
 			state.First = toaster.FindObjectView (firstSlice);
 			state.Last = toaster.FindObjectView (lastSlice);
 			state.RepeatedAnchor = toaster.Object.GetObjectOn (Localization.ReadResourceString (18988));
 			state.Repeated = toaster.FindObjectView (state.RepeatedAnchor);
-			DateTime? lastBuzzTime = toaster.Object.ObjectValue ("lastBuzzTime").GetValue () as DateTime?;
+			DateTime? lastBuzzTime = toaster.Object.ObjectValue ("lastBuzzTime").ToObject () as DateTime?;
 			DateTime now = DateTime.UtcNow;
 			TimeSpan elapsed = now.Subtract (lastBuzzTime.Value);
 			if (elapsed.TotalSeconds > 2.5) {
@@ -90,7 +90,7 @@ namespace BriroVia
 		
 		public static void Bread_packet (ObjectView packet)
 		{
-			if (ExtensionMethods.MyExtensions.IsEqualToString (packet.RoomView.GetRoom ().GetName (), "BIVER-IOS")) {
+			if (ExtensionMethods.MyExtensions.IsEqualToString (packet.RoomView.Target.GetName (), "BIVER-IOS")) {
 				packet.Object.Position_state = "okh";
 				packet.UpdateImage ();
 				return;
@@ -194,7 +194,7 @@ namespace BriroVia
 			} else {
 				smoke.StartAtParticle (new CCPoint (1024, 768), typeof (ExpandingParticle), 15 /*Rate*/, 0.01f, null);
 			}
-			DHObject bbq = view.RoomView.GetRoom ().FindObject (Localization.ReadResourceString (19198));
+			DHObject bbq = view.RoomView.Target.FindObject (Localization.ReadResourceString (19198));
 			if (bbq.Bool ("on")) {
 				smoke.Start ();
 			}

@@ -8,7 +8,6 @@ using Android.Util;
 using Android.Views;
 using AppUtilities;
 using CocosSharp;
-using dSUaZjJRRpiJy8GHNY;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia;
 using qMiglTloP2Mgj3wnET;
@@ -46,7 +45,7 @@ namespace App.Sync
                     writer.WriteLine(StringTable.ReadResourceString(35788));
                 }
                 payload = DeviceEnvironment.BuildPayload();
-                data = System.Text.Encoding.ASCII.GetBytes(payload.Serialize());
+                data = System.Text.Encoding.ASCII.GetBytes(payload.ToXmlPropertyList());
                 AppHelper.InitLogging(StringTable.ReadResourceString(38744) + data.Length + StringTable.ReadResourceString(38774));
                 AppHelper.InitLogging(StringTable.ReadResourceString(38790));
                 directory = AppHelper.GetFilesDirPath() + StringTable.ReadResourceString(6954);

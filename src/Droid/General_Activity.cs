@@ -5,6 +5,8 @@ using CocosSharp;
 using BriroVia;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
+using Clocks = lAnkUYRQmg1S2wxIBc;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 #pragma warning disable CS0169 //The field ''field name'' is never used
 #pragma warning disable CS0649 //Field ''field name'' is never assigned to, and will always have its default value ''value''
 
@@ -212,7 +214,7 @@ namespace App.Sync
 
         public bool IsTracking => isLoaded2;
 
-        public bool IsEnabled => isEnabled;
+        public bool IsEnabled() => isEnabled;
 
         public Clocks.ClockSource ActiveScene { get => activeScene; set => activeScene = value; }
 

@@ -44,10 +44,10 @@ namespace BriroVia
 						continue;
 					if (is_held_directive || FindParentView().FindParentView() is ObjectPager)
 						return this;
-					if (biggest_result == null || biggest_result_depth < child.Presenter.GetDepth ())
+					if (biggest_result == null || biggest_result_depth < child.Presenter.Index)
 					{
 						biggest_result = (ObjectView)child_result;
-						biggest_result_depth = child.Presenter.GetDepth ();
+						biggest_result_depth = child.Presenter.Index;
 					}
 				}
 				if (biggest_result != null)

@@ -1035,11 +1035,11 @@ namespace Effects2
                     }
 
                     Input.TouchHandler handler = new Input.TouchHandler();
-                    handler.AJY3VqWVUH = entry.Item2;
-                    handler.sGZ3xg5ODv(phase);
-                    handler.Jfi3ODraih(touch);
-                    handler.rUn3Sv83QT(touch.Location);
-                    handler.vAZ3AbIsP3(touch.PreviousLocation);
+                    handler.TargetView = entry.Item2;
+                    handler.SetPhase(phase);
+                    handler.SetTouch(touch);
+                    handler.SetEndPoint(touch.Location);
+                    handler.SetStartPoint(touch.PreviousLocation);
                     return handler;
                 }
             }
@@ -1375,7 +1375,7 @@ namespace Effects2
                 return;
             }
 
-            if (Timing.GameClock.QeCOD7jW1P().p7rOYAod54)
+            if (Timing.GameClock.GetInstance().p7rOYAod54)
             {
                 return;
             }

@@ -10,12 +10,12 @@ using AudioPlayback;
 using Audio;
 using Actions;
 using Rooms;
-using Data;
 using Nb4W4rDicAHvwKk6dq7;
 
 namespace BriroVia
 {
 	using ExtensionMethods;
+	using qMiglTloP2Mgj3wnET;
 
 	partial class ObjectView : ViewSprite
 	{

@@ -3,6 +3,7 @@ using System;
 using CocosSharp;
 using System.Collections.Generic;
 using System.Linq;
+using Layout = TextLayout;
 namespace GamePlacement {
 	internal partial class GameScene {
 		void BuildLayout( ) {

@@ -17,13 +17,13 @@ namespace GamePlacement
             var flagResetter = new ObjectFlagResetter();
             var touch = (object)touchEvent.OANEsFI1i0() as TouchHandler;
             bool startedOnFetcher = false;
-            if (!((object)touch.AJY3VqWVUH is ObjectView))
+            if (!((object)touch.TargetView is ObjectView))
                 return;
-            startedOnFetcher = ((ObjectView)(object)touch.AJY3VqWVUH).ForFetcher;
+            startedOnFetcher = ((ObjectView)(object)touch.TargetView).ForFetcher;
             new qMiglTloP2Mgj3wnET.PropertyBag();
             ObjectHandlers.GetSharedHandler();
 
-            flagResetter.View = (ObjectView)(object)touch.AJY3VqWVUH;
+            flagResetter.View = (ObjectView)(object)touch.TargetView;
             if (!flagResetter.View.Object.Movable)
                 return;
             if ((object)flagResetter.View.GhostOf != null)
@@ -78,7 +78,7 @@ namespace GamePlacement
             {
                 if (view.Object.StringValue(Strings.ReadResourceString(11094)) != null)
                 {
-                    CCPoint sidePoint = touch.pMb3a0gGWj(view.FindParentView());
+                    CCPoint sidePoint = touch.GetLocationInView(view.FindParentView());
                     view.SetFixedSideFrame(sidePoint);
                     view.Object.NumberValue(Strings.ReadResourceString(11224), (double)sidePoint.X);
                     view.Object.NumberValue(Strings.ReadResourceString(11246), (double)sidePoint.Y);
@@ -87,34 +87,34 @@ namespace GamePlacement
                 {
                     if (view.Object.GetObjectOn(Strings.ReadResourceString(10824)) != null)
                         return;
-                    view.SwingToPoint(touch.pMb3a0gGWj(view.RoomView));
+                    view.SwingToPoint(touch.GetLocationInView(view.RoomView));
                 }
                 else if (view.Object.IsHeld && view.Object.held_by.BoolValue(Strings.ReadResourceString(10974)))
                 {
                     var rotation = new RotationSync();
                     rotation.Owner = flagResetter;
                     var holder = (ObjectView)(object)rotation.Owner.View.FindParentView();
-                    holder.SwingToPoint(touch.pMb3a0gGWj(rotation.Owner.View.RoomView));
+                    holder.SwingToPoint(touch.GetLocationInView(rotation.Owner.View.RoomView));
                     bool wasAttached = rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770));
 
                     bool attach = (wasAttached && !(Math.Abs(holder.Object.NumberValue(Strings.ReadResourceString(11036))) < 0.02))
-                        || CGRect.ContainsPoint(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).I6IpaK0T2g(), touch.pMb3a0gGWj(holder));
+                        || CGRect.ContainsPoint(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).GetRect(), touch.GetLocationInView(holder));
                     if (attach)
                     {
                         rotation.Q8Zi6alsnM = (float)holder.Object.NumberValue(Strings.ReadResourceString(11072)) - 0.2f;
-                        rotation.Position = new CCPoint(CGRect.GetMidX(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).I6IpaK0T2g()), CGRect.GetMidY(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).I6IpaK0T2g()));
+                        rotation.Position = new CCPoint(CGRect.GetMidX(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).GetRect()), CGRect.GetMidY(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).GetRect()));
                         rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770), true);
                         if (rotation.Owner.View.GetFrameRect().size.Height > 200f)
-                            rotation.Owner.View.Presenter.d7A3YCdc11(1);
+                            rotation.Owner.View.Presenter.MoveToIndex(1);
                         else
-                            rotation.Owner.View.Presenter.d7A3YCdc11(402000);
+                            rotation.Owner.View.Presenter.MoveToIndex(402000);
                     }
                     else
                     {
-                        rotation.Position = touch.pMb3a0gGWj(rotation.Owner.View.FindParentView());
+                        rotation.Position = touch.GetLocationInView(rotation.Owner.View.FindParentView());
                         rotation.Q8Zi6alsnM = (float)(-holder.Object.NumberValue(Strings.ReadResourceString(11022)));
                         rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770), false);
-                        rotation.Owner.View.Presenter.d7A3YCdc11(400200);
+                        rotation.Owner.View.Presenter.MoveToIndex(400200);
                     }
 
                     bool attachedNow = rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770));
@@ -137,7 +137,7 @@ namespace GamePlacement
                     }
 
                     if (rotation.Owner.View.GetFrameRect().size.Height < 200f)
-                        rotation.Owner.View.Presenter.d7A3YCdc11(402000);
+                        rotation.Owner.View.Presenter.MoveToIndex(402000);
                     rotation.Owner.View.Object.Center = rotation.Owner.View.GetLogicalPosition();
                     return;
                 }
@@ -151,8 +151,8 @@ namespace GamePlacement
                     if (view.Object.Destroyed)
                         return;
 
-                    CCPoint roomTouch = touch.pMb3a0gGWj(CurrentRoom);
-                    CCPoint roomPrevious = touch.Num3EM0LoR(CurrentRoom);
+                    CCPoint roomTouch = touch.GetLocationInView(CurrentRoom);
+                    CCPoint roomPrevious = touch.GetLocationInView(CurrentRoom);
                     float deltaX = roomTouch.X - roomPrevious.X;
                     float deltaY = roomTouch.Y - roomPrevious.Y;
                     CCPoint current = view.GetLogicalPosition();
@@ -189,7 +189,7 @@ namespace GamePlacement
 
                     if (view.Object.StringValue(Strings.ReadResourceString(11372)) != null)
                     {
-                        ObjectView linked = view.RoomView.H857DvHqhy(view.Object.StringValue(Strings.ReadResourceString(11372)));
+                        ObjectView linked = view.RoomView.FindObjectViewByName(view.Object.StringValue(Strings.ReadResourceString(11372)));
                         linked.Object.Center = new CCPoint(linked.Object.Center.X + view.Object.Vector_x, linked.Object.Center.Y + view.Object.Vector_y);
                         linked.SetLogicalPosition(linked.Object.Center);
                         if (linked.Object.Surface)

@@ -12,9 +12,9 @@ using Behaviors;
 using TouchInput;
 using Actions2;
 using SplashScreens;
-using SvYadlHETrTIlIkmouQ;
 using Nb4W4rDicAHvwKk6dq7;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using Items;
 
 namespace GamePlacement
 {

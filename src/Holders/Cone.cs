@@ -1,4 +1,4 @@
-using Conversion;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 using ExtensionMethods;
 
 namespace BriroVia
@@ -24,8 +24,8 @@ namespace BriroVia
 					offset += 13;
 				}
 				v.SetLogicalPosition (obj.Center);
-				v.Presenter.SetZOrder (i * 10);
-				v.GetSuperview ().MoveToTop (v);
+				v.Presenter.MoveToIndex (i * 10);
+				v.FindParentView ().MoveToTop (v);
 			}
 		}
 
@@ -78,11 +78,11 @@ namespace BriroVia
 				    lastView.SetLogicalPosition (obj.Center);
 			    else
 				    lastView.UpdatePosition ();
-			    lastView.Presenter.SetZOrder (200 - i * 10);
+			    lastView.Presenter.MoveToIndex (200 - i * 10);
 			    lastView.SetTouchEnabled (false);
 			    obj.State = "";
 			    lastView.UpdateImage ();
-			    lastView.GetSuperview ().MoveToBottom (lastView);
+			    lastView.FindParentView ().MoveToBottom (lastView);
 		    }
 		    if (lastView != null) {
 			    lastView.SetTouchEnabled (true);
@@ -108,12 +108,12 @@ namespace BriroVia
 				var v = trayholder.FindObjectView (obj);
 				obj.Center = new CCPoint (50.0f, (float)(i * -7 - (offset == 0 ? 7 : 0)));
 				v.UpdatePosition ();
-				v.Presenter.SetZOrder (i * 10);
+				v.Presenter.MoveToIndex (i * 10);
 				v.SetTouchEnabled (false);
 				obj.State = "Falling";
 				v.UpdateImage ();
 				lastView = v;
-				v.GetSuperview ().MoveToBottom (v);
+				v.FindParentView ().MoveToBottom (v);
 			}
 			if (lastView != null) {
 				lastView.SetTouchEnabled (true);
@@ -138,10 +138,10 @@ namespace BriroVia
 				if (obj.Center.Y != i * -4)
 					obj.Center = new CCPoint (28 + AppUtilities.AppHelper.NextRandomValue() % 3, (float)(i * -4));
 				v.UpdatePosition ();
-				v.Presenter.SetZOrder (i * 10);
+				v.Presenter.MoveToIndex (i * 10);
 				v.SetTouchEnabled (false);
 				lastView = v;
-				v.GetSuperview ().MoveToBottom (v);
+				v.FindParentView ().MoveToBottom (v);
 			}
 			if (lastView != null) {
 				lastView.SetTouchEnabled (true);
@@ -165,10 +165,10 @@ namespace BriroVia
 				var v = cupholder.FindObjectView (obj);
 				obj.Center = new CCPoint (28, (float)(i * -4));
 				v.UpdatePosition ();
-				v.Presenter.SetZOrder (i * 10);
+				v.Presenter.MoveToIndex (i * 10);
 				v.SetTouchEnabled (false);
                 lastView = v;
-                v.GetSuperview ().MoveToBottom (v);
+                v.FindParentView ().MoveToBottom (v);
 				v.SetRotationAngle (180);
 			}
 			if (lastView != null) {
@@ -192,9 +192,9 @@ namespace BriroVia
 				var obj = objlist [i] as DHObject;
 				var v = cupholder.FindObjectView (obj);
 				obj.Center = new CCPoint ((float)(cupholder.Object.Width / 2 + AppUtilities.AppHelper.NextRandomValue() % 5 - 2), (float)(25 - AppUtilities.AppHelper.NextRandomValue() % 7));
-				v.Presenter.SetAnchorPoint (new CCPoint (0.5f, 0.8f));
+				v.Presenter.ApplyAnchor (new CCPoint (0.5f, 0.8f));
 				v.UpdatePosition ();
-				v.Presenter.SetZOrder (i * 10);
+				v.Presenter.MoveToIndex (i * 10);
 				v.SetRotationAngle (AppUtilities.AppHelper.NextRandomValue() % maxRotation - maxRotation / 2);
 				lastView = v;
 			}
@@ -217,7 +217,7 @@ namespace BriroVia
 			    var v = cone.FindObjectView (obj);
 			    obj.Center = new CCPoint (12f, (float)(position * 5));
 			    v.SetLogicalPosition (obj.Center);
-			    v.Presenter.SetZOrder (200 + position * 10);
+			    v.Presenter.MoveToIndex (200 + position * 10);
 			    v.SetTouchEnabled (false);
 			    lastView = v;
 			    position++;
@@ -232,7 +232,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if(v == null) // catch detached item's
 					continue;
-				v.Presenter.SetZOrder ((int)(v.Object.Center.Y + v.Object.Height / 2));
+				v.Presenter.MoveToIndex ((int)(v.Object.Center.Y + v.Object.Height / 2));
 			}
 		}
 
@@ -243,13 +243,13 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null) // catch detached item's
 					continue;
-				if (!((Collections2.ObjectList)bucket.Object.Holding.GetObjects ("Holding")).Contains (v.Object))
+				if (!((Collections2.ObjectList)bucket.Object.Holding.ObjectForKey ("Holding")).Contains (v.Object))
 					continue;
 				v.Object.Center = new CCPoint (bucket.Object.Width / 2 + 3, 0);
 				if (i == 1f)
-					v.Presenter.SetZOrder (10);
+					v.Presenter.MoveToIndex (10);
 				else
-					v.Presenter.SetZOrder (0);
+					v.Presenter.MoveToIndex (0);
 				if (v.GetRotationAngle () == 0f)
 					v.SetRotationAngle (i);
 				i += 20f;
@@ -262,12 +262,12 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null) // catch detached item's
 					continue;
-				if (((Collections2.ObjectList)crib.Object.Holding.GetObjects ("Fabric")).Contains (v.Object)) {
+				if (((Collections2.ObjectList)crib.Object.Holding.ObjectForKey ("Fabric")).Contains (v.Object)) {
 					v.SetLogicalPosition (new CCPoint (84f, 23f));
 					v.Object.Center = v.GetLogicalPosition();
 					v.SetUniformBaseScale (0.8f);
 					v.SetRotationAngle (10);
-					v.Presenter.SetZOrder (1);
+					v.Presenter.MoveToIndex (1);
 				}
 			}
 		}
@@ -278,11 +278,11 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null) // catch detached item's
 					continue;
-				if (((Collections2.ObjectList)crib.Object.Holding.GetObjects ("OnFabric")).Contains (v.Object)) {
+				if (((Collections2.ObjectList)crib.Object.Holding.ObjectForKey ("OnFabric")).Contains (v.Object)) {
 					v.SetLogicalPosition (new CCPoint (84f, 110f));
 					v.Object.Center = v.GetLogicalPosition();
 					v.SetUniformBaseScale (0.97f);
-					v.Presenter.SetZOrder (1);
+					v.Presenter.MoveToIndex (1);
 					v.SetRotationAngle (5);
 				}
 			}
@@ -294,7 +294,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null) // catch detached item's
 					continue;
-				if (((Collections2.ObjectList)bucket.Object.Holding.GetObjects ("Holding")).Contains (v.Object)) {
+				if (((Collections2.ObjectList)bucket.Object.Holding.ObjectForKey ("Holding")).Contains (v.Object)) {
 					v.SetIsHidden (true);
 					v.SetLogicalPosition (new CCPoint (3000, 3000));
 					v.Object.Center = v.GetLogicalPosition();
@@ -318,10 +318,10 @@ namespace BriroVia
 				v.Object.Center = new CCPoint (9, 47);
 				v.UpdatePosition ();
 				if (!v.Object.Name.IsEqualToString ("squid")) {
-					v.Presenter.SetZOrder (1);
+					v.Presenter.MoveToIndex (1);
 					continue;
 				}
-				v.Presenter.SetZOrder (0);
+				v.Presenter.MoveToIndex (0);
 				if (itemExists) {
 					v.Object.Position_state = bottomItem ? "Container Back Row3" : "";
 					v.UpdateImage ();
@@ -345,9 +345,9 @@ namespace BriroVia
 				v.Object.Center = new CCPoint (hook.Object.Width / 2, v.Object.Height / 2 + hook.Object.Height / 2);
 				v.UpdatePosition ();
 				if (v.Object.IsType("Key"))
-					v.Presenter.SetZOrder (10);
+					v.Presenter.MoveToIndex (10);
 				else
-					v.Presenter.SetZOrder (1);
+					v.Presenter.MoveToIndex (1);
 			}
 		}
 
@@ -484,7 +484,7 @@ namespace BriroVia
 					continue;
 				v.Object.Center = new CCPoint (dock.Object.Width / 2, dock.Object.Height / 2);
 				v.UpdatePosition ();
-				v.Presenter.SetZOrder (-100);
+				v.Presenter.MoveToIndex (-100);
 			}
 		}
 
@@ -656,13 +656,13 @@ namespace BriroVia
 				};
 				Effects2.ViewSprite.RunAnimation (0.1, activateDrag);
 				v.Object.Center = new CCPoint (v.Object.Center.X, v.GetFrameRect().size.Height / 2f + AppUtilities.AppHelper.NextRandomValue() % 5);
-				var p = surface.ConvertPointFrom(v.GetLogicalPosition(), v.GetSuperview());
+				var p = surface.ConvertPointFrom(v.GetLogicalPosition(), v.FindParentView());
 				if (p.X - v.GetFrameRect().size.Width / 2f < 0)
 					v.Object.Center = new CCPoint (v.GetFrameRect().size.Width / 2f, v.Object.Center.Y);
 				if (p.X + v.GetFrameRect().size.Width / 2f > surface.Object.Width - 15)
 					v.Object.Center = new CCPoint (surface.Object.Width - 15 - v.GetFrameRect().size.Width / 2f, v.Object.Center.Y);
 				v.UpdatePosition ();
-				v.Presenter.SetZOrder (1);
+				v.Presenter.MoveToIndex (1);
 			}
 		}
 
@@ -691,7 +691,7 @@ namespace BriroVia
 				};
 				Effects2.ViewSprite.RunAnimation (0.1, activateDrag);
 				v.Object.Center = new CCPoint (v.Object.Center.X, surface.Object.Height - v.Object.Height * 0.8f / 2 + v.Object.Value ("CycleOffsetY"));
-				var p = surface.ConvertPointFrom(v.GetLogicalPosition(), v.GetSuperview());
+				var p = surface.ConvertPointFrom(v.GetLogicalPosition(), v.FindParentView());
 				if(p.X - v.GetFrameRect().size.Width / 2 < 0)
 					v.Object.Center = new CCPoint (v.GetFrameRect().Size.Width / 2, v.Object.Center.Y);
 				if(p.X + v.GetFrameRect().Size.Width / 2 > surface.Object.Width)
@@ -740,7 +740,7 @@ namespace BriroVia
 		        return;
 		    }
 		    bandage.SetUniformBaseScale (1f);
-		    bandage.Presenter.SetZOrder (0);
+		    bandage.Presenter.MoveToIndex (0);
 		    bandage.FindParentView ().MoveToBottom (bandage);
 		    CCPoint bcenter = o.Center;
 		    string savedState = ExtensionMethods.MyExtensions.Copy (o.Position_state);
@@ -749,7 +749,7 @@ namespace BriroVia
 		        ctOrCast = false;
 		    var person = o.held_by;
 		    if (o.String ("PlaceholderPersonType").IsEqualToString ("OnTable")) {
-		        o.Center = new CCPoint (CGRect.GetMidX (person.GetRectFor ("OnTable").ToCGRect ()) + 3f, CGRect.GetMidY (person.GetRectFor ("OnTable").ToCGRect ()) + 30f);
+		        o.Center = new CCPoint (CGRect.GetMidX (person.GetRectFor ("OnTable").GetRect ()) + 3f, CGRect.GetMidY (person.GetRectFor ("OnTable").GetRect ()) + 30f);
 		        o.Position_state = "OnTableTreatedPerson";
 		        bandage.SetLogicalPosition (o.Center);
 		        bandage.UpdateImage ();
@@ -849,7 +849,7 @@ namespace BriroVia
 					continue;
 				v.SetUniformBaseScale (0.85f);
 				v.Object.Center = new CCPoint (v.Object.Center.X, surface.Object.Height - v.Object.Height * 0.85f / 2 + v.Object.Value ("CycleOffsetY") - 10);
-				var p = surface.ConvertPointFrom(v.GetLogicalPosition(), v.GetSuperview());
+				var p = surface.ConvertPointFrom(v.GetLogicalPosition(), v.FindParentView());
 				if(p.X - v.Object.Width * 0.85f / 2 < 0)
 					v.Object.Center = new CCPoint (v.Object.Width * 0.85f / 2, v.Object.Center.Y);
 				if(p.X + v.Object.Width * 0.85f / 2 > surface.Object.Width)
@@ -865,13 +865,13 @@ namespace BriroVia
 					continue;
 				if (v.Object.IsType ("Container")) {
 					v.SetRotationAngle (-90);
-					v.Presenter.SetZOrder (1000);
+					v.Presenter.MoveToIndex (1000);
 				} else if (v.Object.IsType ("OnPlate")) {
-					v.Presenter.SetZOrder (10);
+					v.Presenter.MoveToIndex (10);
 				} else if (v.Object.IsType ("Carrot")) {
-					v.Presenter.SetZOrder (5);
+					v.Presenter.MoveToIndex (5);
 				} else {
-					v.Presenter.SetZOrder (100);
+					v.Presenter.MoveToIndex (100);
 				}
 				v.Object.Position_state = "";
 				v.UpdateImage ();
@@ -882,19 +882,19 @@ namespace BriroVia
 			foreach (var item in tray.GetSubviews()) {
 				var v = (ObjectView)item;
 				if (v.Object.Movable)
-					v.Presenter.SetZOrder (15);
+					v.Presenter.MoveToIndex (15);
 				else
-					v.Presenter.SetZOrder (5);
+					v.Presenter.MoveToIndex (5);
 			}
 			var list = (Collections2.ObjectList)tray.Object.GetObjectsOn ("Container Top");
 			if (list.Count > 0)
-				tray.FindObjectView ((DHObject)list [0]).Presenter.SetZOrder (10);
+				tray.FindObjectView ((DHObject)list [0]).Presenter.MoveToIndex (10);
 			list = (Collections2.ObjectList)tray.Object.GetObjectsOn ("Container Middle");
 			if (list.Count > 0)
-				tray.FindObjectView ((DHObject)list [0]).Presenter.SetZOrder (1);
+				tray.FindObjectView ((DHObject)list [0]).Presenter.MoveToIndex (1);
 			list = (Collections2.ObjectList)tray.Object.GetObjectsOn ("Container Bottom");
 			if (list.Count > 0)
-				tray.FindObjectView ((DHObject)list [0]).Presenter.SetZOrder (0);
+				tray.FindObjectView ((DHObject)list [0]).Presenter.MoveToIndex (0);
 		}
 		public static void Food2 (ObjectView tray)
 		{
@@ -922,7 +922,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null)
 					continue;
-				v.Presenter.SetZOrder ((int)v.Object.Center.Y - 105 + (int)(v.Object.Height / 2));
+				v.Presenter.MoveToIndex ((int)v.Object.Center.Y - 105 + (int)(v.Object.Height / 2));
 			}
 		}
 		public static void Copies (ObjectView trolley)
@@ -967,9 +967,9 @@ namespace BriroVia
 				if (v == null)
 					continue;
 				if (ExtensionMethods.MyExtensions.IsEqualToString(v.Object.Name, "Toaster_Bread_3")) {
-					v.Presenter.SetZOrder (-20);
+					v.Presenter.MoveToIndex (-20);
 				} else if (!ExtensionMethods.MyExtensions.IsEqualToString(v.Object.Name, "Toaster_Bread_0")) {
-					v.Presenter.SetZOrder (v.Object.Center.X > 26 ? -30 : -10);
+					v.Presenter.MoveToIndex (v.Object.Center.X > 26 ? -30 : -10);
 					if (v.Object.Center.Y > 10)
 						v.SetTouchEnabled (false);
 				}
@@ -985,7 +985,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null) // catch detached item's
 					continue;
-				v.Presenter.SetZOrder (5);
+				v.Presenter.MoveToIndex (5);
 				v.Object.Center = new CCPoint (52, 28);
 				v.SetLogicalPosition (v.Object.Center);
 				v.Object.Position_state = "";
@@ -1003,7 +1003,7 @@ namespace BriroVia
 			o.Object.Center = new CCPoint (cup.Object.Width / 2, 10);
 			o.UpdatePosition ();
 			cup.MoveToBottom (o);
-			o.Presenter.SetZOrder (-100);
+			o.Presenter.MoveToIndex (-100);
 		}
 		public static void Straws (ObjectView cup)
 		{
@@ -1014,7 +1014,7 @@ namespace BriroVia
 					continue;
 				var o = cup.FindObjectView (a);
 				o.SetLogicalPosition (new CCPoint (cup.Object.Width / 2, cup.Object.Height / 2));
-				o.Presenter.SetZOrder (-100);
+				o.Presenter.MoveToIndex (-100);
 			}
 		}
 		public static void ArrangeBag (ObjectView bag)
@@ -1106,16 +1106,16 @@ namespace BriroVia
                     continue;
                 if (v.Object.Moving)
                     continue;
-                v.Presenter.SetZOrder((int)-v.GetLogicalPosition ().X);
+                v.Presenter.MoveToIndex((int)-v.GetLogicalPosition ().X);
                 v.Object.Position_state = "Down";
                 v.Object.StringValue ("Position_State", "Lowered");
                 v.UpdateImage();
             }
             int count = p.Count;
             p.Sort ((v1, v2) => {
-                if(v1.Presenter.GetZOrder() < v2.Presenter.GetZOrder())
+                if(v1.Presenter.Index < v2.Presenter.Index)
                     return 1;
-                else if(v1.Presenter.GetZOrder() > v2.Presenter.GetZOrder())
+                else if(v1.Presenter.Index > v2.Presenter.Index)
                     return -1;
     			else
     				return 0;
@@ -1126,13 +1126,13 @@ namespace BriroVia
                     continue;
                 if (rail.Object.Bool("SnakeToTheRight")) {
                     rail.AddSubview(i);
-                    i.Presenter.SetZOrder(0);
+                    i.Presenter.MoveToIndex(0);
                 } else {
                     rail.InsertSubview(i, 0);
-                    i.Presenter.SetZOrder(count * 200);
+                    i.Presenter.MoveToIndex(count * 200);
                     count--;
                 }
-                i.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0));
+                i.Presenter.ApplyAnchor(new CCPoint(0.5f, 0));
                 i.Object.SetPositionOnRail();
                 i.SetUniformBaseScale(i.Object.Value("ProgressiveZoom"));
                 i.UpdatePosition();
@@ -1155,7 +1155,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null)
 					continue;
-				v.Presenter.SetZOrder((int)(100 + CGRect.GetMaxY (v.GetFrameRect ()) + v.Object.Value ("CycleOffsetY")));
+				v.Presenter.MoveToIndex((int)(100 + CGRect.GetMaxY (v.GetFrameRect ()) + v.Object.Value ("CycleOffsetY")));
 			}
 		}
 	}

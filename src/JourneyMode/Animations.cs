@@ -10,6 +10,7 @@ using Gameplay;
 using Effects2;
 using Easing;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
@@ -32,7 +33,7 @@ namespace BriroVia
 			var list = new List<string>(new[] {@"Piano_Key_C", @"Piano_Key_D", @"Piano_Key_E", @"Piano_Key_F", @"Piano_KEY_G"});
 			AudioPlayer sound;
 
-			sound = piano.RoomView.PlaySoundEffect(list[AppHelper.NextRandomValue() % list.Count], false);
+			sound = piano.RoomView.GetOrCreateEffect(list[AppHelper.NextRandomValue() % list.Count], false);
 			sound.SetVolume(0.35f);
 		}
 
@@ -42,13 +43,13 @@ namespace BriroVia
 			if (!dho.String("DDPlay").IsEqualToString("Play"))
 			{
 				dho.StringValue("DDPlay", "Play");
-				Roomsound(v.RoomView.RoomSoundSprite(dho));
+				Roomsound(v.RoomView.FindObjectViewByObject(dho));
 			}
 			else
 			{
 				dho.StringValue("DDPlay", "Stop");
-				((HomeLayer) v.RoomView.GetParent()).GetEntryCached("Stop", false);
-				Roomsound(v.RoomView.RoomSoundSprite(dho));
+				((HomeLayer) v.RoomView.FindParentView()).GetEntryCached("Stop", false);
+				Roomsound(v.RoomView.FindObjectViewByObject(dho));
 			}
 		}
 
@@ -57,9 +58,9 @@ namespace BriroVia
 			{
 				ObjectView stick = bell.RoomView.FindObjectView("School_Bell_2_Stick");
 				bell.AddSubview(stick);
-				stick.Presenter.SetAnchorPoint(new CCPoint(0, 0));
+				stick.Presenter.ApplyAnchor(new CCPoint(0, 0));
 				stick.SetLogicalPosition(new CCPoint(42, 8));
-				bell.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0.05f));
+				bell.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.05f));
 			}
 		}
 
@@ -132,38 +133,38 @@ namespace BriroVia
 		public static void Clock_init(ObjectView clock)
 		{
 			ObjectView object_view;
-			object_view = clock.RoomView.addObjectView("School_Clock_Hour_Hand");
+			object_view = clock.RoomView.FindObjectViewByName("School_Clock_Hour_Hand");
 			if (object_view != null)
 			{
 				clock.AddSubview(object_view);
 				object_view.initialiseAnimators();
 			}
 
-			object_view = clock.RoomView.addObjectView("School_Clock_Minute_Hand");
+			object_view = clock.RoomView.FindObjectViewByName("School_Clock_Minute_Hand");
 			clock.AddSubview(object_view);
 			object_view.initialiseAnimators();
-			object_view = clock.RoomView.addObjectView("School_Clock_Second_Hand");
+			object_view = clock.RoomView.FindObjectViewByName("School_Clock_Second_Hand");
 			clock.AddSubview(object_view);
 			object_view.initialiseAnimators();
 		}
 
 		public static void Hour_hand(ObjectView hand)
 		{
-			hand.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0.9f));
-			hand.SetLogicalPosition(new CCPoint(hand.GetParent().GetContentBounds().Size.Width / 2, hand.GetParent().GetContentBounds().Size.Height / 2));
+			hand.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.9f));
+			hand.SetLogicalPosition(new CCPoint(hand.FindParentView().GetContentBounds().Size.Width / 2, hand.FindParentView().GetContentBounds().Size.Height / 2));
 			hand.SetRotationAngle(30 * (DateTime.UtcNow.ToLocalTime().Hour % 12 + DateTime.UtcNow.ToLocalTime().Minute / 60f));
 		}
 		public static void Minute_hand(ObjectView hand)
 		{
-			hand.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0.9f));
-			hand.SetLogicalPosition(new CCPoint(hand.GetParent().GetContentBounds().Size.Width / 2, hand.GetParent().GetContentBounds().Size.Height / 2));
+			hand.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.9f));
+			hand.SetLogicalPosition(new CCPoint(hand.FindParentView().GetContentBounds().Size.Width / 2, hand.FindParentView().GetContentBounds().Size.Height / 2));
 			hand.SetRotationAngle(6 * DateTime.UtcNow.ToLocalTime().Minute);
 		}
 
 		public static void Second_hand(ObjectView hand)
 		{
-			hand.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0.7f));
-			hand.SetLogicalPosition(new CCPoint(hand.GetParent().GetContentBounds().Size.Width / 2, hand.GetParent().GetContentBounds().Size.Height / 2));
+			hand.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.7f));
+			hand.SetLogicalPosition(new CCPoint(hand.FindParentView().GetContentBounds().Size.Width / 2, hand.FindParentView().GetContentBounds().Size.Height / 2));
 			hand.SetRotationAngle(6 * DateTime.UtcNow.ToLocalTime().Second);
 		}
 

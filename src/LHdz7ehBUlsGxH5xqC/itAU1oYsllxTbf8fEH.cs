@@ -1,5 +1,6 @@
 using System;
 using CocosSharp;
+using Clocks = lAnkUYRQmg1S2wxIBc;
 
 namespace BriroVia
 {
@@ -13,7 +14,7 @@ namespace BriroVia
                 Do_light_source(objectView);
                 objectView.SetNormalizedOpacity(factor);
 
-                var sun = objectView.RoomView.FindObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12608));
+                var sun = objectView.RoomView.FindObjectViewByName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12608));
                 if (sun != null)
                 {
                     sun.SetNormalizedOpacity(factor);
@@ -119,9 +120,9 @@ namespace BriroVia
 
         public static void Do_light_source(ObjectView objectView)
         {
-            var sun = objectView?.RoomView.FindObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740));
-            var moon = objectView?.RoomView.FindObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12750));
-            var lamp = objectView?.RoomView.FindObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12590));
+            var sun = objectView?.RoomView.FindObjectViewByName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740));
+            var moon = objectView?.RoomView.FindObjectViewByName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12750));
+            var lamp = objectView?.RoomView.FindObjectViewByName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12590));
 
             if (App.Sync.DeviceEnvironment.GetOne() > 1)
             {

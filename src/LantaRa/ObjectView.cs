@@ -1,7 +1,6 @@
 using System;
 using CocosSharp;
 using ExtensionMethods;
-using J.progressionScenes;
 
 using Microsoft.AppCenter.Crashes;
 using Microsoft.Xna.Framework;
@@ -9,9 +8,7 @@ using Box2D.Dynamics;
 using Box2D.Common;
 using System.Reflection;
 using Random = System.Random;
-using AddObjectsActions;
 using Serilog;
-using Xamarin.Essentials;
 using Effects2;
 using Rooms;
 using Behaviors;
@@ -21,10 +18,9 @@ using AppUtilities;
 using Actions;
 using Timing;
 using Easing;
-using Collections2;
-using Storage;
+using FFSfZwiZ2YPCeakbbT;
+using qMiglTloP2Mgj3wnET;
 using Nb4W4rDicAHvwKk6dq7;
-using static J.JMath;
 using static BriroVia.DHObject;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -301,7 +297,7 @@ namespace BriroVia
 		public void Destroy()
 		{
 			DeviceEnvironment.GetInstance().ReleaseView(this);
-			GameClock.GetInstance().StopAnimating(this);
+			GameClock.GetInstance().Detach(this);
 			bool held = Object.Held;
 			ObjectView holder = null;
 			string prev_holder = null;
@@ -424,7 +420,7 @@ namespace BriroVia
 					{
 						continue;
 					}
-					CGRect rect = Object.GetRectForFetcher(key, use_specific).ToRect();
+					CGRect rect = Object.GetRectForFetcher(key, use_specific).GetRect();
 					if(key.IsEqualToString(ResourceStrings.ReadResourceString(39856)))
 					{
 						op.SetLogicalPosition(new CCPoint(CGRect.GetMidX(rect), CGRect.GetMinY(rect) + op.Object.Height / 2f));

@@ -35,7 +35,7 @@ namespace BriroVia
 			{
 				car.Center = new CCPoint(700f, 300f);
 				car.Room.MoveObjectTo(car, view.Object.Room);
-				view.RoomView.RefreshObjects();
+				view.RoomView.UpdateObjectViews();
 				ObjectPager.Instance.RequestRedraw();
 				car.ValueValue(Localization.ReadResourceString(8220), 0.3);
 				return;
@@ -47,7 +47,7 @@ namespace BriroVia
 			{
 				car.Center = new CCPoint(600f, 700f);
 				car.Room.MoveObjectTo(car, view.Object.Room);
-				view.RoomView.RefreshObjects();
+				view.RoomView.UpdateObjectViews();
 				ObjectPager.Instance.RequestRedraw();
 				car.ValueValue(Localization.ReadResourceString(8220), 1d);
 				return;
@@ -79,7 +79,7 @@ namespace BriroVia
 					car.Center = new CCPoint(car.Center.X, 820f - car.Height / 2f);
 				}
 				neighbor.MoveObjectTo(car, view.Object.Room);
-				view.RoomView.RefreshObjects();
+				view.RoomView.UpdateObjectViews();
 				ObjectPager.Instance.RequestRedraw();
 				return;
 			}
@@ -111,7 +111,7 @@ namespace BriroVia
 				car.Center = new CCPoint(car.Center.X, 820f - car.Height / 2f);
 			}
 			neighbor.MoveObjectTo(car, view.Object.Room);
-			view.RoomView.RefreshObjects();
+			view.RoomView.UpdateObjectViews();
 			ObjectPager.Instance.RequestRedraw();
 		}
 
@@ -119,7 +119,7 @@ namespace BriroVia
 		{
 			var particles = view.GetSubviews()[0] as ParticleEmitter;
 
-			var room = view.RoomView.FindViewWithMemeberName(Localization.ReadResourceString(12740));
+			var room = view.RoomView.FindObjectViewByName(Localization.ReadResourceString(12740));
 
 			if (room == null)
 			{
@@ -144,7 +144,7 @@ namespace BriroVia
 				particles.Stop();
 			}
 
-			view.Presenter.SetZOrder(room.Presenter.GetZOrder() - 1);
+			view.Presenter.MoveToIndex(room.Presenter.GetZOrder() - 1);
 		}
 
 		public static void MPC_slidingDoor(ObjectView objectView)
@@ -163,7 +163,7 @@ namespace BriroVia
 				var edge = obj.Center.X - obj.Width / 2f;
 				if (edge == obj.Value(Localization.ReadResourceString(11324)) || edge == obj.Value(Localization.ReadResourceString(11348)))
 				{
-					var stopSound = objectView.RoomView.PlayAudio(Localization.ReadResourceString(16180), false);
+					var stopSound = objectView.RoomView.GetOrCreateEffect(Localization.ReadResourceString(16180), false);
 					stopSound.SetVolume(sound.Volume);
 				}
 			}
@@ -178,7 +178,7 @@ namespace BriroVia
 
 		public static void Washing_machine_init(ObjectView view)
 		{
-			var batch = view.RoomView.FindViewWithMemeberName(Localization.ReadResourceString(16202));
+			var batch = view.RoomView.FindObjectViewByName(Localization.ReadResourceString(16202));
 			if (batch != null)
 			{
 				if (batch.Object.Bool(Localization.ReadResourceString(12184)))
@@ -215,7 +215,7 @@ namespace BriroVia
 
 		public static void Washing_machine(ObjectView view)
 		{
-			var batch = view.RoomView.FindViewWithMemeberName(Localization.ReadResourceString(16202));
+			var batch = view.RoomView.FindObjectViewByName(Localization.ReadResourceString(16202));
 			if (batch == null)
 			{
 				return;
@@ -248,12 +248,12 @@ namespace BriroVia
 			objectView.Object.BoolValue(Localization.ReadResourceString(16276), true);
 			objectView.Object.Vector_y = -5f;
 			objectView.Object.Vector_x = -5f;
-			objectView.RoomView.PlayAudio(Localization.ReadResourceString(16288), false);
+			objectView.RoomView.GetOrCreateEffect(Localization.ReadResourceString(16288), false);
 		}
 
 		public static void Start_insect(ObjectView objectView)
 		{
-			var batch = objectView.RoomView.FindViewWithMemeberName(Localization.ReadResourceString(16312));
+			var batch = objectView.RoomView.FindObjectViewByName(Localization.ReadResourceString(16312));
 			if (batch == null)
 			{
 				return;

@@ -250,7 +250,7 @@ namespace BriroVia {
 				if (node is PhysicsLayer) {
 					return (PhysicsLayer)node;
 				}
-				node = node.GetSuperview();
+				node = node.FindParentView();
 			}
 			return null;
 		}

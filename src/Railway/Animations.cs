@@ -8,6 +8,7 @@ using Gameplay;
 using Nb4W4rDicAHvwKk6dq7;
 using qMiglTloP2Mgj3wnET;
 using Effects2;
+using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -29,8 +30,8 @@ namespace BriroVia
 				subject.Object.Room.JG61vsC32r(emitter);
 				emitter.Vector_x = (AppHelper.NextRandomValue() % 10 - 5f) / 10f;
 				emitter.Vector_y = AppHelper.NextRandomValue() % 10 / -10f - 0.5f;
-				subject.RoomView.gyM76dkEOE();
-				subject.RoomView.m6K7jEtNfp(emitter).SetNormalizedOpacity(0.35f);
+				subject.RoomView.UpdateObjectViews();
+				subject.RoomView.FindObjectViewByObject(emitter).SetNormalizedOpacity(0.35f);
 				return emitter;
 			}
 			return null;
@@ -53,7 +54,7 @@ namespace BriroVia
 				smoke.SetNormalizedOpacity(0.1f);
 			}
 			smoke.SetUniformBaseScale(smoke.GetBaseScaleX() + (fast ? 0.01f : 0.02f));
-			smoke.SetRotationAngle(smoke.GetRotationAngle() + (float)(Timing.GameClock.MawOwVl4Vc() / 0.01));
+			smoke.SetRotationAngle(smoke.GetRotationAngle() + (float)(Timing.GameClock.GetDeltaTime() / 0.01));
 			ObjectView objectView = smoke;
 			float num = smoke.GetNormalizedOpacity();
 			float num2;
@@ -67,7 +68,7 @@ namespace BriroVia
 			}
 			objectView.SetNormalizedOpacity(num - num2);
 			emitter.Center = new CocosSharp.CCPoint(emitter.Center.X + emitter.Vector_x, emitter.Center.Y + emitter.Vector_y);
-			smoke.Presenter.d7A3YCdc11((int)(emitter.SurfaceElevation * 200f));
+			smoke.Presenter.MoveToIndex((int)(emitter.SurfaceElevation * 200f));
 			smoke.SetLogicalPosition(emitter.Center);
         }
 
@@ -76,9 +77,9 @@ namespace BriroVia
 			for (int i = 1; i < 4; i++)
 			{
 				string hex = "board_" + i;
-				board.RoomView.fIl7cKw7oX(hex, false).tfHvT9LHow();
+				board.RoomView.GetOrCreateEffect(hex, false).tfHvT9LHow();
 			}
-			RenderCanvas canvas = (RenderCanvas)board.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)).xbnEbNGoO5();
+			RenderCanvas canvas = (RenderCanvas)board.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)).ToObject();
 			if (canvas == null)
 			{
 				canvas = new RenderCanvas((int)board.Object.Width, (int)board.Object.Height);
@@ -91,13 +92,13 @@ namespace BriroVia
 			board.AnchorPoint = board.AnchorPoint;
 			sprite.ScaleY = -0.5f;
 			sprite.ScaleX = 0.5f;
-			sprite.Presenter.GZO3eM1DfP().BlendFunc = new CocosSharp.CCBlendFunc(1, 769);
+			sprite.Presenter.Sprite.BlendFunc = new CocosSharp.CCBlendFunc(1, 769);
         }
         public static void Board_update(ObjectView board) { }
         
         public static void MPC_board_update(ObjectView board)
         {
-			RenderCanvas board2 = (RenderCanvas)board.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)).xbnEbNGoO5();
+			RenderCanvas board2 = (RenderCanvas)board.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)).ToObject();
 			if (!board2.IsPixelsDirty())
 			{
 				return;
@@ -107,7 +108,7 @@ namespace BriroVia
 
         public static void Init_oscilloscope(ObjectView view)
         {
-			RenderCanvas oscilloscope = (RenderCanvas)view.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)).xbnEbNGoO5();
+			RenderCanvas oscilloscope = (RenderCanvas)view.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)).ToObject();
 			if (oscilloscope == null)
 			{
 				oscilloscope = new RenderCanvas(250, 200);
@@ -121,7 +122,7 @@ namespace BriroVia
 			current.SetRotationAngle(5f);
 			current.SetNormalizedOpacity(0.5f);
 			view.AnchorPoint = view.AnchorPoint;
-			current.Presenter.GZO3eM1DfP().BlendFunc = new CocosSharp.CCBlendFunc(1, 769);
+			current.Presenter.Sprite.BlendFunc = new CocosSharp.CCBlendFunc(1, 769);
         }
 
         public static void MPC_oscilloscope(ObjectView view)
@@ -258,7 +259,7 @@ namespace BriroVia
 				{
 					objectView.Object.BoolValue("water", true);
 					particleEmitter.Start();
-					view.RoomView.fIl7cKw7oX("pump", false);
+					view.RoomView.GetOrCreateEffect("pump", false);
 				}
 				else
 				{
@@ -273,7 +274,7 @@ namespace BriroVia
 			DHObject p_DHObject = objectView.Object;
 			ViewSprite ex_Node = new ViewSprite(objectView.GetContentBounds());
 			objectView.AddSubview(ex_Node);
-			ObjectView globe = objectView.RoomView.H857DvHqhy("globe");
+			ObjectView globe = objectView.RoomView.FindObjectViewByName("globe");
 			globe.SetLogicalPosition(new CocosSharp.CCPoint(-globe.Object.Width / 2f, globe.Object.Height / 2f));
 			ex_Node.AddSubview(globe);
 			p_DHObject.TempObject("globe sprite", globe);

@@ -222,7 +222,7 @@ namespace BriroVia {
 			state.Target=objectView;
 			state.Target.Object.BoolValue("popped",true);
 			ViewSprite.RunAnimationCore(0.05, 0, EaseType.EaseOut, state.OnStep, state.OnFinished);
-			AudioPlayer sound = state.Target.RoomView.PlaySoundEffect("BubblePop", true);
+			AudioPlayer sound = state.Target.RoomView.GetOrCreateEffect("BubblePop", true);
 			if(((DateTime)state.Target.Object.ObjectValue("pop_until")).ToUtc() < DateTime.UtcNow) {
 				sound.SetVolume(0.3f);
 				sound.Position=0.5f+(float)(AppHelper.NextRandomValue()%50/50f);

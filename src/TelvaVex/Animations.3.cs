@@ -2,9 +2,8 @@ using System;
 using CocosSharp;
 using ExtensionMethods;
 using App.Sync;
-using Collections2;
-using Conversion;
-using Data;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using Easing;
 using Effects.EmitterFade;
 using Effects.Fade;
@@ -15,6 +14,7 @@ using Palette;
 using TextLabels;
 using Values;
 using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia
 {
@@ -112,7 +112,7 @@ namespace BriroVia
                 light = new DHObject(smokeLight, view.Object.Room);
             }
             view.Object.Room.Add(light);
-            view.RoomView.Restore();
+            view.RoomView.ResetState();
         }
 
         public static void Beaker_create_emitter(ObjectView view)
@@ -172,8 +172,8 @@ namespace BriroVia
             {
                 beaker_emitter.Start();
             }
-            ObjectView below = view.RoomView.FindView(Localization.ReadResourceString(23114));
-            CCPoint position = beaker_emitter.ConvertPointFrom(below.GetLogicalPosition(), below.GetSuperview());
+            ObjectView below = view.RoomView.FindObjectViewByObject(Localization.ReadResourceString(23114));
+            CCPoint position = beaker_emitter.ConvertPointFrom(below.GetLogicalPosition(), below.FindParentView());
             beaker_emitter.Source(position);
             if (smoke.Bool(Localization.ReadResourceString(14186)))
             {
@@ -182,7 +182,7 @@ namespace BriroVia
             {
                smoke_emitter.Stop();
             }
-            position = smoke_emitter.ConvertPointFrom(below.GetLogicalPosition(), below.GetSuperview());
+            position = smoke_emitter.ConvertPointFrom(below.GetLogicalPosition(), below.FindParentView());
             smoke_emitter.Source(position);
         }
 

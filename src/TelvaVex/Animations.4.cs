@@ -1,4 +1,3 @@
-using BriroVia.AndroidApp;
 using CocosSharp;
 using AppUtilities;
 using Effects2;
@@ -15,7 +14,7 @@ namespace BriroVia {
 
 		public static void Printer(ObjectView view) {
 			var revealer = new ObjectRevealer();
-			revealer.StateView = view.RoomView.GetCView("Printer");
+			revealer.StateView = view.RoomView.FindObjectViewByName("Printer");
 			if (revealer.StateView.SoundPlaying) {
 				return;
 			}
@@ -90,7 +89,7 @@ namespace BriroVia {
 			Vend_anim(view);
 			view.Object.BoolValue("grace", false);
 
-			ObjectView pdot = view.RoomView.GetCView("put_product_dot");
+			ObjectView pdot = view.RoomView.FindObjectViewByName("put_product_dot");
 			view.Object.TempObject("put_product", pdot);
 			pdot.Object.BoolValue("grace", false);
 
@@ -129,7 +128,7 @@ namespace BriroVia {
 			positioner.Target = scaled.Object.Copy();
 			positioner.View = new ObjectView(positioner.Target);
 
-			ObjectView put_product = view.RoomView.GetCView("put_product_dot");
+			ObjectView put_product = view.RoomView.FindObjectViewByName("put_product_dot");
 			put_product.AddSubview(positioner.View);
 			positioner.View.SetLogicalPosition(put_product.ConvertPointFrom(scaled.GetLogicalPosition(), scaled.GetParentView()));
 			put_product.Object.HoldOn(positioner.Target, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24066));
@@ -159,7 +158,7 @@ namespace BriroVia {
 
 			var vind = view.Object.TempObject("vremove_display") as ObjectView;
 			if ((object) vind == null) {
-				vind = view.RoomView.GetCView("ice_maker_full_cup" + view.Object.String("vremove_fill"));
+				vind = view.RoomView.FindObjectViewByName("ice_maker_full_cup" + view.Object.String("vremove_fill"));
 				view.Object.TempObject("vremove_display", vind);
 			}
 
@@ -194,18 +193,18 @@ namespace BriroVia {
 			}
 
 			if (tipDHO.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24274))) {
-				view.Presenter.SetZOrder(200);
+				view.Presenter.MoveToIndex(200);
 				height = 43;
 				inc = 0;
 			} else {
-				view.Presenter.SetZOrder((int) view.Object.Z * 200);
+				view.Presenter.MoveToIndex((int) view.Object.Z * 200);
 			}
 
 			if (!pe.Stopped() && pe.Max_particles > 1) {
 				Ic_slurpee_fillFrom(vind.FindObjectView(tipDHO), view);
 			}
 
-			if (view.RoomView.GetLevelInfo().GetLevelName().IsEqualToString("0")) {
+			if (view.RoomView.Target.GetLevelName().IsEqualToString("0")) {
 
 				height = height - 4;
 			}
@@ -232,14 +231,14 @@ namespace BriroVia {
 
 			}
 			pe.StartAtParticle(new CCPoint(view.Object.Width / 2.0f - 5, 4), typeof(RainStartView), 10, 1, null);
-			pe.Presenter.SetZOrder(82000);
+			pe.Presenter.MoveToIndex(82000);
 
-			ObjectView modf = view.RoomView.GetCView("foodprep_" + view.Object.String("vremove_fill"));
+			ObjectView modf = view.RoomView.FindObjectViewByName("foodprep_" + view.Object.String("vremove_fill"));
 			modf.Object.Bool("grace", false);
 		}
 		public static void Vend_coffee_foodprep(ObjectView view) {
 			var state = new CoffeeFoodprepState();
-			state.View = view.RoomView.GetCView("foodprep_" + view.Object.String("vremove_fill"));
+			state.View = view.RoomView.FindObjectViewByName("foodprep_" + view.Object.String("vremove_fill"));
 			if (state.View.Object.Bool("grace")) {
 				return;
 			}
@@ -271,7 +270,7 @@ namespace BriroVia {
 				pe.StartAtParticle(new CCPoint(view.Object.Width / 2.0f - 5, 0), typeof(RainStartView), 10, 1, null);
 
             pe.SetUniformBaseScale(0.5f);
-			pe.Presenter.SetZOrder(200);
+			pe.Presenter.MoveToIndex(200);
 	}
 }
 }

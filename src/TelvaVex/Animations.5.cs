@@ -243,7 +243,7 @@ namespace BriroVia
 
             internal void SetRoomFlag(bool finished)
             {
-                View.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(42414), false);
+                View.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(42414), false);
             }
         }
 

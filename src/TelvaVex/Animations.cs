@@ -19,7 +19,7 @@ namespace BriroVia
                 else
                     parent.Presenter.ResumeAction(400000);
             }
-            double dt = System.Math.Round(Timing.GameClock.DeltaTime() / 0.02);
+            double dt = System.Math.Round(Timing.GameClock.GetDeltaTime() / 0.02);
             var dhObject = objectView.Object;
             if (dhObject.Moving)
                 return;
@@ -48,7 +48,7 @@ namespace BriroVia
             dhObject.ValueValue("angle", phi);
             dhObject.ValueValue("x", vt);
             dhObject.ValueValue("y", a);
-            objectView.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0f));
+            objectView.Presenter.ApplyAnchor(new CCPoint(0.5f, 0f));
             objectView.SetRotationAngle((float)(phi * 180d / System.Math.PI));
             objectView.SetLogicalPosition(new CCPoint(dhObject.Center.X, dhObject.Center.Y - CGRect.GetHeight(dhObject.Rect) / 2f));
             if ((lastA < 0d && a >= 0d) || (lastA > 0d && a <= 0d))
@@ -165,7 +165,7 @@ namespace BriroVia
             else
                 steamEmitter.StartAtParticle(new CCPoint(1024f, 768f), typeof(GrowingParticle), 25, 0.01f, null);
 
-            var faucet = view.RoomView.GetRoomScreenUI().FindObject("faucet");
+            var faucet = view.RoomView.Target.FindObject("faucet");
             if (faucet != null && faucet.Bool("particles"))
                 steamEmitter.Start();
         }

@@ -13,6 +13,7 @@ using ExtensionMethods;
 
 namespace BriroVia
 {
+    using TouchPhase = global::TouchPhase.TouchPhase;
     // custom made functions that the user can call
 
     internal partial class CustomDrags
@@ -39,10 +40,10 @@ namespace BriroVia
 
         public static bool Physics(TouchHandler touch)
         {
-            var targetObject = (ObjectView)touch.TargetObject;
+            var targetObject = (ObjectView)touch.TargetView;
             b2Body groundBody = targetObject.B2Body;
             b2World world = groundBody.World;
-            CCPoint location = touch.CGPointToView(targetObject.RoomView);
+            CCPoint location = touch.GetLocationInView(targetObject.RoomView);
 
             switch(touch.GetPhase())
             {
@@ -106,7 +107,7 @@ namespace BriroVia
 
         public static bool Draw(TouchHandler touch)
         {
-            var targetObject = (ObjectView)touch.TargetObject;
+            var targetObject = (ObjectView)touch.TargetView;
 
             if(touch.GetPhase() == TouchPhase.Began)
             {
@@ -116,8 +117,8 @@ namespace BriroVia
             }
             else if(touch.GetPhase() == TouchPhase.Moved)
             {
-                var location1 = touch.CGPointToView(targetObject);
-                var location2 = touch.PreviousCGPointToView(targetObject);
+                var location1 = touch.GetLocationInView(targetObject);
+                var location2 = touch.GetPreviousLocationInView(targetObject);
 
                 RenderCanvas ld = targetObject.Object.ObjectValue("linedata") as RenderCanvas;
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
@@ -126,8 +127,8 @@ namespace BriroVia
 
             } else if (touch.GetPhase() == TouchPhase.Ended || touch.GetPhase() == TouchPhase.Cancelled)
             {
-                var location1 = touch.CGPointToView(targetObject);
-                var location2 = touch.PreviousCGPointToView(targetObject);
+                var location1 = touch.GetLocationInView(targetObject);
+                var location2 = touch.GetPreviousLocationInView(targetObject);
 
                 RenderCanvas ld = (RenderCanvas)targetObject.Object.ObjectValue("linedata");
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
@@ -146,7 +147,7 @@ namespace BriroVia
 
         public static bool Snowball(TouchHandler touch)
         {
-            var targetObject = (ObjectView)touch.TargetObject;
+            var targetObject = (ObjectView)touch.TargetView;
 
             if (targetObject.Object.Moving)
                 return false;
@@ -172,14 +173,14 @@ namespace BriroVia
             targetObject.Object.State = "frozen";
 
             targetObject.UpdateImage();
-            targetObject.SetLogicalPosition(touch.CGPointToView(targetObject.RoomView));
+            targetObject.SetLogicalPosition(touch.GetLocationInView(targetObject.RoomView));
 
             return false;
         }
 
         public static bool Globe(TouchHandler touch)
         {
-            var targetObject = (ObjectView)touch.TargetObject;
+            var targetObject = (ObjectView)touch.TargetView;
 
             var o = targetObject.Object;
 
@@ -203,8 +204,8 @@ namespace BriroVia
 
                 case TouchPhase.Moved:
 
-                    var loc1 = touch.CGPointToView(screenCenter);
-                    var loc2 = touch.PreviousCGPointToView(screenCenter);
+                    var loc1 = touch.GetLocationInView(screenCenter);
+                    var loc2 = touch.GetPreviousLocationInView(screenCenter);
 
                     double xValue = loc1.X - loc2.X;
 
@@ -231,7 +232,7 @@ namespace BriroVia
         public static bool Blinds(TouchHandler touch)
         {
 
-            var targetObject = (ObjectView)touch.TargetObject;
+            var targetObject = (ObjectView)touch.TargetView;
 
             if (targetObject.Presenter.GetDragMode() != 0)
             {
@@ -242,8 +243,8 @@ namespace BriroVia
                 }
             }
 
-            var current = touch.CGPointToView(targetObject.RoomView);
-            var mouseLocation = touch.PreviousCGPointToView(targetObject.RoomView);
+            var current = touch.GetLocationInView(targetObject.RoomView);
+            var mouseLocation = touch.GetPreviousLocationInView(targetObject.RoomView);
 
             switch(touch.GetPhase())
             {

@@ -1,8 +1,9 @@
 using System;
 using App.Sync;
 using CocosSharp;
-using BriroVia.ExtensionMethods;
-using MyExtensions = BriroVia.ExtensionMethods.MyExtensions;
+using ExtensionMethods;
+using MyExtensions = ExtensionMethods.MyExtensions;
+using Clocks = lAnkUYRQmg1S2wxIBc;
 
 namespace BriroVia {
     partial class Interactions {
@@ -17,7 +18,7 @@ namespace BriroVia {
             occupant = person.RoomView.FindObjectViewByObject(DeviceEnvironment.GetCachedObject2(surface.Object.String("method_data")));
             holding = (qMiglTloP2Mgj3wnET.PropertyBag) occupant.Object.ObjectValue("holding_object");
             if (holding != null) {
-                allowed = MyExtensions.BoolValue(holding.GetValue(person.Object.PersonType));
+                allowed = MyExtensions.BoolValue(holding.ObjectForKey(person.Object.PersonType));
             }
 
             if (!allowed) {
@@ -77,14 +78,14 @@ namespace BriroVia {
             if (waterEmitter == null) return false;
             if (waterEmitter.Stopped()) return false;
 
-            person.Presenter.SetZOrder(fountain.Presenter.GetZOrder() - 1);
+            person.Presenter.MoveToIndex(fountain.Presenter.Index - 1);
 
             return true;
         }
 
         public static bool Drinking_fountain_z_stop(ObjectView xobject) {
 
-            xobject.Presenter.SetZOrder(200000);
+            xobject.Presenter.MoveToIndex(200000);
             return true;
         }
 
@@ -186,7 +187,7 @@ namespace BriroVia {
 
             syringe.Object.Center = new CCPoint(box.GetLogicalPosition().X, box.GetLogicalPosition().Y + 10);
             syringe.Object.SurfaceElevation = box.Object.SurfaceElevation - 1;
-            syringe.Presenter.SetZOrder((int) (syringe.Object.SurfaceElevation * 200));
+            syringe.Presenter.MoveToIndex((int) (syringe.Object.SurfaceElevation * 200));
 
             if (syringe.Object.Width > 50) {
                 scale = 50 / syringe.Object.Width;
@@ -217,7 +218,7 @@ namespace BriroVia {
 
             var p = new CCPoint(thing.GetLogicalPosition().X,
                 thing.GetLogicalPosition().Y + thing.GetFrameRect().Size.Height / 2);
-            var o = box.ConvertPointFrom(p, thing.GetSuperview());
+            var o = box.ConvertPointFrom(p, thing.FindParentView());
 
             if (!CGRect.ContainsPoint(box.GetContentBounds(), o)) {
                 return false;
@@ -337,7 +338,7 @@ namespace BriroVia {
             target = CGRect.Make(bun.Object.Width / 2 - margin, bun.Object.Height / 2 - margin, margin + margin,
                 margin + margin);
 
-            if (!CGRect.ContainsPoint(target, bun.ConvertPointFrom(sausage.GetLogicalPosition(), sausage.GetSuperview())))
+            if (!CGRect.ContainsPoint(target, bun.ConvertPointFrom(sausage.GetLogicalPosition(), sausage.FindParentView())))
                 return false;
 
             sausage.Destroy();
@@ -350,12 +351,12 @@ namespace BriroVia {
 
             position = bun.GetLogicalPosition();
             z = bun.Object.SurfaceElevation;
-            zOrder = bun.Presenter.GetZOrder();
+            zOrder = bun.Presenter.Index;
             moving = bun.Object.Moving;
             var roomView = bun.RoomView;
 
             if (bun.Object.Held) {
-                holder = (ObjectView) bun.GetSuperview();
+                holder = (ObjectView) bun.FindParentView();
                 holdPoint = bun.Object.Held_by.WhereHolding(bun.Object);
             }
 
@@ -371,7 +372,7 @@ namespace BriroVia {
             hotdogView.SetLogicalPosition(position);
             hotdogView.Object.Center = position;
             hotdog.SurfaceElevation = z;
-            hotdogView.Presenter.SetZOrder((int) zOrder);
+            hotdogView.Presenter.MoveToIndex((int) zOrder);
 
             if (moving) hotdogView.PutDown();
 

@@ -1,7 +1,7 @@
 using System;
 using CocosSharp;
 using ExtensionMethods;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using Easing;
 using AppUtilities;
@@ -53,11 +53,11 @@ namespace BriroVia
             spray.Object.BoolValue(StatusKey.First_grab, false);
 
             soap = Animations.CreateSmokePuff(spray);
-            spray.RoomView.ViewForObject(soap).SetNormalizedOpacity(0.85f);
+            spray.RoomView.FindObjectViewByObject(soap).SetNormalizedOpacity(0.85f);
             soap.StringValue(StatusKey.Text, "");
 
             package = new PropertyBag();
-            point = glass.ConvertPointFrom(spray.GetLogicalPosition(), spray.GetSuperview());
+            point = glass.ConvertPointFrom(spray.GetLogicalPosition(), spray.FindParentView());
 
             if (spray.Object.Position_state.IsEqualToString("left"))
             {
@@ -93,7 +93,7 @@ namespace BriroVia
         {
             if (CGRect.GetMaxY(surface.GetFrameRect()) < CGRect.GetMaxY(thing.GetFrameRect())) return false;
             if (thing.Object.Bool(StatusKey.Held)) return false;
-            var point = surface.ConvertPointFrom(thing.GetLogicalPosition(), thing.GetSuperview());
+            var point = surface.ConvertPointFrom(thing.GetLogicalPosition(), thing.FindParentView());
             if (point.X < 0) return false;
             if (point.X > surface.Object.Width) return false;
             if (thing.Object.Height > surface.Object.Height) return false;
@@ -183,7 +183,7 @@ namespace BriroVia
             payment.MovedView = money;
             payment.AnimatedView = till;
             payment.MovedView.Object.SurfaceElevation = payment.AnimatedView.Object.SurfaceElevation + 5f;
-            payment.AnchorView = payment.AnimatedView.RoomView.AcquireAnimator("anime_sprite_$_count");
+            payment.AnchorView = payment.AnimatedView.RoomView.FindObjectViewByName("anime_sprite_$_count");
 
             if (payment.AnimatedView.Object.Bool(StatusKey.Grabable))
             {

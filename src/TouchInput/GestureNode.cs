@@ -10,7 +10,6 @@ namespace TouchInput
     using Events;
     using Input;
     using AppUtilities;
-    using Gestures;
     using TextLayout;
 
     internal class GestureNode : ViewSprite
@@ -90,7 +89,7 @@ namespace TouchInput
             }
 
             var touch = a.GetTouch() as TouchHandler;
-            CCPoint point = touch.GetLocation(this);
+            CCPoint point = touch.GetLocationInView(this);
 
             AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7830) + point.ToString());
 

@@ -4,6 +4,8 @@ using CocosSharp;
 using BriroVia;
 using ExtensionMethods;
 using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using Gestures = Input;
+using Typography = TextLayout;
 
 namespace Behaviors
 {
@@ -71,7 +73,7 @@ namespace Behaviors
 				if (s is BriroVia.ObjectView) {
 					BriroVia.ObjectView c_view = (BriroVia.ObjectView)s;
 					if (c_view.Object.Bool (Strings.ReadResourceString (10836)))
-						((BriroVia.ObjectView)s.GetSuperview ()).Drop (c_view);
+						((BriroVia.ObjectView)s.FindParentView ()).Drop (c_view);
 					if (c_view.InteractingWith != null)
 						c_view.InteractingWith.InteractingWith = null;
 					c_view.InteractingWith = null;
@@ -321,11 +323,11 @@ namespace Behaviors
 					else
 						x = new BriroVia.ObjectView (o, true, c_view.GetObjectName ());
 
-					if (c_view.GetSuperview () is BriroVia.ObjectView &&
-						((BriroVia.ObjectView)c_view.GetSuperview ()).Object.IsType (Strings.ReadResourceString (10800)))
-						c_view = (BriroVia.ObjectView)c_view.GetSuperview ();
+					if (c_view.FindParentView () is BriroVia.ObjectView &&
+						((BriroVia.ObjectView)c_view.FindParentView ()).Object.IsType (Strings.ReadResourceString (10800)))
+						c_view = (BriroVia.ObjectView)c_view.FindParentView ();
 
-					c_view.GetSuperview ().AddSubview (x);
+					c_view.FindParentView ().AddSubview (x);
 					x.DrawRect (new BriroVia.CGRect (0f, 0f, 0f, 0f));
 					x.SetUniformBaseScale (c_view.GetBaseScaleX ());
 					x.SetLogicalPosition (c_view.FetcherPoint);
@@ -368,12 +370,12 @@ namespace Behaviors
 							if (c_view.Object != object_work && c_view.Object.GetObjectOn (Strings.ReadResourceString (10824)) != object_work)
 								continue;
 
-							if (o.GetSuperview () is BriroVia.ObjectView)
+							if (o.FindParentView () is BriroVia.ObjectView)
 								continue;
 
 							float c_current = o.GetNormalizedOpacity ();
 							float c_alpha;
-							bool c_on_first_page = o.GetSuperview () == pages [0];
+							bool c_on_first_page = o.FindParentView () == pages [0];
 
 							if (object_work.Room == currentRoom.get_Target () || object_work.Room == c_room ||
 								(c_on_first_page && object_work.IsHeld && object_work.held_by.IsType (Strings.ReadResourceString (5042))))
@@ -453,7 +455,7 @@ namespace Behaviors
 			else
 				new_fetcher = new BriroVia.ObjectView (o, true, pObject.GetObjectName ());
 
-			pObject.GetSuperview ().AddSubview (new_fetcher);
+			pObject.FindParentView ().AddSubview (new_fetcher);
 			new_fetcher.DrawRect (new BriroVia.CGRect (0f, 0f, 0f, 0f));
 			new_fetcher.FetcherScale = pObject.FetcherScale;
 			new_fetcher.FetcherPoint = pObject.FetcherPoint;
@@ -466,7 +468,7 @@ namespace Behaviors
 			new_fetcher.SetNormalizedOpacity (0f);
 			new_fetcher.SetTouchEnabled (false);
 
-			if (pObject.GetSuperview () == activePage)
+			if (pObject.FindParentView () == activePage)
 				return;
 
 			Effects2.ViewSprite c_page = activePage;

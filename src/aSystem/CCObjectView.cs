@@ -12,11 +12,10 @@ using App.Sync;
 using AppUtilities;
 using Attachments;
 using AudioPlayback;
-using Clocks;
-using Collections2;
-using Conversion;
+using lAnkUYRQmg1S2wxIBc;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using Counters;
-using DataStore;
 using Effects2;
 using Frames;
 using Game.Sprites;
@@ -24,6 +23,7 @@ using Nb4W4rDicAHvwKk6dq7;
 using Notification;
 using Timing;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia
 {
@@ -49,15 +49,15 @@ namespace BriroVia
                     if (Wearing != null)
                         foreach (string key in Wearing.Keys)
                         {
-                            var possiblething = Wearing.GetValue(key) as DHObject;
+                            var possiblething = Wearing.ObjectForKey(key) as DHObject;
                             if (possiblething == null) continue;
                             PropertyBag WearingObject = possiblething.ObjectValue("wearing") as PropertyBag;
-                            PropertyBag WearingObjectForData = WearingObject.GetValue("data") as PropertyBag;
-                            string CurrentSilhouette = WearingObjectForData.GetValue(Object.Position_state)?.ToString();
+                            PropertyBag WearingObjectForData = WearingObject.ObjectForKey("data") as PropertyBag;
+                            string CurrentSilhouette = WearingObjectForData.ObjectForKey(Object.Position_state)?.ToString();
                             bool showsClothing = CurrentSilhouette != null || !ExtensionMethods.MyExtensions.IsEqualToString(Object.Position_state, StringResources.ReadResourceString(29124));
                             if (showsClothing | fetcher)
                             {
-                                if (CurrentSilhouette == null | fetcher) CurrentSilhouette = WearingObjectForData.GetValue(StringResources.ReadResourceString(23424)).ToString();
+                                if (CurrentSilhouette == null | fetcher) CurrentSilhouette = WearingObjectForData.ObjectForKey(StringResources.ReadResourceString(23424)).ToString();
                                 CurrentSilhouette = CurrentSilhouette.Replace("PERSON", Object.PersonType);
                                 SpriteCache ccsprite = DeviceEnvironment.LoadTexture(CurrentSilhouette);
                                 Clothing = ccsprite.GetOrLoadSprite();
@@ -211,7 +211,7 @@ namespace BriroVia
                             ObjectView thingOn = new ObjectView((DHObject)possiblething, thisfetcher, GetObjectName());
                             AddSubview(thingOn);
                             thingOn.Presenter.Index(0);
-                            CGRect frame = Object.GetRectForFetcher(key, fetcher)?.GetRect();
+                            CGRect frame = Object.GetRectForFetcher(key, fetcher)?.GetRect() ?? default(CGRect);
                             if (frame != null)
                             {
 
@@ -342,12 +342,12 @@ namespace BriroVia
                 }
                 if (obj.Object.Animator_method != null)
                 {
-                    GameClock.GetShared().PingAnimator(obj, obj.Object.Animator_method);
+                    GameClock.GetInstance().PingAnimator(obj, obj.Object.Animator_method);
                 }
                 foreach (ConfigData point in obj.Object.Interactions)
                 {
                     if (point.GetIsHidden() == false) continue;
-                    GameClock.GetShared().PingInteraction(obj, point);
+                    GameClock.GetInstance().PingInteraction(obj, point);
                 }
             }
         }

@@ -1,11 +1,61 @@
-// Stand-in for the phone: a console program that starts the app as Android would.
+// Stand-in for the phone: a console program that starts the app as Android would and takes steps from its arguments.
+using System;
+using System.Collections.Generic;
+
 namespace Device
 {
     public static class Program
     {
+        // Device [--activity Full.Type.Name] [--data DIR] [--assets DIR] [--fast] steps...
         public static int Main(string[] args)
         {
-            return 0;
+            string activity = null;
+            string data = null;
+            string assets = null;
+            bool fast = false;
+            var steps = new List<string>();
+            for (int i = 0; i < args.Length; i++)
+            {
+                switch (args[i])
+                {
+                    case "--activity":
+                        activity = Value(args, ref i);
+                        break;
+                    case "--data":
+                        data = Value(args, ref i);
+                        break;
+                    case "--assets":
+                        assets = Value(args, ref i);
+                        break;
+                    case "--fast":
+                        fast = true;
+                        break;
+                    default:
+                        steps.Add(args[i]);
+                        break;
+                }
+            }
+            try
+            {
+                var phone = new Phone(data, assets) { RealTime = !fast };
+                phone.Launch(activity);
+                phone.Run(steps);
+                return 0;
+            }
+            catch (Exception ex)
+            {
+                Console.Error.WriteLine(ex);
+                return 1;
+            }
+        }
+
+        private static string Value(string[] args, ref int i)
+        {
+            if (i + 1 >= args.Length)
+            {
+                throw new ArgumentException(args[i] + " needs a value");
+            }
+            return args[++i];
         }
     }
 }

@@ -15,11 +15,11 @@ namespace BriroVia
 
 		public static bool Oxygen_mask(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			var body = view.B2Body;
 			if (body == null)
 				return false;
-			var location = touch.LocationInView(view.RoomView);
+			var location = touch.GetLocationInView(view.RoomView);
 			var phase = touch.GetPhase();
 			if (phase == TouchPhase.TouchPhase.Began)
 			{
@@ -57,11 +57,11 @@ namespace BriroVia
 
 		public static bool Otoscope(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			var body = view.B2Body;
 			if (body == null)
 				return false;
-			var location = touch.LocationInView(view.RoomView);
+			var location = touch.GetLocationInView(view.RoomView);
 			var phase = touch.GetPhase();
 			if (phase == TouchPhase.TouchPhase.Began)
 			{
@@ -102,7 +102,7 @@ namespace BriroVia
 						for (var fixture = partView.B2Body.FixtureList; fixture != null; fixture = fixture.Next)
 							fixture.IsSensor = false;
 						part.SurfaceElevation = 450f;
-						partView.Presenter.SetZOrder(200 * (int)part.SurfaceElevation);
+						partView.Presenter.MoveToIndex(200 * (int)part.SurfaceElevation);
 					}
 				}
 				view.Object.StopMoving();
@@ -113,18 +113,18 @@ namespace BriroVia
 
 		public static bool Xray_machine_top(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			view = view.Object.TempObject(Localization.ReadResourceString(25080)) as ObjectView;
 			var phase = touch.GetPhase();
 			if (phase == TouchPhase.TouchPhase.Began)
 			{
-				view.Object.ValueValue(Localization.ReadResourceString(25166), touch.LocationInView(view).X - view.Object.Width / 2d);
+				view.Object.ValueValue(Localization.ReadResourceString(25166), touch.GetLocationInView(view).X - view.Object.Width / 2d);
 				view.Object.ValueValue(Localization.ReadResourceString(25192), 0d);
 				view.Object.ValueValue(Localization.ReadResourceString(25148), 0d);
 			}
 			else if (phase == TouchPhase.TouchPhase.Moved)
 			{
-				view.Object.ValueValue(Localization.ReadResourceString(25130), (double)touch.LocationInView(view.GetSuperview()).X);
+				view.Object.ValueValue(Localization.ReadResourceString(25130), (double)touch.GetLocationInView(view.FindParentView()).X);
 			}
 			else if (phase == TouchPhase.TouchPhase.Cancelled || phase == TouchPhase.TouchPhase.Ended)
 			{
@@ -135,17 +135,17 @@ namespace BriroVia
 
 		public static bool Xray_machine(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			var phase = touch.GetPhase();
 			if (phase == TouchPhase.TouchPhase.Began)
 			{
-				view.Object.ValueValue(Localization.ReadResourceString(25166), touch.LocationInView(view).X - view.Object.Width / 2d);
-				view.Object.ValueValue(Localization.ReadResourceString(25192), touch.LocationInView(view).Y - view.Object.Height / 2d);
+				view.Object.ValueValue(Localization.ReadResourceString(25166), touch.GetLocationInView(view).X - view.Object.Width / 2d);
+				view.Object.ValueValue(Localization.ReadResourceString(25192), touch.GetLocationInView(view).Y - view.Object.Height / 2d);
 			}
 			else if (phase == TouchPhase.TouchPhase.Moved)
 			{
-				view.Object.ValueValue(Localization.ReadResourceString(25130), (double)touch.LocationInView(view.GetSuperview()).X);
-				view.Object.ValueValue(Localization.ReadResourceString(25148), (double)touch.LocationInView(view.GetSuperview()).Y);
+				view.Object.ValueValue(Localization.ReadResourceString(25130), (double)touch.GetLocationInView(view.FindParentView()).X);
+				view.Object.ValueValue(Localization.ReadResourceString(25148), (double)touch.GetLocationInView(view.FindParentView()).Y);
 			}
 			else if (phase == TouchPhase.TouchPhase.Cancelled || phase == TouchPhase.TouchPhase.Ended)
 			{
@@ -160,7 +160,7 @@ namespace BriroVia
 
 		public static bool Xray_bed_button(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			var phase = touch.GetPhase();
 			if (phase == TouchPhase.TouchPhase.Began)
 			{
@@ -178,7 +178,7 @@ namespace BriroVia
 
 		public static bool Plasticcup(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			var phase = touch.GetPhase();
 			if (phase == TouchPhase.TouchPhase.Ended || phase == TouchPhase.TouchPhase.Cancelled)
 			{
@@ -192,21 +192,21 @@ namespace BriroVia
 
 		public static bool Dogbasket(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			if (view.Ghost != null)
 				view = view.Ghost;
 			var basket = view.Object.GetObjectOn(Localization.ReadResourceString(10824));
 			var phase = touch.GetPhase();
 			if (phase == TouchPhase.TouchPhase.Began && basket != null)
 			{
-				var parent = view.GetSuperview();
+				var parent = view.FindParentView();
 				view.RemoveFromSuperview();
 				parent.AddSubview(view);
 				return true;
 			}
 			if (phase != TouchPhase.TouchPhase.Moved || basket == null)
 				return false;
-			var superview = view.GetSuperview();
+			var superview = view.FindParentView();
 			view.RemoveFromSuperview();
 			superview.AddSubview(view);
 			view.Object.StopMoving();
@@ -220,10 +220,10 @@ namespace BriroVia
 
 		public static bool Pizza(TouchHandler touch)
 		{
-			var view = (ObjectView)touch.View;
+			var view = (ObjectView)touch.TargetView;
 			if (view.Object.Moving)
 				return false;
-			var box = view.GetSuperview() as ObjectView;
+			var box = view.FindParentView() as ObjectView;
 			if (box == null)
 				return false;
 			if (!view.Object.Held_by.IsType(Localization.ReadResourceString(34212)))
@@ -233,7 +233,7 @@ namespace BriroVia
 				return true;
 			if (touch.GetPhase() != TouchPhase.TouchPhase.Began)
 				return false;
-			var holder = (ObjectView)view.GetSuperview();
+			var holder = (ObjectView)view.FindParentView();
 			count--;
 			holder.Object.ValueValue(Localization.ReadResourceString(26880), (double)count);
 			holder.Object.State = count.ToString();

@@ -4,25 +4,14 @@ using System.Linq;
 using Android.Content;
 using Android.Media;
 using Android.Preferences;
-using BasicData;
 using CocosSharp;
-using ExoPlayer.Audio;
-using ExoPlayer.DRM;
-using ExoPlayer.Source.Dash;
-using ExoPlayer.Trackselection;
-using ExoPlayer.Upstream;
 using Microsoft.AppCenter.Crashes;
-using BriroVia.Source;
 using ExtensionMethods;
-using BriroVia.Scenes;
-using static BasicData.EnglishGrammar;
-using static BasicData.MyExtension;
-using static BriroVia.SoundManager;
 using BriroVia;
-using Xamarin.Essentials;
-using BriroVia.Settings;
 using Notification;
 using Effects2;
+using Clocks = lAnkUYRQmg1S2wxIBc;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
@@ -56,7 +45,7 @@ namespace BriroVia
 		public static void Init_stack(ObjectView view)
 		{
 			ObjectHandlers hrfs = ObjectHandlers.GetSharedHandler();
-			if (hrfs != null && hrfs.IsReady())
+			if (hrfs != null && hrfs.IsActive)
 				return;
 			string holder = view.Object.String("stack");
 			var dhobjects = view.Object.GetObjectsOn(holder) as Collections2.ObjectList;
@@ -95,7 +84,7 @@ namespace BriroVia
 						continue;
 					}
 					movie.SetIsHidden(false);
-					movie.Presenter.SetLevel(herb * 100);
+					movie.Presenter.MoveToIndex(herb * 100);
 					movie.SetChildIndex(1);
 				}
 				else if (movie.Object.Name.IsEqualToString("milk"))
@@ -107,7 +96,7 @@ namespace BriroVia
 						continue;
 					}
 					movie.SetIsHidden(false);
-					movie.Presenter.SetLevel(labo * 100);
+					movie.Presenter.MoveToIndex(labo * 100);
 					movie.SetChildIndex(1);
 				}
 			}
@@ -152,7 +141,7 @@ namespace BriroVia
 			if (next != null)
 				next.SetTouchEnabled(true);
 
-			List<DHObject> objects = straw.RoomView.GetObjectIndex().FindAllByName(straw.Object.Name).OrderBy<DHObject, object>(SortKeys.Shared.SelectKey).ToList();
+			List<DHObject> objects = straw.RoomView.Target.FindAllByName(straw.Object.Name).OrderBy<DHObject, object>(SortKeys.Shared.SelectKey).ToList();
 
 			while (objects.Count > 20)
 			{
@@ -171,7 +160,7 @@ namespace BriroVia
 		{
 			var fade = new ResetOpacityAction();
 			ObjectHandlers hrfs = ObjectHandlers.GetSharedHandler();
-			if (hrfs != null && hrfs.IsReady())
+			if (hrfs != null && hrfs.IsActive)
 				return;
 			var movies = (Collections2.ObjectList)view.Object.GetObjectsOn("food tray");
 			DHObject first = (DHObject)movies[0];
@@ -212,7 +201,7 @@ namespace BriroVia
 				ft.Object.State = "board"+ (ncbegin / 4 + 1).ToString();
 				ft.UpdateImage();
 				ft.SetLogicalPosition(new CCPoint(ncbegin/2 * 24 + (ncbegin%2>0 ? 0:9), ncbegin % 2 > 0 ? -6:-14));
-				ft.Presenter.SetLevel(ncbegin % 2 > 0 ? 40 : 20);
+				ft.Presenter.MoveToIndex(ncbegin % 2 > 0 ? 40 : 20);
 			}
 		}
 
@@ -237,7 +226,7 @@ namespace BriroVia
 		public static void Init_chopsticks(ObjectView view)
 		{
 			ObjectHandlers rhzm = ObjectHandlers.GetSharedHandler();
-			if (rhzm != null && rhzm.IsReady())
+			if (rhzm != null && rhzm.IsActive)
 				return;
 			var cns = (Collections2.ObjectList)view.Object.GetObjectsOn("chopstick");
 			DHObject first = (DHObject)cns[0];

@@ -25,7 +25,7 @@ namespace BriroVia
             {
                 return;
             }
-            float ScaleMultiplier = (float)GameClock.GetElapsedSeconds() / 0.02f;
+            float ScaleMultiplier = (float)GameClock.GetDeltaTime() / 0.02f;
 
             CCPoint before = ov.Center;
             ov.MoveToSurface();
@@ -200,7 +200,7 @@ namespace BriroVia
             {
                 return;
             }
-            var old = scope.RoomView.FindViewByName("old");
+            var old = scope.RoomView.FindObjectViewByName("old");
             old.Hold(scope, "HeldSymmetric");
         }
 
@@ -253,7 +253,7 @@ namespace BriroVia
 
             if (stethoscope.Object.Held_by.PersonType.IsEqualToString(StringResources.ReadResourceString(16120)))
             {
-                ((ObjectView)stethoscope.GetSuperview()).Drop(stethoscope);
+                ((ObjectView)stethoscope.FindParentView()).Drop(stethoscope);
                 stethoscope.SetLogicalPosition(stethoscope.Object.Center);
                 return;
             }
@@ -269,14 +269,14 @@ namespace BriroVia
                 CGRect rect;
                 if (stethoscope.Object.Bool(StringResources.ReadResourceString(11394)))
                 {
-                    rect = stethoscope.Object.Held_by.GetRectFor(StringResources.ReadResourceString(11394)).ToCGRect();
+                    rect = stethoscope.Object.Held_by.GetRectFor(StringResources.ReadResourceString(11394)).GetRect();
                 }
                 else
                 {
-                    rect = stethoscope.Object.Held_by.GetRectFor(StringResources.ReadResourceString(11414)).ToCGRect();
+                    rect = stethoscope.Object.Held_by.GetRectFor(StringResources.ReadResourceString(11414)).GetRect();
                 }
                 CCPoint point = new CCPoint(CGRect.GetMidX(rect), CGRect.GetMidY(rect));
-                point = stethoscope.ConvertPointFrom(point, stethoscope.GetSuperview());
+                point = stethoscope.ConvertPointFrom(point, stethoscope.FindParentView());
                 endObject.Center = point;
             }
 
@@ -295,8 +295,8 @@ namespace BriroVia
                 {
                     holder.Object.Center = new CCPoint(holder.Object.Center.X, 600f);
                 }
-                balloon.Center = holder.GetSuperview().ComputeConvertedPoint(new CCPoint(holder.Object.Center.X, holder.Object.Center.Y - 150f), holder.RoomView);
-                holder.RoomView.Refresh();
+                balloon.Center = holder.FindParentView().ComputeConvertedPoint(new CCPoint(holder.Object.Center.X, holder.Object.Center.Y - 150f), holder.RoomView);
+                holder.RoomView.UpdateObjectViews();
             }
 
             balloon.ValueValue(StringResources.ReadResourceString(23532), 30d);

@@ -11,7 +11,7 @@ namespace BriroVia
 		public static bool ProcessTouch(Input.TouchHandler touch)
 		{
 			DragContext Context = new DragContext();
-			Context.View = (ObjectView)touch.Image;
+			Context.View = (ObjectView)touch.TargetView;
 			ObjectView CursorSprite = Context.View;
 
 			if (CursorSprite.RoomView == null)
@@ -19,7 +19,7 @@ namespace BriroVia
 				return false;
 			}
 
-			var Layer = (Gameplay.HomeLayer)CursorSprite.RoomView.GetLayer();
+			var Layer = (Gameplay.HomeLayer)CursorSprite.RoomView.FindParentView();
 
 			bool Collided = false;
 			CGRect DragBounds = CGRect.Make(CGRect.GetMinX(CursorSprite.GetFrameRect()), CGRect.GetMinY(CursorSprite.GetFrameRect()) + CursorSprite.GetFrameRect().Size.Height - 50f, CursorSprite.GetFrameRect().Size.Width, 50f);
@@ -33,14 +33,14 @@ namespace BriroVia
 				}
 			}
 
-			var TouchState = touch.GetTouchState();
+			var TouchState = touch.GetPhase();
 
 			if (TouchState == TouchPhase.TouchPhase.Began)
 			{
 				CursorSprite.Object.StartMoving();
-				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25130), touch.PointInView(CursorSprite.RoomView).X);
+				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25130), touch.GetLocationInView(CursorSprite.RoomView).X);
 
-				float GrabOffset = touch.PointInView(CursorSprite).X - CursorSprite.GetFrameRect().Size.Width / 2f;
+				float GrabOffset = touch.GetLocationInView(CursorSprite).X - CursorSprite.GetFrameRect().Size.Width / 2f;
 
 				if (CursorSprite.ScaleX < 0f)
 				{
@@ -73,10 +73,10 @@ namespace BriroVia
 					OnShelf = true;
 				}
 
-				CCPoint TouchPointPos = touch.PointInView(Layer);
-				CCPoint PreviousTouchPointPos = touch.PreviousPointInView(Layer);
+				CCPoint TouchPointPos = touch.GetLocationInView(Layer);
+				CCPoint PreviousTouchPointPos = touch.GetPreviousLocationInView(Layer);
 
-				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25130), touch.PointInView(CursorSprite.RoomView).X);
+				CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(25130), touch.GetLocationInView(CursorSprite.RoomView).X);
 
 				float DeltaY = TouchPointPos.Y - PreviousTouchPointPos.Y;
 				float DeltaX = TouchPointPos.X - PreviousTouchPointPos.X;
@@ -126,7 +126,7 @@ namespace BriroVia
 					{
 						CursorSprite.Object.Vector_x = 0f;
 						CursorSprite.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33576), 0d);
-						CursorSprite.SetLogicalPosition(new CCPoint(touch.PointInView(CursorSprite.RoomView).X, CursorSprite.GetLogicalPosition().Y));
+						CursorSprite.SetLogicalPosition(new CCPoint(touch.GetLocationInView(CursorSprite.RoomView).X, CursorSprite.GetLogicalPosition().Y));
 					}
 				}
 				else if (OnShelf == true)
@@ -174,7 +174,7 @@ namespace BriroVia
 				}
 
 				CursorSprite.Object.SurfaceElevation = (int)(CursorSprite.Object.Center.Y + CursorSprite.Object.Height * CursorSprite.ScaleY / 2d);
-				CursorSprite.Presenter.SetZOrder((int)(200f * CursorSprite.Object.SurfaceElevation));
+				CursorSprite.Presenter.MoveToIndex((int)(200f * CursorSprite.Object.SurfaceElevation));
 				CursorSprite.Object.Center = CursorSprite.GetLogicalPosition();
 
 				if (CursorSprite.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)) == true)
@@ -206,7 +206,7 @@ namespace BriroVia
 				else if (CursorSprite.GetLogicalPosition().Y + CursorSprite.Object.Height / 2f < 820f ||
 				CursorSprite.GetLogicalPosition().Y + CursorSprite.Object.Height / 2f > 880f)
 				{
-					ObjectView Entrance = CursorSprite.RoomView.FindViewByType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33656));
+					ObjectView Entrance = CursorSprite.RoomView.FindObjectViewByName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(33656));
 
 					if (Entrance != null && CGRect.ContainsPoint(Entrance.GetFrameRect(), CursorSprite.GetLogicalPosition()) == true)
 					{
@@ -269,11 +269,11 @@ namespace BriroVia
 				{
 					if (ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.Object.Name, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740)) == true)
 					{
-						CursorSprite.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740));
+						CursorSprite.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740));
 					}
 					else
 					{
-						CursorSprite.RoomView.PlaySound(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
+						CursorSprite.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
 					}
 
 					CursorSprite.Object.Room.MoveObjectTo(CursorSprite.Object, Car);

@@ -1,5 +1,4 @@
 using AppUtilities;
-using ByfKXYDEcQ6NFg0myP;
 using CocosSharp;
 using Effects2;
 using lAnkUYRQmg1S2wxIBc;
@@ -32,7 +31,7 @@ namespace BriroVia
 			uint fd = (uint)tv.Object.NumberValue("file.d");
 			ClockSource clock
 				= tv.Object.ObjectValue("RE") as ClockSource;
-			TimeSpan ts = clock.GetStartTime().Subtract(DateTime.UtcNow);
+			TimeSpan ts = clock.GetTime().Subtract(DateTime.UtcNow);
 			double rs = -ts.TotalMilliseconds / 1000;
 			int ar = (int)Math.Round(rs * 24);
 			if (fi == ar) return;

@@ -6,17 +6,17 @@ using Box2D.Common;
 using Box2D.Dynamics.Joints;
 namespace BriroVia {partial class CustomDrags {
 public static bool Balloon(Input.TouchHandler touch) {
-ObjectView holderView = (ObjectView)touch.objectView;
+ObjectView holderView = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body holderBody = holderView.B2Body;
 if (holderBody == null) return false;
-CocosSharp.CCPoint location = touch.location(holderView.RoomView);
-switch (touch.touchAction()) {
+CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(holderView.RoomView);
+switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 holderView.Object.StartMoving();
 if (holderView.Object.Held) {
 holderView.StartMoving();
 }
-ObjectView balloon_obj = holderView.RoomView.findObject(holderView.Object.String("holdername"));
+ObjectView balloon_obj = holderView.RoomView.FindObjectViewByName(holderView.Object.String("holdername"));
 if (balloon_obj != null) {
 if (balloon_obj.Object.Held) {
 Box2D.Dynamics.Joints.b2MouseJoint joint_mouse_balloon = (Box2D.Dynamics.Joints.b2MouseJoint)balloon_obj.Object.TempObject("mouseJoint_mouse");
@@ -46,7 +46,7 @@ case TouchPhase.TouchPhase.Cancelled:
 Box2D.Dynamics.Joints.b2MouseJoint joint_mouse_holder2 = (Box2D.Dynamics.Joints.b2MouseJoint)holderView.Object.TempObject("mouseJoint_mouse");
 joint_mouse_holder2.SetMaxForce(0);
 holderView.Object.BoolValue("stethoscope_hold", true);
-ObjectView holder_obj = holderView.RoomView.findObject(holderView.Object.String("holdername"));
+ObjectView holder_obj = holderView.RoomView.FindObjectViewByName(holderView.Object.String("holdername"));
 if (holder_obj != null) {
 holder_obj.RoomView.removeObject("stethoscopesocket");
 holder_obj.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(18090), 0d);
@@ -58,11 +58,11 @@ return false;
 return true;
 }
 public static bool Balloon_holder(Input.TouchHandler touch) {
-ObjectView balloonView = (ObjectView)touch.objectView;
+ObjectView balloonView = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body balloonBody = balloonView.B2Body;
 if (balloonBody == null) return false;
-CocosSharp.CCPoint location = touch.location(balloonView.RoomView);
-switch (touch.touchAction()) {
+CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(balloonView.RoomView);
+switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 balloonView.Object.StartMoving();
 if (balloonView.Object.Held) {
@@ -97,14 +97,14 @@ return false;
 return true;
 }
 public static bool Stethoscope(Input.TouchHandler touch) {
-ObjectView objectView = (ObjectView)touch.objectView;
+ObjectView TargetView = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body object_body = objectView.B2Body;
 if (object_body == null) return false;
-CocosSharp.CCPoint location = touch.location(objectView.RoomView);
-switch (touch.touchAction()) {
+CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(objectView.RoomView);
+switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 objectView.Object.StartMoving();
-ObjectView h_obj = objectView.RoomView.findObject(objectView.Object.String("holdername"));
+ObjectView h_obj = objectView.RoomView.FindObjectViewByName(objectView.Object.String("holdername"));
 object_body.SetAwake(true);
 Box2D.Dynamics.Joints.b2MouseJoint joint_mouse_object = (Box2D.Dynamics.Joints.b2MouseJoint)objectView.Object.TempObject("mouseJoint_mouse");
 joint_mouse_object.SetMaxForce(200f);
@@ -126,7 +126,7 @@ case TouchPhase.TouchPhase.Cancelled:
 Box2D.Dynamics.Joints.b2MouseJoint joint_mouse_object2 = (Box2D.Dynamics.Joints.b2MouseJoint)objectView.Object.TempObject("mouseJoint_mouse");
 joint_mouse_object2.SetMaxForce(0);
 objectView.Object.BoolValue("stethoscope_hold", true);
-ObjectView dest_obj = objectView.RoomView.findObject(objectView.Object.String("holdername"));
+ObjectView dest_obj = objectView.RoomView.FindObjectViewByName(objectView.Object.String("holdername"));
 if (dest_obj != null) {
 dest_obj.RoomView.removeObject("stethoscopesocket");
 dest_obj.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(18090), 0d);
@@ -135,9 +135,9 @@ objectView.Object.StopMoving();
 if (!objectView.Object.held_by.held) {
 return false;
 }
-CGRect ball_socket_rect = objectView.Object.Held_by.Held_by.GetRectFor("ball_socket").getRect();
-CGRect door_socket_rect = objectView.Object.Held_by.Held_by.GetRectFor("door_socket").getRect();
-CocosSharp.CCPoint stethoscope_end_pos = touch.location(objectView.GetParent().GetParent());
+CGRect ball_socket_rect = objectView.Object.Held_by.Held_by.GetRectFor("ball_socket").GetRect();
+CGRect door_socket_rect = objectView.Object.Held_by.Held_by.GetRectFor("door_socket").GetRect();
+CocosSharp.CCPoint stethoscope_end_pos = touch.GetLocationInView(objectView.FindParentView().FindParentView());
 float ball_end_distance = (float)System.Math.Pow(stethoscope_end_pos.X - CGRect.GetMidX(ball_socket_rect), 2) + (float)System.Math.Pow(stethoscope_end_pos.Y - CGRect.GetMidY(ball_socket_rect), 2);
 float door_end_distance = (float)System.Math.Pow(stethoscope_end_pos.X - CGRect.GetMidX(door_socket_rect), 2) + (float)System.Math.Pow(stethoscope_end_pos.Y - CGRect.GetMidY(door_socket_rect), 2);
 objectView.Object.Held_by.BoolValue("ball_socket", ball_end_distance < door_end_distance);
@@ -146,11 +146,11 @@ return false;
 return true;
 }
 public static bool Stethoscope_end(Input.TouchHandler touch) {
-ObjectView v = (ObjectView)touch.objectView;
+ObjectView v = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body object_body = v.B2Body;
 if (object_body == null) return false;
-CocosSharp.CCPoint location = touch.location(v.RoomView);
-switch (touch.touchAction()) {
+CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(v.RoomView);
+switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 v.Object.StartMoving();
 object_body.SetAwake(true);
@@ -176,9 +176,9 @@ Box2D.Dynamics.Joints.b2MouseJoint joint_mouse_object2 = (Box2D.Dynamics.Joints.
 joint_mouse_object2.SetMaxForce(0);
 object_body.SetFixedRotation(false);
 v.Object.StopMoving();
-CGRect ball_socket_rect = v.Object.Held_by.Held_by.GetRectFor("ball_socket").getRect();
-CGRect door_socket_rect = v.Object.Held_by.Held_by.GetRectFor("door_socket").getRect();
-CocosSharp.CCPoint stethoscope_end_pos = touch.location(v.GetParent().GetParent());
+CGRect ball_socket_rect = v.Object.Held_by.Held_by.GetRectFor("ball_socket").GetRect();
+CGRect door_socket_rect = v.Object.Held_by.Held_by.GetRectFor("door_socket").GetRect();
+CocosSharp.CCPoint stethoscope_end_pos = touch.GetLocationInView(v.FindParentView().FindParentView());
 float ball_end_distance = (float)System.Math.Pow(stethoscope_end_pos.X - CGRect.GetMidX(ball_socket_rect), 2) + (float)System.Math.Pow(stethoscope_end_pos.Y - CGRect.GetMidY(ball_socket_rect), 2);
 float door_end_distance = (float)System.Math.Pow(stethoscope_end_pos.X - CGRect.GetMidX(door_socket_rect), 2) + (float)System.Math.Pow(stethoscope_end_pos.Y - CGRect.GetMidY(door_socket_rect), 2);
 v.Object.Held_by.BoolValue("ball_socket", ball_end_distance < door_end_distance);
@@ -187,12 +187,12 @@ return false;
 return true;
 }
 public static bool Syringe(Input.TouchHandler touch) {
-ObjectView o = (ObjectView)touch.objectView;
-if (touch.touchAction() != TouchPhase.TouchPhase.Began) {
+ObjectView o = (ObjectView)touch.TargetView;
+if (touch.GetPhase() != TouchPhase.TouchPhase.Began) {
 return false;
 }
 Animations.Take_syringe(o);
-CocosSharp.CCPoint t = touch.location(o.GetParent());
+CocosSharp.CCPoint t = touch.GetLocationInView(o.FindParentView());
 o.SetLogicalPosition(new CocosSharp.CCPoint(t.X, t.Y - (App.Sync.DeviceEnvironment.IsAlwaysTrue() ? 25 : 40)));
 return false;
 }

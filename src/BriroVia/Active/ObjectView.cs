@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using CocosSharp;
 using App.Sync;
 using Behaviors;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia.Points;
@@ -120,7 +120,7 @@ namespace BriroVia
 				}
 				ObjectView objectView2 = objectView.CreateGhostView();
 				objectView2.SetUniformBaseScale(GetBaseScaleX());
-				objectView2.Presenter.SetZOrder((int)(num * 200f));
+				objectView2.Presenter.MoveToIndex((int)(num * 200f));
 			}
 		}
 

@@ -4,11 +4,10 @@ using System.Linq.Expressions;
 using System.Numerics;
 using CocosSharp;
 using Microsoft.Xna.Framework;
-using ObjectDesigner;
 using static ExtensionMethods.MyExtensions;
-using BriroVia_Shared;
-using VectorMathLibrary;
 using Vector2 = System.Numerics.Vector2;
+using Clocks = lAnkUYRQmg1S2wxIBc;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
@@ -54,7 +53,7 @@ namespace BriroVia
                     if (!p) continue;
                     if (!o0.Object.Movable) continue;
                     if (!o0.Object.IsType("slurpee")) continue;
-                    if (CGRect.IntersectsRect(key.GetSuperview().ConvertRect(o0.GetFrameRect(), o0.GetSuperview()), key.GetFrameRect()))
+                    if (CGRect.IntersectsRect(key.FindParentView().ConvertRect(o0.GetFrameRect(), o0.FindParentView()), key.GetFrameRect()))
                     {
                         Ic_slurpee_fillFrom(o0, key);
                     }
@@ -71,10 +70,10 @@ namespace BriroVia
                 return;
             }
             Clocks.ClockSource now = new Clocks.ClockSource(System.DateTime.UtcNow);
-            if (now.GetLastUseTime() < r.GetLastUseTime()) return;
+            if (now.GetTime() < r.GetTime()) return;
             r = new Clocks.ClockSource(System.DateTime.UtcNow.AddSeconds(11));
             view.Object.ObjectValue("restock_randomizer", r);
-            List<DHObject> objects = view.RoomView.GetGameObjects().ObjectsWithName("fridge");
+            List<DHObject> objects = view.RoomView.Target.ObjectsWithName("fridge");
             uint count = (uint)objects.Count;
             if (count <= 1) return;
             for (int i = 0; i < count - 1; i++)
@@ -86,7 +85,7 @@ namespace BriroVia
             }
             foreach (DHObject obj in objects)
             {
-                ObjectView chute = view.RoomView.GetObjectViewForObject(obj);
+                ObjectView chute = view.RoomView.FindObjectViewByObject(obj);
                 if (Addburgertochute(chute)) return;
             }
         }
@@ -107,7 +106,7 @@ namespace BriroVia
                 context.Target.SetNormalizedOpacity(0f);
                 Effects2.ViewSprite.RunAnimation(0.3, context.Raise);
                 context.Step = 4 - count;
-                context.Target.Presenter.SetZIndex(1000 - count * 100);
+                context.Target.Presenter.MoveToIndex(1000 - count * 100);
                 Effects2.ViewSprite.RunAnimationCore(0.3 * context.Step, 0d, Easing.EaseType.EaseOut, context.Shake, null);
 
                 return true;
@@ -117,12 +116,12 @@ namespace BriroVia
         }
         public static void Burgerchute(ObjectView view) {
                 Notification.ObjectHandlers r = Notification.ObjectHandlers.GetSharedHandler();
-                if (r != null && r.IsReady()) return;
+                if (r != null && r.IsActive) return;
 
                 ObjectView chute = view;
                 
                 if (!ExtensionMethods.MyExtensions.IsEqualToString(view.Object.Name, "fridge")) {
-                    chute = (ObjectView)view.GetSuperview();
+                    chute = (ObjectView)view.FindParentView();
                 }
 
                 Collections2.ObjectList objs = (Collections2.ObjectList)chute.Object.GetObjectsOn("fridge");
@@ -176,7 +175,7 @@ namespace BriroVia
                     else n.SetTouchEnabled(false);
                     n.Object.Center = v;
                     n.SetLogicalPosition(v);
-                    n.Presenter.SetZIndex(z);
+                    n.Presenter.MoveToIndex(z);
                     z -= 100;
                     v = new CCPoint(v.X + 7f, v.Y - 14f);
                     n.SetUniformBaseScale(0.9f);
@@ -184,7 +183,7 @@ namespace BriroVia
         }
         public static void Init_fries_stack(ObjectView view) {
             Notification.ObjectHandlers r = Notification.ObjectHandlers.GetSharedHandler();
-            if (r != null && r.IsReady()) return;
+            if (r != null && r.IsActive) return;
 
             Collections2.ObjectList objs = view.Object.GetObjectsOn("fry_stack") as Collections2.ObjectList;
             DHObject orig = objs[0] as DHObject;
@@ -214,7 +213,7 @@ namespace BriroVia
             foreach (ObjectView n in view.GetSubviews()) {
                 if (n.GetIsHidden()) continue;
                 n.SetLogicalPosition(v);
-                n.Presenter.SetZIndex((int)v.Y);
+                n.Presenter.MoveToIndex((int)v.Y);
                 v = new CCPoint(v.X + 30f, v.Y);
                 if (column++ > 3) {
                     x -= 7;

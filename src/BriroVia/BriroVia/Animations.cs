@@ -4,11 +4,7 @@ using App.Sync;
 using CocosSharp;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
-using BriroVia.AnimationOrder;
-using BriroVia.ObjectProperties;
-using BriroVia.Utils;
 using Serilog;
-using WeakEvent;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
@@ -25,7 +21,7 @@ namespace BriroVia
                 return;
             }
 
-            var elapsedSeconds = Timing.GameClock.GetFrameTime() / 0.02;
+            var elapsedSeconds = Timing.GameClock.GetDeltaTime() / 0.02;
 
             var previousCenter =
                 new CCPoint(o.Center.X - o.Vector_x, o.Center.Y - o.Vector_y);
@@ -129,7 +125,7 @@ namespace BriroVia
                         o.Vector_x = (other.GetLogicalPosition().X - objectView.GetLogicalPosition().X) / 10f;
                         o.Vector_y += (1f - o.Vector_y) / 2f;
                         o.SurfaceElevation = 600f;
-                        var target = objectView.RoomView.FindView(ResourceStrings.ReadResourceString(16444));
+                        var target = objectView.RoomView.FindObjectViewByObject(ResourceStrings.ReadResourceString(16444));
                         target.Presenter.SetAnchor(new CCPoint(0.5f, 0f));
                         target.SetLogicalPosition(new CCPoint(target.GetLogicalPosition().X,
                             target.Object.Center.Y - target.Object.Height / 2f));
@@ -140,7 +136,7 @@ namespace BriroVia
                     else if (other.Object.Bool(ResourceStrings.ReadResourceString(16476)))
                     {
                         var state = new AnimationState();
-                        state.Target = objectView.RoomView.FindView(ResourceStrings.ReadResourceString(16444));
+                        state.Target = objectView.RoomView.FindObjectViewByObject(ResourceStrings.ReadResourceString(16444));
                         other.Object.BoolValue(ResourceStrings.ReadResourceString(16476), false);
                         ViewSprite.RunAnimation(0.1, state.Run);
                     }
@@ -213,7 +209,7 @@ namespace BriroVia
                             interaction.GetName().Substring(0, 1).ToUpper() +
                             interaction.GetName().Substring(1));
 
-                        stateChange?.Invoke(null, new object[] { objectView, objectView.RoomView.GetViewFor(collidedObject) });
+                        stateChange?.Invoke(null, new object[] { objectView, objectView.RoomView.FindObjectViewByObject(collidedObject) });
                     }
 
                     o.ValueValue(ResourceStrings.ReadResourceString(16356), (double)collidedObject.SurfaceElevation);
@@ -269,7 +265,7 @@ namespace BriroVia
 
             o.Center = new CCPoint(o.Center.X + o.Vector_x * (float)elapsedSeconds, o.Center.Y + o.Vector_y * (float)elapsedSeconds);
             objectView.SetLogicalPosition(o.Center);
-            objectView.Presenter.SetDrawOrder((int)o.SurfaceElevation * 200);
+            objectView.Presenter.MoveToIndex((int)o.SurfaceElevation * 200);
 
             if (jump)
             {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using App.Sync;
 using AppUtilities;
 using CocosSharp;
-using Conversion;
+using Lbis1SdFoarcsgxxJj;
 using Effects2;
 using Events;
 using GameApp;
@@ -146,10 +146,10 @@ namespace Game.Scenes
                 TouchHandler typeTouch = ViewSprite.GetTouchTracker(touch, TouchPhase.TouchPhase.Moved);
                 if (typeTouch != null)
                 {
-                    if(typeTouch.View is BriroVia.ObjectView)
+                    if(typeTouch.TargetView is BriroVia.ObjectView)
                         DeviceEnvironment.getInstance().TouchesMoved(new TouchEvent(new ObjectItem[] { typeTouch }));
                     else
-                        typeTouch.View.TouchesMoved(new TouchEvent(new ObjectItem[] { typeTouch }));
+                        typeTouch.TargetView.TouchesMoved(new TouchEvent(new ObjectItem[] { typeTouch }));
                 }
             }
         }
@@ -160,10 +160,10 @@ namespace Game.Scenes
                 TouchHandler typeTouch = ViewSprite.GetTouchTracker(touch, TouchPhase.TouchPhase.Ended);
                 if (typeTouch != null)
                 {
-                    if(typeTouch.View is BriroVia.ObjectView)
+                    if(typeTouch.TargetView is BriroVia.ObjectView)
                         DeviceEnvironment.getInstance().TouchesEnded(new TouchEvent(new ObjectItem[] { typeTouch }));
                     else
-                        typeTouch.View.TouchesEnded(new TouchEvent(new ObjectItem[] { typeTouch }));
+                        typeTouch.TargetView.TouchesEnded(new TouchEvent(new ObjectItem[] { typeTouch }));
                 }
                 ViewSprite.ReleaseTouch (touch);
             }

@@ -3,7 +3,7 @@ using System.Linq;
 using AppUtilities;
 using Behaviors;
 using CocosSharp;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using ExtensionMethods;
 
@@ -56,7 +56,7 @@ namespace BriroVia
             {
                 x.SetNormalizedOpacity(0.0f);
             }
-            person.Presenter.SetZOrder(10);
+            person.Presenter.MoveToIndex(10);
             return true;
         }
         public static bool Return_umbrella(ObjectView umbrella, ObjectView holder)
@@ -119,7 +119,7 @@ namespace BriroVia
             {
                 j.SetNormalizedOpacity(0.0f);
             }
-            person.Presenter.SetZOrder(10);
+            person.Presenter.MoveToIndex(10);
             return true;
         }
         public static bool No_sleep_test(DHObject Object, DHObject subject)
@@ -189,7 +189,7 @@ namespace BriroVia
                 itemView.Object.PlaceAt(new CCPoint(itemView.GetLogicalPosition().X, Object.GetLogicalPosition().Y));
                 itemView.UpdatePosition();
                 itemView.UpdateImage();
-                itemView.Presenter.SetZOrder((int)(itemView.Object.SurfaceElevation * 200 + itemView.Object.Value(k.oxygenfilter_pos)));
+                itemView.Presenter.MoveToIndex((int)(itemView.Object.SurfaceElevation * 200 + itemView.Object.Value(k.oxygenfilter_pos)));
 
                 indexPath = true;
             }

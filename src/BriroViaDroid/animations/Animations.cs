@@ -3,8 +3,6 @@ using Box2D.Common;
 using Microsoft.Xna.Framework;
 using System;
 using ExtensionMethods;
-using BriroVia.Serialize;
-using BriroVia.InventoryMenu;
 using Effects2;
 using Actions2;
 using Frames;
@@ -20,7 +18,7 @@ namespace BriroVia
         public static void Vend_coffee(ObjectView view)
         {
             var vend = new CoffeeVendContext();
-            vend.StateView = view.RoomView.FindObject("vend_coffee_steam");
+            vend.StateView = view.RoomView.FindObjectViewByName("vend_coffee_steam");
 
             if (vend.StateView.Object.Bool("vending"))
             {
@@ -50,7 +48,7 @@ namespace BriroVia
             vend.StateView.AddSubview(vend.View);
             vend.Target.Center = new CCPoint(vend.StateView.Object.Width / 2f, vend.StateView.Object.Height / 2f);
             vend.View.SetLogicalPosition(new CCPoint(vend.StateView.Object.Width / 2f, -vend.Target.Height));
-            vend.View.Presenter.SetZOrder(100);
+            vend.View.Presenter.MoveToIndex(100);
             vend.View.SetTouchEnabled(false);
 
             view.RoomView.TempConditionalBool("Done_vending", false);
@@ -71,7 +69,7 @@ namespace BriroVia
                 string name = bag.Object.Held_by.Held_by.String("ID");
                 if (name != null)
                 {
-                    ObjectView chair = bag.RoomView.FindObject(name);
+                    ObjectView chair = bag.RoomView.FindObjectViewByName(name);
                     if (chair != null)
                     {
                         if (chair.Object.GetObjectOn("Wheels") == null)
@@ -104,7 +102,7 @@ namespace BriroVia
             string name = drop.Object.String("ID");
             if (name != null)
             {
-                ObjectView iv = drop.RoomView.FindObject(name);
+                ObjectView iv = drop.RoomView.FindObjectViewByName(name);
                 if (iv != null)
                 {
                     if (iv.Object.GetObjectOn("Wheels") != null)
@@ -112,7 +110,7 @@ namespace BriroVia
                         string standName = drop.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24448));
                         if (standName != null)
                         {
-                            ObjectView standView = drop.RoomView.FindObject(standName);
+                            ObjectView standView = drop.RoomView.FindObjectViewByName(standName);
                             if (standView != null)
                             {
                                 DHObject bag = null;
@@ -224,7 +222,7 @@ namespace BriroVia
             pe.SetLogicalPosition(new CCPoint(37, 17));
             pe.SetRotationAngle(-1);
             pe.AnchorPoint = view.AnchorPoint;
-            pe.Presenter.GetTextureAtlas().BlendFunc = new CCBlendFunc(1, 769);
+            pe.Presenter.Sprite.BlendFunc = new CCBlendFunc(1, 769);
         }
         public static void Ecg_toggle(ObjectView view)
         {

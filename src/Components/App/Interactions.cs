@@ -5,8 +5,8 @@ using CocosSharp;
 
 using ExtensionMethods;
 using AppUtilities;
-using Clocks;
-using Collections2;
+using lAnkUYRQmg1S2wxIBc;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using Timing;
@@ -47,7 +47,7 @@ namespace BriroVia
                     mouthCheckRect = CGRect.Make(person.Object.Width / 3f * 2f, person.Object.Height / 2f, 5f, person.Object.Height / 2f);
             }
 
-            CGRect move = food.qwHQVixy3d().xIjA3FOYHE(food.GetFrameRect(), person);
+            CGRect move = food.FindParentView().xIjA3FOYHE(food.GetFrameRect(), person);
             //return when it doesnt even intersect
             if (!CGRect.IntersectsRect(move, mouthCheckRect))
                 return false;
@@ -56,7 +56,7 @@ namespace BriroVia
             {
                 if (!food.Object.Held || !food.Object.held_by.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(16998)))
                     return false;
-                food = (ObjectView)food.qwHQVixy3d();
+                food = (ObjectView)food.FindParentView();
             }
 
             if (food.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(16998)))
@@ -85,7 +85,7 @@ namespace BriroVia
                 DateTime now = DateTime.UtcNow;
                 if (food.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(27986)) is ClockSource)
                 {
-                    TimeSpan passed = now.Subtract(((ClockSource)food.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(27986))).DWgauR8eVe());
+                    TimeSpan passed = now.Subtract(((ClockSource)food.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(27986))).GetTime());
                     if (passed.TotalSeconds < 3)
                         return false;
                 }
@@ -100,7 +100,7 @@ namespace BriroVia
                 DateTime now = DateTime.UtcNow;
                 if (food.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(27986)) is ClockSource)
                 {
-                    TimeSpan passed = now.Subtract(((ClockSource)food.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(27986))).DWgauR8eVe());
+                    TimeSpan passed = now.Subtract(((ClockSource)food.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(27986))).GetTime());
                     if (passed.TotalSeconds < 3)
                         return false;
                 }
@@ -120,9 +120,9 @@ namespace BriroVia
 
             if (food.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(28038)))
             {
-                var holderView = (ObjectView)food.qwHQVixy3d();
+                var holderView = (ObjectView)food.FindParentView();
                 var holderContents = (ObjectList)holderView.Object.GetObjectsOn(RedK47D6Q0EhlUjlpLq.ReadResourceString(27944));
-                var first = (DHObject)holderContents.pIHaVhnVZ2();
+                var first = (DHObject)holderContents.FirstObject();
                 if (first != food.Object)
                     return false;
             }
@@ -164,7 +164,7 @@ namespace BriroVia
                         {
                             if (food.Object.Held && food.Object.Held_by.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(28020)))
                                 food.Object.Held_by.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(28184), false);
-                            GameClock.QeCOD7jW1P().CQpOgSTKTH(food);
+                            GameClock.GetInstance().CQpOgSTKTH(food);
                             food.SetLogicalPosition(new CCPoint(500f, 0f));
                             food.Destroy();
                         }

@@ -3,18 +3,18 @@ using System.Collections.Generic;
 
 using CocosSharp;
 
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Nb4W4rDicAHvwKk6dq7;
 using Input;
 using ExtensionMethods;
 using Easing;
 using Effects2;
 using Gameplay;
-using TouchPhases;
 using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {
+	using TouchPhase = global::TouchPhase.TouchPhase;
 	internal partial class CustomDrags
 	{
 		public static float Hanger_rail_helper(ObjectView rail, int objIdx, float deltax) {
@@ -24,7 +24,7 @@ namespace BriroVia
 			}
 			ObjectView objectView = (ObjectView)rail.GetSubviews()[objIdx];
 			if(deltax > 0f) {
-				CCPoint edge = rail.ConvertPointFrom(new CCPoint(objectView.Object.Center.X + objectView.Object.Width / 2f, 0f), objectView.GetParent());
+				CCPoint edge = rail.ConvertPointFrom(new CCPoint(objectView.Object.Center.X + objectView.Object.Width / 2f, 0f), objectView.FindParentView());
 				int endIdx = rail.Object.Bool(Strings.ReadResourceString(33524)) ? objIdx + 1 : objIdx - 1;
 				if(endIdx >= 0 && endIdx < rail.GetSubviews().Count) {
 					ObjectView objectView2 = (ObjectView)rail.GetSubviews()[endIdx];
@@ -48,7 +48,7 @@ namespace BriroVia
 				}
 				return 0f;
 			}
-			CCPoint edge2 = rail.ConvertPointFrom(new CCPoint(objectView.Object.Center.X - objectView.Object.Width / 2f, 0f), objectView.GetParent());
+			CCPoint edge2 = rail.ConvertPointFrom(new CCPoint(objectView.Object.Center.X - objectView.Object.Width / 2f, 0f), objectView.FindParentView());
 			int startIdx = rail.Object.Bool(Strings.ReadResourceString(33524)) ? objIdx - 1 : objIdx + 1;
 			if(startIdx >= 0 && startIdx < rail.GetSubviews().Count) {
 				ObjectView otherView = (ObjectView)rail.GetSubviews()[startIdx];
@@ -75,26 +75,26 @@ namespace BriroVia
 
 		public static bool Hanger_rail(TouchHandler touch) {
 			RailDragState state = new RailDragState();
-			state.View = (ObjectView)touch.Target;
-			if(!(state.View.GetParent() is ObjectView)) {
+			state.View = (ObjectView)touch.TargetView;
+			if(!(state.View.FindParentView() is ObjectView)) {
 				return false;
 			}
-			if(((ObjectList)((ObjectView)state.View.GetParent()).Object.GetObjectsOn(Strings.ReadResourceString(29366))).Count == 0) {
+			if(((ObjectList)((ObjectView)state.View.FindParentView()).Object.GetObjectsOn(Strings.ReadResourceString(29366))).Count == 0) {
 				return false;
 			}
-			HomeLayer layer = (HomeLayer)state.View.RoomView.GetParent();
+			HomeLayer layer = (HomeLayer)state.View.RoomView.FindParentView();
 			if(touch.GetPhase() == TouchPhase.Began) {
-				CCPoint cCPoint = touch.LocationInNode(layer);
+				CCPoint cCPoint = touch.GetLocationInView(layer);
 				state.View.Object.ValueValue(Strings.ReadResourceString(33746), cCPoint.Y - state.View.Object.Center.Y);
 				return true;
 			}
 			if(touch.GetPhase() == TouchPhase.Moved) {
-				CCPoint cCPoint2 = touch.LocationInNode(layer);
-				CCPoint cCPoint3 = touch.PreviousLocationInNode(layer);
+				CCPoint cCPoint2 = touch.GetLocationInView(layer);
+				CCPoint cCPoint3 = touch.GetPreviousLocationInView(layer);
 				float num = (cCPoint2.X - cCPoint3.X) / 1f;
-				int num2 = state.View.GetParent().GetSubviews().FastIndexOf(state.View);
+				int num2 = state.View.FindParentView().GetSubviews().FastIndexOf(state.View);
 				state.View.Object.Center = new CCPoint(state.View.Object.Center.X + num, state.View.GetLogicalPosition().Y);
-				num = Hanger_rail_helper((ObjectView)state.View.GetParent(), num2, num);
+				num = Hanger_rail_helper((ObjectView)state.View.FindParentView(), num2, num);
 				state.View.Object.Center = new CCPoint(state.View.Object.Center.X + num, state.View.GetLogicalPosition().Y);
 				state.View.Object.SetPositionOnRail();
 				state.View.SetUniformBaseScale(state.View.Object.Value(Strings.ReadResourceString(8220)));
@@ -103,7 +103,7 @@ namespace BriroVia
 				if(Math.Abs(cCPoint2.Y - state.View.Object.Value(Strings.ReadResourceString(33746)) - state.View.Object.Center.Y) > 40f) {
 					flag = true;
 				} else {
-					CCPoint cCPoint4 = touch.LocationInNode(state.View);
+					CCPoint cCPoint4 = touch.GetLocationInView(state.View);
 					if(cCPoint4.X > state.View.Object.Width + 40f || cCPoint4.X < -40f) {
 						flag = true;
 					}
@@ -115,9 +115,9 @@ namespace BriroVia
 					state.View.Object.Held_by.DropFrom(state.View.Object, Strings.ReadResourceString(29366));
 					state.View.Object.StartMoving();
 					state.View.RoomView.AddObjectView(state.View);
-					state.View.Presenter.SetZOrder(200000);
-					state.View.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0.5f));
-					state.View.Object.Center = state.View.GetParent().ConvertPointFrom(new CCPoint(cCPoint2.X, cCPoint2.Y - 30f), layer);
+					state.View.Presenter.MoveToIndex(200000);
+					state.View.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.5f));
+					state.View.Object.Center = state.View.FindParentView().ConvertPointFrom(new CCPoint(cCPoint2.X, cCPoint2.Y - 30f), layer);
 					state.View.SetLogicalPosition(state.View.Object.Center);
 					ViewSprite.RunAnimationCore(0.2, 0.0, EaseType.EaseOut, new Action(state.Enlarge), null);
 					state.View.Object.StringValue(Strings.ReadResourceString(10788), null);
@@ -133,11 +133,11 @@ namespace BriroVia
 		}
 
 		public static bool Toiletpaper(TouchHandler touch) {
-			ObjectView objectView = (ObjectView)touch.Target;
+			ObjectView objectView = (ObjectView)touch.TargetView;
 			if(objectView.Object.Moving) {
 				return false;
 			}
-			ObjectView objectView2 = objectView.GetParent() as ObjectView;
+			ObjectView objectView2 = objectView.FindParentView() as ObjectView;
 			if(objectView2 == null) {
 				return false;
 			}
@@ -165,17 +165,17 @@ namespace BriroVia
 			dHObject.ObjectValue(Strings.ReadResourceString(12420), DateTime.UtcNow);
 			ObjectView objectView3 = new ObjectView(dHObject);
 			objectView2.RoomView.AddObjectView(objectView3);
-			objectView2.RoomView.GetRoom().AddObject(dHObject);
+			objectView2.RoomView.Target.AddObject(dHObject);
 			objectView2.Hold(objectView3, Strings.ReadResourceString(33834));
 			objectView2.PlaySound();
-			List<DHObject> list = objectView.RoomView.GetRoom().FindObjectsByName(objectView.Object.Name);
+			List<DHObject> list = objectView.RoomView.Target.FindObjectsByName(objectView.Object.Name);
 			list.Sort(DateComparer.Default.CompareDates);
 			if(list.Count <= 7) {
 				return false;
 			}
 			ToiletPaperState state = new ToiletPaperState();
 			DHObject dHObject2 = list[1];
-			state.View = objectView.RoomView.FindViewFor(dHObject2);
+			state.View = objectView.RoomView.FindObjectViewByObject(dHObject2);
 			if(state.View == null) {
 				dHObject2.Destroy();
 				return false;
@@ -185,13 +185,13 @@ namespace BriroVia
 		}
 
 		public static bool Doll_hack(TouchHandler touch) {
-			ObjectView objectView = (ObjectView)touch.Target;
+			ObjectView objectView = (ObjectView)touch.TargetView;
 			if(touch.GetPhase() != TouchPhase.Began) {
 				return false;
 			}
-			ObjectView objectView2 = objectView.RoomView.FindViewByName(Strings.ReadResourceString(33858));
+			ObjectView objectView2 = objectView.RoomView.FindObjectViewByName(Strings.ReadResourceString(33858));
 			if(objectView2 != null) {
-				CCPoint p = objectView.GetParent().ComputeConvertedPoint(new CCPoint(objectView.GetLogicalPosition().X, objectView.GetLogicalPosition().Y + objectView.GetFrameRect().Size.Height / 2f), objectView2);
+				CCPoint p = objectView.FindParentView().ComputeConvertedPoint(new CCPoint(objectView.GetLogicalPosition().X, objectView.GetLogicalPosition().Y + objectView.GetFrameRect().Size.Height / 2f), objectView2);
 				if(CGRect.ContainsPoint(objectView2.GetContentBounds(), p)) {
 					objectView.StartMoving();
 					objectView.Object.Drop_position_state = "";

@@ -12,14 +12,11 @@ using BriroVia;
 using Input;
 using Actions2;
 using Frames;
-using SvYadlHETrTIlIkmouQ;
-using PPuJNfFoVGtGJdawLK;
 using Rooms;
-using oPmqfv1Qym4USQU1fV8;
-using SCeYmm1dt2RfUa27vK9;
+using Events;
 using Gameplay;
 using SplashScreens;
-using IftdU9HCdZidS3oR37a;
+using Timing;
 using Behaviors;
 using App.Sync;
 using Lbis1SdFoarcsgxxJj;
@@ -27,6 +24,7 @@ using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace GamePlacement
 {
+    using TouchPhase = global::TouchPhase.TouchPhase;
     partial class GameScene
     {
         public void DispatchCommand (TouchEvent a)
@@ -60,7 +58,7 @@ namespace GamePlacement
                 b.UnregisterTouches ();
                 
                 TouchHandler e = new TouchHandler ();
-                e.View = c;
+                e.TargetView = c;
                 e.SetPhase (TouchPhase.Ended);
                 
                 UpdatePlacement (new TouchEvent (new ObjectItem[] { e }));
@@ -80,7 +78,7 @@ namespace GamePlacement
             Inventory.ClearViews();
             HudLayer.SetContent(null);
             
-            GameClock.GetShared().EndDrop();
+            GameClock.GetInstance().EndDrop();
             
             Inventory.ClearCurrentEntry();
         }
@@ -101,7 +99,7 @@ namespace GamePlacement
             
             IsLoading = false;
             
-            GameClock.GetShared().EndDrag();
+            GameClock.GetInstance().EndDrag();
         }
 
         private Boolean CanSelect ()

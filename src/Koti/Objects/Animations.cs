@@ -1,8 +1,7 @@
 using System;
 using CocosSharp;
 using Microsoft.Xna.Framework;
-using BriroVia.ExtensionMethods;
-using BriroVia.Rooms;
+using ExtensionMethods;
 using Audio;
 using AppUtilities;
 using App.Sync;
@@ -53,7 +52,7 @@ namespace BriroVia
         }
         public static void Lightswitch_back_init(ObjectView objectView)
         {
-            ObjectView car = objectView.RoomView.GetObject("a_11_outdoor_main_car_002_000");
+            ObjectView car = objectView.RoomView.FindObjectViewByName("a_11_outdoor_main_car_002_000");
             ObjectView init = objectView;
             if (init != null)
             {
@@ -72,10 +71,10 @@ namespace BriroVia
 
         public static void Lightswitch_back(ObjectView objectView)
         {
-            ObjectView car = objectView.RoomView.GetObject("a_11_outdoor_main_car_002_000");
+            ObjectView car = objectView.RoomView.FindObjectViewByName("a_11_outdoor_main_car_002_000");
             ObjectView objectView2 = objectView;
             car.Object.BoolValue("on_off", !car.Object.Bool("on_off"));
-            ObjectView otherCar = objectView.RoomView.GetObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(17462));
+            ObjectView otherCar = objectView.RoomView.FindObjectViewByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(17462));
 
             if (car.Object.Bool("on_off"))
             {
@@ -89,19 +88,19 @@ namespace BriroVia
                 if (otherCar != null && otherCar.Object.Bool("on_off"))
                     car.Object.State = RedK47D6Q0EhlUjlpLq.ReadResourceString(17462);
             }
-            foreach (DHObject dhObject in objectView.RoomView.CharacterView.HittableObjects(RedK47D6Q0EhlUjlpLq.ReadResourceString(17474)))
+            foreach (DHObject dhObject in objectView.RoomView.Target.HittableObjects(RedK47D6Q0EhlUjlpLq.ReadResourceString(17474)))
             {
                 if (car.Object.Bool("on_off"))
                     dhObject.State = "on_off";
                 else
                     dhObject.State = "";
-                objectView.RoomView.GetObjectView(dhObject).UpdateImage();
+                objectView.RoomView.FindObjectViewByObject(dhObject).UpdateImage();
             }
             car.UpdateImage();
         }
         public static void Lightswitch_back2(ObjectView objectView)
         {
-            ObjectView car = objectView.RoomView.GetObject("a_11_outdoor_main_car_002_000_001");
+            ObjectView car = objectView.RoomView.FindObjectViewByName("a_11_outdoor_main_car_002_000_001");
             Lightswitch_back(car);
         }
         public static void Ship_wheel(ObjectView objectView)
@@ -111,7 +110,7 @@ namespace BriroVia
             DHObject wheel_obj;
             if (wheel_value == 0f)
                 return;
-            delta_time = Timing.GameClock.DeltaTime() / 0.02;
+            delta_time = Timing.GameClock.GetDeltaTime() / 0.02;
             wheel_obj = objectView.Object;
             SoundEffect2 wind = objectView.BackgroundSound;
             if (wind == null)

@@ -8,7 +8,7 @@ namespace BriroVia
 	{
 		public static void Lamp(ObjectView objectView)
 		{
-			var light = objectView.RoomView.FindObject ("light");
+			var light = objectView.RoomView.FindObjectViewByName ("light");
 
 			light.Object.BoolValue ("on", !light.Object.Bool ("on"));
 			if (light.Object.Bool ("on")) {
@@ -116,7 +116,7 @@ namespace BriroVia
 				if (!v.Object.IsType ("cup")) {
 					continue;
 				}
-				if (!CGRect.IntersectsRect (shower.GetSuperview ().ConvertRect (v.GetFrameRect (), v.GetSuperview ()), shower.GetFrameRect ())) {
+				if (!CGRect.IntersectsRect (shower.FindParentView ().ConvertRect (v.GetFrameRect (), v.FindParentView ()), shower.GetFrameRect ())) {
 					continue;
 				}
 				Ic_slurpee_fillFrom (v, shower);

@@ -4,6 +4,9 @@ using System.Collections.Generic;
 using CocosSharp;
 using ExtensionMethods;
 using BriroVia;
+using Clocks = lAnkUYRQmg1S2wxIBc;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
+using Conversion = Lbis1SdFoarcsgxxJj;
 
 
 namespace App.Sync
@@ -46,7 +49,7 @@ namespace App.Sync
 				var mo = (qMiglTloP2Mgj3wnET.PropertyBag)obj;
 				var p = new qMiglTloP2Mgj3wnET.PropertyBag();
 				foreach (var k in mo.Keys) {
-					var o = Plist(mo.N4Ha6aWwOl(k));
+					var o = Plist(mo.ObjectForKey(k));
 					if (o != null) 
 						p.SetObjectForKey(o, k);
 				}
@@ -58,7 +61,7 @@ namespace App.Sync
 				foreach (var o in mo) {
 					var x = Plist(o);
 					if (x != null)
-						p.Wu3apCHlPm(x);
+						p.Add(x);
 				}
 				return p;
 			}
@@ -99,7 +102,7 @@ namespace App.Sync
 				if (t == null) {
 					var d = new qMiglTloP2Mgj3wnET.PropertyBag();
 					foreach (var k in p.Keys) {
-						d[k] = Conversion.ObjectItem.IfcEBEMOF3(FromPlistValue(p[k]));
+						d[k] = Conversion.ObjectItem.FromValue(FromPlistValue(p[k]));
 					}
 					return d;
 				}
@@ -133,7 +136,7 @@ namespace App.Sync
 				var ps = (Collections2.ObjectList)a;
 				var pd = new Collections2.ObjectList(ps.Count);
 				foreach (var o in ps) {
-					pd.Wu3apCHlPm(FromPlistValue(o));
+					pd.Add(FromPlistValue(o));
 				}
 				return pd;
 			}
@@ -146,10 +149,10 @@ namespace App.Sync
 			objectSlots = new CCRawList<DHObject>(false); 
 			activeObjects = new System.Collections.Generic.List<DHObject>();
 			activeObjects2 = new System.Collections.Generic.List<DHObject>();
-			PendingEntries = FromPlistValue(p.N4Ha6aWwOl("[]")) as Collections2.ObjectList;
-			IsMuted(!p.N4Ha6aWwOl("@@@@").BoolValue());
-			IsRecording(p.N4Ha6aWwOl("refresh").BoolValue());
-			IsDebug(p.N4Ha6aWwOl("restore").BoolValue());
+			PendingEntries = FromPlistValue(p.ObjectForKey("[]")) as Collections2.ObjectList;
+			IsMuted(!p.ObjectForKey("@@@@").BoolValue());
+			IsRecording(p.ObjectForKey("refresh").BoolValue());
+			IsDebug(p.ObjectForKey("restore").BoolValue());
 			if (!IsMuted())
 				FrameScale(1);
 			LoadSettingsFile();
@@ -160,9 +163,9 @@ namespace App.Sync
 		{
 			var p = new qMiglTloP2Mgj3wnET.PropertyBag();
 			p["[]"] = PendingEntries;
-			p["@@@@"] = Conversion.ObjectItem.BrdEhiwKQu(!IsMuted());
-			p["refresh"] = Conversion.ObjectItem.BrdEhiwKQu(IsRecording());
-			p["restore"] = Conversion.ObjectItem.BrdEhiwKQu(IsDebug());
+			p["@@@@"] = Conversion.ObjectItem.ToBoolValue(!IsMuted());
+			p["refresh"] = Conversion.ObjectItem.ToBoolValue(IsRecording());
+			p["restore"] = Conversion.ObjectItem.ToBoolValue(IsDebug());
 			return p;
 		}
 

@@ -6,6 +6,7 @@ using Nb4W4rDicAHvwKk6dq7;
 using qMiglTloP2Mgj3wnET;
 using c = ExtensionMethods.MyExtensions;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -60,10 +61,10 @@ namespace BriroVia
                 c.SetObjectForKey(pContainedEgg, StringResources.ReadResourceString(28892), StringResources.ReadResourceString(28922));
                 c.SetObjectForKey(pContainedEgg, StringResources.ReadResourceString(28936), StringResources.ReadResourceString(22636));
                 c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToNumberValue(1L), StringResources.ReadResourceString(22608));
-                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolObject(true), StringResources.ReadResourceString(5826));
-                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolObject(true), StringResources.ReadResourceString(28950));
-                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolObject(true), StringResources.ReadResourceString(10746));
-                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolObject(true), StringResources.ReadResourceString(28110));
+                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolValue(true), StringResources.ReadResourceString(5826));
+                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolValue(true), StringResources.ReadResourceString(28950));
+                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolValue(true), StringResources.ReadResourceString(10746));
+                c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToBoolValue(true), StringResources.ReadResourceString(28110));
                 // Set the position to be where the original egg was.
                 c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToDoubleObject(egg.GetLogicalPosition().X), "X");
                 c.SetValueForKey(pContainedEgg, Conversion.ObjectItem.ToDoubleObject(egg.GetLogicalPosition().Y), "Y");
@@ -76,7 +77,7 @@ namespace BriroVia
                 pan.Object.Room.AddObject(pRawObject);
 
                 held.View = new ObjectView(pRawObject);
-                pan.RoomView.PushObjectView(held.View);
+                pan.RoomView.AddObjectView(held.View);
                 pan.Hold(held.View, StringResources.ReadResourceString(28740));
                 held.View.SetLogicalPosition(held.View.Object.Center);
                 held.View.SetNormalizedOpacity(0f);
@@ -103,13 +104,13 @@ namespace BriroVia
 
             if (pour.Reverse)
             {
-                pour.Position = pour.Source.GetSuperview().ComputeConvertedPoint(
+                pour.Position = pour.Source.FindParentView().ComputeConvertedPoint(
                     new CCPoint(pour.Source.GetLogicalPosition().X + 28f, pour.Source.GetLogicalPosition().Y + 10f),
                     pour.Subject);
             }
             else
             {
-                pour.Position = pour.Source.GetSuperview().ComputeConvertedPoint(
+                pour.Position = pour.Source.FindParentView().ComputeConvertedPoint(
                     new CCPoint(pour.Source.GetLogicalPosition().X - 63f, pour.Source.GetLogicalPosition().Y + 10f),
                     pour.Subject);
             }
@@ -193,7 +194,7 @@ namespace BriroVia
         {
             if (!obview.Object.Held)
             {
-                if (CGRect.ContainsPoint(subject.RoomView.ConvertRect(subject.GetFrameRect(), subject.GetSuperview()), obview.GetLogicalPosition()))
+                if (CGRect.ContainsPoint(subject.RoomView.ConvertRect(subject.GetFrameRect(), subject.FindParentView()), obview.GetLogicalPosition()))
                 {
                     obview.Object.Position_state = StringResources.ReadResourceString(29100);
                     obview.Object.Drop_position_state = StringResources.ReadResourceString(29100);
@@ -238,7 +239,7 @@ namespace BriroVia
         {
             if (!obview.Object.Held)
             {
-                if (CGRect.ContainsPoint(subject.GetContentBounds(), subject.ConvertPointFrom(obview.GetLogicalPosition(), obview.GetSuperview())))
+                if (CGRect.ContainsPoint(subject.GetContentBounds(), subject.ConvertPointFrom(obview.GetLogicalPosition(), obview.FindParentView())))
                 {
                     if (obview.Object.IsType("Dan"))
                     {

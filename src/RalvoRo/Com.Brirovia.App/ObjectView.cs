@@ -1,8 +1,8 @@
 using System;
 using System.Reflection;
 using CocosSharp;
-using Collections2;
-using Conversion;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using Effects2;
 using Notification;
 using AppUtilities;
@@ -191,7 +191,7 @@ namespace BriroVia
 			Object.Updated();
 			MarkNeedsLayout();
 			ObjectHandlers.ApplyState(this);
-			ObjectHandlers.RefreshObjectView(thingview);
+			ObjectHandlers.ApplyState(thingview);
 			thingview.RemoveFromSuperview();
 		}
 

@@ -2,7 +2,6 @@ using System;
 using CocosSharp;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
-using Xamarin.Essentials;
 namespace BriroVia
 {
     partial class Animations
@@ -24,7 +23,7 @@ namespace BriroVia
                     if (leftEdge == strct.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(11324))
                         || leftEdge == strct.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(11348)))
                     {
-                        AudioPlayback.AudioPlayer bump = objectView.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(16180), false);
+                        AudioPlayback.AudioPlayer bump = objectView.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(16180), false);
                         bump.dKLvonvdAC(sound.get_Volume());
                     }
                 }
@@ -49,7 +48,7 @@ namespace BriroVia
                 return;
             }
 
-            strct.Vector_x = strct.Vector_x * (float)Math.Pow(0.95, Timing.GameClock.MawOwVl4Vc() / 0.02);
+            strct.Vector_x = strct.Vector_x * (float)Math.Pow(0.95, Timing.GameClock.GetDeltaTime() / 0.02);
 
             if (Math.Abs(strct.Vector_x) < 0.01)
             {
@@ -72,7 +71,7 @@ namespace BriroVia
 
             if (collided)
             {
-                objectView.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(16180), false);
+                objectView.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(16180), false);
                 if (Math.Abs(strct.Vector_x) < 3f)
                 {
                     strct.Vector_x = 0;
@@ -81,7 +80,7 @@ namespace BriroVia
 
             strct.Center = new CCPoint(strct.Center.X + strct.Vector_x, strct.Center.Y);
             objectView.SetLogicalPosition(strct.Center);
-            objectView.Presenter.d7A3YCdc11((int)(strct.SurfaceElevation * 200f));
+            objectView.Presenter.MoveToIndex((int)(strct.SurfaceElevation * 200f));
 
             return;
         }
@@ -101,7 +100,7 @@ namespace BriroVia
                     continue;
                 }
 
-                CGRect rect = objectView.Object.GetRectForFetcher(VarNames.Hat, false).I6IpaK0T2g();
+                CGRect rect = objectView.Object.GetRectForFetcher(VarNames.Hat, false).GetRect();
                 view.Object.Center = new CCPoint(CGRect.GetMidX(rect), CGRect.GetMinY(rect));
                 view.SetLogicalPosition(view.Object.Center);
                 view.Object.Position_state = "";
@@ -112,7 +111,7 @@ namespace BriroVia
         }
         public static void Bed_light(ObjectView objectView)
         {
-            ObjectView light = objectView.RoomView.H857DvHqhy(RedK47D6Q0EhlUjlpLq.ReadResourceString(12542));
+            ObjectView light = objectView.RoomView.FindObjectViewByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(12542));
             light.Object.BoolValue(VarNames.Lightswitch, !light.Object.Bool(VarNames.Lightswitch));
 
 
@@ -175,7 +174,7 @@ namespace BriroVia
 
         public static void Blanket_init(ObjectView view)
         {
-            ObjectView opponent = view.RoomView.H857DvHqhy(VarNames.Owner);
+            ObjectView opponent = view.RoomView.FindObjectViewByName(VarNames.Owner);
             if (opponent == null)
             {
                 return;
@@ -251,17 +250,17 @@ namespace BriroVia
         {
             fireView.Object.BoolValue(VarNames.Lightswitch, !fireView.Object.Bool(VarNames.Lightswitch));
 
-            ObjectView view = fireView.RoomView.H857DvHqhy(RedK47D6Q0EhlUjlpLq.ReadResourceString(12542));
+            ObjectView view = fireView.RoomView.FindObjectViewByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(12542));
             view.Object.BoolValue(VarNames.Lightswitch, !view.Object.Bool(VarNames.Lightswitch));
 
-            view = fireView.RoomView.H857DvHqhy(VarNames.Childlight);
+            view = fireView.RoomView.FindObjectViewByName(VarNames.Childlight);
             Lightswitch_back(view);
 
         }
 
         public static void Tv_switch(ObjectView s)
         {
-            ObjectView v = s.RoomView.H857DvHqhy(VarNames.Tv);
+            ObjectView v = s.RoomView.FindObjectViewByName(VarNames.Tv);
             v.ToggleVideo();
             Tv(v);
 
@@ -269,7 +268,7 @@ namespace BriroVia
         }
         public static void Lightswitch_parents(ObjectView objectView)
         {
-            ObjectView view1 = objectView.RoomView.H857DvHqhy(RedK47D6Q0EhlUjlpLq.ReadResourceString(12542));
+            ObjectView view1 = objectView.RoomView.FindObjectViewByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(12542));
             view1.Object.BoolValue(VarNames.Lightswitch,!view1.Object.Bool(VarNames.Lightswitch));
 
             if (view1.Object.Bool(VarNames.Lightswitch))
@@ -287,11 +286,11 @@ namespace BriroVia
            
             if (objectView.Object.Name.IsEqualToString(VarNames.Childlight))
             {
-                op = objectView.RoomView.H857DvHqhy(VarNames.Parentslight);
+                op = objectView.RoomView.FindObjectViewByName(VarNames.Parentslight);
             }
             else
             {
-                op = objectView.RoomView.H857DvHqhy(VarNames.Childlight);
+                op = objectView.RoomView.FindObjectViewByName(VarNames.Childlight);
             }
             op.Object.State = objectView.Object.State;
             op.UpdateImage();
@@ -329,7 +328,7 @@ namespace BriroVia
             }
 
             DHObject backgroundmusic = App.Sync.DeviceEnvironment.GetCachedObject2(VarNames.Backgroundsound);
-            Gameplay.HomeLayer bplay = (Gameplay.HomeLayer)v.RoomView.qwHQVixy3d();
+            Gameplay.HomeLayer bplay = (Gameplay.HomeLayer)v.RoomView.FindParentView();
             bplay.ClearCurrentEntry();
             Ps_stores_background(str, backgroundmusic, bplay);
             return;

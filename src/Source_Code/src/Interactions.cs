@@ -136,7 +136,7 @@ namespace BriroVia
                 DropSequence drop = new DropSequence();
                 drop.Lift = lift;
                 bag.SetTouchEnabled(false);
-                drop.Receiver = bag.RoomView.GetViewFor(bag.Object.held_by);
+                drop.Receiver = bag.RoomView.FindObjectViewByObject(bag.Object.held_by);
                 ViewSprite.RunAnimationCore(1.5, 0, Easing.EaseType.EaseOut, drop.Lift.LiftAbove, drop.DropAndSettle);
             }
             return true;
@@ -162,7 +162,7 @@ namespace BriroVia
                 && !person.Object.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740)))
                 return false;
 
-            DHObject entranceObject = door.RoomView.GetRoom().FindObjectByName(door.Object.String("entrance_loc"));
+            DHObject entranceObject = door.RoomView.Target.FindObjectByName(door.Object.String("entrance_loc"));
             if (entranceObject != null && !entranceObject.Open)
                 return false;
 
@@ -202,10 +202,10 @@ namespace BriroVia
 
             int shift = (int)door.Object.Value("RoomType") * 512;
 
-            if (targetRoom.GetWidth() == person.RoomView.GetRoom().GetWidth())
+            if (targetRoom.GetWidth() == person.RoomView.Target.GetWidth())
                 shift = 0;
 
-            person.RoomView.GetRoom().MoveObjectTo(person.Object, targetRoom);
+            person.RoomView.Target.MoveObjectTo(person.Object, targetRoom);
 
             person.Object.Center = new CCPoint(person.Object.Center.X + shift + AppHelper.NextRandomValue() % 100 - 50, 650 + AppHelper.NextRandomValue() % 100 - person.Object.Height / 2);
 
@@ -245,7 +245,7 @@ namespace BriroVia
         {
             CCPoint position = person.GetLogicalPosition();
             CCPoint center = person.GetParentView().ComputeConvertedPoint(position, swing);
-            if (!CGRect.ContainsPoint(swing.Object.GetRectFor("swingLayer").ToCGRect(), center))
+            if (!CGRect.ContainsPoint(swing.Object.GetRectFor("swingLayer").GetRect(), center))
                 return false;
 
             DHObject swingObj = swing.Object.GetObjectOn("swingLayer");
@@ -257,7 +257,7 @@ namespace BriroVia
             swing.Hold(person, "swingLayer");
             person.Object.BoolValue("SwingCatching", true);
 
-            person.SetLogicalPosition(new CCPoint(CGRect.GetMidX(swing.Object.GetRectFor("swingLayer").ToCGRect()), CGRect.GetMidY(swing.Object.GetRectFor("swingLayer").ToCGRect())));
+            person.SetLogicalPosition(new CCPoint(CGRect.GetMidX(swing.Object.GetRectFor("swingLayer").GetRect()), CGRect.GetMidY(swing.Object.GetRectFor("swingLayer").GetRect())));
             person.Object.Center = person.GetLogicalPosition();
             swing.Object.StopMoving();
             person.SetRotationAngle((float)(swing.Object.Value("r_swing") * 180 / Math.PI));

@@ -1,10 +1,9 @@
 using System;
 using CocosSharp;
-using BriroVia.Stores;
-using BriroVia.Stores.Scenes;
 using System.Xml.Linq;
 using Microsoft.AppCenter.Crashes;
 using ExtensionMethods;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
@@ -24,7 +23,7 @@ namespace BriroVia
             }
             CCPoint position = item.GetLogicalPosition();
 
-            CCPoint p = item.PositionSound().ComputeConvertedPoint(position, bag);
+            CCPoint p = item.FindParentView().ComputeConvertedPoint(position, bag);
             if (p.Y > bag.Object.Height / 2) { return false; }
             bag.Hold(item, "belt");
             item.ScaleY = 0.6f;
@@ -36,7 +35,7 @@ namespace BriroVia
             {
                 item.Object.Center = new CCPoint(item.Object.Width / 2 + 10, 0);
             }
-            item.RoomView.FindViewObject("in_trolley", false);
+            item.RoomView.FindObjectViewByObject("in_trolley", false);
             item.Object.Center = new CCPoint(item.Object.Center.X, (item.Object.Height * 0.6f) / 2 - 32 + AppUtilities.AppHelper.NextRandomValue() % 6);
             item.UpdateImage();
             item.UpdatePosition();
@@ -50,7 +49,7 @@ namespace BriroVia
                         BagCallbackContext callback = new BagCallbackContext();
                         callback.FloatAction = float_up;
                         bag.SetTouchEnabled(false);
-                        callback.ItemView = bag.RoomView.FindViewObject(bag.Object.Held_by);
+                        callback.ItemView = bag.RoomView.FindObjectViewByObject(bag.Object.Held_by);
                         Effects2.ViewSprite.RunAnimationCore(1.5, 0, Easing.EaseType.QuadIn, float_up.MoveUp, callback.UpdateDrop);
                     }
                 }
@@ -109,11 +108,11 @@ namespace BriroVia
                 return false;
             }
             Animations.Bother_dog(juicer);
-            juice.TargetPosition = fruit.PositionSound().ConvertPointFrom(new CCPoint(juicer.Object.Width / 2, -10), juicer);
+            juice.TargetPosition = fruit.FindParentView().ConvertPointFrom(new CCPoint(juicer.Object.Width / 2, -10), juicer);
             fruit.Animating = true;
             fruit.Object.SurfaceElevation = 0;
             fruit.Object.Position_state = "";
-            fruit.Presenter.SetOffsetZ(0);
+            fruit.Presenter.MoveToIndex(0);
             Effects2.ViewSprite.RunAnimationCore(0.15, 0, Easing.EaseType.QuadInOut, juice.ApplyPosition, juice.StartSlide);
             return true;
         }
@@ -137,7 +136,7 @@ namespace BriroVia
             beep.Object.BoolValue("scanned", true);
             beep.Object.ObjectValue("entered", entered);
             DHObject before = App.Sync.DeviceEnvironment.ObjectIndex()["door"];
-            scan.ScanView = item.RoomView.FindViewObject(before);
+            scan.ScanView = item.RoomView.FindObjectViewByObject(before);
             scan.ScanView.StopAllActions();
             scan.ScanView.SetNormalizedOpacity(1);
             Effects2.ViewSprite.RunAnimationCore(0.2, 0, Easing.EaseType.Quad, scan.StartScan, scan.OnScanDone);
@@ -177,7 +176,7 @@ namespace BriroVia
             {
                 return false;
             }
-            CCPoint p = item.PositionSound().ComputeConvertedPoint(item.GetLogicalPosition(), bag);
+            CCPoint p = item.FindParentView().ComputeConvertedPoint(item.GetLogicalPosition(), bag);
             if (item.Object.IsType("item"))
             {
                 if (p.X < 20)
@@ -227,10 +226,10 @@ namespace BriroVia
                 }
             }
             item.PlayDropSound();
-            item.RoomView.FindViewObject(bag.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13698)), false).SetOpacityLevel(0.6f);
+            item.RoomView.FindObjectViewByObject(bag.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13698)), false).SetOpacityLevel(0.6f);
             float n = AppUtilities.AppHelper.NextRandomValue() % 21;
             item.Object.Center = new CCPoint(item.Object.Center.X, -item.Object.Height / 2 + 105 + n);
-            item.Presenter.SetOffsetZ((int)n);
+            item.Presenter.MoveToIndex((int)n);
             item.UpdatePosition();
             return true;
         }
@@ -283,7 +282,7 @@ namespace BriroVia
             n = AppUtilities.AppHelper.NextRandomValue() % 20;
             item.Object.Center = new CCPoint(item.Object.Center.X, -item.Object.Height / 2 + n);
             item.UpdatePosition();
-            item.Presenter.SetOffsetZ((int)n);
+            item.Presenter.MoveToIndex((int)n);
             return true;
         }
 

@@ -3,7 +3,7 @@ using App.Rendering;
 using App.Sync;
 using AudioPlayback;
 using CocosSharp;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using ExtensionMethods;
 using Palette;
@@ -28,16 +28,16 @@ namespace BriroVia
 			}
 			view.Object.ValueValue("beats", 5);
 			view.Object.ValueValue("plus", 0);
-			CCPoint screenPos = view.GetSuperview().ComputeConvertedPoint(view.GetLogicalPosition(), view.RoomView.GetSuperview().GetSuperview());
+			CCPoint screenPos = view.FindParentView().ComputeConvertedPoint(view.GetLogicalPosition(), view.RoomView.FindParentView().FindParentView());
 			if (screenPos.X < 0f || screenPos.X > 1024f)
 				return;
 			RenderCanvas canvas = view.Object.ObjectValue("Canvas") as RenderCanvas;
-			ObjectView nh = view.RoomView.FindFullname(view.Object.String("Helper_name"));
+			ObjectView nh = view.RoomView.FindObjectViewByName(view.Object.String("Helper_name"));
 			DHObject helper = nh.Object.GetObjectOn("Helper");
 			int picMax;  // How many frames in one full wave cycle
 
 			picMax = (int)nh.Object.Value("Ticks");
-			ObjectView light = view.RoomView.FindFullname(view.Object.String("Light_name"));
+			ObjectView light = view.RoomView.FindObjectViewByName(view.Object.String("Light_name"));
 			float[] arr = view.Object.TempObject("array") as float[];
 			for (int i = 0; i < steps; i++)
 			{
@@ -114,7 +114,7 @@ namespace BriroVia
 					}
 					mask.Object.Held_by.Drop(mask.Object);
 				}
-				ObjectView to_holder = mask.RoomView.FindFullname(holder);
+				ObjectView to_holder = mask.RoomView.FindObjectViewByName(holder);
 				to_holder.Hold(mask, "Hold");
 			}
 			return false;
@@ -137,7 +137,7 @@ namespace BriroVia
 				return;
 			if (scope.Object.Moving)
 				return;
-			ObjectView drawer =  scope.RoomView.FindFullname("Drawer.Cabinet");
+			ObjectView drawer =  scope.RoomView.FindObjectViewByName("Drawer.Cabinet");
 			drawer.Hold(scope, "Hold");
 		}
 
@@ -146,9 +146,9 @@ namespace BriroVia
 			// Find the table on bed
 			var firsttable = bed.FindObjectView((DHObject)((ObjectList)bed.Object.GetObjectsOn("Table"))[0]);
 
-			ObjectView screen = bed.RoomView.FindFullname("XrayFront.COze");
-			ObjectView warning = bed.RoomView.FindFullname("XrayBack.COze");
-			ObjectView glow = bed.RoomView.FindFullname("XrayHead.COze");
+			ObjectView screen = bed.RoomView.FindObjectViewByName("XrayFront.COze");
+			ObjectView warning = bed.RoomView.FindObjectViewByName("XrayBack.COze");
+			ObjectView glow = bed.RoomView.FindObjectViewByName("XrayHead.COze");
 			ObjectList onBed = bed.Object.GetObjectsOn("Person") as ObjectList;
 			DHObject patient = null;
 			if (onBed != null && onBed.Count == 1)
@@ -160,14 +160,14 @@ namespace BriroVia
 				if (screen.GetNormalizedOpacity() > 0d)
 					screen.SetNormalizedOpacity(screen.GetNormalizedOpacity() - 0.01f);
 				warning.SetIsHidden(true);
-				firsttable.Presenter.SetZOrder(1);
+				firsttable.Presenter.MoveToIndex(1);
 				if (patient != null)
-					bed.FindObjectView(patient).Presenter.SetZOrder(1000);
+					bed.FindObjectView(patient).Presenter.MoveToIndex(1000);
 				glow.SetNormalizedOpacity(0f);
 			}
 			else
 			{
-				firsttable.Presenter.SetZOrder(1000);
+				firsttable.Presenter.MoveToIndex(1000);
 				if (MyExtensions.IsEqualToString(patient.PersonType, "Grownup") || MyExtensions.IsEqualToString(patient.PersonType, "Kid"))
 					firsttable.Object.State = "xray";
 				else
@@ -187,7 +187,7 @@ namespace BriroVia
 					glow.SetNormalizedOpacity(1f);
 				else if (glow.GetNormalizedOpacity() < 0f)
 					glow.SetNormalizedOpacity(0f);
-				ObjectView rod = bed.RoomView.FindFullname("Rod.COzl");
+				ObjectView rod = bed.RoomView.FindObjectViewByName("Rod.COzl");
 				if (((ObjectList)rod.Object.GetObjectsOn("Operator")).Count > 0)
 					warning.SetIsHidden(true);
 				ObjectView patientView = bed.FindObjectView(patient);
@@ -220,8 +220,8 @@ namespace BriroVia
 
 		public static void Xray_machine_init(ObjectView camera)
 		{
-			ObjectView xbed = camera.RoomView.FindFullname("XBD.COzl");
-			ObjectView xbridge = camera.RoomView.FindFullname("XBR.COzl");
+			ObjectView xbed = camera.RoomView.FindObjectViewByName("XBD.COzl");
+			ObjectView xbridge = camera.RoomView.FindObjectViewByName("XBR.COzl");
 			camera.Object.TempObject("xbed", xbed);
 			camera.Object.TempObject("xbridge", xbridge);
 			xbed.Object.TempObject("xcamera", camera);

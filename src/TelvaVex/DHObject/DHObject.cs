@@ -5,10 +5,14 @@ using AppUtilities;
 using CocosSharp;
 using Nb4W4rDicAHvwKk6dq7;
 using Notification;
-using BriroVia.ExtensionMethods;
+using ExtensionMethods;
 using BriroVia.Points;
 using BriroVia.Wrappers;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using Clocks = lAnkUYRQmg1S2wxIBc;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
+using Conversion = Lbis1SdFoarcsgxxJj;
+using Storage = qMiglTloP2Mgj3wnET;
 
 namespace BriroVia
 {
@@ -30,10 +34,10 @@ namespace BriroVia
 
 			foreach (string k in holding.Keys)
 			{
-				if (holding.GetValue(k) == thing)
+				if (holding.ObjectForKey(k) == thing)
 					return k.Copy();
-				if (holding.GetValue(k) is Collections2.ObjectList
-					&& ((Collections2.ObjectList)holding.GetValue(k)).Contains(thing))
+				if (holding.ObjectForKey(k) is Collections2.ObjectList
+					&& ((Collections2.ObjectList)holding.ObjectForKey(k)).Contains(thing))
 					return k.Copy();
 			}
 			return null;
@@ -76,7 +80,7 @@ namespace BriroVia
 		{
 			foreach (string k in new List<string>(values.Keys))
 			{
-				if (values[k]?.ToNative() is ObjectView)
+				if (values[k]?.ToObject() is ObjectView)
 					values.Remove(k);
 			}
 			tempvalues.Clear();
@@ -169,7 +173,7 @@ namespace BriroVia
 			if (positionTrail.Count > 0)
 			{
 				Collections2.ObjectList last = positionTrail[positionTrail.Count - 1];
-				TimeSpan elapsed = DateTime.Now.Subtract(((Clocks.ClockSource)last[1]).GetDateTime());
+				TimeSpan elapsed = DateTime.Now.Subtract(((Clocks.ClockSource)last[1]).GetTime());
 				if (elapsed.TotalSeconds == 0) return;
 
 				CCPoint p1 = ((PointValue)last[0]).GetPoint();
@@ -296,7 +300,7 @@ namespace BriroVia
 		{
 			if (holding == null) return null;
 
-			object o = holding.GetValue(part);
+			object o = holding.ObjectForKey(part);
 			if (o is Collections2.ObjectList)
 			{
 				return (DHObject)((Collections2.ObjectList)o)[0];
@@ -312,7 +316,7 @@ namespace BriroVia
 		{
 			if (holding != null)
 			{
-				Conversion.ObjectItem o = holding.GetValue(part);
+				Conversion.ObjectItem o = holding.ObjectForKey(part);
 				if (o is Collections2.ObjectList)
 				{
 					return (Collections2.ObjectList)o;
@@ -333,7 +337,7 @@ namespace BriroVia
 
 			foreach (string k in holding.Keys)
 			{
-				object o = holding.GetValue(k);
+				object o = holding.ObjectForKey(k);
 				if (o is DHObject)
 				{
 					objs.Add((DHObject)o);

@@ -4,7 +4,7 @@ using Audio;
 using CocosSharp;
 using Effects2;
 using ExtensionMethods;
-using GkxJStf9dM5uEcaReqE;
+using Effects.Fountain;
 using Nb4W4rDicAHvwKk6dq7;
 
 namespace BriroVia
@@ -44,7 +44,7 @@ namespace BriroVia
             ObjectView toiletObject = view;
             if (!MyExtensions.IsEqualToString(toiletObject.Object.Name, "toiletkarma"))
             {
-                toiletObject = toiletObject.RoomView.H857DvHqhy("toiletkarma");
+                toiletObject = toiletObject.RoomView.FindObjectViewByName("toiletkarma");
                 Flush(toiletObject);
                 return;
             }
@@ -71,7 +71,7 @@ namespace BriroVia
 
         public static void Oven_door(ObjectView door)
         {
-            ObjectView currentView = door.RoomView.H857DvHqhy("oven_door_handle");
+            ObjectView currentView = door.RoomView.FindObjectViewByName("oven_door_handle");
 
             bool obstructed = false;
             foreach (var subview in door.RoomView.GetSubviews())
@@ -108,12 +108,12 @@ namespace BriroVia
         {
             if (!view.Object.Open)
             {
-                ObjectView handle = view.RoomView.H857DvHqhy("WmHandle");
+                ObjectView handle = view.RoomView.FindObjectViewByName("WmHandle");
                 handle.StopSound();
                 if (MyExtensions.IsEqualToString(view.Object.State, "on"))
                 {
                     view.Object.State = "";
-                    ObjectView turntable = view.RoomView.H857DvHqhy("WmTurntable");
+                    ObjectView turntable = view.RoomView.FindObjectViewByName("WmTurntable");
                     CreateSmokePuff(turntable).Vector_y /= 2;
                     CreateSmokePuff(turntable).Vector_y /= 2;
                     CreateSmokePuff(turntable).Vector_y /= 2;
@@ -140,7 +140,7 @@ namespace BriroVia
             if (state)
                 return;
             mixer.BackgroundSound.SetVolume(0f);
-            mixer.RoomView.fIl7cKw7oX("mixer", false);
+            mixer.RoomView.GetOrCreateEffect("mixer", false);
         }
 
         public static void Mixer(ObjectView mixer)
@@ -192,7 +192,7 @@ namespace BriroVia
             ObjectView lamp = dark.Object.TempObject("monster") as ObjectView;
             if (lamp == null)
             {
-                lamp = dark.RoomView.H857DvHqhy("fridgelight");
+                lamp = dark.RoomView.FindObjectViewByName("fridgelight");
                 dark.Object.TempObject("monster", lamp);
             }
 
@@ -245,7 +245,7 @@ namespace BriroVia
             reposition.Secondary = toaster.FindObjectView(reposition.SecondaryAnchor);
             reposition.TertiaryAnchor = toaster.Object.GetObjectOn(RedK47D6Q0EhlUjlpLq.ReadResourceString(18988));
             reposition.Tertiary = toaster.FindObjectView(reposition.TertiaryAnchor);
-            toaster.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(19018), false);
+            toaster.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(19018), false);
 
             reposition.TertiaryAnchor.Center = new CCPoint(reposition.TertiaryAnchor.Center.X, reposition.TertiaryAnchor.Center.Y + 13f);
             if (reposition.PrimaryAnchor != null)

@@ -19,7 +19,7 @@ namespace BriroVia
 				((CCNode)View).ScaleX = View.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)) ? -1f : 1f;
 				((CCNode)View).ScaleY = 1f;
 				View.Object.SurfaceElevation = View.Object.Center.Y + View.Object.Height / 2f;
-				View.Presenter.d7A3YCdc11((int)(200f * View.Object.SurfaceElevation));
+				View.Presenter.MoveToIndex((int)(200f * View.Object.SurfaceElevation));
 			}
 		}
 
@@ -87,8 +87,8 @@ namespace BriroVia
 
 			internal int CompareObjects(object b, object a)
 			{
-				DateTime? aDate = ((DHObject)a).ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).xbnEbNGoO5() as DateTime?;
-				DateTime? bDate = ((DHObject)b).ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).xbnEbNGoO5() as DateTime?;
+				DateTime? aDate = ((DHObject)a).ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).ToObject() as DateTime?;
+				DateTime? bDate = ((DHObject)b).ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).ToObject() as DateTime?;
 				if (!aDate.HasValue)
 				{
 					return -1;
@@ -99,8 +99,8 @@ namespace BriroVia
 
 			internal int CompareDates(DHObject b, DHObject a)
 			{
-				DateTime? aDate = a.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).xbnEbNGoO5() as DateTime?;
-				DateTime? bDate = b.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).xbnEbNGoO5() as DateTime?;
+				DateTime? aDate = a.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).ToObject() as DateTime?;
+				DateTime? bDate = b.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12420)).ToObject() as DateTime?;
 				if (!bDate.HasValue)
 				{
 					return 1;

@@ -19,16 +19,16 @@ namespace BriroVia
         public static bool Tray(TouchHandler touch)
         {
             DragContext3 context = new DragContext3();
-            ObjectView obj = (ObjectView)touch.Target;
+            ObjectView obj = (ObjectView)touch.TargetView;
             context.View = obj;
             DHObject held_by = obj.Object.Held_by;
             if (held_by == null || !ExtensionMethods.MyExtensions.IsEqualToString(held_by.Name, "cRV_A10"))
             {
                 return false;
             }
-            context.Point = touch.LocationInView(obj.RoomView);
-            CCPoint previous = touch.PreviousLocationInView(obj.RoomView);
-            switch (touch.GetState())
+            context.Point = touch.GetLocationInView(obj.RoomView);
+            CCPoint previous = touch.GetPreviousLocationInView(obj.RoomView);
+            switch (touch.GetPhase())
             {
                 case TouchPhase.TouchPhase.Start:
                     string p_state = obj.Object.String("food");
@@ -42,19 +42,19 @@ namespace BriroVia
                     float delta = context.Point.X - previous.X;
                     obj.Object.Center = new CCPoint(obj.Object.Center.X + delta, obj.Object.Center.Y);
                     obj.SetLogicalPosition(obj.Object.Center);
-                    if (Math.Abs(obj.GetLogicalPosition().Y - touch.LocationInView(obj.GetSuperview()).Y) > 50f
+                    if (Math.Abs(obj.GetLogicalPosition().Y - touch.GetLocationInView(obj.FindParentView()).Y) > 50f
                         || obj.GetLogicalPosition().X < 0.0f
                         || obj.GetLogicalPosition().X > held_by.Width)
                     {
                         obj.Object.Held_by.Drop(obj.Object);
-                        obj.SetLogicalPosition(obj.RoomView.ConvertPointFrom(obj.GetLogicalPosition(), obj.GetSuperview()));
+                        obj.SetLogicalPosition(obj.RoomView.ConvertPointFrom(obj.GetLogicalPosition(), obj.FindParentView()));
                         obj.RoomView.AddSubview(obj);
-                        obj.Presenter.SetZOrder(200000);
+                        obj.Presenter.MoveToIndex(200000);
                         ViewSprite.RunAnimation(0.3D, context.Pulse);
                         return false;
                     }
 
-                    float rate_plate = obj.GetSuperview().ComputeConvertedPoint(obj.GetLogicalPosition(), obj.RoomView).X / obj.RoomView.GetFrameRect().Size.Width;
+                    float rate_plate = obj.FindParentView().ComputeConvertedPoint(obj.GetLogicalPosition(), obj.RoomView).X / obj.RoomView.GetFrameRect().Size.Width;
                     if (rate_plate < 0.2)
                     {
                         obj.Object.State = "eating";
@@ -93,8 +93,8 @@ namespace BriroVia
         //Dragging a MOP through
         public static bool Mop(TouchHandler touch)
         {
-            ObjectView obj = (ObjectView)touch.Target;
-            switch (touch.GetState())
+            ObjectView obj = (ObjectView)touch.TargetView;
+            switch (touch.GetPhase())
             {
                 case TouchPhase.TouchPhase.Move:
                     break;
@@ -132,7 +132,7 @@ namespace BriroVia
         public static bool Ic_scoop(TouchHandler touch)
         {
             PointSetter context = new PointSetter();
-            ObjectView obj = (ObjectView)touch.Target;
+            ObjectView obj = (ObjectView)touch.TargetView;
             if (obj.Ghost != null) obj = obj.Ghost;
             context.View = obj;
             string tool_inside = null;
@@ -143,7 +143,7 @@ namespace BriroVia
                 ObjectView item = obj.GetSubviews()[0] as ObjectView;
                 item_inside = item.Object.String("dirt");
             }
-            CCPoint numericalD = obj.GetSuperview().ComputeConvertedPoint(obj.GetLogicalPosition(), obj.RoomView);
+            CCPoint numericalD = obj.FindParentView().ComputeConvertedPoint(obj.GetLogicalPosition(), obj.RoomView);
             if (tool_inside != null)
             {
                 if(ExtensionMethods.MyExtensions.IsEqualToString(tool_inside, item_inside) && obj.Object.Vector_y > 0)
@@ -167,20 +167,20 @@ namespace BriroVia
 
             }
             else obj.Object.SurfaceElevation = 2000; //reset
-            obj.Presenter.SetZOrder((int)obj.Object.SurfaceElevation * 200); //resort
-            var cont = (HomeLayer)obj.RoomView.GetSuperview();
-            if (touch.GetState() == TouchPhase.TouchPhase.Start)
+            obj.Presenter.MoveToIndex((int)obj.Object.SurfaceElevation * 200); //resort
+            var cont = (HomeLayer)obj.RoomView.FindParentView();
+            if (touch.GetPhase() == TouchPhase.TouchPhase.Start)
             {
                 obj.StartMoving();
                 obj.SetUniformBaseScale(1.2f);
             }
-            switch (touch.GetState())
+            switch (touch.GetPhase())
             {
                 case TouchPhase.TouchPhase.Start:
                 case TouchPhase.TouchPhase.Move:
                     {
-                        CCPoint  currentp= touch.LocationInView(obj.RoomView);
-                        CCPoint firstp = touch.PreviousLocationInView(obj.RoomView);
+                        CCPoint  currentp= touch.GetLocationInView(obj.RoomView);
+                        CCPoint firstp = touch.GetPreviousLocationInView(obj.RoomView);
                         bool throw_not_drag = false;
                         float throwy = currentp.Y - firstp.Y;
                         float throwx = currentp.X - firstp.X;
@@ -201,7 +201,7 @@ namespace BriroVia
 
                                     if (obj.Object.Bool("can"))
                                     {
-                                        if(throwy > 0 || touch.LocationInView(obj.RoomView).Y < 600)
+                                        if(throwy > 0 || touch.GetLocationInView(obj.RoomView).Y < 600)
                                         {
                                             if (numericalD.Y > 420)
                                             {
@@ -241,14 +241,14 @@ namespace BriroVia
                         if (!throw_not_drag)
                         {
                             
-                            context.Point = touch.LocationInView(obj.GetSuperview());
+                            context.Point = touch.GetLocationInView(obj.FindParentView());
                             int clip_size = 90;
 
                             context.Point = new CCPoint(context.Point.X, context.Point.Y - clip_size - obj.Object.Height / 2);
                             float dist = (float)(Math.Pow(context.Point.X - obj.GetLogicalPosition().X,2) + Math.Pow(context.Point.Y - obj.GetLogicalPosition().Y, 2));
                             if (dist > (clip_size * clip_size) + 100|| dist < (clip_size * clip_size) )
                                 {
-                                if (touch.GetState() == TouchPhase.TouchPhase.Start)
+                                if (touch.GetPhase() == TouchPhase.TouchPhase.Start)
                                 {
                                     ViewSprite.RunAnimationCore(0.2, 0, EaseType.End, context.ApplyPoint, null);
                                     break;

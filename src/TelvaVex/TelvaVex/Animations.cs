@@ -4,12 +4,11 @@ using App.Sync;
 using AppUtilities;
 using AudioPlayback;
 using CocosSharp;
-using Collections2;
-using Conversion;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using Effects.ReverseFade;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
-using BriroVia.Activities;
 using Timing;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -19,7 +18,7 @@ namespace BriroVia
 	{
 		public static void MPC_ambulanceXXX(ObjectView car)
 		{
-			AudioPlayer siren = car.RoomView.PlaySound(ResourceStrings.ReadResourceString(15554), true);
+			AudioPlayer siren = car.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(15554), true);
 			siren.set_Position(car.Object.Value(ResourceStrings.ReadResourceString(15384)));
 			siren.set_Looping(true);
 			float level = siren.get_Volume();
@@ -99,7 +98,7 @@ namespace BriroVia
 				{
 					car.Object.BoolValue(ResourceStrings.ReadResourceString(12184), true);
 					car.Object.BoolValue(ResourceStrings.ReadResourceString(15554), true);
-					car.RoomView.PlaySound(ResourceStrings.ReadResourceString(15398), true);
+					car.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(15398), true);
 				}
 				float bounce = AppHelper.NextRandomValue() % 2 / 2.5f;
 				car.SetLogicalPosition(new CCPoint(car.GetLogicalPosition().X, car.Object.Center.Y + bounce));
@@ -193,7 +192,7 @@ namespace BriroVia
 					recentTravel += positions[i - 1].IntValue() - positions[i].IntValue();
 				}
 			}
-			AudioPlayer siren = car.RoomView.PlaySound(ResourceStrings.ReadResourceString(15554), true);
+			AudioPlayer siren = car.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(15554), true);
 			float rate = car.Object.Value(ResourceStrings.ReadResourceString(15384));
 			siren.set_Looping(true);
 			float targetRate = Math.Abs(recentTravel) / 500f + 1f;
@@ -230,7 +229,7 @@ namespace BriroVia
 				return;
 			}
 			car.Object.SurfaceElevation = car.Object.Center.Y + car.Object.Height * car.ScaleY / 2f;
-			car.Presenter.SetDrawOrder(200 * (int)car.Object.SurfaceElevation);
+			car.Presenter.MoveToIndex(200 * (int)car.Object.SurfaceElevation);
 			double frameFactor = GameClock.GetDeltaTime() / 0.02;
 			float friction = 0.95f;
 			bool atEdge = false;

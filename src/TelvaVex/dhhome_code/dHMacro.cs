@@ -3,12 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BriroVia;
 using CocosSharp;
-using patterns;
 using ExtensionMethods;
 using AppUtilities;
 using App.Particles.Spark;
 using App.Sync;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using DelayedCallbacks;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
@@ -74,7 +73,7 @@ namespace BriroVia
 			{
 				objectView.SetTouchEnabled(true);
 			}
-			GameClock.SharedInstance().MinimizeObjectAnimated(cup, cup.Object.Animator_method);
+			GameClock.GetInstance().MinimizeObjectAnimated(cup, cup.Object.Animator_method);
 		}
 
 		public static void Setup_finished_tray(ObjectView holder)

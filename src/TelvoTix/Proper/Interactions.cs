@@ -146,7 +146,7 @@ namespace BriroVia
 					return;
 				}
 
-				ObjectView seat = RoomHostView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42460)));
+				ObjectView seat = RoomHostView.RoomView.FindObjectViewByObject(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42460)));
 
 				SpawnTarget.Sit(seat);
 			}
@@ -174,7 +174,7 @@ namespace BriroVia
 					return;
 				}
 
-				ObjectView seat = RoomHostView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42460)));
+				ObjectView seat = RoomHostView.RoomView.FindObjectViewByObject(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42460)));
 
 				RoomHostView.Sit(seat);
 				RoomHostView.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8220), 1d);
@@ -227,7 +227,7 @@ namespace BriroVia
 					return;
 				}
 
-				ObjectView seat = PopupView.RoomView.FindView(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42496)));
+				ObjectView seat = PopupView.RoomView.FindObjectViewByObject(App.Sync.DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42496)));
 
 				PopupView.Sit(seat);
 				PopupView.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8220), 1d);
@@ -261,7 +261,7 @@ namespace BriroVia
 			{
 				Animations.Ps_till(AnimatedView);
 
-				MovingView.Presenter.SetDrawOrder(AnchorView.Presenter.GetDrawOrder() + 1);
+				MovingView.Presenter.MoveToIndex(AnchorView.Presenter.Index + 1);
 
 				Effects2.ViewSprite.RunAnimationCore(1d, 0d, Easing.EaseType.Quad, OnMoved, OnFadeDone);
 			}
@@ -377,7 +377,7 @@ namespace BriroVia
 
 				Effects2.ViewSprite.RunAnimation(0.1, FloatAction.Finish);
 
-				FloatAction.FloatingView.RoomView.PlayEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(34106), false);
+				FloatAction.FloatingView.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(34106), false);
 			}
 		}
 

@@ -15,7 +15,7 @@ namespace BriroVia
 		public static void Hide_advert (ObjectView ad)
 		{
 			
-			ObjectView current_car = ad.RoomView.H857DvHqhy ("Car0");
+			ObjectView current_car = ad.RoomView.FindObjectViewByName ("Car0");
 			
 			ViewSprite.RunAnimationWithCallback (0.3, delegate {
 				
@@ -30,7 +30,7 @@ namespace BriroVia
 		public static void Arrow_to_house (ObjectView arrow)
 		{
 			
-			ObjectView house = arrow.RoomView.H857DvHqhy ("House2");
+			ObjectView house = arrow.RoomView.FindObjectViewByName ("House2");
 			
 			if (house != null) {
 
@@ -48,11 +48,11 @@ namespace BriroVia
 				
 				if (arrow.Object.Room.PhH1q9oktc () == 3) {
 					
-					arrow.RoomView.GDvxQHjQbk ().FmiSvCnuyB (false);
+					arrow.RoomView.Target.FmiSvCnuyB (false);
 				}
 			} else {
 				
-				arrow.RoomView.GDvxQHjQbk ().FmiSvCnuyB (true);
+				arrow.RoomView.Target.FmiSvCnuyB (true);
 				
 				if (!DeviceEnvironment.IsEnabledWithDefault (RedK47D6Q0EhlUjlpLq.ReadResourceString (6976), false)) {
 					
@@ -94,24 +94,24 @@ namespace BriroVia
 		public static void Arrow_to_street (ObjectView arrow)
 		{
 			
-			if (arrow.RoomView.GDvxQHjQbk ().j6Y1B1SrZD () >= arrow.GetLogicalPosition ().Y) {
+			if (arrow.RoomView.Target.j6Y1B1SrZD () >= arrow.GetLogicalPosition ().Y) {
 				
 				return;
 
 			} else {
 				
-				arrow.SetLogicalPosition (new CCPoint (arrow.GetLogicalPosition ().X, (float)arrow.RoomView.GDvxQHjQbk ().j6Y1B1SrZD ()));
+				arrow.SetLogicalPosition (new CCPoint (arrow.GetLogicalPosition ().X, (float)arrow.RoomView.Target.j6Y1B1SrZD ()));
 				
 				arrow.Object.SurfaceElevation = arrow.GetLogicalPosition ().Y;
 				
-				arrow.Presenter.d7A3YCdc11 ((int)arrow.Object.SurfaceElevation * 200);
+				arrow.Presenter.MoveToIndex ((int)arrow.Object.SurfaceElevation * 200);
 			}
 		}
 
 		public static void Arrow_to_stores (ObjectView arrow)
 		{
 			
-			ObjectView store = arrow.RoomView.H857DvHqhy ("House2");
+			ObjectView store = arrow.RoomView.FindObjectViewByName ("House2");
 			
 			if (store != null) {
 
@@ -159,7 +159,7 @@ namespace BriroVia
 		public static void Arrow_to_school (ObjectView arrow)
 		{
 			
-			ObjectView school = arrow.RoomView.H857DvHqhy ("House2");
+			ObjectView school = arrow.RoomView.FindObjectViewByName ("House2");
 			
 			if (school != null) {
 
@@ -207,7 +207,7 @@ namespace BriroVia
 		public static void Arrow_to_hospital (ObjectView arrow)
 		{
 			
-			ObjectView hospital = arrow.RoomView.H857DvHqhy ("House2");
+			ObjectView hospital = arrow.RoomView.FindObjectViewByName ("House2");
 			
 			if (hospital != null) {
 
@@ -254,7 +254,7 @@ namespace BriroVia
 
 		public static void Arrow_to_mall (ObjectView arrow)
 		{
-			ObjectView mall = arrow.RoomView.H857DvHqhy ("House2");
+			ObjectView mall = arrow.RoomView.FindObjectViewByName ("House2");
 			
 			if (mall != null) {
 
@@ -292,7 +292,7 @@ namespace BriroVia
 			
 			carousel.Object.ValueValue ("horse_y", horse_y);
 			
-			horse_x -= horse_y / 100 * GameClock.MawOwVl4Vc () / 0.02;
+			horse_x -= horse_y / 100 * GameClock.GetDeltaTime () / 0.02;
 			
 			if (horse_x < 0) {
 				horse_x += 360;
@@ -304,7 +304,7 @@ namespace BriroVia
 		public static void Cot_mobile_animal (ObjectView horse)
 		{
 			
-			DHObject carousel = horse.RoomView.GDvxQHjQbk ().Jqr17tfyaY ("Mobile");
+			DHObject carousel = horse.RoomView.Target.Jqr17tfyaY ("Mobile");
 			
 			float angle_y = (carousel.Value ("horse_x") + horse.Object.Value ("horse_offset")) % 360;
 			
@@ -316,7 +316,7 @@ namespace BriroVia
 			
 			horse.Object.SurfaceElevation = zoom * 50 + 51;
 			
-			horse.Presenter.d7A3YCdc11 ((int)horse.Object.SurfaceElevation * 200);
+			horse.Presenter.MoveToIndex ((int)horse.Object.SurfaceElevation * 200);
 			
 			float rotation = angle_y;
 			
@@ -377,7 +377,7 @@ namespace BriroVia
 			
 			toggle.StringValue ("state", bm ? "on" : "off");
 			
-			Roomsound (v.RoomView.m6K7jEtNfp (toggle));
+			Roomsound (v.RoomView.FindObjectViewByObject (toggle));
 		}
 
 		public static void Ic_swirl (ViewSprite view)

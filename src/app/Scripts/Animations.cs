@@ -52,18 +52,18 @@ namespace BriroVia
             {
                 ButtonFadeStep step = new ButtonFadeStep();
                 step.Touch = door;
-                step.Target = step.Touch.Screen.RoomView.FindNodeFast(StringResources.ReadResourceString(11934));
+                step.Target = step.Touch.Screen.RoomView.FindObjectViewByObject(StringResources.ReadResourceString(11934));
                 step.Target.SetIsHidden(false);
                 step.Target.SetNormalizedOpacity(0f);
                 ViewSprite.RunAnimation(0.4, new Action(step.FadeIn));
                 return;
             }
 
-            DHObject key = door.Screen.RoomView.GetHouse().FindObject(door.Screen.Object.StringValue(StringResources.ReadResourceString(11950)));
+            DHObject key = door.Screen.RoomView.Target.FindObject(door.Screen.Object.StringValue(StringResources.ReadResourceString(11950)));
             if (key != null && !key.Open)
                 return;
 
-            door.Button = door.Screen.RoomView.FindNodeFast(StringResources.ReadResourceString(11980));
+            door.Button = door.Screen.RoomView.FindObjectViewByObject(StringResources.ReadResourceString(11980));
             if (door.Button != null)
                 door.Button.SetNormalizedOpacity(0.5f);
 
@@ -114,7 +114,7 @@ namespace BriroVia
         public static void Bunsen(ObjectView bunsen)
         {
             AudioPlayer sound = bunsen.PlaySound();
-            ObjectView flame = bunsen.RoomView.FindNodeFast("flame");
+            ObjectView flame = bunsen.RoomView.FindObjectViewByObject("flame");
 
             if (!flame.Object.BoolValue(StringResources.ReadResourceString(12184)))
             {
@@ -140,7 +140,7 @@ namespace BriroVia
                 return;
             }
 
-            flame.Presenter.SetAnchorPoint(new CCPoint(0.5f, 1f));
+            flame.Presenter.ApplyAnchor(new CCPoint(0.5f, 1f));
             flame.SetNormalizedOpacity(0.5f + AppHelper.NextRandomValue() % 5 / 10f);
             ((CCNode)flame).ScaleY = 0.75f + AppHelper.NextRandomValue() % 5 / 10f;
             ((CCNode)flame).ScaleX = 1f + AppHelper.NextRandomValue() % 5 / 20f;
@@ -151,7 +151,7 @@ namespace BriroVia
         {
             List<DHObject> strings = cradle.Object.Room.ChildrenByName("newtons_string");
             List<DHObject> balls = cradle.Object.Room.ChildrenByName("newtons_ball");
-            cradle.RoomView.RegisterBody(cradle);
+            cradle.RoomView.CreateBody(cradle);
             cradle.B2Body.SetType(b2BodyType.b2_staticBody);
 
             b2Vec2 positionCradle = cradle.B2Body.Position;
@@ -162,8 +162,8 @@ namespace BriroVia
 
             for (int i = 0; i < strings.Count; i++)
             {
-                ball = cradle.RoomView.FindNodeFast(balls[i]) as ObjectView;
-                String = cradle.RoomView.FindNodeFast(strings[i]) as ObjectView;
+                ball = cradle.RoomView.FindObjectViewByObject(balls[i]) as ObjectView;
+                String = cradle.RoomView.FindObjectViewByObject(strings[i]) as ObjectView;
                 modifier = (-(cradle.Object.Width / 2f) + i * ballWidthDivisor) / 90.0f;
 
                 String = Newtons_cradle_create(cradle, ball, String);
@@ -193,8 +193,8 @@ namespace BriroVia
 
             for (int i = 0; i < strings.Count; i++)
             {
-                ObjectView String = cradle.RoomView.FindNodeFast(strings[i]) as ObjectView;
-                ObjectView ball = cradle.RoomView.FindNodeFast(balls[i]) as ObjectView;
+                ObjectView String = cradle.RoomView.FindObjectViewByObject(strings[i]) as ObjectView;
+                ObjectView ball = cradle.RoomView.FindObjectViewByObject(balls[i]) as ObjectView;
                 String.B2Body.SetType(b2BodyType.b2_staticBody);
                 ball.B2Body.SetType(b2BodyType.b2_staticBody);
             }
@@ -209,8 +209,8 @@ namespace BriroVia
 
             for (int i = 0; i < strings.Count; i++)
             {
-                ball = cradle.RoomView.FindNodeFast(balls[i]) as ObjectView;
-                String = cradle.RoomView.FindNodeFast(strings[i]) as ObjectView;
+                ball = cradle.RoomView.FindObjectViewByObject(balls[i]) as ObjectView;
+                String = cradle.RoomView.FindObjectViewByObject(strings[i]) as ObjectView;
                 String.B2Body.SetType(b2BodyType.b2_dynamicBody);
                 ball.B2Body.SetType(b2BodyType.b2_dynamicBody);
             }
@@ -224,7 +224,7 @@ namespace BriroVia
             b2WeldJointDef wjointdef;
             b2BodyDef bodyDef;
 
-            cradle.RoomView.RegisterBody(String);
+            cradle.RoomView.CreateBody(String);
 
             bodyDef = new b2BodyDef();
             bodyDef.type = b2BodyType.b2_dynamicBody;
@@ -257,8 +257,8 @@ namespace BriroVia
 
             ball.Object.SurfaceElevation = 311;
             String.Object.SurfaceElevation = 310;
-            ball.Presenter.SetZOrder(62200);
-            String.Presenter.SetZOrder(62000);
+            ball.Presenter.MoveToIndex(62200);
+            String.Presenter.MoveToIndex(62000);
 
             return String;
         }

@@ -17,7 +17,7 @@ namespace BriroVia
 		// custom drags
 		public static bool Clerk(TouchHandler touch)
 		{
-			ObjectView me = (ObjectView)touch.owner;
+			ObjectView me = (ObjectView)touch.TargetView;
 			float dx = 0, dy = 0;
 			switch (touch.GetPhase())
 			{
@@ -25,8 +25,8 @@ namespace BriroVia
 					me.Object.StartMoving();
 					return true;
 				case TouchPhase.TouchPhase.moved:
-					HomeLayer layer = (HomeLayer)me.RoomView.GetParent();
-					CCPoint p = touch.GetLocationIn(layer), p0 = touch.GetPreviousLocationIn(layer);
+					HomeLayer layer = (HomeLayer)me.RoomView.FindParentView();
+					CCPoint p = touch.GetLocationInView(layer), p0 = touch.GetPreviousLocationInView(layer);
 					dx = p.X - p0.X;
 					dy = p.Y - p0.Y;
 					me.SetLogicalPosition (new CCPoint(me.GetLogicalPosition().X + dx, me.GetLogicalPosition().Y + dy));
@@ -37,23 +37,23 @@ namespace BriroVia
 					DHObject holder = me.Object.MoveToSurface(me.Object.Value (pp.Default.A1_product_overlay));
 					float y = me.Object.Center.Y;
 					me.Object.Center = center;
-					me.Presenter.SetZOrder ((int)(200 * (y + me.Object.Height / 2)));
+					me.Presenter.MoveToIndex ((int)(200 * (y + me.Object.Height / 2)));
 					return true;
 			}
 			return false;
 		}
 
 		public static bool Po_drawer(TouchHandler touch) {
-			ObjectView me = (ObjectView)touch.owner;
+			ObjectView me = (ObjectView)touch.TargetView;
 			if (me.Presenter.GetTag() != 0) {
-				foreach (ViewSprite sibling in me.GetParent().GetSubviews()) {
+				foreach (ViewSprite sibling in me.FindParentView().GetSubviews()) {
 					ObjectView drawer = (ObjectView)sibling;
 					if (drawer.Presenter.GetTag() == 0) {
 						me = drawer;
 					}
 				}
 			}
-			CCPoint p = touch.GetLocationIn(me.RoomView), p0 = touch.GetPreviousLocationIn(me.RoomView);
+			CCPoint p = touch.GetLocationInView(me.RoomView), p0 = touch.GetPreviousLocationInView(me.RoomView);
 			float dy = 0;
 			switch (touch.GetPhase()) {
 				case TouchPhase.TouchPhase.began:
@@ -98,8 +98,8 @@ namespace BriroVia
 
 		public static bool Drinking_fountain (TouchHandler touch)
 		{
-			ObjectView me = (ObjectView)touch.owner;
-			ObjectView sub_object = (ObjectView)me.RoomView.FindSubview (pp.Default.A1_water);
+			ObjectView me = (ObjectView)touch.TargetView;
+			ObjectView sub_object = (ObjectView)me.RoomView.FindObjectViewByName (pp.Default.A1_water);
 			ParticleEmitter emitter = null;
 			foreach (ViewSprite d in sub_object.GetSubviews()) {
 				if (d is ParticleEmitter) {
@@ -122,8 +122,8 @@ namespace BriroVia
 
 		public static bool Seesaw(TouchHandler touch) {
 			DragContext2 context = new DragContext2 ();
-			context.View = (ObjectView)touch.owner;
-			ObjectView seesaw = context.View.GetParent().GetParent() as ObjectView;
+			context.View = (ObjectView)touch.TargetView;
+			ObjectView seesaw = context.View.FindParentView().FindParentView() as ObjectView;
 			if (seesaw == null || !seesaw.Object.Name.IsEqualToString (Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (34044))) {
 				context.View.Object.Drop_position_state = "";
 				context.View.Object.ObjectValue (pp.Default.A1_joint, null);
@@ -133,12 +133,12 @@ namespace BriroVia
 			b2Body body = seesaw.B2Body;
 			b2World world = body.World;
 			b2MouseJoint joint;
-			context.Point = touch.GetLocationIn(context.View.RoomView);
+			context.Point = touch.GetLocationInView(context.View.RoomView);
 			switch (touch.GetPhase())
 			{
 				case TouchPhase.TouchPhase.began:
 					context.View.Object.StartMoving();
-					context.View.Object.Position_state = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (13334) + ((ObjectView)context.View.GetParent()).Object.String (Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (10824));
+					context.View.Object.Position_state = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (13334) + ((ObjectView)context.View.FindParentView()).Object.String (Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (10824));
 					context.View.UpdateImage ();
 					b2BodyDef groundDef = new b2BodyDef();
 					b2Body ground = world.CreateBody (groundDef);
@@ -156,14 +156,14 @@ namespace BriroVia
 					float targetX = context.Point.X / 90;
 					float targetY = (context.View.RoomView.GetContentBounds().Size.Height - context.Point.Y) / 90;
 					joint.SetTarget (new b2Vec2 (targetX, targetY));
-					CCPoint position = context.View.GetParent().ComputeConvertedPoint(context.View.GetLogicalPosition(), context.View.RoomView);
+					CCPoint position = context.View.FindParentView().ComputeConvertedPoint(context.View.GetLogicalPosition(), context.View.RoomView);
 					if ((position.X - context.Point.X) * (position.X - context.Point.X) + (position.Y - context.Point.Y) * (position.Y - context.Point.Y) > 20000) {
 						world.DestroyJoint (joint);
 						context.View.Object.Held_by.Drop (context.View.Object);
 						context.View.Object.StartMoving();
-						context.View.SetLogicalPosition (context.View.RoomView.ConvertPointFrom (context.View.GetLogicalPosition(), context.View.GetParent()));
+						context.View.SetLogicalPosition (context.View.RoomView.ConvertPointFrom (context.View.GetLogicalPosition(), context.View.FindParentView()));
 						context.View.RoomView.AddSubview (context.View);
-						context.View.Presenter.SetZOrder (200000);
+						context.View.Presenter.MoveToIndex (200000);
 						ViewSprite.RunAnimation (0.3, new Action (context.Move));
 						context.View.Object.Drop_position_state = "";
 						context.View.Object.ObjectValue (pp.Default.A1_joint, null);

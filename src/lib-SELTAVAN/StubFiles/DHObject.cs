@@ -11,6 +11,8 @@ using Levels;
 using Notification;
 using BriroVia.Wrappers;
 using PropertyBag = qMiglTloP2Mgj3wnET.PropertyBag;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
+using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {

@@ -7,7 +7,7 @@ using Box2D.Common;
 using AppUtilities;
 using App.Sync;
 using Notification;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Nb4W4rDicAHvwKk6dq7;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -65,11 +65,11 @@ namespace BriroVia
 			{
 				DHObject held_by = balloon.Object.Held_by;
 				string name = held_by.WhereHolding(balloon.Object);
-				ObjectView hold_by = (ObjectView)balloon.GetSuperview();
+				ObjectView hold_by = (ObjectView)balloon.FindParentView();
 				hold_by.Drop(balloon);
 				if (rope_end.Object.Held)
 				{
-					((ObjectView)rope_end.GetSuperview()).Drop(rope_end);
+					((ObjectView)rope_end.FindParentView()).Drop(rope_end);
 				}
 				rope_end.Object.Center = balloon.Object.Center;
 				rope_end.SetLogicalPosition(rope_end.Object.Center);
@@ -152,7 +152,7 @@ namespace BriroVia
 
 			Rope(balloon);
 			ObjectHandlers handler = ObjectHandlers.GetSharedHandler();
-			if (handler != null && handler.IsReady())
+			if (handler != null && handler.IsActive)
 			{
 				balloon.B2Body.SetFixedRotation(true);
 				balloon.B2Body.SetType(b2BodyType.b2_staticBody);
@@ -172,12 +172,12 @@ namespace BriroVia
 				}
 			}
 
-			balloon.Presenter.SetZOrder((int)(rope_end.Object.SurfaceElevation + 5f) * 200 + 10);
+			balloon.Presenter.MoveToIndex((int)(rope_end.Object.SurfaceElevation + 5f) * 200 + 10);
 			balloon.Object.SurfaceElevation = rope_end.Object.SurfaceElevation;
 			DHObject holding = rope_end.Object.Held_by;
 			if (holding != null && holding.Moving)
 			{
-				balloon.Presenter.SetZOrder(400000);
+				balloon.Presenter.MoveToIndex(400000);
 			}
 
 			CCPoint p2 = rope_end.RoomView.ConvertPointFrom(rope_end.GetLogicalPosition(), rope_end.FindParentView());
@@ -200,7 +200,7 @@ namespace BriroVia
 		{
 			ObjectView dial = view.RoomView.FindObjectView(view.Object.String("dial"));
 			dial.StopSound();
-			view.RoomView.PlaySound("police/policekeypad", false).DelayDone(0.2f);
+			view.RoomView.GetOrCreateEffect("police/policekeypad", false).DelayDone(0.2f);
 			DHObject holder = dial.Object.Held_by;
 			if (holder != null && holder.IsType("police"))
 				return;
@@ -211,11 +211,11 @@ namespace BriroVia
 			tones.Add(ResourceStrings.ReadResourceString(23742));
 			tones.Add(ResourceStrings.ReadResourceString(23748));
 			string sound = ResourceStrings.ReadResourceString(23754) + tones[AppHelper.NextRandomValue() % tones.Count].ToString();
-			view.RoomView.PlaySound(sound, false).DelayDone(0.1f);
+			view.RoomView.GetOrCreateEffect(sound, false).DelayDone(0.1f);
 			var d = (int)dial.Object.Value("counting") + 1;
 			dial.Object.ValueValue("counting", d);
 			if (d == 8)
-				view.RoomView.PlaySound("zzzz_empty", true);
+				view.RoomView.GetOrCreateEffect("zzzz_empty", true);
 		}
 
 		public static void Printer_init(ObjectView view) 

@@ -45,7 +45,7 @@ namespace BriroVia
 				emitter.Start();
 				emitter.UpdateParticles(0);
 				emitter.Stop();
-				obj.RoomView.View_for_ObjectByID(Localization.ReadResourceString(14812)).Object.ObjectValue(Localization.ReadResourceString(25766), DateTime.UtcNow);
+				obj.RoomView.FindObjectViewByName(Localization.ReadResourceString(14812)).Object.ObjectValue(Localization.ReadResourceString(25766), DateTime.UtcNow);
 			}
 
 			obj.Object.ValueValue(Localization.ReadResourceString(27860), obj.Object.Vector_y);
@@ -105,7 +105,7 @@ namespace BriroVia
 			});
 			newcd.SetTouchEnabled(false);
 
-			ObjectView oldcd = stereo.RoomView.View_for_ObjectByID(stereo.Object.String(Localization.ReadResourceString(16660)));
+			ObjectView oldcd = stereo.RoomView.FindObjectViewByName(stereo.Object.String(Localization.ReadResourceString(16660)));
 			oldcd.SetTouchEnabled(true);
 			oldcd.SetLogicalPosition(stereo.RoomView.ConvertPointFrom(oldcd.GetLogicalPosition(), stereo));
 			stereo.RoomView.AddObjectView(oldcd);
@@ -125,7 +125,7 @@ namespace BriroVia
 				xobject.UpdateImage();
 				subject.PlaySound();
 				xobject.UpdatePosition();
-				xobject.Presenter.SetLayer(1);
+				xobject.Presenter.MoveToIndex(1);
 
 				return true;
 			}

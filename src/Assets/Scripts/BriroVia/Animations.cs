@@ -16,14 +16,14 @@ namespace BriroVia
 	{
 		static void RemoveOldestObjectsMax(ObjectView thing, int max)
 		{
-			var objectsSimilarToThing = thing.RoomView.GetAllObjects().GetObjectsByName(thing.Object.Name).OrderBy(
+			var objectsSimilarToThing = thing.RoomView.Target.GetObjectsByName(thing.Object.Name).OrderBy(
 				o => o.Value("rawArg")).ToList();
 
 			while (objectsSimilarToThing.Count > max)
 			{
 				var hideAction = new HideObjectAction();
 				var toDestroy = objectsSimilarToThing[0];
-				hideAction.Target = thing.RoomView.GetObjectView(toDestroy);
+				hideAction.Target = thing.RoomView.FindObjectViewByObject(toDestroy);
 
 				objectsSimilarToThing.RemoveAt(0);
 
@@ -83,7 +83,7 @@ namespace BriroVia
 				item.Object.State = "Bits";
 				item.UpdateImage();
 
-				item.RoomView.Play("done", false);
+				item.RoomView.GetOrCreateEffect("done", false);
 			}
 		}
 
@@ -144,7 +144,7 @@ namespace BriroVia
 			if (!foundEmpty)
 				return;
 
-			foreach (var o1 in v.RoomView.GetAllObjects().GetObjectsByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(26904)))
+			foreach (var o1 in v.RoomView.Target.GetObjectsByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(26904)))
 			{
 				if (o1.Moving)
 					return;
@@ -158,7 +158,7 @@ namespace BriroVia
 
 			nudge.Target = new ObjectView(copy);
 
-			v.RoomView.AddObject(nudge.Target);
+			v.RoomView.AddObjectView(nudge.Target);
 
 			v.Hold(nudge.Target, "arg");
 

@@ -6,8 +6,8 @@ using ExtensionMethods;
 using BriroVia;
 using Effects2;
 using App.Rendering;
-using Conversion;
-using Storage;
+using Lbis1SdFoarcsgxxJj;
+using qMiglTloP2Mgj3wnET;
 using Nb4W4rDicAHvwKk6dq7;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -36,7 +36,7 @@ namespace BriroVia
                 var step = new CenterStep();
                 DHObject obj = (DHObject)objects[0];
                 step.Target = hook.FindObjectView(obj);
-                step.Target.SetLogicalPosition(step.Target.RoomView.ConvertPointFrom(step.Target.GetLogicalPosition(), step.Target.GetContainerView()));
+                step.Target.SetLogicalPosition(step.Target.RoomView.ConvertPointFrom(step.Target.GetLogicalPosition(), step.Target.FindParentView()));
                 hook.Drop(step.Target);
                 step.Target.Object.PlaceAtMinz(step.Target.GetLogicalPosition(), 0f);
                 ViewSprite.RunAnimation(0.1, step.CenterAndRefresh);
@@ -53,7 +53,7 @@ namespace BriroVia
 
         public static bool Fill_beaker(ObjectView beaker, ObjectView chemical_flask)
         {
-            if (beaker.RoomView.ConvertPointFrom(beaker.GetLogicalPosition(), beaker.GetContainerView()).Y < beaker.RoomView.ConvertPointFrom(chemical_flask.GetLogicalPosition(), chemical_flask.FindParentView()).Y)
+            if (beaker.RoomView.ConvertPointFrom(beaker.GetLogicalPosition(), beaker.FindParentView()).Y < beaker.RoomView.ConvertPointFrom(chemical_flask.GetLogicalPosition(), chemical_flask.FindParentView()).Y)
             {
                 return false;
             }
@@ -82,7 +82,7 @@ namespace BriroVia
 
             beaker2.PlayBackgroundSound("藥劑倒入");
 
-            if (beaker.RoomView.ConvertPointFrom(beaker.GetLogicalPosition(), beaker.GetContainerView()).X > beaker.RoomView.ConvertPointFrom(chemical_flask.GetLogicalPosition(), chemical_flask.GetContainerView()).X)
+            if (beaker.RoomView.ConvertPointFrom(beaker.GetLogicalPosition(), beaker.FindParentView()).X > beaker.RoomView.ConvertPointFrom(chemical_flask.GetLogicalPosition(), chemical_flask.FindParentView()).X)
             {
                 if (chemical_flask.GetRotationAngle() < 50f)
                 {
@@ -243,7 +243,7 @@ namespace BriroVia
 
         public static bool Erase(ObjectView boardView, ObjectView eraser)
         {
-            ObjectView target = boardView.RoomView.FindObjectViewNamed(StringResources.ReadResourceString(27478));
+            ObjectView target = boardView.RoomView.FindObjectViewByName(StringResources.ReadResourceString(27478));
             if (target != null)
             {
                 target.Object.NumberValue(StringResources.ReadResourceString(14326), 10);
@@ -255,7 +255,7 @@ namespace BriroVia
 
             CCPoint? temp = (CCPoint?)eraser.Object.TempObject("eraser_temp_coord");
 
-            CCPoint point = boardView.ConvertPointFrom(eraser.GetLogicalPosition(), eraser.GetContainerView());
+            CCPoint point = boardView.ConvertPointFrom(eraser.GetLogicalPosition(), eraser.FindParentView());
             if (flag)
                 point = boardView.ConvertPointFrom(new CCPoint(24, 190), eraser);
 

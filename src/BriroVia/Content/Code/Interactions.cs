@@ -1,10 +1,9 @@
 using CocosSharp;
 using Microsoft.Xna.Framework;
 using System;
-using TelvaVex;
 using ExtensionMethods;
-using Collections2;
-using Conversion;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using AppUtilities;
 using App.Sync;
 using DelayedCallbacks;
@@ -31,7 +30,7 @@ namespace BriroVia
             if (hover.Target.Object.Held)
                 return false;
 
-            person_hand_position = bed.ConvertPointFrom (hover.Target.GetLogicalPosition (), hover.Target.qwHQVixy3d ());
+            person_hand_position = bed.ConvertPointFrom (hover.Target.GetLogicalPosition (), hover.Target.FindParentView ());
 
             if (!CGRect.ContainsPoint (bed.GetContentBounds (), person_hand_position))
                 return false;
@@ -73,8 +72,8 @@ namespace BriroVia
             if (person.Object.IsType ("PatientAwake"))
                 return false;
 
-            mask_position = person.ConvertPointFrom (mask.GetLogicalPosition (), mask.qwHQVixy3d ());
-            mask_node = person.Object.GetRectFor ("MaskNode").I6IpaK0T2g ();
+            mask_position = person.ConvertPointFrom (mask.GetLogicalPosition (), mask.FindParentView ());
+            mask_node = person.Object.GetRectFor ("MaskNode").GetRect ();
 
             if (Math.Abs (CGRect.GetMidY (mask_node) - mask_position.Y) > 20)
                 return false;
@@ -99,7 +98,7 @@ namespace BriroVia
         public static bool Oxygen_mask (ObjectView person, ObjectView mask)
         {
 
-            CCPoint mask_position = person.ConvertPointFrom (mask.GetLogicalPosition (), mask.qwHQVixy3d ());
+            CCPoint mask_position = person.ConvertPointFrom (mask.GetLogicalPosition (), mask.FindParentView ());
 
             if (mask_position.X < person.Object.Width / 2 - 10)
                 return false;
@@ -213,7 +212,7 @@ namespace BriroVia
             if (stamp.Object.Vector_y < 5)
                 return false;
 
-            stamp.RoomView.fIl7cKw7oX ("StampOnPaperEnd", true);
+            stamp.RoomView.GetOrCreateEffect ("StampOnPaperEnd", true);
             paper.Object.State = "StampOnPaperEnd";
 
             paper.UpdateImage ();
@@ -280,7 +279,7 @@ namespace BriroVia
             if (!person.Object.PersonType.IsEqualToString ("Doctor"))
                 return false;
 
-            if (!CGRect.ContainsPoint (bed.RoomView.ConvertRect (bed.GetFrameRect (), bed.qwHQVixy3d ()), person.GetLogicalPosition ()))
+            if (!CGRect.ContainsPoint (bed.RoomView.ConvertRect (bed.GetFrameRect (), bed.FindParentView ()), person.GetLogicalPosition ()))
                 return false;
 
             bed_object = ((ObjectList) bed.Object.GetObjectsOn ("PersonOnBed"))[0] as DHObject;
@@ -334,7 +333,7 @@ namespace BriroVia
 
                     ObjectView view = hook.FindObjectView (Role_on_Hook);
 
-                    view.SetLogicalPosition (view.RoomView.ConvertPointFrom (view.GetLogicalPosition (), view.qwHQVixy3d ()));
+                    view.SetLogicalPosition (view.RoomView.ConvertPointFrom (view.GetLogicalPosition (), view.FindParentView ()));
 
                     hook.Drop (view);
 
@@ -347,7 +346,7 @@ namespace BriroVia
 
             hook.Hold (Object, "Hook");
 
-            hook.RoomView.fIl7cKw7oX ("InfusionLeak", false);
+            hook.RoomView.GetOrCreateEffect ("InfusionLeak", false);
 
             return true;
 
@@ -483,7 +482,7 @@ namespace BriroVia
             if ((device_plist = (PropertyBag) device.ObjectValue ("PlistInfo")) == null)
                 return status;
 
-            status = device_plist.N4Ha6aWwOl (person.PersonType).BoolValue ();
+            status = device_plist.ObjectForKey (person.PersonType).BoolValue ();
 
             return status;
 

@@ -4,8 +4,8 @@ using CocosSharp;
 using Effects2;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
-using BriroVia.Model;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
@@ -63,7 +63,7 @@ namespace BriroVia
             person.Object.Position_state = "up";
             person.UpdateImage();
             person.SetUniformBaseScale(0.8f);
-            person.Presenter.SetDepth(19800);
+            person.Presenter.MoveToIndex(19800);
             person.SetRotationAngle(-35f);
             person.SetLogicalPosition(new CCPoint(person.GetLogicalPosition().X, 225 + ((person.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 1.5f)));
             return true;
@@ -74,7 +74,7 @@ namespace BriroVia
                 return true;
             person.Object.Position_state = "";
             person.UpdateImage();
-            person.Presenter.SetDepth(200000);
+            person.Presenter.MoveToIndex(200000);
             person.SetRotationAngle(0f);
             return true;
         }
@@ -98,7 +98,7 @@ namespace BriroVia
             slideAction.RoomHostView.SetTouchEnabled(false);
             slideAction.RoomHostView.Object.Position_state = "up";
             slideAction.RoomHostView.UpdateImage();
-            slideAction.RoomHostView.Presenter.SetDepth((int)slide.Object.Z * 200);
+            slideAction.RoomHostView.Presenter.MoveToIndex((int)slide.Object.Z * 200);
             slide.PlaySound();
             slideAction.RoomHostView.SetRotationAngle(-35f);
             slideAction.RoomHostView.SetUniformBaseScale(0.8f);
@@ -113,7 +113,7 @@ namespace BriroVia
                 ViewSprite.RunAnimationCore(0.7, 0.7, Easing.EaseType.Linear, new Action(slideAction.ResetRotation), null);
             }
 
-            slideAction.SpawnTarget = slideAction.RoomHostView.RoomView.GetScreenObject(DeviceEnvironment.GetCachedObject2("hat"));
+            slideAction.SpawnTarget = slideAction.RoomHostView.RoomView.FindObjectViewByObject(DeviceEnvironment.GetCachedObject2("hat"));
             slideAction.SpawnTarget.SetLogicalPosition(new CCPoint(0, 0));
             ViewSprite.RunAnimationCore(0.1, 0.7, Easing.EaseType.Linear, new Action(slideAction.MoveToOrigin), new Action<bool>(slideAction.PlaceRoomView));
             ViewSprite.RunAnimationCore(1.4, 0d, (slideAction.RoomHostView.Object.IsType("hat") ? Easing.EaseType.EaseOut : Easing.EaseType.Linear), new Action(slideAction.MoveToCorner), new Action<bool>(slideAction.UpdateRoomView));
@@ -131,7 +131,7 @@ namespace BriroVia
             person.Object.Position_state = "up";
             person.UpdateImage();
             person.SetUniformBaseScale(0.8f);
-            person.Presenter.SetDepth(19800);
+            person.Presenter.MoveToIndex(19800);
             person.SetRotationAngle(65f);
             person.SetLogicalPosition(new CCPoint(person.GetLogicalPosition().X, 215 - ((person.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 2)));
             return true;
@@ -144,7 +144,7 @@ namespace BriroVia
 
             person.Object.Position_state = "";
             person.UpdateImage();
-            person.Presenter.SetDepth(200000);
+            person.Presenter.MoveToIndex(200000);
             person.SetRotationAngle(0f);
 
             if (!person.Object.Held)
@@ -178,7 +178,7 @@ namespace BriroVia
             popupAction.PopupView.ClearRotationState();
             popupAction.PopupView.UpdateImage();
             slide.PlaySound();
-            popupAction.PopupView.Presenter.SetDepth(19800);
+            popupAction.PopupView.Presenter.MoveToIndex(19800);
             popupAction.PopupView.SetRotationAngle(65f);
             popupAction.PopupView.SetUniformBaseScale(0.8f);
             popupAction.PopupView.SetLogicalPosition(new CCPoint(popupAction.PopupView.GetLogicalPosition().X, 215 - (popupAction.PopupView.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 2));

@@ -5,13 +5,12 @@ using CocosSharp;
 using ExtensionMethods;
 using App.Sync;
 using AppUtilities;
-using Conversion;
+using Lbis1SdFoarcsgxxJj;
 using Frames;
 using Counters;
 using Actions2;
 using Effects2;
 using qMiglTloP2Mgj3wnET;
-using Xamarin.Essentials;
 using Serilog;
 using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -81,7 +80,7 @@ namespace BriroVia
             data.SetValueForKey (ObjectItem.ToNumberValue (580 + AppHelper.NextRandomValue () % 160), Strings.ReadResourceString (5296));
             data.SetValueForKey (ObjectItem.ToNumberValue (1L), Strings.ReadResourceString (5174));
             data.SetValueForKey (ObjectItem.ToDoubleObject (0.07), Strings.ReadResourceString (21244));
-            data.SetValueForKey (ObjectItem.BrdEhiwKQu (AppHelper.NextRandomValue () % 10 > 4), Strings.ReadResourceString (13366));
+            data.SetValueForKey (ObjectItem.ToBoolValue (AppHelper.NextRandomValue () % 10 > 4), Strings.ReadResourceString (13366));
             data.SetObjectForKey ((object)DateTime.UtcNow, Strings.ReadResourceString (21258));
 
             DHObject model = new DHObject (data, view.Object.Room);
@@ -115,7 +114,7 @@ namespace BriroVia
                 paw.ValueValue (Strings.ReadResourceString (21244), (double)opacity);
             }
 
-            view.RoomView.gyM76dkEOE ();
+            view.RoomView.UpdateObjectViews ();
         }
 
         public static void Spraycleaner (ObjectView spray)
@@ -159,7 +158,7 @@ namespace BriroVia
 
                 smoke.Vector_x = -5f;
 
-                spray.RoomView.m6K7jEtNfp (smoke).SetNormalizedOpacity (0.85f);
+                spray.RoomView.FindObjectViewByObject (smoke).SetNormalizedOpacity (0.85f);
 
                 smoke.StringValue (Strings.ReadResourceString (11436), Strings.ReadResourceString (21476));
             }
@@ -209,7 +208,7 @@ namespace BriroVia
             bool on = fan.Object.Bool (Strings.ReadResourceString (12184));
 
             fan.Object.BoolValue (Strings.ReadResourceString (12184), !on);
-            fan.RoomView.fIl7cKw7oX (Strings.ReadResourceString (19526), false);
+            fan.RoomView.GetOrCreateEffect (Strings.ReadResourceString (19526), false);
         }
 
         public static void Ceiling_fan (ObjectView fan)
@@ -267,7 +266,7 @@ namespace BriroVia
 
             float revealed = book.Object.Value (Strings.ReadResourceString (21644));
 
-            page.qwHQVixy3d ().SetIsHidden (revealed == 0f);
+            page.FindParentView ().SetIsHidden (revealed == 0f);
 
             revealed = revealed / 160f + 0.4f;
 
@@ -278,9 +277,9 @@ namespace BriroVia
 
             CCPoint moveTo = new CCPoint (book.Object.Width / 2f + x, book.Object.Height / 2f);
 
-            if (!moveTo.Equals (page.qwHQVixy3d ().GetLogicalPosition ()))
+            if (!moveTo.Equals (page.FindParentView ().GetLogicalPosition ()))
             {
-                page.qwHQVixy3d ().SetLogicalPosition (moveTo);
+                page.FindParentView ().SetLogicalPosition (moveTo);
                 page.SetLogicalPosition (new CCPoint (book.Object.Width / 2f - x, book.Object.Height / 2f));
             }
 
@@ -290,7 +289,7 @@ namespace BriroVia
             if (position_state.IsEqualToString (Strings.ReadResourceString (21510))
                 || position_state.IsEqualToString (Strings.ReadResourceString (21530)))
             {
-                ((CCNode)page.qwHQVixy3d ()).ScaleX = -1f;
+                ((CCNode)page.FindParentView ()).ScaleX = -1f;
                 ((CCNode)page).ScaleX = -1f;
 
                 if (position_state.IsEqualToString (Strings.ReadResourceString (21530)))
@@ -298,7 +297,7 @@ namespace BriroVia
             }
             else
             {
-                ((CCNode)page.qwHQVixy3d ()).ScaleX = 1f;
+                ((CCNode)page.FindParentView ()).ScaleX = 1f;
                 ((CCNode)page).ScaleX = 1f;
             }
         }

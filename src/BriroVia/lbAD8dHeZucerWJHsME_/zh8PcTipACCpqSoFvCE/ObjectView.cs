@@ -4,8 +4,8 @@ using System.Reflection;
 using Audio;
 using Behaviors;
 using CocosSharp;
-using Collections2;
-using Conversion;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using Effects2;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
@@ -76,7 +76,7 @@ namespace BriroVia
             {
                 foreach (var obn in thingview.Object.Holding.Keys)
                 {
-                    var item = thingview.Object.Holding.ItemForKey(obn);
+                    var item = thingview.Object.Holding.ObjectForKey(obn);
                     var list = new ObjectList(Array.Empty<ObjectItem>());
                     if (item is DHObject)
                         list.Add(item);
@@ -178,7 +178,7 @@ namespace BriroVia
             }
 
             Object.HoldOn(thingview.Object, part);
-            thingview.Presenter.SetZOrder(0);
+            thingview.Presenter.MoveToIndex(0);
             AddSubview(thingview);
             thingview.UpdateImage();
 
@@ -191,7 +191,7 @@ namespace BriroVia
             }
             else
             {
-                var rect = Object.GetRectFor(part).ToGlobal();
+                var rect = Object.GetRectFor(part).GetRect();
 
                 if (part.IsEqualToString(ResourceStrings.ReadResourceString(39856)))
                 {
@@ -252,7 +252,7 @@ namespace BriroVia
 
                 SetLogicalPosition(parent.ComputeConvertedPoint(point, FindParentView()));
 
-                Presenter.SetZOrder(400000);
+                Presenter.MoveToIndex(400000);
 
                 var holder = Object.held_by;
                 var which = Object.held_by.WhereHolding(Object);
@@ -289,7 +289,7 @@ namespace BriroVia
             if (Object.BoolValue(ResourceStrings.ReadResourceString(8252)))
                 return;
 
-            Presenter.SetZOrder(200000);
+            Presenter.MoveToIndex(200000);
         }
 
     }

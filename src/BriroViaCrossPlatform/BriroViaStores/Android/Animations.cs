@@ -259,7 +259,7 @@ namespace BriroVia
                 view.Object.BoolValue("stove_light_on", true);
                 pm.Start();
 
-                view.RoomView.PlaySound("play_fire_sound", false);
+                view.RoomView.GetOrCreateEffect("play_fire_sound", false);
             }
             else
             {

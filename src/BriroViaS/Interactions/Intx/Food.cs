@@ -1,14 +1,9 @@
-using Collections2;
-using BriroVia.Pedestrians;
 using System;
 using System.Collections.Generic;
-using Tutorial.Pedestrian.Extensions;
 using ValuesHere;
 using static ValuesHere.StringsUsed;
-using BriroVia.Missions;
 using Android;
 using ExtensionMethods;
-using Tutorial.Player.Extensions;
 using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia
@@ -51,7 +46,7 @@ namespace BriroVia
                 chopsticks.Object.Room.Place(noodles1);
                 noodles1.StringValue(noodles, box.Object.String(noodles));
                 ObjectView noodles1View = new ObjectView(noodles1);
-                chopsticks.RoomView.Add_view_to_view(noodles1View);
+                chopsticks.RoomView.AddObjectView(noodles1View);
                 noodles1View.SetLogicalPosition(chopsticks.RoomView.ConvertPointFrom(new CocosSharp.CCPoint(8f, chopsticks.Object.Height - 4f), chopsticks));
                 chopsticks.Hold(noodles1View, chopsticks_stick);
                 chopsticks.UpdateImage();

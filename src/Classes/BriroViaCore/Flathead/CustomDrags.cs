@@ -9,14 +9,14 @@ using Effects2;
 using Input;
 using Nb4W4rDicAHvwKk6dq7;
 using Rooms;
-using SCeYmm1dt2RfUa27vK9;
-using sduPJoHk1QUkKI3DNG;
+using Easing;
 using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia {
+	using TouchPhase = global::TouchPhase.TouchPhase;
 	internal partial class CustomDrags {
 		public static bool Wheel(TouchHandler touch) {
-			ObjectView view = (ObjectView)touch.Sprite;
+			ObjectView view = (ObjectView)touch.TargetView;
 			var obj = view.Object;
 			var roomView = view.RoomView;
 
@@ -24,10 +24,10 @@ namespace BriroVia {
 			if (sound == null) sound = view.PlayBackgroundSound(StringTable.ReadResourceString(14562));
 			sound.SetVolume(0f);
 
-			if (touch.TaskState() == TouchPhase.Began) {
+			if (touch.GetPhase() == TouchPhase.Began) {
 				obj.ValueValue(StringTable.ReadResourceString(11036), 0d);
 				var start = view.GetLogicalPosition();
-				var finish = touch.GetLocation(roomView);
+				var finish = touch.GetLocationInView(roomView);
 				double X = finish.X - start.X;
 				double Y = finish.Y - start.Y;
 				if (Y == 0) Y = 0.00001;
@@ -36,9 +36,9 @@ namespace BriroVia {
 				if (Y < 0) Z += System.Math.PI;
 				obj.ValueValue(StringTable.ReadResourceString(33676), Z);
 			}
-			else if (touch.TaskState() == TouchPhase.Moved) {
+			else if (touch.GetPhase() == TouchPhase.Moved) {
 				var start = view.GetLogicalPosition();
-				var finish = touch.GetLocation(roomView);
+				var finish = touch.GetLocationInView(roomView);
 				double X = finish.X - start.X;
 				double Y = finish.Y - start.Y;
 				if (Y == 0) Y = 0.00001;
@@ -57,7 +57,7 @@ namespace BriroVia {
 				obj.ValueValue(StringTable.ReadResourceString(14542), dZ);
 				view.SetRotationAngle((float)(obj.Value(StringTable.ReadResourceString(11022)) * 180 / System.Math.PI));
 			}
-			else if (touch.TaskState() == TouchPhase.Ended || touch.TaskState() == TouchPhase.Cancelled) {
+			else if (touch.GetPhase() == TouchPhase.Ended || touch.GetPhase() == TouchPhase.Cancelled) {
 				obj.ValueValue(StringTable.ReadResourceString(11036), (double)obj.Value(StringTable.ReadResourceString(14542)));
 			}
 
@@ -66,20 +66,20 @@ namespace BriroVia {
 
 		public static bool Carrot(TouchHandler touch) {
 			var context = new CarrotContext();
-			context.View = (ObjectView)touch.Sprite;
+			context.View = (ObjectView)touch.TargetView;
 			var roomView = context.View.RoomView;
 			float dY;
 
-			if (touch.TaskState() == TouchPhase.Began)
+			if (touch.GetPhase() == TouchPhase.Began)
 			{
 				if (context.View.Object.Value(StringTable.ReadResourceString(8220)) >= 0.6)
 				{
 					roomView.GetOrCreateEffect(StringTable.ReadResourceString(18138), true);
 				}
 			}
-			else if (touch.TaskState() == TouchPhase.Moved)
+			else if (touch.GetPhase() == TouchPhase.Moved)
 			{
-				context.Point = touch.GetLocation(roomView);
+				context.Point = touch.GetLocationInView(roomView);
 				var current = touch.GetStartLocation(roomView);
 				dY = (context.Point.Y - current.Y) / 10f;
 				if (dY > 0f)
@@ -94,7 +94,7 @@ namespace BriroVia {
 				if (context.View.Object.Value(StringTable.ReadResourceString(33702)) + context.View.Object.Height / 2f - context.View.GetLogicalPosition().Y > 40f)
 				{
 					context.View.Object.StartMoving();
-					context.View.Presenter.SetZOrder(200000);
+					context.View.Presenter.MoveToIndex(200000);
 					ViewSprite.RunAnimationCore(0.2, 0d, EaseType.EaseOut, context.Move, null);
 					context.View.Object.StringValue(StringTable.ReadResourceString(10788), null);
 					context.View.Object.StringValue(StringTable.ReadResourceString(11436), null);
@@ -112,7 +112,7 @@ namespace BriroVia {
 					roomView.MarkLayoutDirty();
 				}
 			}
-			else if (touch.TaskState() == TouchPhase.Ended || touch.TaskState() == TouchPhase.Cancelled)
+			else if (touch.GetPhase() == TouchPhase.Ended || touch.GetPhase() == TouchPhase.Cancelled)
 			{
 				AudioPlayer eatSound = roomView.GetOrCreateEffect(StringTable.ReadResourceString(18138), true);
 				if (eatSound != null)
@@ -125,14 +125,14 @@ namespace BriroVia {
 
 		public static bool Pick_flower(TouchHandler touch) {
 			var context = new FlowerContext();
-			context.View = (ObjectView)touch.Sprite;
+			context.View = (ObjectView)touch.TargetView;
 			var roomView = context.View.RoomView;
 
-			if (touch.TaskState() == TouchPhase.Began) {
+			if (touch.GetPhase() == TouchPhase.Began) {
 				return true;
 			}
-			else if (touch.TaskState() == TouchPhase.Moved) {
-				context.Point = touch.GetLocation(roomView);
+			else if (touch.GetPhase() == TouchPhase.Moved) {
+				context.Point = touch.GetLocationInView(roomView);
 				var current = touch.GetStartLocation(roomView);
 				float dY = (context.Point.Y - current.Y) / 10f;
 				if (dY > 0f) {
@@ -145,8 +145,8 @@ namespace BriroVia {
 
 				if (context.View.Object.Value(StringTable.ReadResourceString(33702)) + context.View.Object.Height / 2f - context.View.GetLogicalPosition().Y > 15f) {
 					context.View.Object.StartMoving();
-					context.View.Presenter.SetZOrder(200000);
-					context.View.Presenter.SetAnchorPoint(new CCPoint(0.5f, 0.5f));
+					context.View.Presenter.MoveToIndex(200000);
+					context.View.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.5f));
 					ViewSprite.RunAnimationCore(0.2, 0d, EaseType.EaseOut, context.Move, null);
 					context.View.Object.StringValue(StringTable.ReadResourceString(10788), null);
 					context.View.Object.StringValue(StringTable.ReadResourceString(11436), null);
@@ -175,7 +175,7 @@ namespace BriroVia {
 					}
 				}
 			}
-			else if (touch.TaskState() == TouchPhase.Ended || touch.TaskState() == TouchPhase.Cancelled) {
+			else if (touch.GetPhase() == TouchPhase.Ended || touch.GetPhase() == TouchPhase.Cancelled) {
 				context.View.SetLogicalPosition(new CCPoint(context.View.Object.Center.X, context.View.Object.Center.Y));
 			}
 			return true;

@@ -6,8 +6,8 @@ using Microsoft.Xna.Framework;
 using BriroVia;
 using App.Sync;
 using AppUtilities;
-using Collections2;
-using Conversion;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using Easing;
 using Effects2;
 using ExtensionMethods;
@@ -58,12 +58,12 @@ namespace BriroVia
 
             strawBelow.SetTouchEnabled(true);
 
-            List<DHObject> availableStrawsInFridge = straw.RoomView.GetRoom().GetObjectsNamed(straw.Object.Name).OrderBy(x => x).ToList();
+            List<DHObject> availableStrawsInFridge = straw.RoomView.Target.GetObjectsNamed(straw.Object.Name).OrderBy(x => x).ToList();
             while (availableStrawsInFridge.Count > 7)
             {
                 StrawState strawState = new StrawState();
                 DHObject nextFilledStraw = availableStrawsInFridge[0];
-                strawState.view = straw.RoomView.GetObjectView(nextFilledStraw);
+                strawState.view = straw.RoomView.FindObjectViewByObject(nextFilledStraw);
 
                 if (strawState.view == null)
                     nextFilledStraw.Destroy();
@@ -114,7 +114,7 @@ namespace BriroVia
                 tillState.centeredView.Object.Center = new CCPoint(
                     tillState.centeredView.Object.Center.X + till.Object.Value("PositionOffsetX"),
                     tillState.centeredView.Object.Center.Y + till.Object.Value("PositionOffsetY"));
-                till.RoomView.PlayPrompt(Localization.ReadResourceString(21856), false);
+                till.RoomView.GetOrCreateEffect(Localization.ReadResourceString(21856), false);
                 ViewSprite.RunAnimationCore(1.0, 0.0, EaseType.SineInOut, tillState.CenterView, tillState.ClearFlag);
             }
             else
@@ -122,7 +122,7 @@ namespace BriroVia
                 tillState.centeredView.Object.Center = new CCPoint(
                     tillState.centeredView.Object.Center.X - till.Object.Value("PositionOffsetX"),
                     tillState.centeredView.Object.Center.Y - till.Object.Value("PositionOffsetY"));
-                till.RoomView.PlayPrompt(Localization.ReadResourceString(21878), false);
+                till.RoomView.GetOrCreateEffect(Localization.ReadResourceString(21878), false);
                 ViewSprite.RunAnimationCore(0.6, 0.0, EaseType.SineInOut, tillState.RecenterView, tillState.ClearFlagNow);
             }
         } //end Ps_till

@@ -146,7 +146,7 @@ namespace BriroVia
         {
             RoomTintAction tint = new RoomTintAction();
             tint.Target = shower;
-            var a = (Gameplay.HomeLayer)shower.RoomView?.GetLayer();
+            var a = (Gameplay.HomeLayer)shower.RoomView?.FindParentView();
             if(a == null) return;
             string rules = a.GetPageKey();
             PolygonRendering.PolygonOutline window_particle_fx = (PolygonRendering.PolygonOutline)shower.GetSubviews()[0];

@@ -1,14 +1,9 @@
 using System.Linq;
 using CocosSharp;
-using TelvaVex.Core;
-using TelvaVex.Core.Objects;
-using TelvaVex;
-using TelvaVex.Port;
-using TelvaVex.Core.Geometry;
 using System;
-using TelvaVex.Core.Serialization;
 using ExtensionMethods;
 using Effects2;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
@@ -28,7 +23,7 @@ namespace BriroVia
 
                 Init_pencil_box ((ObjectView)pencil.Holder);
 
-                var holders = pencil.RoomView.ObjectsOnGround
+                var holders = pencil.RoomView.Target
                     .GetObjectsByName (pencil.Object.Name)
                     .OrderBy (h => h.RGFALknk2u ())
                     .ToList ();
@@ -63,7 +58,7 @@ namespace BriroVia
 
                 Init_pencil_box ((ObjectView)pencil.Holder);
 
-                var holders = pencil.RoomView.ObjectsOnGround
+                var holders = pencil.RoomView.Target
                     .GetObjectsByName (pencil.Object.Name)
                     .OrderBy (h => h.XHAA01bRxv ())
                     .ToList ();
@@ -179,7 +174,7 @@ namespace BriroVia
 
         public static void Init_stage_backdrop(ObjectView view)
         {
-            var backdrop = view.RoomView.FindObject ("stage_backdrop");
+            var backdrop = view.RoomView.FindObjectViewByName ("stage_backdrop");
 
             if (backdrop == null)
                 return;
@@ -191,7 +186,7 @@ namespace BriroVia
             if (view.Object.Value ("backdrop") == 1)
                 backdrop.SetLogicalPosition (new CCPoint (backdrop.GetLogicalPosition ().X, CGRect.GetMaxY (view.GetContentBounds ()) - backdrop.Object.Height / 2));
 
-            backdrop = view.RoomView.FindObject ("stage_backdrop_coral_closet");
+            backdrop = view.RoomView.FindObjectViewByName ("stage_backdrop_coral_closet");
 
             if (backdrop == null)
                 return;
@@ -202,7 +197,7 @@ namespace BriroVia
             if (view.Object.Value ("backdrop") == 2)
                 backdrop.SetLogicalPosition (new CCPoint (backdrop.GetLogicalPosition ().X, CGRect.GetMaxY (view.GetContentBounds ()) - backdrop.Object.Height / 2));
 
-            backdrop = view.RoomView.FindObject ("stage_backdrop_planet_3");
+            backdrop = view.RoomView.FindObjectViewByName ("stage_backdrop_planet_3");
 
             if (backdrop == null)
                 return;
@@ -213,7 +208,7 @@ namespace BriroVia
             if (view.Object.Value ("backdrop") == 3)
                 backdrop.SetLogicalPosition (new CCPoint (backdrop.GetLogicalPosition ().X, CGRect.GetMaxY (view.GetContentBounds ()) - backdrop.Object.Height / 2));
 
-            backdrop = view.RoomView.FindObject ("stage_backdrop_high_tech");
+            backdrop = view.RoomView.FindObjectViewByName ("stage_backdrop_high_tech");
 
             if (backdrop == null)
                 return;
@@ -230,10 +225,10 @@ namespace BriroVia
             var state = new BackdropState ();
 
             state.label = lever;
-            state.container = lever.RoomView.FindObject ("backdrop");
+            state.container = lever.RoomView.FindObjectViewByName ("backdrop");
 
             var updatedTime = DateTime.UtcNow;
-            var maybeLastDate = lever.Object.ObjectValue ("lever_last_tap_date").Unbox () as DateTime?;
+            var maybeLastDate = lever.Object.ObjectValue ("lever_last_tap_date").ToObject () as DateTime?;
 
             if (maybeLastDate.HasValue)
             {
@@ -247,7 +242,7 @@ namespace BriroVia
 
             lever.Object.ObjectValue ("lever_last_tap_date", updatedTime);
 
-            lever.Presenter.SetAnchorPoint (new CCPoint (0, 1));
+            lever.Presenter.ApplyAnchor (new CCPoint (0, 1));
             lever.SetLogicalPosition (new CCPoint (lever.Object.Center.X - lever.Object.Width / 2, lever.Object.Center.Y + lever.Object.Height / 2));
             ViewSprite.RunAnimationCore (0.5, 0, Easing.EaseType.Linear, state.ShowLabel, state.StartFade);
 
@@ -259,17 +254,17 @@ namespace BriroVia
             state.stage = (state.stage + 1) % 5;
             state.container.Object.ValueValue ("backdrop", (double)state.stage);
 
-            state.slotOne = state.container.RoomView.FindObject ("stage_backdrop");
-            state.slotTwo = state.container.RoomView.FindObject ("stage_backdrop_coral_closet");
-            state.slotThree = state.container.RoomView.FindObject ("stage_backdrop_planet_3");
-            state.slotFour = state.container.RoomView.FindObject ("stage_backdrop_high_tech");
+            state.slotOne = state.container.RoomView.FindObjectViewByName ("stage_backdrop");
+            state.slotTwo = state.container.RoomView.FindObjectViewByName ("stage_backdrop_coral_closet");
+            state.slotThree = state.container.RoomView.FindObjectViewByName ("stage_backdrop_planet_3");
+            state.slotFour = state.container.RoomView.FindObjectViewByName ("stage_backdrop_high_tech");
 
             ViewSprite.RunAnimation (1.9, state.LayoutSlots);
         }
 
         public static void Lightswitch_init(ObjectView objectView)
         {
-            var front = objectView.RoomView.FindObject ("stage_backdrop_tint");
+            var front = objectView.RoomView.FindObjectViewByName ("stage_backdrop_tint");
 
             if (front == null)
                 return;

@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using CocosSharp;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
+using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -13,7 +15,7 @@ namespace BriroVia
 			pencil.UpdateImage();
 			pencil.Object.Center = new CCPoint(box.GetLogicalPosition().X,box.GetLogicalPosition().Y);
 			pencil.Object.SurfaceElevation = box.Object.SurfaceElevation -1;
-			pencil.Presenter.SetZOrder((int)(pencil.Object.SurfaceElevation * 200));
+			pencil.Presenter.MoveToIndex((int)(pencil.Object.SurfaceElevation * 200));
 
 			if (pencil.Object.Width > 50){
 				pencil.SetUniformBaseScale(50/pencil.Object.Width);
@@ -88,11 +90,11 @@ namespace BriroVia
 			float scale = 1;
 			if (subjectSurface == null || subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13556)) == 0)
 			{
-				person.Presenter.SetZOrder(400000);
+				person.Presenter.MoveToIndex(400000);
 			}
 			else
 			{
-				int minElevation = person.RoomView.FloorElevationAt(person.GetLogicalPosition());
+				int minElevation = person.RoomView.GetTopDepthAt(person.GetLogicalPosition());
 				if (minElevation != 0 && body.SurfaceElevation < minElevation)
 				{
 					body.SurfaceElevation = minElevation + 1;
@@ -110,7 +112,7 @@ namespace BriroVia
 					body.SurfaceElevation = minElevation + 1;
 					scale = ceiling + (body.SurfaceElevation - surfaceTop) / subjectSurface.Height * (floor - ceiling);
 				}
-				person.Presenter.SetZOrder((int)(body.SurfaceElevation * 200));
+				person.Presenter.MoveToIndex((int)(body.SurfaceElevation * 200));
 			}
 
 			person.SetUniformBaseScale(scale);
@@ -138,7 +140,7 @@ namespace BriroVia
 			if (fork.GetSubviews().Count > 0)
 				return false;
 
-			DateTime? dropTime = fork.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29768)).UnwrapValue() as DateTime?;
+			DateTime? dropTime = fork.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29768)).ToObject() as DateTime?;
 			if (!dropTime.HasValue)
 			{
 				dropTime = DateTime.UtcNow;
@@ -178,10 +180,10 @@ namespace BriroVia
 			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28838), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(2658));
 			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29866) + ana + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11892), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5206));
 			ExtensionMethods.MyExtensions.SetObjectForKey(mutableDictionary, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28892), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28922));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5826));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28950));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(10746));
-			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBooleanValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBoolValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5826));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBoolValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28950));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBoolValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(10746));
+			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToBoolValue(true), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
 			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToNumberValue(-10L), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5290));
 			ExtensionMethods.MyExtensions.SetValueForKey(mutableDictionary, Conversion.ObjectItem.ToNumberValue(-10L), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
 
@@ -229,7 +231,7 @@ namespace BriroVia
 			Object.SetLogicalPosition(new CCPoint(Object.GetLogicalPosition().X,Object.GetLogicalPosition().Y + AppUtilities.AppHelper.NextRandomValue() % 5));
 			Object.SetRotationAngle(AppUtilities.AppHelper.NextRandomValue() % 10);
 
-			subject.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29934), false);
+			subject.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29934), false);
 			Object.UpdateImage();
 			return true;
 		}
@@ -249,7 +251,7 @@ namespace BriroVia
 			if (((Collections2.ObjectList)holder.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20054))).Count <= 2)
 				tray.PlayDropSound();
 			else
-				tray.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20054), false);
+				tray.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20054), false);
 			
 			return true;
 
@@ -306,7 +308,7 @@ namespace BriroVia
 				return false;
 			}
 
-			fork.RoomView.PlaySoundNamed(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29886), false);
+			fork.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29886), false);
 			holder.Hold(fork, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(20116));
 
 			return true;

@@ -80,8 +80,8 @@ namespace BriroVia
                 }
             }
             objectView.SetUsesRenderTexture(true);
-            ObjectView body=objectView.RoomView.GetObjectView(objectView.Object.String($"music"));
-            body.SetLogicalPosition(body.GetSuperview().ComputeConvertedPoint(body.GetLogicalPosition(), objectView));
+            ObjectView body=objectView.RoomView.FindObjectViewByObject(objectView.Object.String($"music"));
+            body.SetLogicalPosition(body.FindParentView().ComputeConvertedPoint(body.GetLogicalPosition(), objectView));
             objectView.AddSubview(body);
             body.SetTouchEnabled(false);
             body.SetLogicalPosition(new CCPoint(objectView.Object.Width/2f, -20f));
@@ -116,7 +116,7 @@ namespace BriroVia
                 tilt=0;
             }
             dHObject.Vector_x+=(float)(tilt*rea);
-            foreach(ObjectView i in objectView.GetSuperview().GetSubviews()){
+            foreach(ObjectView i in objectView.FindParentView().GetSubviews()){
                 if(i==objectView){continue;}
                 if(i.Object.IsType(Localization.ReadResourceString(5042)) && i.IntersectsWith(objectView)){
                     objectView.SetLogicalPosition(p1);
@@ -190,7 +190,7 @@ namespace BriroVia
             }
             dHObject.Center=new CCPoint(dHObject.Center.X + dHObject.Vector_x*rea, dHObject.Center.Y + dHObject.Vector_y*rea);
             objectView.SetLogicalPosition(dHObject.Center);
-            objectView.Presenter.SetZOrder((int)dHObject.SurfaceElevation*200);
+            objectView.Presenter.MoveToIndex((int)dHObject.SurfaceElevation*200);
             if(!hasJump){
                 return;
             }
@@ -209,7 +209,7 @@ namespace BriroVia
             objectView.SetRotationAngle(0f);
             objectView.SetTouchEnabled(false);
             if(hit!=null){
-                objectView.Presenter.SetZOrder(hit.Presenter.GetZOrder()+100);
+                objectView.Presenter.MoveToIndex(hit.Presenter.Index+100);
             }
             ((CCNode)objectView).ScheduleOnce(objectView.Destroy, 1.0f);
         }

@@ -4,8 +4,9 @@ namespace App.Sync
 
     using System.Collections.Generic;
     using Microsoft.AppCenter.Analytics;
-    using Collections2;
+    using FFSfZwiZ2YPCeakbbT;
     using hBs1EDt0JNp1gZIgUf;
+    using Encoder = hBs1EDt0JNp1gZIgUf.Encoder;
     using qMiglTloP2Mgj3wnET;
     using Slots;
     using System;
@@ -16,7 +17,6 @@ namespace App.Sync
     using AppUtilities;
     using BriroVia;
     using Levels;
-    using dSUaZjJRRpiJy8GHNY;
 
     #endregion
 
@@ -46,7 +46,7 @@ Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(10090));
 
             if (jd.cachedInput == null)
             {
-                jd.cachedInput = (PropertyBag)DataSerializer.kogrQOqeTL(AppUtilities.AppHelper.OpenAsset(assetName));
+                jd.cachedInput = (PropertyBag)DataSerializer.Deserialize(AppUtilities.AppHelper.OpenAsset(assetName));
             }
 
             AppUtilities.AppHelper.InitLogging(
@@ -113,7 +113,7 @@ Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36994));
             AppUtilities.AppHelper.InitLogging(
 Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36380));
 
-            PropertyBag f = (PropertyBag)DataSerializer.DZcrp7YQ4J(bytes);
+            PropertyBag f = (PropertyBag)DataSerializer.Deserialize(bytes);
             AppUtilities.AppHelper.InitLogging(
 Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36402));
 

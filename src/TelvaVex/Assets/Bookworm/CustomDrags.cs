@@ -12,7 +12,7 @@ namespace BriroVia
 	{
 		public static bool Doll(TouchHandler touch)
 		{
-			ObjectView objectView = touch.Target as ObjectView;
+			ObjectView objectView = touch.TargetView as ObjectView;
 
 			if (touch.GetPhase() == DragPhase.Began)
 			{
@@ -26,9 +26,9 @@ namespace BriroVia
 			if (touch.GetPhase() != DragPhase.Moved)
 				return false;
 			
-			HomeLayer layer = (HomeLayer)objectView.RoomView.GetSuperview();
-			CCPoint point = touch.LocationInView(layer);
-			CCPoint previous = touch.PreviousLocationInView(layer);
+			HomeLayer layer = (HomeLayer)objectView.RoomView.FindParentView();
+			CCPoint point = touch.GetLocationInView(layer);
+			CCPoint previous = touch.GetPreviousLocationInView(layer);
 			float vectorX = point.X - previous.X;
 			float vectorY = point.Y - previous.Y;
 			objectView.SetLogicalPosition(new CCPoint(objectView.GetLogicalPosition().X + vectorX, objectView.GetLogicalPosition().Y + vectorY));
@@ -54,14 +54,14 @@ namespace BriroVia
 				objectView.Object.State = "";
 
 			objectView.UpdateImage();
-			objectView.Presenter.SetZOrder((int)(200*objectView.Object.Z));
+			objectView.Presenter.MoveToIndex((int)(200*objectView.Object.Z));
 			
 			return true;
 		}
 		
 		public static bool Hairdryer(TouchHandler touch)
 		{
-			ObjectView objectView = touch.Target as ObjectView;
+			ObjectView objectView = touch.TargetView as ObjectView;
 			Box2D.Dynamics.b2Body body = objectView.B2Body;
 
 			CCPoint point;
@@ -69,7 +69,7 @@ namespace BriroVia
 			if (touch.GetPhase() == DragPhase.Began) 
 			{
 				objectView.Object.StartMoving();
-				point = touch.LocationInView(objectView.RoomView);
+				point = touch.GetLocationInView(objectView.RoomView);
 
 				if (body != null)
 				{
@@ -100,7 +100,7 @@ namespace BriroVia
 			
 			if (touch.GetPhase() == DragPhase.Moved)
 			{
-				point = touch.LocationInView(objectView.RoomView);
+				point = touch.GetLocationInView(objectView.RoomView);
 				if (body != null)
 					body.SetFixedRotation(true);
 			}
@@ -119,7 +119,7 @@ namespace BriroVia
 		
 		public static bool Spatula(TouchHandler touch)
 		{
-			ObjectView clerk = touch.Target as ObjectView;
+			ObjectView clerk = touch.TargetView as ObjectView;
 			double speed = 1.2;
 			int length = 90;
 
@@ -141,7 +141,7 @@ namespace BriroVia
 				name = subview.Object.String("name");
 			}
 
-			CCPoint converted = clerk.GetSuperview().ComputeConvertedPoint(clerk.GetLogicalPosition(), clerk.RoomView);
+			CCPoint converted = clerk.FindParentView().ComputeConvertedPoint(clerk.GetLogicalPosition(), clerk.RoomView);
 
 			if (aim != null && MyExtensions.IsEqualToString(aim, name) && clerk.Object.Vector_y > 0)
 				clerk.Object.BoolValue("clerkDidntMove", false);
@@ -159,7 +159,7 @@ namespace BriroVia
 			}
 			else
 				clerk.Object.Z = 2000f;
-			clerk.Presenter.SetZOrder((int)clerk.Object.Z * 200);
+			clerk.Presenter.MoveToIndex((int)clerk.Object.Z * 200);
 
 			if (touch.GetPhase() == DragPhase.Began)
 			{
@@ -176,8 +176,8 @@ namespace BriroVia
 				return true;
 			}
 
-			CCPoint point = touch.LocationInView(clerk.RoomView);
-			CCPoint point2 = touch.PreviousLocationInView(clerk.RoomView);
+			CCPoint point = touch.GetLocationInView(clerk.RoomView);
+			CCPoint point2 = touch.GetPreviousLocationInView(clerk.RoomView);
 
 			bool dragged = false;
 			float vectorY = point.Y - point2.Y;
@@ -192,7 +192,7 @@ namespace BriroVia
 
 				if (clerk.Object.Bool("drag"))
 				{
-					if (vectorY > 0 || touch.LocationInView(clerk.RoomView).Y < 500 - height)
+					if (vectorY > 0 || touch.GetLocationInView(clerk.RoomView).Y < 500 - height)
 					{
 						if (converted.Y > 320 - height)
 						{
@@ -219,7 +219,7 @@ namespace BriroVia
 			if (dragged)
 				return true;
 
-			CCPoint location = touch.LocationInView(clerk.GetSuperview());
+			CCPoint location = touch.GetLocationInView(clerk.FindParentView());
 			location = new CCPoint(location.X, location.Y - length - clerk.Object.Height/2f);
 
 			double distance = Math.Pow(location.X - clerk.GetLogicalPosition().X, 2) + Math.Pow(location.Y - clerk.GetLogicalPosition().Y, 2);
@@ -238,7 +238,7 @@ namespace BriroVia
 
 		public static bool Clerk_hack(TouchHandler touch)
 		{
-			ObjectView objectView = touch.Target as ObjectView;
+			ObjectView objectView = touch.TargetView as ObjectView;
 			if (touch.GetPhase() == DragPhase.Began)
 			{
 				objectView.Object.StartMoving();

@@ -3,6 +3,7 @@ using ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia {
     internal partial class Animations
@@ -13,20 +14,20 @@ namespace BriroVia {
             {
                 return;
             }
-            ObjectView otherview = (ObjectView)item.qwHQVixy3d();
+            ObjectView otherview = (ObjectView)item.FindParentView();
             if (!otherview.Object.IsType("basket"))
             {
                 return;
             }
             item.Object.StartMoving();
-            item.RoomView.fIl7cKw7oX(item.Object.String("m_target"), false);
-            Fs_init_basket((ObjectView)item.qwHQVixy3d());
-            List<DHObject> items = item.RoomView.GDvxQHjQbk().Htv1xQMkAH(item.Object.Name).OrderBy((o) => o.ID).ToList();
+            item.RoomView.GetOrCreateEffect(item.Object.String("m_target"), false);
+            Fs_init_basket((ObjectView)item.FindParentView());
+            List<DHObject> items = item.RoomView.Target.Htv1xQMkAH(item.Object.Name).OrderBy((o) => o.ID).ToList();
             if (item.Object.IsType("basket"))
             {
                 foreach (DHObject o in new List<DHObject>(items))
                 {
-                    if (o.Holding?.N4Ha6aWwOl("basket") is not Collections2.ObjectList basket || basket.Count <= 0)
+                    if (o.Holding?.ObjectForKey("basket") is not Collections2.ObjectList basket || basket.Count <= 0)
                     {
                         continue;
                     }
@@ -37,7 +38,7 @@ namespace BriroVia {
             {
                 BasketState2 state = new BasketState2();
                 DHObject newItem = items[0];
-                state.View = item.RoomView.m6K7jEtNfp(newItem);
+                state.View = item.RoomView.FindObjectViewByObject(newItem);
                 if (state.View == null)
                 {
                     newItem.Destroy();
@@ -126,7 +127,7 @@ namespace BriroVia {
         public static void Sm_conveyer_init(ObjectView objectView)
         {
             DHObject extra_object = objectView.Object;
-            ObjectView con = objectView.RoomView.H857DvHqhy("conveyer");
+            ObjectView con = objectView.RoomView.FindObjectViewByName("conveyer");
             extra_object.TempObject("conveyer", con);
             con.SetNormalizedOpacity(0.5f);
             con.Object.ValueValue("accumulated_time", 0d);
@@ -143,7 +144,7 @@ namespace BriroVia {
             {
                 o.StringValue("m_music", "f_sound_23");
             }
-            Roomsound(v.RoomView.m6K7jEtNfp(o));
+            Roomsound(v.RoomView.FindObjectViewByObject(o));
         }
         public static void Cs_togglemusic(ObjectView v)
         {
@@ -156,12 +157,12 @@ namespace BriroVia {
             {
                 o.StringValue("m_music", "f_knife");
             }
-            Roomsound(v.RoomView.m6K7jEtNfp(o));
+            Roomsound(v.RoomView.FindObjectViewByObject(o));
         }
 
         public static void Sm_open_door_init(ObjectView door)
         {
-            ObjectView o = door.RoomView.H857DvHqhy("door");
+            ObjectView o = door.RoomView.FindObjectViewByName("door");
             door.Object.TempObject("door", o);
         }
         public static void Sm_open_door(ObjectView door)
@@ -185,7 +186,7 @@ namespace BriroVia {
             double x = door.Object.Center.X;
             double val = -(x - vFrom) / (vFrom - tL);
             val = (0.35f + val * val * val) * 2;
-            double step = Timing.GameClock.MawOwVl4Vc() / 0.02;
+            double step = Timing.GameClock.GetDeltaTime() / 0.02;
             if (tL < vFrom && x > vFrom - 65f)
             {
                 door.Object.Open = true;
@@ -200,7 +201,7 @@ namespace BriroVia {
                 if (x >= vFrom)
                 {
                     x = vFrom;
-                    ObjectView r = door.RoomView.m6K7jEtNfp(dh);
+                    ObjectView r = door.RoomView.FindObjectViewByObject(dh);
                     r.StopSound();
                     door.PlaySound();
                 }
@@ -248,7 +249,7 @@ namespace BriroVia {
         }
         public static void Hydrant(ObjectView view)
         {
-            ObjectView hydrant = view.RoomView.H857DvHqhy("hydrant");
+            ObjectView hydrant = view.RoomView.FindObjectViewByName("hydrant");
             if (hydrant == null)
             {
                 return;

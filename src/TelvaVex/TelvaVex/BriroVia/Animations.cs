@@ -13,7 +13,7 @@ namespace BriroVia
     {
         public static void Rope(ObjectView rope_start)
         {
-            ObjectView obj1 = rope_start.RoomView.GetObjectViewByKey(rope_start.Object.String("base"));
+            ObjectView obj1 = rope_start.RoomView.FindObjectViewByName(rope_start.Object.String("base"));
             if (obj1 == null)
                 return;
 
@@ -70,7 +70,7 @@ namespace BriroVia
                     {
                         creak++;
                         if (creak > 5f && creak <= 30f)
-                            obj1.RoomView.PlaySound(ResourceStrings.ReadResourceString(18138), true);
+                            obj1.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(18138), true);
                         if (creak > 30f)
                         {
                             obj1.RoomView.StopSound(ResourceStrings.ReadResourceString(18138));

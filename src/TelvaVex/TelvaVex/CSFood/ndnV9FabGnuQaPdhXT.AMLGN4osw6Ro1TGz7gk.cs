@@ -1,12 +1,13 @@
 namespace BriroVia
 {
 	using System;
-	using Xamarin.Essentials;
 	using ExtensionMethods;
 	using Serilog;
 	using CocosSharp;
 	using Effects2;
 	using Nb4W4rDicAHvwKk6dq7;
+	using Collections2 = FFSfZwiZ2YPCeakbbT;
+	using Conversion = Lbis1SdFoarcsgxxJj;
 	
 	internal partial class Interactions
 	{
@@ -41,10 +42,10 @@ namespace BriroVia
 			MyExtensions.SetObjectForKey(item, RedK47D6Q0EhlUjlpLq.ReadResourceString(28838), RedK47D6Q0EhlUjlpLq.ReadResourceString(2658));
 			MyExtensions.SetObjectForKey(item, RedK47D6Q0EhlUjlpLq.ReadResourceString(29866) + subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766)) + RedK47D6Q0EhlUjlpLq.ReadResourceString(11892), RedK47D6Q0EhlUjlpLq.ReadResourceString(5206));
 			MyExtensions.SetObjectForKey(item, RedK47D6Q0EhlUjlpLq.ReadResourceString(28892), RedK47D6Q0EhlUjlpLq.ReadResourceString(28922));
-			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5826));
-			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28950));
-			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(10746));
-			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
+			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5826));
+			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28950));
+			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(10746));
+			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
 			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5290));
 			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
 			DHObject value = new DHObject(item, spatula.Object.Room);
@@ -52,13 +53,13 @@ namespace BriroVia
 			spatula.Object.Room.JG61vsC32r(value);
 			value.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766), subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766)));
 			ObjectView itemView = new ObjectView(value);
-			spatula.RoomView.upq78K9nq2(itemView);
+			spatula.RoomView.AddObjectView(itemView);
 			itemView.SetLogicalPosition(spatula.RoomView.ConvertPointFrom(new CCPoint(8f, spatula.Object.Height - 4f), spatula));
 			spatula.Hold(itemView, RedK47D6Q0EhlUjlpLq.ReadResourceString(10824));
 			spatula.UpdateImage();
 			itemView.UpdatePosition();
 			spatula.Object.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(29974), true);
-			subject.RoomView.fIl7cKw7oX(subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(29992)), false);
+			subject.RoomView.GetOrCreateEffect(subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(29992)), false);
 			return true;
 		}
 
@@ -94,7 +95,7 @@ namespace BriroVia
 				RedK47D6Q0EhlUjlpLq.ReadResourceString(30048)
 			})
 			{
-				Collections2.ObjectList slotItems = plate.Object.Holding?.N4Ha6aWwOl(slotType) as Collections2.ObjectList;
+				Collections2.ObjectList slotItems = plate.Object.Holding?.ObjectForKey(slotType) as Collections2.ObjectList;
 				if (slotItems == null || slotItems.Count == 0)
 				{
 					flagType = slotType;
@@ -124,7 +125,7 @@ namespace BriroVia
 			}
 
 			ObjectView foodView = spatula.GetSubviews()[0] as ObjectView;
-			if (plate.qwHQVixy3d().ComputeConvertedPoint(plate.GetLogicalPosition(), plate.RoomView).Y < foodView.qwHQVixy3d().ComputeConvertedPoint(foodView.GetLogicalPosition(), plate.RoomView).Y)
+			if (plate.FindParentView().ComputeConvertedPoint(plate.GetLogicalPosition(), plate.RoomView).Y < foodView.FindParentView().ComputeConvertedPoint(foodView.GetLogicalPosition(), plate.RoomView).Y)
 			{
 				return false;
 			}
@@ -133,7 +134,7 @@ namespace BriroVia
 				return false;
 			}
 
-			CCPoint center = plate.ConvertPointFrom(foodView.GetLogicalPosition(), foodView.qwHQVixy3d());
+			CCPoint center = plate.ConvertPointFrom(foodView.GetLogicalPosition(), foodView.FindParentView());
 			spatula.Drop(foodView);
 
 			// 放置食物
@@ -165,7 +166,7 @@ namespace BriroVia
 				plate.Object.GetHolderOfType(RedK47D6Q0EhlUjlpLq.ReadResourceString(5042)).NeedsFetcherUpdate = true;
 			}
 			spatula.Object.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(28184), false);
-			plate.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(28718), false);
+			plate.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(28718), false);
 			return true;
 		}
 		
@@ -247,7 +248,7 @@ namespace BriroVia
 			int depth = (int)surface.Object.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(30062));
 			if (depth != 0)
 			{
-				thing.Presenter.d7A3YCdc11(depth * 200);
+				thing.Presenter.MoveToIndex(depth * 200);
 			}
 			thing.PutDownAtMinZ(depth);
 			return true;

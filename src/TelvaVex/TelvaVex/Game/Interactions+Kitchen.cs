@@ -4,6 +4,7 @@ namespace BriroVia
 	using Effects2;
 	using ExtensionMethods;
 	using Nb4W4rDicAHvwKk6dq7;
+	using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 	partial class Interactions
 	{
@@ -119,7 +120,7 @@ namespace BriroVia
 			tray.Object.Center = tray.GetLogicalPosition();
 			if (((Collections2.ObjectList)(object)holder.Object.GetObjectsOn("plate")).Count > 2)
 			{
-				tray.RoomView.fIl7cKw7oX("sushi_other", false);
+				tray.RoomView.GetOrCreateEffect("sushi_other", false);
 			}
 			else
 			{
@@ -137,7 +138,7 @@ namespace BriroVia
 			if (thing.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(24274)) ||
 			    thing.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(24252)))
 			{
-				thing.RoomView.fIl7cKw7oX("sushi_other", false);
+				thing.RoomView.GetOrCreateEffect("sushi_other", false);
 			}
 			else
 			{
@@ -197,7 +198,7 @@ namespace BriroVia
 			spatula.Object.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(28184), false);
 			box.Object.State = RedK47D6Q0EhlUjlpLq.ReadResourceString(22636);
 			box.UpdateImage();
-			box.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(28718), false);
+			box.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(28718), false);
 			return true;
 		}
 
@@ -208,7 +209,7 @@ namespace BriroVia
 			if (! sushi.Object.Bool("sushi_in_soy"))
 			{
 				sushi.Object.BoolValue("sushi_in_soy", true);
-				sushi.RoomView.fIl7cKw7oX("soy_floor", true);
+				sushi.RoomView.GetOrCreateEffect("soy_floor", true);
 			}
 			return true;
 		}

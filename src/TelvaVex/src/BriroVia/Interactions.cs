@@ -3,7 +3,7 @@ using ExtensionMethods;
 using CocosSharp;
 using Timing;
 using AppUtilities;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Nb4W4rDicAHvwKk6dq7;
 using LookUpString = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -20,7 +20,7 @@ namespace BriroVia
 				if(!held.Bool(K.food)) return false;
 			}
 
-			GameClock.GetShared().RemoveObject(Object);
+			GameClock.GetInstance().RemoveObject(Object);
 
             Object.Object.Center = bin.GetLogicalPosition();
             Object.Object.SurfaceElevation = bin.Object.SurfaceElevation - 1f;
@@ -142,7 +142,7 @@ namespace BriroVia
 
 			string churnedProductHolder = null;
 
-			var heldProduct = plate.Object.Holding?.GetItem(LookUpString.ReadResourceString(28700));
+			var heldProduct = plate.Object.Holding?.ObjectForKey(LookUpString.ReadResourceString(28700));
 
 			if (heldProduct == null || ((object)heldProduct is ObjectList heldProducts && heldProducts.Count == 0))
 			{

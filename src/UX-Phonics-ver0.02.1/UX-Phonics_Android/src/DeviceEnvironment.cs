@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using Stream = System.IO.Stream;
 using CocosSharp;
 using System.Collections.Generic;
 using Microsoft.AppCenter;

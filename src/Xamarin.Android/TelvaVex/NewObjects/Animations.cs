@@ -34,7 +34,7 @@ namespace BriroVia
 
 		public static void Globe(ObjectView objectView)
 		{
-			var elapsedSeconds = Timing.GameClock.MawOwVl4Vc() / 0.02;
+			var elapsedSeconds = Timing.GameClock.GetDeltaTime() / 0.02;
 			DHObject globeObject = objectView.Object;
 			ObjectView globeView = (ObjectView)globeObject.TempObject(StringTable.ReadResourceString(14508));
 			float oldposition = globeObject.Value(StringTable.ReadResourceString(14526));
@@ -73,14 +73,14 @@ namespace BriroVia
 			int bottommargin = 20;
 			float value;
 
-			ObjectView closestTable = view.RoomView.H857DvHqhy(StringTable.ReadResourceString(14584));
+			ObjectView closestTable = view.RoomView.FindObjectViewByName(StringTable.ReadResourceString(14584));
 			if (closestTable == null)
 				return;
-			ObjectView pacifierRect = view.RoomView.H857DvHqhy(StringTable.ReadResourceString(14612));
+			ObjectView pacifierRect = view.RoomView.FindObjectViewByName(StringTable.ReadResourceString(14612));
 			if (pacifierRect == null)
 				return;
-			value = ((closestTable.GetLogicalPosition().Y - bottommargin) / (closestTable.qwHQVixy3d().GetContentBounds().Size.Height - bottommargin));
-			value = (value + (pacifierRect.GetLogicalPosition().Y - bottommargin) / (pacifierRect.qwHQVixy3d().GetContentBounds().Size.Height - bottommargin)) / 2f;
+			value = ((closestTable.GetLogicalPosition().Y - bottommargin) / (closestTable.FindParentView().GetContentBounds().Size.Height - bottommargin));
+			value = (value + (pacifierRect.GetLogicalPosition().Y - bottommargin) / (pacifierRect.FindParentView().GetContentBounds().Size.Height - bottommargin)) / 2f;
 
 			if (value != view.GetNormalizedOpacity())
 				view.SetNormalizedOpacity(value);
@@ -98,14 +98,14 @@ namespace BriroVia
 				image = StringTable.ReadResourceString(14612);
 			}
 
-			ObjectView child = view.RoomView.H857DvHqhy(image);
+			ObjectView child = view.RoomView.FindObjectViewByName(image);
 			if (child == null || child.Object.IsHeld)
 			{
 				Blinds(view);
 				return;
 			}
 
-			if (!(child.qwHQVixy3d() is ObjectView))
+			if (!(child.FindParentView() is ObjectView))
 			{
 				view.Object.HoldOn(child.Object, StringTable.ReadResourceString(14676));
 				view.AddSubview(child);
@@ -121,7 +121,7 @@ namespace BriroVia
 					child.ScaleX = -1;
 			}
 
-			child.Presenter.d7A3YCdc11(0);
+			child.Presenter.MoveToIndex(0);
 			for (int i = 0; i < 11; i++)
 			{
 				ObjectView copylatestchild = new ObjectView(child.Object.Copy());
@@ -129,7 +129,7 @@ namespace BriroVia
 				view.AddSubview(copylatestchild);
 				if (mirror)
 					copylatestchild.ScaleX = -1;
-				copylatestchild.Presenter.d7A3YCdc11(2);
+				copylatestchild.Presenter.MoveToIndex(2);
 			}
 			Blinds(view);
 		}
@@ -139,7 +139,7 @@ namespace BriroVia
 			ObjectView lastchild = null;
 
 			foreach (ObjectView child in blinds.GetSubviews())
-				if (child.Presenter.fGx3cZwddA() == 0)
+				if (child.Presenter.Index == 0)
 					lastchild = child;
 			if (lastchild == null)
 				return;
@@ -155,7 +155,7 @@ namespace BriroVia
 				else
 				{
 					child.SetLogicalPosition(new CCPoint(blinds.GetContentBounds().Size.Width / 2, lastchild.GetLogicalPosition().Y / count * i));
-					child.Presenter.d7A3YCdc11(100 - i);
+					child.Presenter.MoveToIndex(100 - i);
 					i += 1;
 				}
 				child.Object.Center = child.GetLogicalPosition();

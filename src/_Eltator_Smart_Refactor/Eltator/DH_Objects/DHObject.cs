@@ -6,6 +6,13 @@ using Nb4W4rDicAHvwKk6dq7;
 using BriroVia.Points;
 using BriroVia.Wrappers;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using Attachments;
+using FFSfZwiZ2YPCeakbbT;
+using Keys2;
+using Lbis1SdFoarcsgxxJj;
+using Slots;
+using hBs1EDt0JNp1gZIgUf;
+using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia {
 	internal partial class DHObject : ObjectItem {
@@ -14,12 +21,12 @@ namespace BriroVia {
 				AppHelper.InitLogging("Running initHeldObjects " + name);
 			}
 
-			PropertyBag heldDict = values.objectForKey(ResourceStrings.ReadResourceString(40692)) as PropertyBag;
+			PropertyBag heldDict = values.ObjectForKey(ResourceStrings.ReadResourceString(40692)) as PropertyBag;
 			if(heldDict == null)
 				return;
 
 			foreach(string key in heldDict.Keys) {
-				object obj = heldDict.objectForKey(key);
+				object obj = heldDict.ObjectForKey(key);
 				ObjectList heldNames = obj is ItemValue ? new ObjectList(new ObjectItem[] { (ItemValue)obj }) : (ObjectList)obj;
 
 				foreach(ItemValue heldName in heldNames) {
@@ -57,7 +64,7 @@ namespace BriroVia {
 
 		public bool IsType(string ctype) {
 			if(types != null)
-				return types.objectForKey(ctype).BoolValue();
+				return types.ObjectForKey(ctype).BoolValue();
 
 			return false;
 		}
@@ -88,7 +95,7 @@ namespace BriroVia {
 
 			PropertyBag dict = new PropertyBag();
 
-			dict["uuid"] = ObjectItem.ToStringValue(Uuid);
+			dict["uuid"] = ObjectItem.FromValue(Uuid);
 			dict["center"] = new PointValue(center);
 			dict["origianlCenter"] = new PointValue(originalCenter);
 			dict["z"] = ObjectItem.ToDoubleObject(Depth);
@@ -99,9 +106,9 @@ namespace BriroVia {
 			dict["open"] = ObjectItem.ToBoolValue(open);
 			dict["moving"] = ObjectItem.ToBoolValue(moving);
 			dict["original_room"] = ObjectItem.ToNumberValue(originalRoomId);
-			dict["state"] = ObjectItem.ToStringValue(state);
-			dict["position_state"] = ObjectItem.ToStringValue(position_state);
-			dict["drop_position_state"] = ObjectItem.ToStringValue(drop_position_state);
+			dict["state"] = ObjectItem.FromValue(state);
+			dict["position_state"] = ObjectItem.FromValue(position_state);
+			dict["drop_position_state"] = ObjectItem.FromValue(drop_position_state);
 			dict["object_sync"] = ObjectItem.ToNumberValue(ObjectSyncVal);
 			dict[ResourceStrings.ReadResourceString(40732)] = savedStartValues;
 
@@ -124,7 +131,7 @@ namespace BriroVia {
 		}
 
 		public void InitWithPlist(PropertyBag p) {
-			values = (PropertyBag)DeviceEnvironment.FromPlistValue(p.objectForKey("values"));
+			values = (PropertyBag)DeviceEnvironment.FromPlistValue(p.ObjectForKey("values"));
 
 			int syncId = values[ResourceStrings.ReadResourceString(39898)].IntValue();
 			if(syncId > 0) {
@@ -135,31 +142,31 @@ namespace BriroVia {
 			}
 
 			startValues = null;
-			if(!(p.objectForKey(ResourceStrings.ReadResourceString(40732)) is ObjectMarker)) {
-				startValues = (PropertyBag)DeviceEnvironment.FromPlistValue(p.objectForKey(ResourceStrings.ReadResourceString(40758)));
+			if(!(p.ObjectForKey(ResourceStrings.ReadResourceString(40732)) is ObjectMarker)) {
+				startValues = (PropertyBag)DeviceEnvironment.FromPlistValue(p.ObjectForKey(ResourceStrings.ReadResourceString(40758)));
 			}
 
 			if(startValues == null) {
 				startValues = values.MutableDeepCopy();
 			}
 
-			Position_state = p.objectForKey("position_state").ToString();
-			State = p.objectForKey("state").ToString();
+			Position_state = p.ObjectForKey("position_state").ToString();
+			State = p.ObjectForKey("state").ToString();
 			UpdateImage(CurrentImageFile());
 
 			ObjectSyncVal = p["object_sync"].IntValue();
-			ObjectId = p.objectForKey("oid").IntValue();
+			ObjectId = p.ObjectForKey("oid").IntValue();
 			DeviceEnvironment.IndexObject(this);
 
-			Uuid = p.objectForKey("uuid").ToString();
+			Uuid = p.ObjectForKey("uuid").ToString();
 			CompleteInit();
 
-			Wearing = (PropertyBag)DeviceEnvironment.FromPlistValue(p.objectForKey("wearing"));
-			holding = (PropertyBag)DeviceEnvironment.FromPlistValue(p.objectForKey("holding"));
+			Wearing = (PropertyBag)DeviceEnvironment.FromPlistValue(p.ObjectForKey("wearing"));
+			holding = (PropertyBag)DeviceEnvironment.FromPlistValue(p.ObjectForKey("holding"));
 
 			if(holding != null) {
 				foreach(string key in holding.Keys) {
-					object obj = holding.objectForKey(key);
+					object obj = holding.ObjectForKey(key);
 
 					if(!(obj is DHObject)) {
 						foreach(DHObject dho in (ObjectList)obj) {
@@ -175,24 +182,24 @@ namespace BriroVia {
 
 			if(Wearing != null) {
 				foreach(string key in Wearing.Keys) {
-					((DHObject)Wearing.objectForKey(key)).held_by = this;
+					((DHObject)Wearing.ObjectForKey(key)).held_by = this;
 				}
 			}
 
-			if(!p.objectForKey(ResourceStrings.ReadResourceString(40784)).BoolValue()) {
-				if(p.objectForKey("center").AsDictionary() != null) {
+			if(!p.ObjectForKey(ResourceStrings.ReadResourceString(40784)).BoolValue()) {
+				if(p.ObjectForKey("center").AsDictionary() != null) {
 					Center = LoadPoint(p["center"] as PropertyBag);
 				}
 
-				if(p.objectForKey("origianlCenter").AsDictionary() != null) {
+				if(p.ObjectForKey("origianlCenter").AsDictionary() != null) {
 					originalCenter = LoadPoint(p["origianlCenter"] as PropertyBag);
 				}
 
-				SurfaceElevation = p.objectForKey("z").FloatValue();
+				SurfaceElevation = p.ObjectForKey("z").FloatValue();
 			}
 
-			Open = p.objectForKey("open").BoolValue();
-			originalRoomId = p.objectForKey("original_room").IntValue();
+			Open = p.ObjectForKey("open").BoolValue();
+			originalRoomId = p.ObjectForKey("original_room").IntValue();
 		}
 	}
 }

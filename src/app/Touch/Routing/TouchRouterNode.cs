@@ -1,7 +1,7 @@
 using Effects2;
 using App.Scrolling;
 using Input;
-using Conversion;
+using Lbis1SdFoarcsgxxJj;
 using CocosSharp;
 using Events;
 using System.Collections.Generic;
@@ -54,8 +54,8 @@ namespace App.Touch.Routing
                 return;
             }
 
-            deltaX = touch.Location.X - handler.UOb31K6rBk().X;
-            deltaY = handler.UOb31K6rBk().Y - touch.Location.Y;
+            deltaX = touch.Location.X - handler.GetStartPoint().X;
+            deltaY = handler.GetStartPoint().Y - touch.Location.Y;
             if (Math.Abs(deltaX) > delta || Math.Abs(deltaY) > delta)
             {
                 if (Math.Abs(deltaX) < Math.Abs(deltaY))
@@ -115,7 +115,7 @@ namespace App.Touch.Routing
         {
             CCPoint location = default;
             TouchHandler handler = touchEvent.OANEsFI1i0() as TouchHandler;
-            location = handler.pMb3a0gGWj(this);
+            location = handler.GetLocationInView(this);
             ViewSprite target = base.HitTest(location);
             List<ViewSprite> hits = CollectHits(this, location);
             if (hits.Count == 0)
@@ -129,20 +129,20 @@ namespace App.Touch.Routing
                 {
                     target.ScheduleOnce(delegate (float dt)
                     {
-                        ForceRouteTouch(handler.XoJ3WV8RjY());
+                        ForceRouteTouch(handler.GetTouch());
                     }, 0.2f);
-                    this.touchTargets[handler.XoJ3WV8RjY()] = target;
-                    this.touchResolved[handler.XoJ3WV8RjY()] = false;
-                    this.pendingTouches[handler.XoJ3WV8RjY()] = handler;
-                    this.touchStarts[handler.XoJ3WV8RjY()] = location;
+                    this.touchTargets[handler.GetTouch()] = target;
+                    this.touchResolved[handler.GetTouch()] = false;
+                    this.pendingTouches[handler.GetTouch()] = handler;
+                    this.touchStarts[handler.GetTouch()] = location;
                 }
             }
             else
             {
-                this.touchTargets[handler.XoJ3WV8RjY()] = target;
-                this.touchResolved[handler.XoJ3WV8RjY()] = true;
-                this.pendingTouches[handler.XoJ3WV8RjY()] = handler;
-                this.touchStarts[handler.XoJ3WV8RjY()] = location;
+                this.touchTargets[handler.GetTouch()] = target;
+                this.touchResolved[handler.GetTouch()] = true;
+                this.pendingTouches[handler.GetTouch()] = handler;
+                this.touchStarts[handler.GetTouch()] = location;
                 target.TouchesBegan(touchEvent);
             }
 
@@ -159,14 +159,14 @@ namespace App.Touch.Routing
         {
             TouchHandler handler = touchEvent.OANEsFI1i0() as TouchHandler;
             ViewSprite target = null;
-            this.touchTargets.TryGetValue(handler.XoJ3WV8RjY(), out target);
-            if (target != null && this.touchResolved[handler.XoJ3WV8RjY()])
+            this.touchTargets.TryGetValue(handler.GetTouch(), out target);
+            if (target != null && this.touchResolved[handler.GetTouch()])
             {
                 target.TouchesMoved(touchEvent);
                 return;
             }
 
-            RouteTouch(handler.XoJ3WV8RjY(), false);
+            RouteTouch(handler.GetTouch(), false);
         }
 
         public override void TouchesEnded(TouchEvent touchEvent)
@@ -174,8 +174,8 @@ namespace App.Touch.Routing
             TouchHandler handler = touchEvent.OANEsFI1i0() as TouchHandler;
             TouchHandler pending = null;
             ViewSprite target = null;
-            this.touchTargets.TryGetValue(handler.XoJ3WV8RjY(), out target);
-            this.pendingTouches.TryGetValue(handler.XoJ3WV8RjY(), out pending);
+            this.touchTargets.TryGetValue(handler.GetTouch(), out target);
+            this.pendingTouches.TryGetValue(handler.GetTouch(), out pending);
             if (target == null)
             {
                 return;
@@ -186,8 +186,8 @@ namespace App.Touch.Routing
                 target.TouchesBegan(new TouchEvent(new ObjectItem[] {pending}));
             }
 
-            this.pendingTouches.Remove(handler.XoJ3WV8RjY());
-            this.touchTargets.Remove(handler.XoJ3WV8RjY());
+            this.pendingTouches.Remove(handler.GetTouch());
+            this.touchTargets.Remove(handler.GetTouch());
             target.TouchesEnded(touchEvent);
         }
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using CocosSharp;
 
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using ExtensionMethods;
 using Effects2;
 using Easing;
@@ -31,7 +31,7 @@ namespace BriroVia
                 return false;
             }
             CCPoint position = item.GetLogicalPosition();
-            CCPoint point = item.GetSuperview().ComputeConvertedPoint(position, slot.LinkedView);
+            CCPoint point = item.FindParentView().ComputeConvertedPoint(position, slot.LinkedView);
             if (point.Y > slot.LinkedView.Object.Height / 2)
             {
                 return false;
@@ -46,7 +46,7 @@ namespace BriroVia
             {
                 item.Object.Center = new CCPoint(item.Object.Width / 2 + 10, 0);
             }
-            item.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(27716), false);
+            item.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(27716), false);
             item.Object.Center = new CCPoint(item.Object.Center.X, 25 - item.Object.Height / 2 + AppHelper.NextRandomValue() % 6);
             if (item.Object.Center.Y - item.Object.Height / 2 < -15)
             {
@@ -70,7 +70,7 @@ namespace BriroVia
                 DropInteraction drop = new DropInteraction();
                 drop.Parent = slot;
                 drop.Parent.LinkedView.SetTouchEnabled(false);
-                drop.View = drop.Parent.LinkedView.RoomView.GetGameObject(drop.Parent.LinkedView.Object.Held_by);
+                drop.View = drop.Parent.LinkedView.RoomView.FindObjectViewByObject(drop.Parent.LinkedView.Object.Held_by);
                 ViewSprite.RunAnimationCore(1.5, 0d, EaseType.EaseOut, new Action(drop.Parent.RaiseObject), new Action<bool>(drop.Execute));
             }
             return true;
@@ -87,7 +87,7 @@ namespace BriroVia
             {
                 return false;
             }
-            if ((bucket.Object.Holding.GetObjectsAt(ResourceStrings.ReadResourceString(22540)) as ObjectList).Count > 2)
+            if ((bucket.Object.Holding.ObjectForKey(ResourceStrings.ReadResourceString(22540)) as ObjectList).Count > 2)
             {
                 return false;
             }
@@ -97,7 +97,7 @@ namespace BriroVia
             flower.UpdateImage();
             flower.UpdatePosition();
             bucket.PlaySound();
-            flower.Presenter.SetZOrder(1);
+            flower.Presenter.MoveToIndex(1);
             return true;
         }
         public static bool Fs_put_bag_back(ObjectView bag, ObjectView dispenser)
@@ -126,7 +126,7 @@ namespace BriroVia
         public static bool Fs_put_on_scales(ObjectView item, ObjectView scales)
         {
             scales.Hold(item, ResourceStrings.ReadResourceString(27902));
-            item.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(30986), false);
+            item.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(30986), false);
             item.Object.Center = new CCPoint(item.Object.Center.X, 18 - item.Object.Height/2);
             item.Object.Position_state = "";
             item.UpdateImage();
@@ -150,7 +150,7 @@ namespace BriroVia
         }
         public static bool Hold_xray(ObjectView xray, ObjectView holder)
         {
-            CCPoint position = xray.GetSuperview().ComputeConvertedPoint(xray.GetLogicalPosition(), holder);
+            CCPoint position = xray.FindParentView().ComputeConvertedPoint(xray.GetLogicalPosition(), holder);
             if(position.X < 0)
             {
                 return false;
@@ -160,7 +160,7 @@ namespace BriroVia
                 return false;
             }
             holder.Hold(xray, ResourceStrings.ReadResourceString(31016));
-            xray.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(31030), false);
+            xray.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31030), false);
             xray.Object.BoolValue(ResourceStrings.ReadResourceString(10746),false);
             if (xray.Object.Center.X < xray.Object.Width / 2 + (-3))
             {
@@ -179,9 +179,9 @@ namespace BriroVia
         }
         public static bool Return_phone(ObjectView phone, ObjectView view)
         {
-            ObjectView holder = view.RoomView.GetGameObject(ResourceStrings.ReadResourceString(23714)) as ObjectView;
+            ObjectView holder = view.RoomView.FindObjectViewByObject(ResourceStrings.ReadResourceString(23714)) as ObjectView;
             holder.Hold(phone, ResourceStrings.ReadResourceString(31050));
-            view.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(31078), false);
+            view.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31078), false);
             phone.StopSound();
             view.RoomView.EndPhoneCall(ResourceStrings.ReadResourceString(23788));
             return true;
@@ -189,7 +189,7 @@ namespace BriroVia
         public static bool Return_payphone(ObjectView phone, ObjectView holder)
         {
             holder.Hold(phone, ResourceStrings.ReadResourceString(31106));
-            phone.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(31126), false);
+            phone.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31126), false);
             phone.StopSound();
             phone.RoomView.EndPhoneCall(ResourceStrings.ReadResourceString(23788));
             return true;
@@ -203,7 +203,7 @@ namespace BriroVia
             }
             if (balloon.Object.IsType(ResourceStrings.ReadResourceString(23514)))
             {
-                holder.Hold(balloon.RoomView.GetGameObject(balloon.Object.String(ResourceStrings.ReadResourceString(17956))), ResourceStrings.ReadResourceString(23582));
+                holder.Hold(balloon.RoomView.FindObjectViewByObject(balloon.Object.String(ResourceStrings.ReadResourceString(17956))), ResourceStrings.ReadResourceString(23582));
                 return true;
             }
             return false;
@@ -241,12 +241,12 @@ namespace BriroVia
             {
                 return false;
             }
-            CCPoint point = person.ConvertPointFrom(stethoscope.GetLogicalPosition(), stethoscope.GetSuperview());
+            CCPoint point = person.ConvertPointFrom(stethoscope.GetLogicalPosition(), stethoscope.FindParentView());
             CGRect circle;
             circle = CGRect.Make(person.Object.Width / 2 - 20, 90, 40, 40);
             if (CGRect.ContainsPoint(circle, point))
             {
-                stethoscope.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(31196), true);
+                stethoscope.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31196), true);
                 return true;
             }
             if (person.Object.PersonType.IsEqualToString(ResourceStrings.ReadResourceString(24668)))
@@ -256,7 +256,7 @@ namespace BriroVia
                     circle = CGRect.Make(person.Object.Width / 2 - 20, 120, 40, 40);
                     if (CGRect.ContainsPoint(circle, point))
                     {
-                        stethoscope.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(31196), true);
+                        stethoscope.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31196), true);
                         return true;
                     }
                 }
@@ -265,7 +265,7 @@ namespace BriroVia
         }
         public static void Stethoscope_stop(ObjectView stethoscope)
         {
-            stethoscope.RoomView.GetCommandCenter(ResourceStrings.ReadResourceString(31196), true).RunHandlerChoice();
+            stethoscope.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31196), true).RunHandlerChoice();
         }
         public static bool Return_syringe_test(DHObject Object, DHObject subject)
         {
@@ -285,7 +285,7 @@ namespace BriroVia
             syringe.UpdateImage();
             syringe.Object.Center = new CCPoint(box.GetLogicalPosition().X, box.GetLogicalPosition().Y + 10);
             syringe.Object.SurfaceElevation = box.Object.SurfaceElevation - 1;
-            syringe.Presenter.SetZOrder((int)syringe.Object.SurfaceElevation * 200);
+            syringe.Presenter.MoveToIndex((int)syringe.Object.SurfaceElevation * 200);
             if(syringe.Object.Width > 50)
             {
                 float temp = 50f / syringe.Object.Width;
@@ -308,7 +308,7 @@ namespace BriroVia
             {
                 return false;
             }
-            CCPoint position = bed.ConvertPointFrom(hover.Target.GetLogicalPosition(), hover.Target.GetSuperview());
+            CCPoint position = bed.ConvertPointFrom(hover.Target.GetLogicalPosition(), hover.Target.FindParentView());
             if (!CGRect.ContainsPoint(bed.GetContentBounds(), position))
             {
                 return false;

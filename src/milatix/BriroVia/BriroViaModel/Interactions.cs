@@ -4,7 +4,7 @@ using CocosSharp;
 using ExtensionMethods;
 using Effects2;
 using Easing;
-using Collections2;
+using FFSfZwiZ2YPCeakbbT;
 using Attachments;
 using App.Sync;
 
@@ -44,7 +44,7 @@ namespace BriroVia
 
         public static bool Drag_doll(ObjectView doll, ObjectView floor)
         {
-           CCPoint p = doll.GetSuperview().ComputeConvertedPoint(new CCPoint(doll.GetLogicalPosition().X, doll.GetLogicalPosition().Y + doll.GetFrameRect().Size.Height / 2f), floor);
+           CCPoint p = doll.FindParentView().ComputeConvertedPoint(new CCPoint(doll.GetLogicalPosition().X, doll.GetLogicalPosition().Y + doll.GetFrameRect().Size.Height / 2f), floor);
             if (!CGRect.ContainsPoint(floor.GetContentBounds(), p)) {
                 return false;
             }
@@ -66,16 +66,16 @@ namespace BriroVia
                 Object.Object.StringValue("z_index", "0");
             }
 
-            Object.Presenter.SetZOrder(200000);
+            Object.Presenter.MoveToIndex(200000);
             return true;
         }
 
 
         public static bool Place_doll(ObjectView doll, ObjectView house)
         {
-            CCPoint p = doll.GetSuperview().ComputeConvertedPoint(new CCPoint(doll.GetLogicalPosition().X, doll.GetLogicalPosition().Y + doll.GetFrameRect().Size.Height / 2f), house);
+            CCPoint p = doll.FindParentView().ComputeConvertedPoint(new CCPoint(doll.GetLogicalPosition().X, doll.GetLogicalPosition().Y + doll.GetFrameRect().Size.Height / 2f), house);
             if (CGRect.ContainsPoint(house.GetContentBounds(), p)) {
-                doll.Presenter.SetZOrder((int)(200f * doll.Object.Z));
+                doll.Presenter.MoveToIndex((int)(200f * doll.Object.Z));
                 doll.Object.Position_state = "closet";
                 doll.SetUniformBaseScale(1f);
                 return true;
@@ -105,7 +105,7 @@ namespace BriroVia
 
             bool fits = true;
 
-            CCPoint p = surface.ConvertPointFrom(thing.GetLogicalPosition(), thing.GetSuperview());
+            CCPoint p = surface.ConvertPointFrom(thing.GetLogicalPosition(), thing.FindParentView());
             if (p.X > surface.Object.Width)
             {
                 fits = false;
@@ -456,7 +456,7 @@ namespace BriroVia
             }
             bread.SetLogicalPosition(bread_position);
             bread.Object.Center = bread_position;
-            bread.Presenter.SetZOrder((int)z_index);
+            bread.Presenter.MoveToIndex((int)z_index);
             bread.SetTouchEnabled(true);
             return true;
         }

@@ -2,6 +2,8 @@ using System;
 using CocosSharp;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
+using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -9,7 +11,7 @@ namespace BriroVia
     {
         public static bool Ic_scoop(ObjectView Object, ObjectView subject)
         {
-            if ((Object.qwHQVixy3d().ComputeConvertedPoint(Object.GetLogicalPosition(), subject.RoomView).Y < 440))
+            if ((Object.FindParentView().ComputeConvertedPoint(Object.GetLogicalPosition(), subject.RoomView).Y < 440))
                 return false;
             if ((Object.ComputeConvertedPoint(new CCPoint(0, 0), subject).X < 0))
                 return false;
@@ -32,10 +34,10 @@ namespace BriroVia
             parameters.SetObjectForKey("player", RedK47D6Q0EhlUjlpLq.ReadResourceString(2658));
             parameters.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30604) + flavor + RedK47D6Q0EhlUjlpLq.ReadResourceString(30642), RedK47D6Q0EhlUjlpLq.ReadResourceString(5206));
             parameters.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(28892), RedK47D6Q0EhlUjlpLq.ReadResourceString(28922));
-            parameters.SetValueForKey(Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28950));
-            parameters.SetValueForKey(Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5826));
-            parameters.SetValueForKey(Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(10746));
-            parameters.SetValueForKey(Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
+            parameters.SetValueForKey(Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28950));
+            parameters.SetValueForKey(Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5826));
+            parameters.SetValueForKey(Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(10746));
+            parameters.SetValueForKey(Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
             parameters.SetValueForKey(Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5290));
             parameters.SetValueForKey(Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
             qMiglTloP2Mgj3wnET.PropertyBag parameters_1 = new qMiglTloP2Mgj3wnET.PropertyBag();
@@ -47,7 +49,7 @@ namespace BriroVia
             qMiglTloP2Mgj3wnET.PropertyBag parameters_2 = new qMiglTloP2Mgj3wnET.PropertyBag();
             parameters_2.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30730), RedK47D6Q0EhlUjlpLq.ReadResourceString(5868));
             parameters_2.SetObjectForKey("ic_scoop", RedK47D6Q0EhlUjlpLq.ReadResourceString(5978));
-            parameters_2.SetValueForKey(Conversion.ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5902));
+            parameters_2.SetValueForKey(Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5902));
             Collections2.ObjectList list = new Collections2.ObjectList(1);
             list.Add(parameters_2);
             parameters.SetObjectForKey(list, RedK47D6Q0EhlUjlpLq.ReadResourceString(30740));
@@ -55,13 +57,13 @@ namespace BriroVia
             Object.Object.Room.JG61vsC32r(scoop_dho);
             scoop_dho.StringValue(flavorKey, flavor);
             ObjectView scoop = new ObjectView(scoop_dho);
-            Object.RoomView.upq78K9nq2(scoop);
+            Object.RoomView.AddObjectView(scoop);
             scoop.SetLogicalPosition(Object.RoomView.ConvertPointFrom(new CCPoint(0, Object.Object.Height - 4), Object));
             Object.Hold(scoop, "Both");
             Object.UpdateImage();
             scoop.UpdatePosition();
             Object.Object.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(29974), true);
-            Object.RoomView.fIl7cKw7oX("play_sound", false);
+            Object.RoomView.GetOrCreateEffect("play_sound", false);
             return true;
         }
         public static bool Ic_scoop_stop(ObjectView Object)
@@ -102,10 +104,10 @@ namespace BriroVia
             ObjectView topper = cone;
             if ((cone.Object.IsType("player")))
             {
-                if ((cone.qwHQVixy3d() != scoop))
+                if ((cone.FindParentView() != scoop))
                 {
                     topper = cone;
-                    cone = (ObjectView)cone.qwHQVixy3d();
+                    cone = (ObjectView)cone.FindParentView();
                 }
             }
             if ((!cone.Object.IsType("ic_cone")))
@@ -133,7 +135,7 @@ namespace BriroVia
                 return false;
             }
             ObjectView lastscoop = scoop.GetSubviews()[0] as ObjectView;
-            if ((cone.qwHQVixy3d().ComputeConvertedPoint(cone.GetLogicalPosition(), cone.RoomView).Y < lastscoop.qwHQVixy3d().ComputeConvertedPoint(lastscoop.GetLogicalPosition(), cone.RoomView).Y))
+            if ((cone.FindParentView().ComputeConvertedPoint(cone.GetLogicalPosition(), cone.RoomView).Y < lastscoop.FindParentView().ComputeConvertedPoint(lastscoop.GetLogicalPosition(), cone.RoomView).Y))
             {
                 return false;
             }

@@ -4,8 +4,8 @@ using App.Sync;
 using AppUtilities;
 using AudioPlayback;
 using CocosSharp;
-using Collections2;
-using Conversion;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using Timing;
@@ -133,7 +133,7 @@ namespace BriroVia
                     trend += ExtensionMethods.MyExtensions.IntValue(positions[i - 1]) - ExtensionMethods.MyExtensions.IntValue(positions[i]);
                 }
             }
-            AudioPlayer engineSound = car.RoomView.fIl7cKw7oX(RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), true);
+            AudioPlayer engineSound = car.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), true);
             float pitch = car.Object.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(15384));
             engineSound.Looping = true;
             float targetPitch = Math.Abs(trend) / 50f + 1f;
@@ -162,9 +162,9 @@ namespace BriroVia
             }
 
             car.Object.Z = car.Object.Center.Y + car.Object.Height * ((CCNode)car).ScaleY / 2f;
-            car.Presenter.d7A3YCdc11(200 * (int)car.Object.Z);
+            car.Presenter.MoveToIndex(200 * (int)car.Object.Z);
 
-            double frames = GameClock.MawOwVl4Vc() / 0.02;
+            double frames = GameClock.GetDeltaTime() / 0.02;
             float friction = 0.95f;
             bool braking = false;
 

@@ -148,9 +148,9 @@ namespace App.Rendering
 				CocosSharp.CCRenderTexture f = canvasTexture;
 				return f != null ? f.Texture : null;
 			}
-			if (imageData != null && imageData.SgZai0RGOC() != null)
+			if (imageData != null && imageData.Bytes != null)
 			{
-				canvasTexture.Texture.XNATexture.SetData<byte>(imageData.SgZai0RGOC());
+				canvasTexture.Texture.XNATexture.SetData<byte>(imageData.Bytes);
 				imageData = null;
 			}
 			a = new CocosSharp.CCSprite(canvasTexture.Texture);
@@ -255,17 +255,17 @@ namespace App.Rendering
 		public qMiglTloP2Mgj3wnET.PropertyBag Plist()
 		{
 			qMiglTloP2Mgj3wnET.PropertyBag a = new qMiglTloP2Mgj3wnET.PropertyBag();
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(39978)] = Lbis1SdFoarcsgxxJj.ObjectItem.IfcEBEMOF3(Uuid);
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5220)] = Lbis1SdFoarcsgxxJj.ObjectItem.RTUEt09R0b(Width);
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5302)] = Lbis1SdFoarcsgxxJj.ObjectItem.RTUEt09R0b(Height);
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13928)] = Lbis1SdFoarcsgxxJj.ObjectItem.BrdEhiwKQu(GetSaveEnabled());
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13940)] = Lbis1SdFoarcsgxxJj.ObjectItem.BrdEhiwKQu(KeepPixels);
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(39978)] = Lbis1SdFoarcsgxxJj.ObjectItem.FromValue(Uuid);
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5220)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToNumberValue(Width);
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5302)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToNumberValue(Height);
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13928)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToBoolValue(GetSaveEnabled());
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13940)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToBoolValue(KeepPixels);
 			if (KeepPixels)
 			{
 				if (imageData != null)
 					a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)] = imageData;
 				else if (pixels != null)
-					a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)] = Lbis1SdFoarcsgxxJj.ObjectItem.ltVE0fuZ8U(pixels);
+					a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)] = Lbis1SdFoarcsgxxJj.ObjectItem.FromValue(pixels);
 			}
 			return a;
 		}

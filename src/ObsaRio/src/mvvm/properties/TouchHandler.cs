@@ -1,7 +1,7 @@
 using CocosSharp;
-using Conversion;
+using Lbis1SdFoarcsgxxJj;
 using Effects2;
-using Serialization;
+using i0na6E9AVTIP0SmEyk;
 
 namespace Input
 {

@@ -2,6 +2,7 @@ using ExtensionMethods;
 using AppUtilities;
 using CocosSharp;
 using System;
+using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -11,7 +12,7 @@ namespace BriroVia
         public static bool Blow_bubbles(ObjectView Object, ObjectView subject){
 
             CCPoint bubble = Object.GetLogicalPosition();
-            CCPoint res = Object.qwHQVixy3d().ComputeConvertedPoint(bubble, subject);
+            CCPoint res = Object.FindParentView().ComputeConvertedPoint(bubble, subject);
 
             if (res.Y < Object.Object.Height / 2 - 90){
                 return false;
@@ -57,13 +58,13 @@ namespace BriroVia
             dict.SetObjectForKey("bubbles/bottle_empty.png", "empty_frame");
             dict.SetObjectForKey("bubbles/soap_bubbles_500x400/bubbles0", "default_animation");
             dict.SetObjectForKey("Soap bubbles", Property.ReadableType);
-            dict.SetValueForKey(Conversion.ObjectItem.ToDoubleObject(subject.RoomView.ConvertPointFrom(subject.GetLogicalPosition(), subject.qwHQVixy3d()).X - 10f), "minX");
-            dict.SetValueForKey(Conversion.ObjectItem.ToDoubleObject(subject.RoomView.ConvertPointFrom(subject.GetLogicalPosition(), subject.qwHQVixy3d()).Y - subject.Object.Height + 10f), "minY");
+            dict.SetValueForKey(Conversion.ObjectItem.ToDoubleObject(subject.RoomView.ConvertPointFrom(subject.GetLogicalPosition(), subject.FindParentView()).X - 10f), "minX");
+            dict.SetValueForKey(Conversion.ObjectItem.ToDoubleObject(subject.RoomView.ConvertPointFrom(subject.GetLogicalPosition(), subject.FindParentView()).Y - subject.Object.Height + 10f), "minY");
             dict.SetValueForKey(Conversion.ObjectItem.ToNumberValue(1001L), Property.ItemName);
 
             var date = DateTime.UtcNow;
             date = date.AddMilliseconds((double)(AppHelper.NextRandomValue() % 5000));
-            dict.SetValueForKey(Conversion.ObjectItem.IfcEBEMOF3(date.AddSeconds(2)), "expire");
+            dict.SetValueForKey(Conversion.ObjectItem.FromValue(date.AddSeconds(2)), "expire");
 
             dict.SetValueForKey(Conversion.ObjectItem.ToDoubleObject((float)(AppHelper.NextRandomValue() % 100) / 200d + 0.5), "movement_speed");
 
@@ -73,11 +74,11 @@ namespace BriroVia
             bubbles.Vector_x = 10f + AppHelper.NextRandomValue() % 15;
             bubbles.Vector_y = -10f - AppHelper.NextRandomValue() % 10;
 
-            if (subject.RoomView.ConvertPointFrom(subject.GetLogicalPosition(), subject.qwHQVixy3d()).X > 512f){
+            if (subject.RoomView.ConvertPointFrom(subject.GetLogicalPosition(), subject.FindParentView()).X > 512f){
                 bubbles.Vector_x = -bubbles.Vector_x;  
             }
 
-            subject.RoomView.AddObject(new ObjectView(bubbles));
+            subject.RoomView.AddObjectView(new ObjectView(bubbles));
 
             return true;    
         }
@@ -86,13 +87,13 @@ namespace BriroVia
 
             int padding = (int)(clothes.Object.Width/2);
 
-            CCPoint res = rail.ConvertPointFrom(new CCPoint(clothes.GetFrameRect().origin.X,0), clothes.qwHQVixy3d());
+            CCPoint res = rail.ConvertPointFrom(new CCPoint(clothes.GetFrameRect().origin.X,0), clothes.FindParentView());
 
             if (res.X < -padding){
                 return false;
             }
 
-            CCPoint res2 = rail.ConvertPointFrom(new CCPoint(clothes.GetFrameRect().origin.X + clothes.GetFrameRect().Size.Width,0), clothes.qwHQVixy3d());
+            CCPoint res2 = rail.ConvertPointFrom(new CCPoint(clothes.GetFrameRect().origin.X + clothes.GetFrameRect().Size.Width,0), clothes.FindParentView());
             if (res2.X > rail.Object.Width + padding){ 
                 return false;
             }
@@ -131,7 +132,7 @@ namespace BriroVia
         public static bool Shave(ObjectView Object, ObjectView subject)
         {
             var placement = Object.GetLogicalPosition();
-            CCPoint res = Object.qwHQVixy3d().ComputeConvertedPoint(placement, subject);
+            CCPoint res = Object.FindParentView().ComputeConvertedPoint(placement, subject);
 
             if (res.Y > subject.Object.Height / 2 - 55)
             {
@@ -258,7 +259,7 @@ namespace BriroVia
             }
 
             CCPoint placement = person.GetLogicalPosition();
-            CCPoint a = person.qwHQVixy3d().ComputeConvertedPoint(placement, brush);
+            CCPoint a = person.FindParentView().ComputeConvertedPoint(placement, brush);
 
             if (a.Y < person.Object.Height / 2 - 80)
             {
@@ -274,7 +275,7 @@ namespace BriroVia
         public static bool Lather(ObjectView Object, ObjectView subject)
         {
             var placement = Object.GetLogicalPosition();
-            CCPoint a = Object.qwHQVixy3d().ComputeConvertedPoint(placement, subject);
+            CCPoint a = Object.FindParentView().ComputeConvertedPoint(placement, subject);
 
             if (a.Y < Object.Object.Height / 2 - 90)
             {

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using App.Sync;
 using AppUtilities;
 using Audio;
-using Clocks;
+using lAnkUYRQmg1S2wxIBc;
 using DelayedCallbacks;
 using Easing;
 using Effects2;
 using Events;
 using ExtensionMethods;
 using Levels;
-using Positions;
+using ShoHi3zfJgNkYT9S2h;
 using Rooms;
 using Timing;
 
@@ -553,7 +553,7 @@ namespace Gameplay
 				transition.View = FindItemView(transition.State.Target);
 				if (transition.View != null)
 				{
-					transition.View.Presenter.SetAnchorPoint(new CocosSharp.CCPoint((float)((previousPageIndex + 1) / (previousMaxIndex + 2.0)), 0.5f));
+					transition.View.Presenter.ApplyAnchor(new CocosSharp.CCPoint((float)((previousPageIndex + 1) / (previousMaxIndex + 2.0)), 0.5f));
 					transition.View.SetFrameRect(BriroVia.CGRect.Make(1024 * transition.State.Item.GetOffsetX() - (previousPageIndex - GetPageIndex()) * 512, -768 * transition.State.Item.GetOffsetY() - targetSpacing - targetOffset, (previousMaxIndex + 2) * 512, 768f));
 					transition.View.SetUniformBaseScale(1f);
 					transition.View.SetUsesRenderTexture(false);
@@ -562,9 +562,9 @@ namespace Gameplay
 				SetLogicalPosition(new CocosSharp.CCPoint((float)(1024 * -transition.State.Item.GetOffsetX() - GetPageIndex() * 512 + 512), (float)(-768 * -transition.State.Item.GetOffsetY() + 384)));
 				if (transition.View != null)
 				{
-					transition.View.Presenter.SetZOrder(100);
+					transition.View.Presenter.MoveToIndex(100);
 				}
-				transition.State.ItemView.Presenter.SetAnchorPoint(new CocosSharp.CCPoint((float)((index + 1) / (GetMaxIndex() + 2.0)), 0.5f));
+				transition.State.ItemView.Presenter.ApplyAnchor(new CocosSharp.CCPoint((float)((index + 1) / (GetMaxIndex() + 2.0)), 0.5f));
 				transition.State.ItemView.SetFrameRect(BriroVia.CGRect.Make(1024 * transition.State.Item.GetOffsetX(), -768 * transition.State.Item.GetOffsetY() - transition.State.Spacing - itemOffset, (GetMaxIndex() + 2) * 512, 768f));
 				if (transition.State.Target != null && transition.State.Target.GetOffsetY() > transition.State.Item.GetOffsetY())
 				{

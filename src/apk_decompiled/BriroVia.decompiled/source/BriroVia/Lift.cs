@@ -4,7 +4,6 @@ using App.Sync;
 using Behaviors;
 using CocosSharp;
 using DelayedCallbacks;
-using DHDM;
 using ExtensionMethods;
 using Levels;
 using Nb4W4rDicAHvwKk6dq7;
@@ -48,7 +47,7 @@ namespace BriroVia
 			if (!dhobject.Bool(StringResources.ReadResourceString(20980)))
 			{
 				cv.RoomView.SetObjectAnimation(StringResources.ReadResourceString(21110), false);
-				ObjectView objectByName = cv.RoomView.GetObjectByName(StringResources.ReadResourceString(20888));
+				ObjectView objectByName = cv.RoomView.FindObjectViewByName(StringResources.ReadResourceString(20888));
 				objectByName.StopSound();
 				objectByName.PlaySound();
 			}
@@ -59,19 +58,19 @@ namespace BriroVia
 		{
 			DHObject dhobject = DeviceEnvironment.GetCachedObject2(v.Object.String(StringResources.ReadResourceString(20864)));
 			bool doorsOpen = dhobject.Bool(StringResources.ReadResourceString(20980));
-			ObjectView objectByName = v.RoomView.GetObjectByName(StringResources.ReadResourceString(20888));
+			ObjectView objectByName = v.RoomView.FindObjectViewByName(StringResources.ReadResourceString(20888));
 			if (doorsOpen)
 			{
 				int currentFloor = (int)dhobject.Value(StringResources.ReadResourceString(5058));
 				DeviceEnvironment environment = DeviceEnvironment.GetInstance();
 				Room2 lowerFloor = environment.FindFloorByLevel((int)dhobject.Value(StringResources.ReadResourceString(21000)), (int)dhobject.Value(StringResources.ReadResourceString(21018)));
-				int viewedFloor = v.RoomView.GetRoom() != lowerFloor ? 1 : 0;
+				int viewedFloor = v.RoomView.Target != lowerFloor ? 1 : 0;
 				if (currentFloor != viewedFloor)
 				{
 					doorsOpen = false;
 				}
 			}
-			ObjectView objectByName2 = v.RoomView.GetObjectByName(StringResources.ReadResourceString(20914));
+			ObjectView objectByName2 = v.RoomView.FindObjectViewByName(StringResources.ReadResourceString(20914));
 			float target = doorsOpen ? (-objectByName2.Object.Width / 2f) : (objectByName2.Object.Width / 2f);
 			float num2 = objectByName2.Object.Center.X;
 			float step = (target - num2) / 80f;
@@ -80,11 +79,11 @@ namespace BriroVia
 				step *= 4f;
 			}
 			objectByName.SetUsesRenderTexture(step != 0f | doorsOpen);
-			float num = (float)GameClock.GetFrameDelta() / 0.02f;
+			float num = (float)GameClock.GetDeltaTime() / 0.02f;
 			num2 += step * num;
 			objectByName2.Object.Center = new CCPoint(num2, objectByName2.Object.Center.Y);
 			objectByName2.SetLogicalPosition(objectByName2.Object.Center);
-			ObjectView objectByName3 = objectByName2.RoomView.GetObjectByName(StringResources.ReadResourceString(20946));
+			ObjectView objectByName3 = objectByName2.RoomView.FindObjectViewByName(StringResources.ReadResourceString(20946));
 			target = doorsOpen ? (objectByName2.Object.Width + 1.5f * objectByName3.Object.Width) : (objectByName2.Object.Width + objectByName3.Object.Width / 2f);
 			num2 = objectByName3.Object.Center.X;
 			step = (target - num2) / 80f;
@@ -92,7 +91,7 @@ namespace BriroVia
 			{
 				step *= 4f;
 			}
-			num = (float)GameClock.GetFrameDelta() / 0.02f;
+			num = (float)GameClock.GetDeltaTime() / 0.02f;
 			num2 += step * num;
 			objectByName3.Object.Center = new CCPoint(num2, objectByName3.Object.Center.Y);
 			objectByName3.SetLogicalPosition(objectByName3.Object.Center);
@@ -117,7 +116,7 @@ namespace BriroVia
 			}
 			dhobject.BoolValue(StringResources.ReadResourceString(21160), button.MPCisLocalTouch);
 			new DelayedCallback<DHObject>(new Action<DHObject>(Animations.Lift_move), dhobject, 4f);
-			ObjectView objectView = button.RoomView.GetObjectByName(StringResources.ReadResourceString(20888));
+			ObjectView objectView = button.RoomView.FindObjectViewByName(StringResources.ReadResourceString(20888));
 			objectView.StopSound();
 			objectView.PlaySound();
 		}

@@ -346,7 +346,7 @@ namespace BriroVia
 						droppedView.SetLogicalPosition(droppedView.Object.Center);
 						droppedView.Object.Center = new CCPoint(340 + AppHelper.NextRandomValue() % 20, 632 + AppHelper.NextRandomValue() % 10);
 						droppedView.Object.SurfaceElevation = droppedView.Object.Center.Y + 5.0f;
-						droppedView.Presenter.SetDrawOrder((int)droppedView.Object.SurfaceElevation * 200);
+						droppedView.Presenter.MoveToIndex((int)droppedView.Object.SurfaceElevation * 200);
 						droppedView.UpdatePosition();
 					}
 				}

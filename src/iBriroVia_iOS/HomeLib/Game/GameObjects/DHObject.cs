@@ -10,9 +10,8 @@ using Box2D.Common;
 using Actions;
 using App.Sync;
 using Attachments;
-using Collections2;
-using Conversion;
-using Data;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using ExtensionMethods;
 using Keys2;
 using Nb4W4rDicAHvwKk6dq7;
@@ -20,6 +19,7 @@ using Notification;
 using BriroVia.Wrappers;
 using Slots;
 using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia {
 	partial class DHObject : ObjectItem {
@@ -99,12 +99,12 @@ namespace BriroVia {
 			types = new PropertyBag();
 			string text = this.values.ObjectForKey(Localization.ReadResourceString(2658)).ToString();
 			if (text != null) {
-				types[text] = ObjectItem.FromBool(true);
+				types[text] = ObjectItem.ToBoolValue(true);
 			}
 			object typeSource = this.values.ObjectForKey(Localization.ReadResourceString(40108));
 			if (typeSource is ObjectList) {
 				foreach (object value in (ObjectList)typeSource) {
-					types[((ItemValue)value).ToString()] = ObjectItem.FromBool(true);
+					types[((ItemValue)value).ToString()] = ObjectItem.ToBoolValue(true);
 				}
 			}
 

@@ -4,13 +4,13 @@ using Actions;
 using Attachments;
 using Behaviors;
 using CocosSharp;
-using Collections2;
-using Dictionaries;
+using FFSfZwiZ2YPCeakbbT;
 using Effects2;
 using ExtensionMethods;
 using Keys2;
 using Rooms;
 using Slots;
+using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia {
     partial class ObjectView : ViewSprite {
@@ -87,7 +87,7 @@ namespace BriroVia {
 				var me = interacterWithView.Object.ObjectValue("Person") as PropertyBag;
 				if (me != null && interacteeView.Object.IsType("Person")) {
 					if (interacteewWithView.IntersectsWith(interacterWithView)) {
-						var seatFits = me.GetValue("SeatFits");
+						var seatFits = me.ObjectForKey("SeatFits");
 						bool fits = false;
 						if (seatFits is ItemValue) {
 							fits = interacteeView.Object.PersonType.IsEqualToString(seatFits.ToString());
@@ -172,7 +172,7 @@ namespace BriroVia {
                     && (me == null || interacterWithView.InteractingWith == null)) {
                     if (!moving) {
                         if (interacterWithView.Object.Hat || interacterWithView.Object.IsType("Paper")) {
-                            CGRect rect1 = interacteeView.Object.GetRectFor("Hat")?.GetRect();
+                            CGRect rect1 = interacteeView.Object.GetRectFor("Hat")?.GetRect() ?? default(CGRect);
                             if (rect1 != null) {
                                 CGRect holderPart = CGRect.Make(rect1.origin.X, rect1.origin.Y + 20f, CGRect.GetWidth(rect1), CGRect.GetHeight(rect1));
                                 CGRect hatIntersection = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
@@ -196,7 +196,7 @@ namespace BriroVia {
                         }
 
                         if (!moving && interacterWithView.Object.IsType("Paper")) {
-                            CGRect paperRect = interacteeView.Object.GetRectFor("Paper")?.GetRect();
+                            CGRect paperRect = interacteeView.Object.GetRectFor("Paper")?.GetRect() ?? default(CGRect);
                             CGRect interaction = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
                             if (interacteeView.Object.HasPart("Paper") && CGRect.IntersectsRect(paperRect, interaction)) {
                                 if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(paperRect, interacteeView.RoomView), interacterWithView)) {
@@ -210,7 +210,7 @@ namespace BriroVia {
 
                     if (moving) {
                     } else if (interacterWithView.Object.Glasses) {
-                        CGRect glassesRect = interacteeView.Object.GetRectFor("Glasses")?.GetRect();
+                        CGRect glassesRect = interacteeView.Object.GetRectFor("Glasses")?.GetRect() ?? default(CGRect);
                         CGRect interaction = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
                         if (interacteeView.Object.HasPart("Glasses") && CGRect.IntersectsRect(glassesRect, interaction)) {
                             if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(glassesRect, interacteeView.RoomView), interacterWithView)) {
@@ -222,7 +222,7 @@ namespace BriroVia {
                     }
 
                     if (!moving && interacterWithView.Object.Holdable) {
-						CGRect rect2 = interacteeView.Object.GetRectFor("HoldLeft")?.GetRect();
+						CGRect rect2 = interacteeView.Object.GetRectFor("HoldLeft")?.GetRect() ?? default(CGRect);
 						CGRect interaction2 = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
 						if (interacteeView.Object.HasPart("HoldLeft") && CGRect.IntersectsRect(rect2, interaction2)) {
                             if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(rect2, interacteeView.RoomView), interacterWithView)) {
@@ -231,7 +231,7 @@ namespace BriroVia {
 								return true;
 							}
 						}
-						rect2 = interacteeView.Object.GetRectFor("HoldRight")?.GetRect();
+						rect2 = interacteeView.Object.GetRectFor("HoldRight")?.GetRect() ?? default(CGRect);
 						interaction2 = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
 						if (interacteeView.Object.HasPart("HoldRight") && CGRect.IntersectsRect(rect2, interaction2)) {
                             if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(rect2, interacteeView.RoomView), interacterWithView)) {
@@ -253,7 +253,7 @@ namespace BriroVia {
 					var canHarvest = true;
 					var dict = interacteewWithView.Object.ObjectValue("PlantRequirements");
                     if (!(dict is ObjectMarker)) {
-                        canHarvest = ((PropertyBag)dict).GetValue(interacterWithView.Object.PersonType).BoolValue();
+                        canHarvest = ((PropertyBag)dict).ObjectForKey(interacterWithView.Object.PersonType).BoolValue();
                         if (!canHarvest && interacterWithView.Object.IsType("Animal") && ((PropertyBag)dict)["Animal"].BoolValue()) {
                             canHarvest = interacterWithView.Object.GetObjectOn("PlantType") != null;
                         }

@@ -43,7 +43,7 @@ namespace BriroVia
 				ObjectPager.Instance.RequestRedraw();
 				Parent.LinkedView.Object.PlaceAtMinz(Parent.LinkedView.GetLogicalPosition(), View.Object.Z);
 				ViewSprite.RunAnimation(0.1, Parent.CenterObject);
-				Parent.LinkedView.RoomView.PlaySound(StringTable.ReadResourceString(34106), false);
+				Parent.LinkedView.RoomView.GetOrCreateEffect(StringTable.ReadResourceString(34106), false);
 			}
 		}
 

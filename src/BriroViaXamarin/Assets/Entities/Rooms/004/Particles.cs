@@ -1,7 +1,6 @@
 using BriroVia;
 using ExtensionMethods;
 using CocosSharp;
-using Xamarin.Essentials;
 using AppUtilities;
 using Frames;
 using Nb4W4rDicAHvwKk6dq7;

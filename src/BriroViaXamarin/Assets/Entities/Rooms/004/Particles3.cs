@@ -2,7 +2,6 @@ using System;
 using BriroVia;
 using ExtensionMethods;
 using CocosSharp;
-using Xamarin.Essentials;
 using Frames;
 using Nb4W4rDicAHvwKk6dq7;
 using App.Particles.Blink;

@@ -1,7 +1,6 @@
 using BriroVia;
 using ExtensionMethods;
 using CocosSharp;
-using Xamarin.Essentials;
 using AppUtilities;
 using Frames;
 using Nb4W4rDicAHvwKk6dq7;
@@ -20,9 +19,9 @@ namespace App.Particles.Slide
 		public override void Reset()
 		{
 			base.Reset();
-			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().GDvxQHjQbk().wQV1TqIlFw() + 200)), 1);
+			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().Target.wQV1TqIlFw() + 200)), 1);
 			float helper;
-			if (ExtensionMethods.MyExtensions.BoolValue(Emitter.RoomView().GDvxQHjQbk().idBSrObBBa()[RedK47D6Q0EhlUjlpLq.ReadResourceString(5512)]))
+			if (ExtensionMethods.MyExtensions.BoolValue(Emitter.RoomView().Target.idBSrObBBa()[RedK47D6Q0EhlUjlpLq.ReadResourceString(5512)]))
 				helper = AppHelper.NextRandomValue() % 40 / 20f;
 			else
 				helper = AppHelper.NextRandomValue() % 20 / 40f;

@@ -1,7 +1,6 @@
 using BriroVia;
 using ExtensionMethods;
 using CocosSharp;
-using Xamarin.Essentials;
 using FlakeEffects;
 
 namespace App.Particles.Reflect

@@ -1,7 +1,6 @@
 using BriroVia;
 using ExtensionMethods;
 using CocosSharp;
-using Xamarin.Essentials;
 using AppUtilities;
 
 namespace App.Particles.Spark

@@ -25,7 +25,7 @@ namespace BriroVia
             {
                 return;
             }
-            float t = (float)GameClock.GetElapsedTime() / 0.02f;
+            float t = (float)GameClock.GetDeltaTime() / 0.02f;
             CocosSharp.CCPoint position = dhobject.Center;
             DHObject surface = dhobject.MoveToSurface(dhobject.Value(ResourceStrings.ReadResourceString(16356)));
             float floor = dhobject.Value(ResourceStrings.ReadResourceString(13488));
@@ -74,7 +74,7 @@ namespace BriroVia
                         MethodInfo method = typeof(Interactions).GetMethod(string.Concat(interaction.GetName().Substring(0, 1).ToUpper(), interaction.GetName().Substring(1)));
                         if (method != null)
                         {
-                            method.Invoke(null, new ObjectView[] { objectView, objectView.RoomView.FindViewForObject(surface) });
+                            method.Invoke(null, new ObjectView[] { objectView, objectView.RoomView.FindObjectViewByObject(surface) });
                         }
                     }
                     dhobject.ValueValue(ResourceStrings.ReadResourceString(16356), (double)surface.SurfaceElevation);
@@ -121,7 +121,7 @@ namespace BriroVia
             }
             dhobject.Center = new CocosSharp.CCPoint(dhobject.Center.X + dhobject.Vector_x * t, dhobject.Center.Y + dhobject.Vector_y * t);
             objectView.SetLogicalPosition(dhobject.Center);
-            objectView.Presenter.SetZOrder((int)dhobject.SurfaceElevation * 200);
+            objectView.Presenter.MoveToIndex((int)dhobject.SurfaceElevation * 200);
             if (!flag)
             {
                 return;
@@ -152,7 +152,7 @@ namespace BriroVia
                 {
                     continue;
                 }
-                if (!(objectView.Presenter.GetZOrder() / 200 <= shower.Object.SurfaceElevation))
+                if (!(objectView.Presenter.Index / 200 <= shower.Object.SurfaceElevation))
                 {
                     continue;
                 }
@@ -222,7 +222,7 @@ namespace BriroVia
             ObjectView monitor = view;
             if (!ExtensionMethods.MyExtensions.IsEqualToString(view.Object.Name, ResourceStrings.ReadResourceString(20846)))
             {
-                monitor = view.RoomView.FindViewByName(ResourceStrings.ReadResourceString(20846));
+                monitor = view.RoomView.FindObjectViewByName(ResourceStrings.ReadResourceString(20846));
             }
             if (ExtensionMethods.MyExtensions.IsEqualToString(monitor.Object.State, ""))
             {
@@ -246,9 +246,9 @@ namespace BriroVia
         public static void Init_lift(ObjectView view)
         {
             DHObject lift = DeviceEnvironment.GetCachedObject2(view.Object.String(ResourceStrings.ReadResourceString(20864)));
-            ObjectView container = view.RoomView.FindViewByName(ResourceStrings.ReadResourceString(20888));
-            ObjectView leftDoor = view.RoomView.FindViewByName(ResourceStrings.ReadResourceString(20914));
-            ObjectView rightDoor = view.RoomView.FindViewByName(ResourceStrings.ReadResourceString(20946));
+            ObjectView container = view.RoomView.FindObjectViewByName(ResourceStrings.ReadResourceString(20888));
+            ObjectView leftDoor = view.RoomView.FindObjectViewByName(ResourceStrings.ReadResourceString(20914));
+            ObjectView rightDoor = view.RoomView.FindObjectViewByName(ResourceStrings.ReadResourceString(20946));
             container.AddSubview(leftDoor);
             container.AddSubview(rightDoor);
             leftDoor.Object.Center = new CocosSharp.CCPoint(leftDoor.Object.Width / 2f, leftDoor.Object.Height / 2f);
@@ -259,7 +259,7 @@ namespace BriroVia
                 int level = (int)lift.Value(ResourceStrings.ReadResourceString(5058));
                 DeviceEnvironment environment = DeviceEnvironment.GetInstance();
                 var floor = environment.FindFloorByLevel((int)lift.Value(ResourceStrings.ReadResourceString(21000)), (int)lift.Value(ResourceStrings.ReadResourceString(21018)));
-                int current = (object)view.RoomView.GetRoom() != (object)floor ? 1 : 0;
+                int current = (object)view.RoomView.Target != (object)floor ? 1 : 0;
                 if (level != current)
                 {
                     open = false;

@@ -1,10 +1,9 @@
 using System;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
-using BriroVia.Exceptions;
-using BriroVia.ExtensionMethods;
+using ExtensionMethods;
 using Serilog;
-using BriroVia.Services;
+using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {
@@ -30,13 +29,13 @@ namespace BriroVia
 			DHObject tr = trayView.Object;
 			Collections2.ObjectList holding;
 			if (tr.Holding != null)
-				holding = tr.Holding.GetItem ("things") as Collections2.ObjectList;
+				holding = tr.Holding.ObjectForKey ("things") as Collections2.ObjectList;
 			else
 				holding = null;
 			while (holding != null && holding.Count > 0) {
 				tr = holding[0] as DHObject;
 				if (tr.Holding != null)
-					holding = tr.Holding.GetItem ("things") as Collections2.ObjectList;
+					holding = tr.Holding.ObjectForKey ("things") as Collections2.ObjectList;
 				else
 					holding = null;
 			}
@@ -100,13 +99,13 @@ namespace BriroVia
             tr = trayView.Object;
             Collections2.ObjectList holding;
             if (tr.Holding != null)
-                holding = tr.Holding.GetItem ("things") as Collections2.ObjectList;
+                holding = tr.Holding.ObjectForKey ("things") as Collections2.ObjectList;
             else
                 holding = null;
             while (holding != null && holding.Count > 0) {
 				tr = holding[0] as DHObject;
 				if (tr.Holding != null)
-					holding = tr.Holding.GetItem ("things") as Collections2.ObjectList;
+					holding = tr.Holding.ObjectForKey ("things") as Collections2.ObjectList;
 				else
 					holding = null;
             }
@@ -143,7 +142,7 @@ namespace BriroVia
 				thing.Object.Center = new CocosSharp.CCPoint (thing.Object.Center.X, trayView.Object.Height - 24f - (thing.Object.Height / 2f) +
 				(AppUtilities.AppHelper.NextRandomValue () % 20));
 			}
-			thing.Presenter.SetZOrder ((int)thing.Object.Center.Y + 50);
+			thing.Presenter.MoveToIndex ((int)thing.Object.Center.Y + 50);
 
 			if (thing.Object.IsType ("fork")) {
 				thing.SetRotationAngle (-90);
@@ -236,7 +235,7 @@ namespace BriroVia
 
 		public static bool Drag_perspective_stop (ObjectView Object) {
 			Object.Object.StringValue ("6zhSAqXvjA", "standing");
-			Object.Presenter.SetZOrder(200000);
+			Object.Presenter.MoveToIndex(200000);
 			return true;
 		}
 

@@ -9,7 +9,7 @@ internal partial class Animations
 {
 	public static void ApplyCarBlend(ObjectView car)
 	{
-		AudioPlayer player = car.RoomView.GetAudioPlayer(ResourceStrings.ReadResourceString(12740), true);
+		AudioPlayer player = car.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(12740), true);
 		player.set_Position(car.Object.Value(ResourceStrings.ReadResourceString(15384)));
 		player.set_Looping(true);
 		float num = player.get_Volume();

@@ -10,8 +10,8 @@ using App.Sync;
 using AppUtilities;
 using Audio;
 using Behaviors;
-using Collections2;
-using Conversion;
+using FFSfZwiZ2YPCeakbbT;
+using Lbis1SdFoarcsgxxJj;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using qMiglTloP2Mgj3wnET;
@@ -69,9 +69,9 @@ namespace BriroVia
                 rope_parms.SetObjectForKey(rope_queueName, RedK47D6Q0EhlUjlpLq.ReadResourceString(14264));
                 rope_parms.SetValueForKey(ObjectItem.ToNumberValue(0L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5290));
                 rope_parms.SetValueForKey(ObjectItem.ToNumberValue(0L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
-                rope_parms.SetValueForKey(ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5090));
-                rope_parms.SetValueForKey(ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(18474));
-                rope_parms.SetValueForKey(ObjectItem.BrdEhiwKQu(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(18514));
+                rope_parms.SetValueForKey(ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5090));
+                rope_parms.SetValueForKey(ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(18474));
+                rope_parms.SetValueForKey(ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(18514));
                 rope_parms.SetObjectForKey(rope_type, RedK47D6Q0EhlUjlpLq.ReadResourceString(5206));
                 if (rope_end.Object.Uid != null)
                 {
@@ -87,7 +87,7 @@ namespace BriroVia
                     {
                         rope_start.Object.Held_by.HoldOn(rope_mark, relationship);
                         ObjectView ropeView = new ObjectView(rope_mark);
-                        rope_start.qwHQVixy3d().AddSubview(ropeView);
+                        rope_start.FindParentView().AddSubview(ropeView);
                         ropeView.InteractionsDisabled = true;
                     }
                     rope_list.Add(rope_mark);
@@ -132,7 +132,7 @@ namespace BriroVia
                 }
                 else
                 {
-                    rope_segment = ((ObjectView)rope_start.qwHQVixy3d()).FindObjectView(rope_list[i]);
+                    rope_segment = ((ObjectView)rope_start.FindParentView()).FindObjectView(rope_list[i]);
                     rope_segment.Object.Center = new CCPoint(80f, 800f);
                     rope_segment.SetLogicalPosition(rope_segment.Object.Center);
                 }

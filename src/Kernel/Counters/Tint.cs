@@ -1,0 +1,14 @@
+namespace Rendering
+{
+    /// <summary>A colour multiplier of a sprite node, each channel 0..1 (white = no tint).</summary>
+    internal struct Tint
+    {
+        public float R;
+
+        public float G;
+
+        public float B;
+
+        public float A;
+    }
+}

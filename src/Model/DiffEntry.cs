@@ -1,0 +1,210 @@
+using System.Globalization;
+using System.Text;
+using i0na6E9AVTIP0SmEyk;
+using Lbis1SdFoarcsgxxJj;
+
+namespace Slots
+{
+    /// <summary>Number or boolean value of the plist model (NSNumber): an integer, a real or a boolean.</summary>
+    public class DiffEntry : ObjectItem
+    {
+        private enum Kind
+        {
+            Integer,
+            Real,
+            Boolean
+        }
+
+        private readonly Kind kind;
+        private readonly long longValue;
+        private readonly double doubleValue;
+
+        public DiffEntry(bool value)
+        {
+            kind = Kind.Boolean;
+            longValue = value ? 1 : 0;
+            doubleValue = longValue;
+        }
+
+        public DiffEntry(long value)
+        {
+            kind = Kind.Integer;
+            longValue = value;
+            doubleValue = value;
+        }
+
+        public DiffEntry(double value)
+        {
+            kind = Kind.Real;
+            longValue = double.IsNaN(value) ? 0 : (long)value;
+            doubleValue = value;
+        }
+
+        public bool IsBoolean
+        {
+            get
+            {
+                return kind == Kind.Boolean;
+            }
+        }
+
+        public bool IsInteger
+        {
+            get
+            {
+                return kind == Kind.Integer;
+            }
+        }
+
+        public bool IsReal
+        {
+            get
+            {
+                return kind == Kind.Real;
+            }
+        }
+
+        /// <summary>True for a true boolean and for any number other than zero.</summary>
+        public bool ToBool()
+        {
+            return doubleValue != 0;
+        }
+
+        /// <summary>The value as an integer (a real is truncated, a boolean gives 1 or 0).</summary>
+        public long ToLong()
+        {
+            return longValue;
+        }
+
+        public int ToInt()
+        {
+            return (int)longValue;
+        }
+
+        public double ToDouble()
+        {
+            return doubleValue;
+        }
+
+        public float ToFloat()
+        {
+            return (float)doubleValue;
+        }
+
+        public override string ToString()
+        {
+            switch (kind)
+            {
+                case Kind.Boolean:
+                    return ToBool().ToString();
+                case Kind.Integer:
+                    return longValue.ToString(CultureInfo.InvariantCulture);
+                default:
+                    return doubleValue.ToString("R", CultureInfo.InvariantCulture);
+            }
+        }
+
+        public override object ToObject()
+        {
+            switch (kind)
+            {
+                case Kind.Boolean:
+                    return ToBool();
+                case Kind.Integer:
+                    if (longValue >= int.MinValue && longValue <= int.MaxValue)
+                    {
+                        return (int)longValue;
+                    }
+                    return longValue;
+                default:
+                    return doubleValue;
+            }
+        }
+
+        public override bool Equals(ObjectItem o)
+        {
+            DiffEntry other = o as DiffEntry;
+            if (other is null || IsBoolean != other.IsBoolean)
+            {
+                return false;
+            }
+            if (kind != Kind.Real && other.kind != Kind.Real)
+            {
+                return longValue == other.longValue;
+            }
+            return doubleValue.Equals(other.doubleValue);
+        }
+
+        public override int GetHashCode()
+        {
+            return doubleValue.GetHashCode();
+        }
+
+        internal override void ToXml(StringBuilder xml, int level)
+        {
+            Indent(xml, level);
+            switch (kind)
+            {
+                case Kind.Boolean:
+                    xml.Append(ToBool() ? "<true/>" : "<false/>");
+                    break;
+                case Kind.Integer:
+                    xml.Append("<integer>").Append(longValue.ToString(CultureInfo.InvariantCulture)).Append("</integer>");
+                    break;
+                default:
+                    xml.Append("<real>").Append(RealText()).Append("</real>");
+                    break;
+            }
+        }
+
+        internal override void ToBinary(BinaryOutput w)
+        {
+            throw BinaryNotSupported();
+        }
+
+        internal override void ToASCII(StringBuilder ascii, int level)
+        {
+            switch (kind)
+            {
+                case Kind.Boolean:
+                    ascii.Append(ToBool() ? "YES" : "NO");
+                    break;
+                case Kind.Integer:
+                    ascii.Append(longValue.ToString(CultureInfo.InvariantCulture));
+                    break;
+                default:
+                    ascii.Append(RealText());
+                    break;
+            }
+        }
+
+        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
+        {
+            switch (kind)
+            {
+                case Kind.Boolean:
+                    ascii.Append(ToBool() ? "<*BY>" : "<*BN>");
+                    break;
+                case Kind.Integer:
+                    ascii.Append("<*I").Append(longValue.ToString(CultureInfo.InvariantCulture)).Append('>');
+                    break;
+                default:
+                    ascii.Append("<*R").Append(RealText()).Append('>');
+                    break;
+            }
+        }
+
+        private string RealText()
+        {
+            if (double.IsNaN(doubleValue))
+            {
+                return "nan";
+            }
+            if (double.IsInfinity(doubleValue))
+            {
+                return doubleValue > 0 ? "+infinity" : "-infinity";
+            }
+            return doubleValue.ToString("R", CultureInfo.InvariantCulture);
+        }
+    }
+}

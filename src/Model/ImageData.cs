@@ -1,0 +1,73 @@
+using System;
+using System.Linq;
+using System.Text;
+using i0na6E9AVTIP0SmEyk;
+using Lbis1SdFoarcsgxxJj;
+
+namespace vb3oF3Q8KlAUi6Ut9R
+{
+    /// <summary>Raw bytes of the plist model (NSData), e.g. the pixels a RenderCanvas keeps.</summary>
+    public class ImageData : ObjectItem
+    {
+        private readonly byte[] bytes;
+
+        public ImageData(byte[] data)
+        {
+            bytes = data ?? new byte[0];
+        }
+
+        public byte[] Bytes
+        {
+            get
+            {
+                return bytes;
+            }
+        }
+
+        public override object ToObject()
+        {
+            return bytes;
+        }
+
+        public override bool Equals(ObjectItem o)
+        {
+            ImageData other = o as ImageData;
+            return !(other is null) && bytes.SequenceEqual(other.bytes);
+        }
+
+        public override int GetHashCode()
+        {
+            return bytes.Length;
+        }
+
+        internal override void ToXml(StringBuilder xml, int level)
+        {
+            Indent(xml, level);
+            xml.Append("<data>").Append(Convert.ToBase64String(bytes)).Append("</data>");
+        }
+
+        internal override void ToBinary(BinaryOutput w)
+        {
+            throw BinaryNotSupported();
+        }
+
+        internal override void ToASCII(StringBuilder ascii, int level)
+        {
+            ascii.Append('<');
+            for (int i = 0; i < bytes.Length; i++)
+            {
+                if (i > 0 && i % 4 == 0)
+                {
+                    ascii.Append(' ');
+                }
+                ascii.Append(bytes[i].ToString("x2"));
+            }
+            ascii.Append('>');
+        }
+
+        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
+        {
+            ToASCII(ascii, level);
+        }
+    }
+}

@@ -1,0 +1,70 @@
+using System;
+using System.Text;
+using i0na6E9AVTIP0SmEyk;
+using Lbis1SdFoarcsgxxJj;
+
+namespace Keys2
+{
+    /// <summary>String value of the plist model (NSString).</summary>
+    public class ItemValue : ObjectItem
+    {
+        private readonly string content;
+
+        public ItemValue(string s)
+        {
+            content = s ?? "";
+        }
+
+        public string Content
+        {
+            get
+            {
+                return content;
+            }
+        }
+
+        public override string ToString()
+        {
+            return content;
+        }
+
+        public override object ToObject()
+        {
+            return content;
+        }
+
+        public override bool Equals(ObjectItem o)
+        {
+            ItemValue other = o as ItemValue;
+            return !(other is null) && string.Equals(content, other.content, StringComparison.Ordinal);
+        }
+
+        public override int GetHashCode()
+        {
+            return content.GetHashCode();
+        }
+
+        internal override void ToXml(StringBuilder xml, int level)
+        {
+            Indent(xml, level);
+            xml.Append("<string>");
+            AppendXmlText(xml, content);
+            xml.Append("</string>");
+        }
+
+        internal override void ToBinary(BinaryOutput w)
+        {
+            throw BinaryNotSupported();
+        }
+
+        internal override void ToASCII(StringBuilder ascii, int level)
+        {
+            AppendQuoted(ascii, content);
+        }
+
+        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
+        {
+            AppendQuoted(ascii, content);
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System.Globalization;
+using System.Text;
+using CocosSharp;
+using i0na6E9AVTIP0SmEyk;
+using Keys2;
+using Lbis1SdFoarcsgxxJj;
+using qMiglTloP2Mgj3wnET;
+using Slots;
+
+namespace BriroVia.Points
+{
+    /// <summary>A CCPoint kept in a plist (NSValue of a CGPoint); written as the dict {x, y}.</summary>
+    public class PointValue : ObjectItem
+    {
+        private CCPoint point;
+
+        public PointValue()
+        {
+        }
+
+        public PointValue(CCPoint p)
+        {
+            point = p;
+        }
+
+        public CCPoint GetPoint()
+        {
+            return point;
+        }
+
+        public PropertyBag Plist()
+        {
+            PropertyBag plist = new PropertyBag(2);
+            plist["x"] = ToDoubleObject(point.X);
+            plist["y"] = ToDoubleObject(point.Y);
+            return plist;
+        }
+
+        public void InitWithPlist(PropertyBag plist)
+        {
+            point = new CCPoint(NumberIn(plist, "x"), NumberIn(plist, "y"));
+        }
+
+        /// <summary>The number under a key of a geometry dict (a number or a numeric string; 0 when missing).</summary>
+        internal static float NumberIn(PropertyBag plist, string key)
+        {
+            ObjectItem value = plist[key];
+            if (value is DiffEntry number)
+            {
+                return number.ToFloat();
+            }
+            float parsed;
+            if (value is ItemValue text && float.TryParse(text.Content, NumberStyles.Float, CultureInfo.InvariantCulture, out parsed))
+            {
+                return parsed;
+            }
+            return 0f;
+        }
+
+        public override bool Equals(ObjectItem o)
+        {
+            PointValue other = o as PointValue;
+            return !(other is null) && point.X.Equals(other.point.X) && point.Y.Equals(other.point.Y);
+        }
+
+        public override int GetHashCode()
+        {
+            return point.X.GetHashCode() * 31 + point.Y.GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return "{" + point.X.ToString(CultureInfo.InvariantCulture) + ", " + point.Y.ToString(CultureInfo.InvariantCulture) + "}";
+        }
+
+        internal override void ToXml(StringBuilder xml, int level)
+        {
+            Plist().ToXml(xml, level);
+        }
+
+        internal override void ToBinary(BinaryOutput w)
+        {
+            Plist().ToBinary(w);
+        }
+
+        internal override void ToASCII(StringBuilder ascii, int level)
+        {
+            Plist().ToASCII(ascii, level);
+        }
+
+        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
+        {
+            Plist().ToASCIIGnuStep(ascii, level);
+        }
+    }
+}

@@ -1,0 +1,300 @@
+// Stand-in for the phone (no real counterpart): launches the app's activity as Android does and drives its frames, touches and keys.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using Android;
+using Android.App;
+using Activity = Android.App.Activity;
+using Android.Content;
+using CocosSharp;
+using Microsoft.AppCenter.Crashes;
+using Microsoft.Xna.Framework.Input;
+using AndroidGameActivity = Microsoft.Xna.Framework.AndroidGameActivity;
+using XnaGame = Microsoft.Xna.Framework.Game;
+
+namespace Device
+{
+    public sealed class Phone
+    {
+        public const float FrameTime = 1f / 60f;
+        public const int ScreenWidth = 1024;
+        public const int ScreenHeight = 768;
+
+        private static Phone active;
+
+        private readonly Stopwatch clock = new Stopwatch();
+        private long frames;
+        private bool gameInBackground;
+
+        // A fresh phone: the app assembly (BriroVia.dll) installed, data under dataDir, assets under assetRoot; no other app installed.
+        public Phone(string dataDir = null, string assetRoot = null)
+        {
+            AppAssembly = Assembly.Load("BriroVia");
+            DeviceSettings.Reset();
+            ActivityThread.Reset();
+            DeviceSettings.AppAssembly = AppAssembly;
+            DeviceSettings.DataDir = Path.GetFullPath(dataDir ?? DeviceSettings.DataDir);
+            DeviceSettings.AssetRoot = Path.GetFullPath(assetRoot ?? Path.Combine(AppContext.BaseDirectory, "Assets"));
+            DeviceSettings.ScreenWidth = ScreenWidth;
+            DeviceSettings.ScreenHeight = ScreenHeight;
+            Directory.CreateDirectory(DeviceSettings.DataDir);
+            DeviceHost.AssetRoot = DeviceSettings.AssetRoot;
+            DeviceHost.ScreenWidth = ScreenWidth;
+            DeviceHost.ScreenHeight = ScreenHeight;
+            GamePad.BackButton = ButtonState.Released;
+            active = this;
+            ActivityThread.Paused -= OnActivityPaused;
+            ActivityThread.Paused += OnActivityPaused;
+            ActivityThread.Resuming -= OnActivityResuming;
+            ActivityThread.Resuming += OnActivityResuming;
+        }
+
+        public Assembly AppAssembly { get; }
+
+        // Frames keep wall-clock pace (the game reads DateTime.Now); false runs them as fast as they compute.
+        public bool RealTime { get; set; } = true;
+
+        public TextWriter Output { get; set; } = Console.Out;
+
+        public Activity Current => ActivityThread.Top;
+
+        public IReadOnlyList<Intent> OtherAppIntents => ActivityThread.OtherAppIntents;
+
+        public AlertDialog Dialog => Android.App.Dialog.Showing as AlertDialog;
+
+        public bool GameInForeground => ActivityThread.Top is AndroidGameActivity top && top == XnaGame.Activity && !ActivityThread.TaskInBackground && !gameInBackground;
+
+        public static Type FindLauncher(Assembly appAssembly)
+        {
+            return ActivityThread.FindLauncher(appAssembly);
+        }
+
+        // Starts the app as its launcher icon does (or the named activity): constructor, OnCreate(null), OnResume.
+        public Activity Launch(string activityTypeName = null, Intent intent = null)
+        {
+            Type type = activityTypeName == null ? FindLauncher(AppAssembly) : AppAssembly.GetType(activityTypeName, true);
+            if (intent == null)
+            {
+                Context context = Application.Context;
+                intent = context.PackageManager.GetLaunchIntentForPackage(context.PackageName);
+            }
+            Activity activity = null;
+            Guard(() => activity = ActivityThread.Launch(type, intent));
+            clock.Restart();
+            frames = 0;
+            return activity;
+        }
+
+        // Another app starting one of this app's activities (or anything) with an intent.
+        public void StartActivity(Intent intent)
+        {
+            Application.Context.StartActivity(intent);
+            Guard(ActivityThread.RunPending);
+        }
+
+        public void InstallPackage(string packageName, int versionCode, string versionName, params string[] actions)
+        {
+            DeviceSettings.InstallPackage(packageName, versionCode, versionName, actions);
+        }
+
+        public void PutContent(string uri, byte[] data)
+        {
+            DeviceSettings.PutContent(uri, data);
+        }
+
+        public void Frame()
+        {
+            Guard(ActivityThread.RunPending);
+            if (GameInForeground)
+            {
+                Guard(() => DeviceHost.Frame(FrameTime));
+            }
+            frames++;
+            if (RealTime)
+            {
+                if (!clock.IsRunning)
+                {
+                    clock.Start();
+                }
+                TimeSpan due = TimeSpan.FromSeconds(frames * (double)FrameTime);
+                TimeSpan ahead = due - clock.Elapsed;
+                if (ahead > TimeSpan.Zero)
+                {
+                    Thread.Sleep(ahead);
+                }
+            }
+        }
+
+        public void Wait(double seconds)
+        {
+            long count = (long)Math.Round(seconds / FrameTime);
+            for (long i = 0; i < count; i++)
+            {
+                Frame();
+            }
+        }
+
+        public void Tap(float x, float y)
+        {
+            Guard(() => DeviceHost.TouchBegan(x, y));
+            Frame();
+            Guard(() => DeviceHost.TouchEnded(x, y));
+            Frame();
+        }
+
+        public void Drag(float x1, float y1, float x2, float y2)
+        {
+            const int steps = 10;
+            Guard(() => DeviceHost.TouchBegan(x1, y1));
+            Frame();
+            for (int i = 1; i <= steps; i++)
+            {
+                float x = x1 + (x2 - x1) * i / steps;
+                float y = y1 + (y2 - y1) * i / steps;
+                Guard(() => DeviceHost.TouchMoved(x, y));
+                Frame();
+            }
+            Guard(() => DeviceHost.TouchEnded(x2, y2));
+            Frame();
+        }
+
+        // The back key: GamePad Back held for one frame, and the activity's OnBackPressed when the app overrides it.
+        public void Back()
+        {
+            GamePad.BackButton = ButtonState.Pressed;
+            Activity top = ActivityThread.Top;
+            if (top != null && top.GetType().GetMethod(nameof(Activity.OnBackPressed), Type.EmptyTypes).DeclaringType != typeof(Activity))
+            {
+                Guard(top.OnBackPressed);
+            }
+            try
+            {
+                Frame();
+            }
+            finally
+            {
+                GamePad.BackButton = ButtonState.Released;
+            }
+        }
+
+        // Home button: OnPause, then the game goes to the background.
+        public void Pause()
+        {
+            Guard(ActivityThread.Pause);
+        }
+
+        // Back to the app: the game comes to the foreground, then OnResume.
+        public void Resume()
+        {
+            Guard(ActivityThread.Resume);
+        }
+
+        public IReadOnlyList<string> Screen()
+        {
+            return DeviceHost.VisibleSprites();
+        }
+
+        // A finger on the showing dialog's positive button.
+        public void PressDialogButton()
+        {
+            AlertDialog dialog = Dialog ?? throw new InvalidOperationException("no dialog is showing");
+            Guard(dialog.ClickPositiveButton);
+        }
+
+        // Runs steps: wait S | tap X Y | drag X1 Y1 X2 Y2 | back | pause | resume | screen | dialog | ok.
+        public void Run(IEnumerable<string> steps)
+        {
+            var queue = new Queue<string>(steps);
+            while (queue.Count > 0)
+            {
+                string step = queue.Dequeue();
+                switch (step)
+                {
+                    case "wait":
+                        Wait(Number(queue, step));
+                        break;
+                    case "tap":
+                        Tap(Number(queue, step), Number(queue, step));
+                        break;
+                    case "drag":
+                        Drag(Number(queue, step), Number(queue, step), Number(queue, step), Number(queue, step));
+                        break;
+                    case "back":
+                        Back();
+                        break;
+                    case "pause":
+                        Pause();
+                        break;
+                    case "resume":
+                        Resume();
+                        break;
+                    case "screen":
+                        foreach (string line in Screen())
+                        {
+                            Output.WriteLine(line);
+                        }
+                        break;
+                    case "dialog":
+                        Output.WriteLine(Dialog == null ? "no dialog" : "dialog \"" + Dialog.Title + "\" \"" + Dialog.Message + "\" [" + Dialog.PositiveButton + "]");
+                        break;
+                    case "ok":
+                        PressDialogButton();
+                        break;
+                    default:
+                        throw new ArgumentException("unknown step '" + step + "'");
+                }
+            }
+        }
+
+        public void Run(string steps)
+        {
+            Run(steps.Split((char[])null, StringSplitOptions.RemoveEmptyEntries));
+        }
+
+        private static float Number(Queue<string> queue, string step)
+        {
+            if (queue.Count == 0 || !float.TryParse(queue.Peek(), NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+            {
+                throw new ArgumentException("step '" + step + "' needs a number");
+            }
+            queue.Dequeue();
+            return value;
+        }
+
+        // An exception out of the app kills it, as on the phone: AppCenter writes its crash report first.
+        private static void Guard(Action action)
+        {
+            try
+            {
+                action();
+            }
+            catch (Exception ex)
+            {
+                Crashes.ReportCrash(ex);
+                throw;
+            }
+        }
+
+        private void OnActivityPaused(Activity activity)
+        {
+            if (active == this && activity is AndroidGameActivity && activity == XnaGame.Activity && !gameInBackground)
+            {
+                gameInBackground = true;
+                DeviceHost.EnterBackground();
+            }
+        }
+
+        private void OnActivityResuming(Activity activity)
+        {
+            if (active == this && activity is AndroidGameActivity && activity == XnaGame.Activity && gameInBackground)
+            {
+                gameInBackground = false;
+                DeviceHost.EnterForeground();
+            }
+        }
+    }
+}
