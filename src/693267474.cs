@@ -963,7 +963,7 @@ namespace Levels
 
 		public int GetMenuHeight()
 		{
-			if (App.Sync.DeviceEnvironment.IsLoaded())
+			if (App.Sync.DeviceEnvironment.IsLoaded)
 			{
 				return 710;
 			}

@@ -13,7 +13,7 @@ namespace BriroVia
 			{
 				if (Target != null && Target.RoomView != null && ScalableNode != null)
 				{
-					Target.RoomView.TransitionToRoom(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42442) + (AppHelper.NextRandomValue() % 2 + 1).ToString(), false);
+					Target.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42442) + (AppHelper.NextRandomValue() % 2 + 1).ToString(), false);
 					ScalableNode.SetColor(new CCColor4F(0.33f, 0.33f, 0.33f, 1f));
 				}
 			}
@@ -99,7 +99,7 @@ namespace BriroVia
 				Target.SetLogicalPosition(new CCPoint(Target.GetLogicalPosition().X - 7f, Target.GetLogicalPosition().Y + 14f));
 				Target.Object.Center = Target.GetLogicalPosition();
 				SpriteNode presenter = Target.Presenter;
-				presenter.Index(presenter.Index() + 100);
+				presenter.Index = presenter.Index + 100;
 				Target.SetNormalizedOpacity(1f);
 			}
 		}

@@ -17,7 +17,7 @@ namespace BriroVia
             double tick = DateTime.UtcNow.Ticks / (double)10000000.0;
             tick = tick - Math.Floor(tick);
             var center = dog.Object.Center;
-            bool neighbourHome = dog.Object.Room.GetSettings().Get("neighbour_home").BoolValue();
+            bool neighbourHome = dog.Object.Room.GetSource().ObjectForKey("neighbour_home").BoolValue();
             if (neighbourHome) dog.Object.ValueValue("guard_timer", 100d);
             int guard = (int)dog.Object.Value("guard_timer");
             if (guard > 0)
@@ -170,7 +170,7 @@ namespace BriroVia
                     {
                         if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(25878)).ToObject()).TotalSeconds > 2)
                         {
-                            if (DeviceEnvironment.IsMuted())
+                            if (DeviceEnvironment.IsMuted)
                             {
                                 if (AppHelper.NextRandomValue() % 10 > 5)
                                 {
@@ -247,7 +247,7 @@ namespace BriroVia
                             dog.Object.Position_state = Localization.ReadResourceString(13810);
                             dog.Object.StringValue(Localization.ReadResourceString(25820), "");
                         }
-                        else if (DeviceEnvironment.IsMuted() | neighbourHome)
+                        else if (DeviceEnvironment.IsMuted | neighbourHome)
                         {
                             dog.Object.Position_state = "";
                             dog.Object.StringValue(Localization.ReadResourceString(25820), "");
@@ -267,12 +267,12 @@ namespace BriroVia
                         if (!(food is null))
                         {
                             var food_object = food.Object;
-                            var food_point = food.GetSprite().ComputeConvertedPoint(food.GetLogicalPosition(), food.RoomView);
+                            var food_point = food.FindParentView().ComputeConvertedPoint(food.GetLogicalPosition(), food.RoomView);
                             var direct = dog.Object.Center.X + (dog.Object.Bool("__DOGDIRECTION") ? -dog.Object.Width / 2 + 20 : dog.Object.Width / 2 - 20);
-                            if (Math.Abs(direct - food_point.X) < food_object.Width / 2 && Math.Abs(dog.Object.Z - food_object.Z) < 7)
+                            if (Math.Abs(direct - food_point.X) < food_object.Width / 2 && Math.Abs(dog.Object.SurfaceElevation - food_object.SurfaceElevation) < 7)
                             {
                                 AppHelper.InitLogging(Localization.ReadResourceString(26272));
-                                if (Interactions.Eat(dog, dog.RoomView.FindObjectViewByName(food_object)))
+                                if (Interactions.Eat(dog, dog.RoomView.FindObjectViewByObject(food_object)))
                                 {
                                     dog.Object.Position_state = Localization.ReadResourceString(25992);
                                     dog.UpdateImage();
@@ -295,7 +295,7 @@ namespace BriroVia
                                     dog.Object.BoolValue("__DOGDIRECTION", x < dog.Object.Center.X);
                                 }
                                 dog.Object.ValueValue(Localization.ReadResourceString(26300), x);
-                                dog.Object.ValueValue(Localization.ReadResourceString(26316), food_object.Z - dog.Object.Height / 2 - 5);
+                                dog.Object.ValueValue(Localization.ReadResourceString(26316), food_object.SurfaceElevation - dog.Object.Height / 2 - 5);
                                 if (!dog.Object.String(Localization.ReadResourceString(25842)).IsEqualToString(Localization.ReadResourceString(26174)))
                                 {
                                     dog.Object.StringValue(Localization.ReadResourceString(25842), Localization.ReadResourceString(26174));
@@ -324,7 +324,7 @@ namespace BriroVia
                             if (!dog.Object.Bool("__DOGDIRECTION"))
                             {
                                 var x = dog.Object.Center.X + distance;
-                                x = Math.Min(dog.Object.Room.GetRoomWidth() - 100, x);
+                                x = Math.Min(dog.Object.Room.GetWidth() - 100, x);
                                 dog.Object.ValueValue(Localization.ReadResourceString(26300), x);
                             }
                             else
@@ -496,7 +496,7 @@ namespace BriroVia
             }
 
             bool sopen = false;
-            var s_z = dog.Object.Z;
+            var s_z = dog.Object.SurfaceElevation;
             var s_r = dog.GetBaseScaleX();
             var s_dot = dog.Object.OnSurface;
             if (dog.Object.OnSurface != null && dog.Object.OnSurface.Bool("_is_bed"))
@@ -508,7 +508,7 @@ namespace BriroVia
             {
                 if (dog.Object.OnSurface is null || !dog.Object.OnSurface.Bool("_is_bed"))
                 {
-                    dog.Object.Z = s_z;
+                    dog.Object.SurfaceElevation = s_z;
                     dog.Object.Center = center;
                     dog.SetLogicalPosition(dog.Object.Center);
                     dog.Presenter.Index = (int)s_z * 200;
@@ -526,7 +526,7 @@ namespace BriroVia
                 if (dog.Object.Position_state.Contains(Localization.ReadResourceString(13810)))
                 {
                     dog.Presenter.Index = zzatik * 200;
-                    dog.Object.Z = zzatik;
+                    dog.Object.SurfaceElevation = zzatik;
                 }
             }
             dog.UpdateImage();

@@ -50,7 +50,7 @@ namespace AudioPlayback5
 				if (volume != value)
 				{
 					volume = value;
-					mediaPlayer.SetVolume(volume);
+					mediaPlayer.Volume = volume;
 				}
 			}
 		}

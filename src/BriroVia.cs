@@ -14,7 +14,7 @@ namespace BriroVia
         public static void Init_fork_stack(ObjectView view)
         {
             
-            var it = view.Object.GetObjectsOn("FORKINK");
+            var it = (FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn("FORKINK");
             
             DHObject first = (DHObject)it[0];
             
@@ -126,7 +126,7 @@ namespace BriroVia
             
             ObjectView top = null;
             
-            top=(ObjectView)fork.GetHolder();
+            top=(ObjectView)fork.FindParentView();
             
             if(!top.Object.Name.IsEqualToString(DH.RecipeDatabase.FORKPLACE))
             {
@@ -135,7 +135,7 @@ namespace BriroVia
             
             fork.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.5f));
             
-            fork.RoomView.SetRecipe(DH.RecipeDatabase.FORK, false);
+            fork.RoomView.GetOrCreateEffect(DH.RecipeDatabase.FORK, false);
         }
         
         #endregion
@@ -147,25 +147,25 @@ namespace BriroVia
         {
             if( !item.Object.Held) return;
             
-            var basket = (ObjectView)item.GetHolder();
+            var basket = (ObjectView)item.FindParentView();
             if(!basket.Object.IsType(DH.RecipeDatabase.BASKET)) return;
             
             item.Object.StartMoving();
             
-            item.RoomView.SetRecipe(item.Object.String(DH.RecipeDatabase.HOLDERS), false);
+            item.RoomView.GetOrCreateEffect(item.Object.String(DH.RecipeDatabase.HOLDERS), false);
             
-            Canteen_init_basket((ObjectView)item.GetHolder());
+            Canteen_init_basket((ObjectView)item.FindParentView());
             
             var objlist = new System.Collections.Generic.List<DHObject>(
-                item.RoomView.Target.GetObjects(item.Object.Name)
-                    .OrderBy(i => i.Objvar().Value("NR")).ToList()
+                item.RoomView.Target.FindAllByName(item.Object.Name)
+                    .OrderBy(i => i.Value("NR")).ToList()
             );
             
             if(item.Object.IsType("TABLE"))
             {
                 foreach(DHObject o in new List<DHObject>(objlist))
                 {
-                    if(o.Holding.ObjectForKey("TABLE").Count>0)
+                    if(((FFSfZwiZ2YPCeakbbT.ObjectList)o.GetObjectsOn("TABLE")).Count>0)
                     {
                         objlist.Remove(o);
                     }
@@ -178,7 +178,7 @@ namespace BriroVia
                 DHObject obj = objlist[0];
                 
                 var state = new BasketState();
-                state.view = item.RoomView.FindObjectView(obj);
+                state.view = item.RoomView.FindObjectViewByObject(obj);
                 
                 if(state.view==null)
                 {
@@ -200,7 +200,7 @@ namespace BriroVia
 
         public static void Canteen_init_basket(ObjectView view)
         {
-            var items = view.Object.GetObjectsOn(DH.RecipeDatabase.TABLE);
+            var items = (FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn(DH.RecipeDatabase.TABLE);
             
             if(items.Count==0) return;
             
@@ -212,7 +212,7 @@ namespace BriroVia
             }
             
             // Fill the basket up to eight
-            for(int i=view.Object.GetObjectsOn(DH.RecipeDatabase.BASKET).Count; i<8; i++)
+            for(int i=((FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn(DH.RecipeDatabase.BASKET)).Count; i<8; i++)
             {
                 DHObject sprite = (DHObject)items[AppUtilities.AppHelper.NextRandomValue()%items.Count];
             
@@ -261,7 +261,7 @@ namespace BriroVia
                 }
             }
             
-            float x = tray.GetHolder().ComputeConvertedPoint(tray.GetLogicalPosition(), tray.RoomView).X/tray.RoomView.GetFrameRect().Size.Width;
+            float x = tray.FindParentView().ComputeConvertedPoint(tray.GetLogicalPosition(), tray.RoomView).X/tray.RoomView.GetFrameRect().Size.Width;
             
             
             if(x<0.2)
@@ -301,14 +301,14 @@ namespace BriroVia
                 return;
             }
             
-            ObjectView view = (ObjectView)tray.GetHolder(); 
+            ObjectView view = (ObjectView)tray.FindParentView(); 
             
             DHObject top = view.Object;
             
-            var list = top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK).Clone();
+            var list = ((FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK)).Copy();
             
             // Leave out moving items
-            foreach(DHObject item in top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK))
+            foreach(DHObject item in (FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK))
             {
                 if(item.Moving)
                 {
@@ -320,7 +320,7 @@ namespace BriroVia
             if(list.Count>0)
             {
                 DHObject bottom = list[0] as DHObject;
-                ObjectView bottomview = ((ObjectView)tray.GetHolder()).FindObjectView(bottom);
+                ObjectView bottomview = ((ObjectView)tray.FindParentView()).FindObjectView(bottom);
                 
                 if(bottomview.GetIsHidden())
                 {
@@ -363,7 +363,7 @@ namespace BriroVia
                 return;
             }
             
-            ObjectView view = (ObjectView)tray.GetHolder(); 
+            ObjectView view = (ObjectView)tray.FindParentView(); 
             
             if(!view.Object.Name.IsEqualToString(DH.RecipeDatabase.RAK)) 
             {
@@ -372,10 +372,10 @@ namespace BriroVia
             
             var top = view.Object;
             
-            var list = top.GetObjectsOn(DH.RecipeDatabase.PLATE).Clone();
+            var list = ((FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.PLATE)).Copy();
             
             // Leave out moving items
-            foreach(DHObject item in top.GetObjectsOn(DH.RecipeDatabase.PLATE))
+            foreach(DHObject item in (FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.PLATE))
             {
                 if(item.Moving)
                 {
@@ -387,7 +387,7 @@ namespace BriroVia
             if(list.Count>0)
             {
                 DHObject bottom = list[0] as DHObject;
-                ObjectView bottomview = ((ObjectView)tray.GetHolder()).FindObjectView(bottom);
+                ObjectView bottomview = ((ObjectView)tray.FindParentView()).FindObjectView(bottom);
                 
                 if(bottomview.GetIsHidden())
                 {

@@ -39,7 +39,7 @@ namespace BriroVia
             }
 
             var player = car.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), true);
-            player.dKLvonvdAC(0f);
+            player.Volume = 0f;
 
             ObjectView bus = null;
             var offsetX = -20f;
@@ -75,7 +75,7 @@ namespace BriroVia
 
                 car.Object.TempObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(key), (object) figure);
                 figure.SetUniformBaseScale(scale);
-                figure.Presenter.MoveToIndex(zOrder);
+                figure.Presenter.Index = zOrder;
             }
 
             var descendants = new List<ViewSprite>((IEnumerable<ViewSprite>) car.CollectDescendants());
@@ -118,14 +118,14 @@ namespace BriroVia
                     figure.SetLogicalPosition(figure.Object.Center);
                     car.Object.TempObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(15182), (object) figure);
                     figure.SetUniformBaseScale(1.15f);
-                    figure.Presenter.MoveToIndex(800000);
+                    figure.Presenter.Index = 800000;
                 }
                 else if (ExtensionMethods.MyExtensions.IsEqualToString(name, RedK47D6Q0EhlUjlpLq.ReadResourceString(15198)))
                 {
                     figure.Object.Center = new CCPoint(505f, 334f);
                     figure.SetLogicalPosition(figure.Object.Center);
                     car.Object.TempObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(15224), (object) figure);
-                    figure.Presenter.MoveToIndex(800000);
+                    figure.Presenter.Index = 800000;
                 }
                 else if (ExtensionMethods.MyExtensions.IsEqualToString(name, RedK47D6Q0EhlUjlpLq.ReadResourceString(15262)))
                 {
@@ -146,9 +146,9 @@ namespace BriroVia
                 var scale = first.GetBaseScaleX();
                 first.SetLogicalPosition(second.GetLogicalPosition());
                 first.SetUniformBaseScale(second.GetBaseScaleX());
-                first.Presenter.MoveToIndex(second.Presenter.Index);
+                first.Presenter.Index = second.Presenter.Index;
                 second.SetLogicalPosition(position);
-                second.Presenter.MoveToIndex(zOrder);
+                second.Presenter.Index = zOrder;
                 second.SetUniformBaseScale(scale);
             }
 

@@ -61,10 +61,10 @@ namespace BriroVia
                 if (previous != null)
                 {
                     previous.SetNormalizedOpacity(1f);
-                    previous.Presenter.MoveToIndex(20000);
+                    previous.Presenter.Index = 20000;
                     previous.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27350), previous.Presenter.Index);
                 }
-                action.OpacityHolder.Target.Presenter.MoveToIndex(22000);
+                action.OpacityHolder.Target.Presenter.Index = 22000;
                 action.OpacityHolder.Target.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27350), action.OpacityHolder.Target.Presenter.Index);
                 action.OpacityHolder.Target.SetUniformBaseScale(0.5f);
                 action.PropertyKey = "OSOBA" + i.ToString();
@@ -82,7 +82,7 @@ namespace BriroVia
             {
                 if (Screen.MPCisLocalTouch)
                 {
-                    DeviceEnvironment.yA29EOvapl().d2Ak104XsM(Item, (int)Screen.Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27792)), false);
+                    DeviceEnvironment.Options.PlaceTileAt(Item, (int)Screen.Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27792)), false);
                     return;
                 }
                 if (Button != null)
@@ -251,7 +251,7 @@ namespace BriroVia
 
             internal void Remove(bool f)
             {
-                Target.RoomView.uXg7dXH7Ym(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
+                Target.RoomView.RemoveEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
                 Target.RemoveFromSuperview();
             }
 
@@ -263,7 +263,7 @@ namespace BriroVia
 
             internal void Remove2(bool f)
             {
-                Target.RoomView.uXg7dXH7Ym(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
+                Target.RoomView.RemoveEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
                 Target.RemoveFromSuperview();
             }
         }

@@ -32,9 +32,9 @@ namespace GamePlacement
             {
                 return;
             }
-            drag.yPXiewamGh = (ObjectView)drag.Layout.TargetView;
-            drag.Data = drag.yPXiewamGh.Object;
-            ObjectView view = drag.yPXiewamGh;
+            drag.View = (ObjectView)drag.Layout.TargetView;
+            drag.Data = drag.View.Object;
+            ObjectView view = drag.View;
 
             ObjectHandlers.GetSharedHandler();
             drag.IsLocked = false;
@@ -149,7 +149,7 @@ namespace GamePlacement
 
             if (drag.Data.Movable)
             {
-                DeviceEnvironment.SelectedObject(drag.Data);
+                DeviceEnvironment.SelectedObject = drag.Data;
             }
 
             if (drag.Data.door)
@@ -173,11 +173,11 @@ namespace GamePlacement
                 {
                     if (drag.Data.Open)
                     {
-                        AudioService.fIl7cKw7oX(drag.Data.SoundFile + RedK47D6Q0EhlUjlpLq.ReadResourceString(10896), false);
+                        CurrentRoom.GetOrCreateEffect(drag.Data.SoundFile + RedK47D6Q0EhlUjlpLq.ReadResourceString(10896), false);
                     }
                     else
                     {
-                        AudioService.fIl7cKw7oX(drag.Data.SoundFile + RedK47D6Q0EhlUjlpLq.ReadResourceString(10910), false);
+                        CurrentRoom.GetOrCreateEffect(drag.Data.SoundFile + RedK47D6Q0EhlUjlpLq.ReadResourceString(10910), false);
                     }
                 }
 
@@ -202,7 +202,7 @@ namespace GamePlacement
                     if (opposingDoor.View.Object.Open)
                     {
                         opposingDoor.View.Object.Open = false;
-                        AudioService.fIl7cKw7oX(drag.Data.SoundFile + RedK47D6Q0EhlUjlpLq.ReadResourceString(10910), false);
+                        CurrentRoom.GetOrCreateEffect(drag.Data.SoundFile + RedK47D6Q0EhlUjlpLq.ReadResourceString(10910), false);
                         ViewSprite.RunAnimationCore(0.5, 0d, EaseType.QuadraticOut, new Action(opposingDoor.ApplyTransform), null);
 
                         string linkedName = opposingDoor.View.Object.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10926));
@@ -216,8 +216,8 @@ namespace GamePlacement
                     }
                 }
 
-                drag.Data.Room.HGF1V1LuBa();
-                AudioService.vTk7HJdFiC();
+                drag.Data.Room.ClearSurfaceCaches();
+                CurrentRoom.UpdateObjectViews();
             }
 
             if (!isInPager)
@@ -291,12 +291,12 @@ namespace GamePlacement
                         view.Object.OverFetcher = true;
                         drag.Data.Position_state = RedK47D6Q0EhlUjlpLq.ReadResourceString(5902);
                         drag.Data.Drop_position_state = "";
-                        ScreenUpdater.JG61vsC32r(view.Object);
+                        CurrentRoom.Target.AddObject(view.Object);
                         view.SetItemKey(view.Object.Uuid);
                         view.SetLogicalPosition(CurrentRoom.ConvertPointFrom(view.GetLogicalPosition(), view.FindParentView()));
-                        AudioService.upq78K9nq2(view);
+                        CurrentRoom.AddObjectView(view);
                         view.Object.Center = view.GetLogicalPosition();
-                        view.Presenter.MoveToIndex(402000);
+                        view.Presenter.Index = 402000;
                         view.Object.SurfaceElevation = 2000f;
 
                         foreach (ObjectView descendant in view.CollectDescendants())

@@ -242,15 +242,15 @@ namespace BriroVia
             o.Center = new CCPoint(o.Center.X + o.Vector_x * delta, o.Center.Y + o.Vector_y * delta);
             objectView.SetLogicalPosition(o.Center);
             o.SurfaceElevation = o.Center.Y + o.Height / 2f;
-            objectView.Presenter.MoveToIndex((int)o.SurfaceElevation * 200);
+            objectView.Presenter.Index = (int)o.SurfaceElevation * 200;
             if (damaged)
             {
                 AudioPlayback.AudioPlayer sound = objectView.PlaySound();
-                sound.SetVolume(System.Math.Abs(o.Vector_x - initialVx) / 40f);
+                sound.Volume = System.Math.Abs(o.Vector_x - initialVx) / 40f;
             }
             if (!oldCenter.Equals(o.Center))
             {
-                o.Room.UpdateObjectPosition(o);
+                o.Room.UpdateStackedSurface(o);
             }
         }
 

@@ -92,6 +92,54 @@ namespace AudioPlayback
         {
             player.Stop();
         }
+
+        public void Play(float volume)
+        {
+            Volume = volume;
+            Play();
+        }
+
+        // Lowers the volume to nothing over the given seconds, then stops the sound and gives it back its volume.
+        public void FadeOut(float duration)
+        {
+            if (duration <= 0f || Effects2.ViewSprite.Application == null)
+            {
+                Stop();
+                return;
+            }
+
+            VolumeFade fade = new VolumeFade(this, duration);
+            Effects2.ViewSprite.Application.Scheduler.Schedule(fade.Update, fade, 0f, uint.MaxValue - 1, 0f, false);
+        }
+
+        private sealed class VolumeFade : CocosSharp.ICCUpdatable
+        {
+            private readonly AudioPlayer audioPlayer;
+            private readonly float duration;
+            private readonly float startVolume;
+            private float elapsed;
+
+            public VolumeFade(AudioPlayer audioPlayer, float duration)
+            {
+                this.audioPlayer = audioPlayer;
+                this.duration = duration;
+                startVolume = audioPlayer.Volume;
+            }
+
+            public void Update(float dt)
+            {
+                elapsed += dt;
+                if (elapsed < duration)
+                {
+                    audioPlayer.Volume = startVolume * (1f - elapsed / duration);
+                    return;
+                }
+
+                Effects2.ViewSprite.Application.Scheduler.Unschedule(this);
+                audioPlayer.Stop();
+                audioPlayer.Volume = startVolume;
+            }
+        }
         
         public void Dispose()
         {

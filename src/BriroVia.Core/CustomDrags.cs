@@ -30,7 +30,7 @@ namespace BriroVia
 			string surface = ReadResourceString (19142);
 			if (m.Object.Name.IsEqualToString (ReadResourceString (31382)))
 				surface = ReadResourceString (27676);
-			int count = m.Object.GetObjectsOn (surface).Count;
+			int count = ((FFSfZwiZ2YPCeakbbT.ObjectList)m.Object.GetObjectsOn (surface)).Count;
 			int minimum = (int)m.Object.Value (ReadResourceString (33436));
 			int maximum = (int)m.Object.Value (ReadResourceString (27736));
 			if (touch.GetPhase () == Phase.Moved && count >= minimum && count < maximum) {
@@ -46,12 +46,12 @@ namespace BriroVia
 				}
 				m.SetLogicalPosition (new CCPoint (m.GetLogicalPosition ().X + y, m.GetLogicalPosition ().Y + x));
 				m.Object.Center = m.GetLogicalPosition ();
-				m.Object.Room.UpdateObject (m.Object);
+				m.Object.Room.UpdateStackedSurface (m.Object);
 				return true;
 			}
 			if (m.Object.Moving)
 				return false;
-			if (m.Object.GetObjectsOn (surface).Count < maximum)
+			if (((FFSfZwiZ2YPCeakbbT.ObjectList)m.Object.GetObjectsOn (surface)).Count < maximum)
 				return false;
 			if (m.Object.Held)
 				return false;
@@ -104,7 +104,7 @@ namespace BriroVia
 				CCPoint position = m.GetLogicalPosition ();
 				m.Object.MoveToSurface (m.Object.Value (ReadResourceString (16356)));
 				m.SetLogicalPosition (new CCPoint (position.X, m.Object.Center.Y));
-				m.Presenter.MoveToIndex (200 * (int)(m.Object.Center.Y + m.Object.Height / 2f));
+				m.Presenter.Index = 200 * (int)(m.Object.Center.Y + m.Object.Height / 2f);
 				return true;
 			} else
 				return false;
@@ -149,7 +149,7 @@ namespace BriroVia
 				boyd.SetFixedRotation (false);
 				if (m.GetLogicalPosition ().Y < 500f) {
 					string add_to = m.Object.Name + ReadResourceString (18290);
-					List<DHObject> obs = m.Object.Room.GetObjectsByName (add_to);
+					List<DHObject> obs = m.Object.Room.FindAllByName (add_to);
 					obs.Add (m.Object);
 					foreach (DHObject ob in obs) {
 						ObjectView ov = m.RoomView.FindObjectViewByObject (ob);
@@ -159,7 +159,7 @@ namespace BriroVia
 							fix = fix.Next;
 						}
 						ob.SurfaceElevation = 450f;
-						ov.Presenter.MoveToIndex (200 * (int)ob.SurfaceElevation);
+						ov.Presenter.Index = 200 * (int)ob.SurfaceElevation;
 					}
 				}
 				m.Object.StopMoving ();
@@ -185,7 +185,7 @@ namespace BriroVia
 				m.Object.Vector_x = x;
 				m.Object.Vector_y = y;
 				if (m.Object.Bool (ReadResourceString (32098))) {
-					m.Presenter.MoveToIndex (400000);
+					m.Presenter.Index = 400000;
 				} else {
 					m.Object.MoveToSurface (0f);
 					float surface_y = m.Object.Center.Y;
@@ -197,7 +197,7 @@ namespace BriroVia
 								wheel.SetRotationAngle ((int)m.GetLogicalPosition ().X % 360);
 						}
 					}
-					m.Presenter.MoveToIndex (200 * (int)(m.Object.Center.Y + m.Object.Height / 2f));
+					m.Presenter.Index = 200 * (int)(m.Object.Center.Y + m.Object.Height / 2f);
 				}
 				m.Object.Center = m.GetLogicalPosition ();
 				return true;

@@ -22,7 +22,7 @@ namespace BriroVia
 	{
 		public static void Flower_bucket(ObjectView bucket)
 		{
-			var changed = bucket.Object.ObjectValue("t_changed").Unwrap() as DateTime?;
+			var changed = bucket.Object.ObjectValue("t_changed").ToObject() as DateTime?;
 
 			if (changed.HasValue)
 			{
@@ -64,7 +64,7 @@ namespace BriroVia
 
 		public static void Mouse_init(ObjectView mouseView)
 		{
-			var furniture = mouseView.RoomView.Target.Objectss("tag0");
+			var furniture = mouseView.RoomView.Target.FindAllByName("tag0");
 
 			foreach (var f in new List<DHObject>(furniture))
 			{
@@ -99,13 +99,13 @@ namespace BriroVia
 				food.State = "used";
 			}
 
-			mouseView.RoomView.FindObjectView(food).UpdateImage();
+			mouseView.RoomView.FindObjectViewByObject(food).UpdateImage();
 
 			mouseView.Object.Center = new CCPoint((int)(food.Center.X + mouseView.Object.Width / 2f) + 0.5f, food.Center.Y + 8f);
 			mouseView.Object.SurfaceElevation = food.SurfaceElevation + 1f;
 
 			mouseView.SetLogicalPosition(mouseView.Object.Center);
-			mouseView.Presenter.MoveToIndex((int)mouseView.Object.SurfaceElevation * 200);
+			mouseView.Presenter.Index = (int)mouseView.Object.SurfaceElevation * 200;
 
 			mouseView.SetIsHidden(false);
 		}
@@ -160,11 +160,11 @@ namespace BriroVia
 
 			if (state.View.Object.Name.IsEqualToString("mouse"))
 			{
-				state.View.RoomView.SetRoomFlag(RedK47D6Q0EhlUjlpLq.ReadResourceString(22690), false);
+				state.View.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(22690), false);
 			}
 
 			state.View.SetTouchEnabled(false);
-			state.View.Presenter.MoveToIndex(140000);
+			state.View.Presenter.Index = 140000;
 
 			state.View.Object.State = "mouseover";
 
@@ -176,7 +176,7 @@ namespace BriroVia
 		public static void Fs_opendoor(ObjectView door)
 		{
 			if (door.Object.Open) return;
-			var bl = door.RoomView.FindObjectView("smart_doorbell");
+			var bl = door.RoomView.FindObjectViewByName("smart_doorbell");
 
 			if (bl == null) return;
 
@@ -216,7 +216,7 @@ namespace BriroVia
 
 		public static void Fs_scales_set(ObjectView scales)
 		{
-			var proj = DeviceEnvironment.ObjectIndex()["test"];
+			var proj = DeviceEnvironment.ObjectIndex["test"];
 
 			var v = proj.Value("v") + 1f;
 
@@ -247,7 +247,7 @@ namespace BriroVia
 		public static void Fs_scales_init(ObjectView scales)
 		{
 			var v0 = new LabelView(CGRect.Make(40, 137, 37, 12));
-			v0.SetClearsColor(false);
+			v0.SetFlag(false);
 			v0.SetFont(NamedValue.Create("BarlowCondensed-Bold.ttf", 12));
 			v0.SetTextColor(ColorPalette.GetRed());
 			v0.SetOutlineColor(CCColor4B.Transparent);
@@ -255,7 +255,7 @@ namespace BriroVia
 			v0.SetText("0");
 
 			var v2 = new LabelView(CGRect.Make(24, 37, 22, 6));
-			v2.SetClearsColor(false);
+			v2.SetFlag(false);
 			v2.SetFont(NamedValue.Create("BarlowCondensed-Bold.ttf", 6));
 			v2.SetTextColor(ColorPalette.GetRed());
 			v2.SetOutlineColor(CCColor4B.Transparent);
@@ -263,7 +263,7 @@ namespace BriroVia
 			v2.SetText("0");
 
 			var v4 = new LabelView(CGRect.Make(23, 15, 17, 6));
-			v4.SetClearsColor(false);
+			v4.SetFlag(false);
 			v4.SetFont(NamedValue.Create("BarlowCondensed-Bold.ttf", 6));
 			v4.SetTextColor(ColorPalette.GetRed());
 			v4.SetOutlineColor(CCColor4B.Transparent);
@@ -271,7 +271,7 @@ namespace BriroVia
 			v4.SetText("0");
 
 			var v3 = new LabelView(CGRect.Make(23, 26, 17, 6));
-			v3.SetClearsColor(false);
+			v3.SetFlag(false);
 			v3.SetFont(NamedValue.Create("BarlowCondensed-Bold.ttf", 6));
 			v3.SetTextColor(ColorPalette.GetRed());
 			v3.SetOutlineColor(CCColor4B.Transparent);
@@ -280,7 +280,7 @@ namespace BriroVia
 
 			scales.AddSubview(v0);
 
-			var o = DeviceEnvironment.ObjectIndex()["test"];
+			var o = DeviceEnvironment.ObjectIndex["test"];
 			o.TempObject(RedK47D6Q0EhlUjlpLq.ReadResourceString(22846), v0);
 
 			scales.AddSubview(v2);

@@ -117,7 +117,7 @@ namespace BriroVia
                     headView.SetLogicalPosition(headView.Object.Center);
                     headView.UpdateImage();
 
-                    headView.Presenter.MoveToIndex(0);
+                    headView.Presenter.Index = 0;
                 }
 
                 bedView.UpdateImage();    
@@ -126,8 +126,8 @@ namespace BriroVia
                 cursor3.SetLogicalPosition(cursor3.Object.Center);
 
                 cursor3.SetUniformBaseScale(0.85f);
-                cursor3.Presenter.MoveToIndex(-10);
-                personView.Presenter.MoveToIndex(1000);
+                cursor3.Presenter.Index = -10;
+                personView.Presenter.Index = 1000;
 
                 foreach (ObjectView that in objView.FindParentView().GetSubviews())
                 {
@@ -240,7 +240,7 @@ namespace BriroVia
 
                 obj.SurfaceElevation = roomHeight + 2;
 
-                objView.Presenter.MoveToIndex((int)(obj.SurfaceElevation*200));
+                objView.Presenter.Index = (int)(obj.SurfaceElevation*200);
             }
 
             if (surfaceObject != null)
@@ -299,7 +299,7 @@ namespace BriroVia
                     obj.Vector_y = -obj.Vector_y*bounciness;
                     obj.Vector_x = AppHelper.NextRandomValue() % 10 - 5;
                     AudioPlayer soundInteraction = objView.RoomView.GetOrCreateEffect("play_random_sound", false);
-                    soundInteraction.SetMaxPitchChange((float)Math.Sqrt(obj.Vector_squared)/50);
+                    soundInteraction.Volume = (float)Math.Sqrt(obj.Vector_squared)/50;
                     soundInteraction.Position = 0.85f + (float)(AppHelper.NextRandomValue() % 10 / 200d);
                     foreach (var interaction in surfaceObject.Interactions)
                     {
@@ -354,7 +354,7 @@ namespace BriroVia
                                             {
                                                 if (obj.Surface)
                                                 {
-                                                    obj.Room.AssignSurface(obj);
+                                                    obj.Room.UpdateStackedSurface(obj);
                                                 }
                                                 return;
                                             }
@@ -388,18 +388,18 @@ namespace BriroVia
                 objView.Object.OnSurface = null;
             }
 
-            if (obj.Center.X + obj.Width / 2 > obj.Room.GetWallX())
+            if (obj.Center.X + obj.Width / 2 > obj.Room.GetWidth())
             {
-                if (changedHeadX && obj.Vector_x > 0 && DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, (int)(obj.Room.GetWallX() / 1024), 0) != null)
+                if (changedHeadX && obj.Vector_x > 0 && DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, (int)(obj.Room.GetWidth() / 1024), 0) != null)
                 {
                     objView.SetTouchEnabled(false);
                     GameClock.GetInstance().Detach(objView);
-                    ViewSprite.RunAnimationCore(1d, 0d, EaseType.Linear, new Action(context.AnimateRightStep), new Action<bool>(context.OnRightDone));
-                    obj.Room.TransitionTo(obj, DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, (int)(obj.Room.GetWallX() / 1024), 0));
+                    ViewSprite.RunAnimationCore(1d, 0d, EaseType.Linear, new Action(context.MoveOffRight), new Action<bool>(context.RemoveRight));
+                    obj.Room.MoveObjectTo(obj, DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, (int)(obj.Room.GetWidth() / 1024), 0));
                     obj.Center = new CCPoint(obj.Width, obj.Center.Y);
                     return;
                 }
-                else if (obj.Center.X > obj.Room.GetWallX() + 1)
+                else if (obj.Center.X > obj.Room.GetWidth() + 1)
                 {
                     obj.Vector_x = obj.Vector_x - 3;
                 }
@@ -410,9 +410,9 @@ namespace BriroVia
                 {
                     objView.SetTouchEnabled(false);
                     GameClock.GetInstance().Detach(objView);
-                    ViewSprite.RunAnimationCore(1d, 0d, EaseType.Linear, new Action(context.AnimateLeftStep), new Action<bool>(context.OnLeftDone));
-                    obj.Room.TransitionTo(obj, DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, -1, 0));
-                    obj.Center = new CCPoint(obj.Room.GetWallX() - obj.Width, obj.Center.Y);
+                    ViewSprite.RunAnimationCore(1d, 0d, EaseType.Linear, new Action(context.MoveOffLeft), new Action<bool>(context.RemoveLeft));
+                    obj.Room.MoveObjectTo(obj, DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, -1, 0));
+                    obj.Center = new CCPoint(obj.Room.GetWidth() - obj.Width, obj.Center.Y);
                     return;
                 }
                 else if (obj.Center.X < 1)
@@ -420,7 +420,7 @@ namespace BriroVia
                     obj.Vector_x = obj.Vector_x + 3;
                 }
             }
-            if (obj.Center.Y > obj.Room.GetGroundY())
+            if (obj.Center.Y > obj.Room.GetMenuHeight())
             {
                 obj.Vector_y = obj.Vector_y - 2;
             }
@@ -473,7 +473,7 @@ namespace BriroVia
 
             if (!moving)
             {
-                objView.Presenter.MoveToIndex((int)(obj.SurfaceElevation*200));
+                objView.Presenter.Index = (int)(obj.SurfaceElevation*200);
             }
 
             objView.SetLogicalPosition(new CCPoint(obj.Center.X, obj.Center.Y + (obj.Value("verticalOffset"))));
@@ -484,15 +484,15 @@ namespace BriroVia
             }
 
             if (!moving && obj.Surface) {
-                obj.Room.AssignSurface (obj);
+                obj.Room.UpdateStackedSurface (obj);
             }
 
             if (obj.GetObjectOn ("head")?.Surface ?? false) {
-                obj.Room.AssignSurface (obj.GetObjectOn ("head"));
+                obj.Room.UpdateStackedSurface (obj.GetObjectOn ("head"));
             }
 
             if (obj.GetObjectOn ("base")?.Surface ?? false) {
-                obj.Room.AssignSurface (obj.GetObjectOn ("base"));
+                obj.Room.UpdateStackedSurface (obj.GetObjectOn ("base"));
             }
         }
 

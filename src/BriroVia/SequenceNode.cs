@@ -96,9 +96,9 @@ namespace Actions2
             {
                 SpriteNode node = new SpriteNode();
 
-                node.ContentBounds(GetContentBounds());
+                node.ContentBounds = GetContentBounds();
                 node.SetContent(item.GetOrLoadSprite());
-                node.Hidden(true);
+                node.Hidden = true;
 
                 Presenter.AddChildNode(node);
 
@@ -139,13 +139,13 @@ namespace Actions2
             }
 
             MarkDirty();
-            Presenter.Children()[index].Hidden(true);
+            Presenter.Children[index].Hidden = true;
             index++;
             if (index >= GetItems().Count)
             {
                 index = 0;
             }
-            Presenter.Children()[index].Hidden(false);
+            Presenter.Children[index].Hidden = false;
         }
     }
 }

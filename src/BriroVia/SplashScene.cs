@@ -339,7 +339,7 @@ namespace SplashScreens
 				return;
 			}
 			AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8800));
-			App.Sync.DeviceEnvironment.yA29EOvapl().ApplyToGroup(App.Sync.DeviceEnvironment.yA29EOvapl().CurrentRoom);
+			App.Sync.DeviceEnvironment.Options.ApplyToGroup(App.Sync.DeviceEnvironment.Options.CurrentRoom);
 			this.OnPanelClosed();
 			if (App.Sync.DeviceEnvironment.GetOne() == 0)
 			{
@@ -396,6 +396,7 @@ namespace SplashScreens
 
 		public void OnPanelClosed()
 		{
+			this.ShowHousePicture(App.Sync.DeviceEnvironment.Options == null || App.Sync.DeviceEnvironment.Options.CurrentRoom == null ? null : App.Sync.DeviceEnvironment.Options.CurrentRoom.Target);
 		}
 
 		public void StartHintAnimation()
@@ -436,7 +437,7 @@ namespace SplashScreens
 		private void ShowBanner(qMiglTloP2Mgj3wnET.PropertyBag data)
 		{
 			this.bannerNode.FindParentView().MoveToTop(this.bannerNode);
-			this.bannerLabel.AV54uqDyFP(((qMiglTloP2Mgj3wnET.PropertyBag)data[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8850)])[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8862)].ToString());
+			this.bannerLabel.SetText(((qMiglTloP2Mgj3wnET.PropertyBag)data[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8850)])[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8862)].ToString());
 			this.bannerNode.SetLogicalPosition(new CocosSharp.CCPoint(-this.bannerNode.GetFrameRect().size.Width / 2f, this.bannerNode.GetLogicalPosition().Y));
 			this.bannerNode.SetIsHidden(false);
 			this.bannerNode.SetTouchEnabled(true);
@@ -526,8 +527,8 @@ namespace SplashScreens
 			{
 				AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9014));
 			}
-			versionLabel.J0G46dAM50(Palette.ColorPalette.GetLightGray());
-			versionLabel.jLu4CVcEHs(CocosSharp.CCTextAlignment.Right);
+			versionLabel.SetTextColor(Palette.ColorPalette.GetLightGray());
+			versionLabel.SetTextAlignment(CocosSharp.CCTextAlignment.Right);
 			if (this.UseWideLayout())
 			{
 				versionLabel.SetLogicalPosition(new CocosSharp.CCPoint(950f, 750f));
@@ -541,7 +542,7 @@ namespace SplashScreens
 				versionLabel.SetLogicalPosition(new CocosSharp.CCPoint(1150f, 680f));
 			}
 			AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9060));
-			versionLabel.AV54uqDyFP(versionName);
+			versionLabel.SetText(versionName);
 			this.spinnerNode = new Actions2.SequenceNode();
 			Frames.SpriteCache spinnerSprite = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9104));
 			this.spinnerNode.SetCurrentItem(spinnerSprite);
@@ -562,7 +563,7 @@ namespace SplashScreens
 			infoButton.SetFrameRect(new BriroVia.CGRect(20f, 20f, infoSprite.GetContentSize().Width, infoSprite.GetContentSize().Height));
 			this.MainLayer.SetNormalizedOpacity(0f);
 			this.SceneRoot2.MoveToTop(this.MainLayer);
-			this.MainLayer.Presenter.MoveToIndex(1000);
+			this.MainLayer.Presenter.Index = 1000;
 			this.StartHintAnimation();
 			this.SceneRoot2.SetLogicalPosition(new CocosSharp.CCPoint(440f, 440f));
 			this.spinnerNode.SetNormalizedOpacity(0f);
@@ -658,7 +659,7 @@ namespace SplashScreens
 		public void CheckSessionTimeout()
 		{
 			AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9222));
-			App.Sync.DeviceEnvironment.yA29EOvapl().IsEnabled = true;
+			App.Sync.DeviceEnvironment.Options.IsEnabled = true;
 			if (this.holdProgressBar.GetFrameRect().Size.Width > 1f)
 			{
 				this.CancelHold();
@@ -677,7 +678,7 @@ namespace SplashScreens
 			this.parentGateButton.EnableTouch(false);
 			this.playButton.EnableTouch(false);
 			this.SaveProgress();
-			this.Popup.ngdkO8rfRh();
+			this.Popup.OpenParentMenu(true);
 		}
 
 		private void OnHideTimer(float a)
@@ -730,7 +731,7 @@ namespace SplashScreens
 			this.playButton.EnableTouch(false);
 			this.SaveProgress();
 			AppUtilities.AppHelper.SetBool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9286), true);
-			this.Popup.jEZkkvp68E(false);
+			this.Popup.OpenParentMenu(false);
 		}
 
 		private void OnGateOpened()
@@ -809,7 +810,7 @@ namespace SplashScreens
 			this.MainLayer.SetRotationAngle(3f);
 		}
 
-		private void OnPanelHidden(bool a)
+		public void OnPanelHidden(bool a)
 		{
 			this.playButton.EnableTouch(true);
 			this.parentGateButton.EnableTouch(true);
@@ -841,6 +842,33 @@ namespace SplashScreens
 		private void SlideBannerOut()
 		{
 			this.bannerNode.SetLogicalPosition(new CocosSharp.CCPoint(-this.bannerNode.GetFrameRect().size.Width / 2f, this.bannerNode.GetLogicalPosition().Y));
+		}
+
+		/// <summary>
+		/// The house picture of the title (overlayNode): the picture of the room the house shows, small
+		/// and tilted where the house (MainLayer) waits on the title. Play cross-fades it into the house
+		/// itself (AnimatePanelIn); back to the title, it comes back (AnimatePanelOut).
+		/// </summary>
+		public void ShowHousePicture(Levels.Room2 room)
+		{
+			if (room == null || room.GetTitle() == null)
+			{
+				return;
+			}
+			if (this.overlayNode == null)
+			{
+				this.overlayNode = new Actions2.SequenceNode();
+				this.SceneRoot2.AddSubview(this.overlayNode);
+				this.SceneRoot2.MoveToTop(this.MainLayer);
+			}
+			Frames.SpriteCache picture = Frames.SpriteCache.CreateFromName(room.GetTitle());
+			this.overlayNode.ResetTransform();
+			this.overlayNode.SetCurrentItem(picture);
+			this.overlayNode.SetFrameRect(new BriroVia.CGRect(0f, 0f, 1024f, 768f));
+			this.overlayNode.SetLogicalPosition(new CocosSharp.CCPoint(765f, 236f));
+			this.overlayNode.SetUniformBaseScale(0.3659f);
+			this.overlayNode.SetRotationAngle(3.6f);
+			this.overlayNode.SetNormalizedOpacity(this.IsActive ? 1f : 0f);
 		}
 	}
 }

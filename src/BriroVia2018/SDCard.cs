@@ -28,7 +28,7 @@ namespace App.Sync
 
 			isLoaded2 = true;
 			flushPending = false;
-			ObjectIndex(new Dictionary<string, DHObject>());
+			ObjectIndex = new Dictionary<string, DHObject>();
 
 			int objectCount = MyExtensions.IntValue(dict[Localization.ReadResourceString(35988)]);
 
@@ -53,7 +53,7 @@ namespace App.Sync
 					maxPriority = room.Priority;
 			}
 
-			for (int x = 0; x < maxPriority; x++)
+			for (int x = 0; x <= maxPriority; x++)
 				roomSlots.Add(null);
 
 			foreach (object entry in PendingEntries)
@@ -62,7 +62,7 @@ namespace App.Sync
 				roomSlots[room.Priority] = room;
 			}
 
-			ActiveScene(new ClockSource(default(DateTime)));
+			ActiveScene = new ClockSource(default(DateTime));
 			LoadSettingsFile();
 			RestoreRoomLayout();
 

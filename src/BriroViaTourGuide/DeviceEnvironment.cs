@@ -65,10 +65,10 @@ namespace App.Sync
 				secondaryIds.Add(ObjectItem.ToNumberValue(item.ObjectId));
 			}
 			payload[ResourceStrings.ReadResourceString(13922)] = secondaryIds;
-			payload[ResourceStrings.ReadResourceString(37188)] = ObjectItem.ToBoolValue(IsMuted());
-			payload[ResourceStrings.ReadResourceString(12646)] = ObjectItem.ToBoolValue(IsRecording());
-			payload[ResourceStrings.ReadResourceString(36700)] = ObjectItem.ToBoolValue(IsDebug());
-			payload[ResourceStrings.ReadResourceString(37198)] = ObjectItem.ToDoubleObject(MasterVolume());
+			payload[ResourceStrings.ReadResourceString(37188)] = ObjectItem.ToBoolValue(IsMuted);
+			payload[ResourceStrings.ReadResourceString(12646)] = ObjectItem.ToBoolValue(IsRecording);
+			payload[ResourceStrings.ReadResourceString(36700)] = ObjectItem.ToBoolValue(IsDebug);
+			payload[ResourceStrings.ReadResourceString(37198)] = ObjectItem.ToDoubleObject(MasterVolume);
 			return payload;
 		}
 

@@ -295,7 +295,7 @@ namespace Rooms
             return effect;
         }
 
-        private AudioPlayer LoadEffect(string aName, bool aKeepPlaying)
+        public AudioPlayer LoadEffect(string aName, bool aKeepPlaying)
         {
             if (aName == null)
                 return null;
@@ -329,7 +329,7 @@ namespace Rooms
             foreach (var name in Effects.Keys)
             {
                 if (Effects[name].Volume > 0 && aVol < 1)
-                    Effects[name].dKLvonvdAC(Effects[name].Volume * (float)(1 - aVol));
+                    Effects[name].Volume = Effects[name].Volume * (float)(1 - aVol);
             }
 
             if (Sound == null)
@@ -684,7 +684,7 @@ namespace Rooms
 
                 foreach (BriroVia.ObjectView ObjectView in GetSubviews())
                 {
-                    GameClock.GetInstance().kjHOsfMJ15(ObjectView);
+                    GameClock.GetInstance().Detach(ObjectView);
                     ObjectView.StopSound();
                     ObjectView.Dispose();
                 }
@@ -711,7 +711,7 @@ namespace Rooms
 
             HomeLayer homeLayer = (HomeLayer)FindParentView();
 
-            if (_target.GetWidth() <= 1024f || homeLayer.r8CONQ28Kj() || _target.GetScale() != 1)
+            if (_target.GetWidth() <= 1024f || homeLayer.IsAnimating() || _target.GetScale() != 1)
             {
                 base.Visit(ref parentWorldTransform);
                 return;

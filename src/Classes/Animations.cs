@@ -77,7 +77,7 @@ namespace BriroVia {
 
                 backward.ScaleX = -0.9f * original.GetBaseScaleX();
                 backward.ScaleY = original.GetBaseScaleX();
-                backward.Presenter.SetDisplayFrame(original.Presenter.GetDisplayFrame());
+                backward.Presenter.Sprite.SpriteFrame = original.Presenter.Sprite.SpriteFrame;
 
                 foreach (ViewSprite sub in backward.GetSubviews()) {
                     ObjectView reflection = sub as ObjectView;
@@ -144,7 +144,7 @@ namespace BriroVia {
         }
 
         public static void Parent_curtain_init (ObjectView view) {
-            if (view.RoomView.FindObjectView("curtain") is ObjectView curtain) {
+            if (view.RoomView.FindObjectViewByName("curtain") is ObjectView curtain) {
                 view.AddSubview(curtain);
             }
         }
@@ -156,13 +156,13 @@ namespace BriroVia {
         }
 
         public static void Curtain_parents_darkness (ObjectView objectView) {
-            if (objectView.RoomView.FindObjectView("big_curtain_layer") is not ObjectView layer) return;
-            float? per1 = objectView.RoomView.FindObjectView("curtain_hor_lover")?.Object.GetPercentageClosed();
-            float? per2 = objectView.RoomView.FindObjectView("curtain_hor")?.Object.GetPercentageClosed();
+            if (objectView.RoomView.FindObjectViewByName("big_curtain_layer") is not ObjectView layer) return;
+            float? per1 = objectView.RoomView.FindObjectViewByName("curtain_hor_lover")?.Object.GetPercentageClosed();
+            float? per2 = objectView.RoomView.FindObjectViewByName("curtain_hor")?.Object.GetPercentageClosed();
             double? percentage = (per1 + per2) / 2.0;
             if (percentage == null) return;
-            float darkness = DeviceEnvironment.FrameScale() / 1.2f;
-            ObjectView curtainBackground = objectView.RoomView.FindObjectView("background_base");
+            float darkness = DeviceEnvironment.FrameScale / 1.2f;
+            ObjectView curtainBackground = objectView.RoomView.FindObjectViewByName("background_base");
 
             if (darkness > (double) percentage) {
                 layer.SetNormalizedOpacity(darkness);
@@ -180,10 +180,10 @@ namespace BriroVia {
         }
 
         public static void CurtainDarkness (ObjectView objectView) {
-            if (objectView.RoomView.FindObjectView("big_curtain_layer") is not ObjectView layer) return;
+            if (objectView.RoomView.FindObjectViewByName("big_curtain_layer") is not ObjectView layer) return;
 
-            ObjectView lowerCurtain = objectView.RoomView.FindObjectView("curtain_hor_lover");
-            ObjectView curtain = objectView.RoomView.FindObjectView("curtain_hor");
+            ObjectView lowerCurtain = objectView.RoomView.FindObjectViewByName("curtain_hor_lover");
+            ObjectView curtain = objectView.RoomView.FindObjectViewByName("curtain_hor");
             if (curtain == null) return;
             
             float percentage;
@@ -193,7 +193,7 @@ namespace BriroVia {
                 percentage = (lowerCurtain.Object.GetPercentageClosed() +
                               curtain.Object.GetPercentageClosed()) / 2.0f;
             
-            float darkness = DeviceEnvironment.FrameScale() / 1.2f;
+            float darkness = DeviceEnvironment.FrameScale / 1.2f;
 
             percentage /= 1.4f;
 
@@ -207,21 +207,21 @@ namespace BriroVia {
             ObjectView daynight = objectView;
 
             if (!objectView.Object.Name.Equals("big_curtain_layer"))
-                objectView = objectView.RoomView?.FindObjectView("big_curtain_layer");
-            ObjectView daynight_bg = objectView?.RoomView?.FindObjectView("background_night");
+                objectView = objectView.RoomView?.FindObjectViewByName("big_curtain_layer");
+            ObjectView daynight_bg = objectView?.RoomView?.FindObjectViewByName("background_night");
 
             Do_light_source(objectView);
 
             // Set the object view brightness
-            float brightness = DeviceEnvironment.FrameScale();
-            if (DeviceEnvironment.IsMuted()) {
+            float brightness = DeviceEnvironment.FrameScale;
+            if (DeviceEnvironment.IsMuted) {
                 brightness -= 0.01f;
                 if (brightness < 0) brightness = 0;
             } else {
                 brightness += 0.01f;
                 if (brightness > 1) brightness = 1;
             }
-            DeviceEnvironment.FrameScale(brightness);
+            DeviceEnvironment.FrameScale = brightness;
 
             daynight.SetNormalizedOpacity(brightness);
             daynight_bg?.SetNormalizedOpacity(brightness);

@@ -34,8 +34,8 @@ namespace GamePlacement
                 }
                 Owner.ButtonLeft.EnableTouch(!(Owner.ButtonLeft.GetNormalizedOpacity() == 0f));
                 Owner.ButtonRight.EnableTouch(!(Owner.ButtonRight.GetNormalizedOpacity() == 0f));
-                if (DeviceEnvironment.GetInstance().FindNeighborTile(Node, 1 + Owner.Inventory.GetCapacity() / 2, 0) == null
-                    && Owner.Inventory.GetCount() >= Owner.Inventory.GetCapacity())
+                if (DeviceEnvironment.GetInstance().FindNeighborTile(Node, 1 + Owner.Inventory.GetMaxIndex() / 2, 0) == null
+                    && Owner.Inventory.GetPageIndex() >= Owner.Inventory.GetMaxIndex())
                 {
                     Owner.ButtonDown.SetNormalizedOpacity(0f);
                     Owner.ButtonDown.EnableTouch(false);
@@ -45,7 +45,7 @@ namespace GamePlacement
                     Owner.ButtonDown.SetNormalizedOpacity(1f);
                     Owner.ButtonDown.EnableTouch(true);
                 }
-                if (DeviceEnvironment.GetInstance().FindNeighborTile(Node, -1, 0) != null || Owner.Inventory.GetCount() > 0)
+                if (DeviceEnvironment.GetInstance().FindNeighborTile(Node, -1, 0) != null || Owner.Inventory.GetPageIndex() > 0)
                 {
                     Owner.ButtonUp.SetNormalizedOpacity(1f);
                     Owner.ButtonUp.EnableTouch(true);
@@ -123,13 +123,13 @@ namespace GamePlacement
                     }
                     if (flag)
                     {
-                        new DelayedCallback<int>(new Action(Owner.ReloadHouse), 5f);
+                        new DelayedCallback<int>(new Action(() => Owner.Refresh(true)), 5f);
                     }
                     else
                     {
                         Loaded = true;
                         Ready = true;
-                        Owner.ReloadHouse();
+                        Owner.Refresh(true);
                     }
                 }
                 if (Loaded)
@@ -144,15 +144,15 @@ namespace GamePlacement
                     else
                     {
                         DeviceEnvironment.GetInstance().ClearRoomContents(ResourceStrings.ReadResourceString(5138), rooms);
-                        Owner.SetHouseReady(false);
+                        Owner.Refresh(true);
                     }
                     AppHelper.SetInt(ResourceStrings.ReadResourceString(6588), 0);
                     AppHelper.SetInt(ResourceStrings.ReadResourceString(6568), 0);
-                    DeviceEnvironment.IsMuted(true);
-                    DeviceEnvironment.IsRecording(false);
-                    DeviceEnvironment.IsDebug(false);
+                    DeviceEnvironment.IsMuted = true;
+                    DeviceEnvironment.IsRecording = false;
+                    DeviceEnvironment.IsDebug = false;
                 }
-                new DelayedCallback<int>(new Action(DeviceEnvironment.GetActive().Refresh), 0.2f);
+                new DelayedCallback<int>(new Action(() => Owner.Refresh(false)), 0.2f);
             }
         }
 
@@ -204,7 +204,7 @@ namespace GamePlacement
                 if (View.Object.Height < 100f && !View.Object.BoolValue(ResourceStrings.ReadResourceString(8252)))
                 {
                     CCPoint position = View.GetLogicalPosition();
-                    CCPoint p = new CCPoint(position.X, Layout.GetViewOrigin(View.FindParentView()).Y - (DeviceEnvironment.IsTablet() ? 45 : 80) - View.Object.Height / 2f);
+                    CCPoint p = new CCPoint(position.X, Layout.GetLocationInView(View.FindParentView()).Y - (DeviceEnvironment.IsTablet() ? 45 : 80) - View.Object.Height / 2f);
                     View.SetLogicalPosition(p);
                     View.Object.StoreMovingPosition(View.RoomView.ConvertPointFrom(View.GetLogicalPosition(), View.FindParentView()));
                 }

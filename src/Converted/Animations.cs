@@ -82,7 +82,7 @@ namespace BriroVia
 			}
 			toaster.Object.State = "";
 			toaster.UpdateImage ();
-			toaster.RoomView.SetFlag (Localization.ReadResourceString (19070), false);
+			toaster.RoomView.GetOrCreateEffect (Localization.ReadResourceString (19070), false);
 			Bother_dog (toaster);
 		}
 		
@@ -90,7 +90,7 @@ namespace BriroVia
 		
 		public static void Bread_packet (ObjectView packet)
 		{
-			if (ExtensionMethods.MyExtensions.IsEqualToString (packet.RoomView.Target.GetName (), "BIVER-IOS")) {
+			if (ExtensionMethods.MyExtensions.IsEqualToString (packet.RoomView.Target.GetTitle (), "BIVER-IOS")) {
 				packet.Object.Position_state = "okh";
 				packet.UpdateImage ();
 				return;
@@ -153,7 +153,7 @@ namespace BriroVia
 			if (view.SoundPlaying) {
 				return;
 			}
-			ObjectView knob = view.RoomView.FindObjectView ("microknob");
+			ObjectView knob = view.RoomView.FindObjectViewByName ("microknob");
 			if (knob.Object.Open) {
 				return;
 			}
@@ -194,7 +194,7 @@ namespace BriroVia
 			} else {
 				smoke.StartAtParticle (new CCPoint (1024, 768), typeof (ExpandingParticle), 15 /*Rate*/, 0.01f, null);
 			}
-			DHObject bbq = view.RoomView.Target.FindObject (Localization.ReadResourceString (19198));
+			DHObject bbq = view.RoomView.Target.FindObjectByName (Localization.ReadResourceString (19198));
 			if (bbq.Bool ("on")) {
 				smoke.Start ();
 			}
@@ -224,7 +224,7 @@ namespace BriroVia
 		{
 			ParticleEmitter burn = null;
 			ParticleEmitter smoke = null;
-			ObjectView bbqsmoke = bbq.RoomView.FindObjectView ("bbqsmoke");
+			ObjectView bbqsmoke = bbq.RoomView.FindObjectViewByName ("bbqsmoke");
 			foreach (CCNode node in bbqsmoke.GetSubviews ()) {
 				if (node is ParticleEmitter) {
 					smoke = (node as ParticleEmitter);

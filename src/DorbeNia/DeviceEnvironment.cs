@@ -26,7 +26,7 @@ namespace App.Sync
 
             AppHelper.InitLogging(StringTable.ReadResourceString(38566));
             DeviceEnvironment instance = DeviceEnvironment.GetInstance();
-            if (instance.IsPaused() && instance.PendingEntries != null && instance.PendingEntries.Count != 0)
+            if (instance.IsPaused && instance.PendingEntries != null && instance.PendingEntries.Count != 0)
             {
                 DateTime lastCallGap = DateTime.Now;
                 TimeSpan dateCall = lastCallGap.Subtract(instance.LastCheck);
@@ -83,7 +83,7 @@ namespace App.Sync
             instance.flushPending = false;
             instance.isLoaded2 = true;
             instance.TextureCache.Clear();
-            instance.Timestamp(1L);
+            instance.Timestamp = 1L;
             content = null;
             for (attempt = 0; attempt < 5 && content == null; attempt++)
             {
@@ -146,7 +146,7 @@ namespace App.Sync
         public static DHObject GetCachedObject2(string key)
         {
             DHObject result = null;
-            ObjectIndex().TryGetValue(key, out result);
+            ObjectIndex.TryGetValue(key, out result);
             return result;
         }
         public static CCSize GetScreenSize()

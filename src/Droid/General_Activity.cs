@@ -73,7 +73,7 @@ namespace App.Sync
         private static int[] SampleRates;
         internal static DeviceEnvironment CurrentContext;
 
-        public static float GetZero()
+        public static float GetOriginOffset()
         {
             return 0f;
         }

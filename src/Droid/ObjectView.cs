@@ -176,8 +176,8 @@ namespace BriroVia
                 return false;
             if (other.FindParentView() == null || self.FindParentView() == null)
                 return false;
-            CGRect intersection_rect = other.FindParentView().HitTestRect(other.GetFrameRect(), room_view);
-            CGRect self_rect = self.FindParentView().HitTestRect(self.GetFrameRect(), room_view);
+            CGRect intersection_rect = other.FindParentView().ComputeConvertedRect(other.GetFrameRect(), room_view);
+            CGRect self_rect = self.FindParentView().ComputeConvertedRect(self.GetFrameRect(), room_view);
 
             if (!self.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11168)) && !other.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11168)))
                 return CGRect.IntersectsRect(intersection_rect, self_rect);
@@ -189,7 +189,7 @@ namespace BriroVia
             if (!CGRect.IntersectsRect(intersection_rect, self_rect))
                 return false;
 
-            intersection_rect = room_view.HitTestRect(intersection_rect, self);
+            intersection_rect = room_view.ComputeConvertedRect(intersection_rect, self);
             var test_points = new[]
             {
                 new CCPoint(CGRect.GetMinX(intersection_rect), CGRect.GetMinY(intersection_rect)),

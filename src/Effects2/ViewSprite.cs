@@ -249,7 +249,7 @@ namespace Effects2
         public void SetContentBounds(CGRect bounds)
         {
             contentBounds = bounds;
-            Presenter.ContentBounds(bounds);
+            Presenter.ContentBounds = bounds;
             SetIsDirty(true);
             if (GetContentTarget() != null)
             {
@@ -510,7 +510,7 @@ namespace Effects2
             frameRect = frame;
             SetContentBounds(new CGRect(0f, 0f, frame.size.Width, frame.size.Height));
             SetFrameRect(frame);
-            Presenter.ContentBounds(contentBounds);
+            Presenter.ContentBounds = contentBounds;
         }
 
         protected override void Dispose(bool disposing)
@@ -774,8 +774,8 @@ namespace Effects2
 
         public void RefreshLayerIndex()
         {
-            Presenter.Index(Presenter.Index() - 1);
-            Presenter.Index(Presenter.Index() + 1);
+            Presenter.Index = Presenter.Index - 1;
+            Presenter.Index = Presenter.Index + 1;
         }
 
         private void DetachFromParentList()
@@ -1345,7 +1345,7 @@ namespace Effects2
                 ClearScaleState();
             }
 
-            if (!GetUsesRenderTexture() && Presenter.Owner() == null && FrontRenderTexture != null)
+            if (!GetUsesRenderTexture() && Presenter.Owner == null && FrontRenderTexture != null)
             {
                 foreach (CCNode child in base.Children)
                 {
@@ -1365,7 +1365,7 @@ namespace Effects2
                 OverlaySprite = null;
             }
 
-            if (Presenter.Owner() == null && !GetUsesRenderTexture())
+            if (Presenter.Owner == null && !GetUsesRenderTexture())
             {
                 return;
             }
@@ -1375,7 +1375,7 @@ namespace Effects2
                 return;
             }
 
-            if (Timing.GameClock.GetInstance().p7rOYAod54)
+            if (Timing.GameClock.GetInstance().IsSuspended)
             {
                 return;
             }
@@ -1476,10 +1476,10 @@ namespace Effects2
         {
             if (GetContentTarget() != null)
             {
-                GetContentTarget().Texture.IsAntialiased = !Presenter.Selected();
+                GetContentTarget().Texture.IsAntialiased = !Presenter.Selected;
             }
 
-            if (Presenter.Owner() == null || isCapturing)
+            if (Presenter.Owner == null || isCapturing)
             {
                 return;
             }
@@ -1503,7 +1503,7 @@ namespace Effects2
             }
 
             FrontRenderTexture = null;
-            ContentSprite = Presenter.Owner().Sprite();
+            ContentSprite = Presenter.Owner.Sprite;
             ContentSprite.Position = new CCPoint(GetContentBounds().size.Width / 2f, GetContentBounds().size.Height / 2f);
         }
 

@@ -1,3 +1,5 @@
+using Effects2;
+
 namespace BriroVia
 {
     // Nested helper ("closure") classes of ObjectView whose construction sites are in

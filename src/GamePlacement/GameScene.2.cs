@@ -74,7 +74,7 @@ namespace GamePlacement {
 			ButtonRotate.ConfigureSprite(rotateImage, Layout.TextAlignment.Left);
 			zoom.AddSubview(ButtonRotate);
 			ButtonRotate.SetLogicalPosition(new CCPoint(160f, 40f));
-			ButtonRotate.RegisterAction(RotateSelected, Input.TouchFlags.TouchUpInside);
+			ButtonRotate.RegisterAction(ReturnToTitle, Input.TouchFlags.TouchUpInside);
 
 			if( UseFastAnimation()) {
 				ButtonUp.SetFrameRect(BriroVia.CGRect.Make(-10f, 260f, 79f, 80f));
@@ -93,7 +93,7 @@ namespace GamePlacement {
 			}
 
 			if( BackgroundSprite.GetBaseScaleX() > 1f) {
-				var offset = new CCPoint(0f, (768f - App.Sync.DeviceEnvironment.TimeScale()) / 2f);
+				var offset = new CCPoint(0f, (768f - App.Sync.DeviceEnvironment.TimeScale) / 2f);
 				ButtonLeft.SetLogicalPosition(new CCPoint(ButtonLeft.GetLogicalPosition().X, ButtonLeft.GetLogicalPosition().Y + 30f));
 				ButtonRight.SetLogicalPosition(new CCPoint(ButtonRight.GetLogicalPosition().X, ButtonRight.GetLogicalPosition().Y - 25f));
 				ButtonRotate.SetLogicalPosition(new CCPoint(ButtonRotate.GetLogicalPosition().X, ButtonRotate.GetLogicalPosition().Y + offset.Y));
@@ -102,8 +102,8 @@ namespace GamePlacement {
 					pendingSprite.SetLogicalPosition(new CCPoint(pendingSprite.GetLogicalPosition().X, pendingSprite.GetLogicalPosition().Y + 3f + offset.Y));
 				}
 				(( CCNode)HudLayer).AnchorPoint = new CCPoint( 1f, 0f);
-				HudLayer.SetLogicalPosition(new CCPoint(1024f, (768f - App.Sync.DeviceEnvironment.TimeScale()) / 2f));
-				HudLayer.SetUniformBaseScale(App.Sync.DeviceEnvironment.TimeScale() / 768f);
+				HudLayer.SetLogicalPosition(new CCPoint(1024f, (768f - App.Sync.DeviceEnvironment.TimeScale) / 2f));
+				HudLayer.SetUniformBaseScale(App.Sync.DeviceEnvironment.TimeScale / 768f);
 			}
 
 			ButtonLeft.SetIsHidden(true);
@@ -116,7 +116,7 @@ namespace GamePlacement {
 			HudLayer = new Behaviors.ObjectPager(BriroVia.CGRect.Make(0f, 0f, 1024f, 768f));
 			PreviousSprite = new Effects2.ViewSprite(BriroVia.CGRect.Make(0f, 0f, 1024f, 768f));
 
-			App.Sync.DeviceEnvironment.Profile(HudLayer);
+			App.Sync.DeviceEnvironment.Profile = HudLayer;
 
 			ZoomSprite.AddSubview(Inventory);
 			ZoomSprite.AddSubview(HudLayer);
@@ -170,9 +170,9 @@ namespace GamePlacement {
 				return;
 			}
 
-			App.Sync.DeviceEnvironment.IsRecording( item.IsRecording);
-			App.Sync.DeviceEnvironment.IsMuted( item.IsMuted);
-			App.Sync.DeviceEnvironment.IsDebug( item.IsDebug);
+			App.Sync.DeviceEnvironment.IsRecording =  item.IsRecording;
+			App.Sync.DeviceEnvironment.IsMuted =  item.IsMuted;
+			App.Sync.DeviceEnvironment.IsDebug =  item.IsDebug;
 
 			MoveItemBetweenLists();
 			return;
@@ -182,10 +182,10 @@ namespace GamePlacement {
 			sequence.Owner = this;
 			IsPaused = false;
 
-			if( App.Sync.DeviceEnvironment.IsMuted())
+			if( App.Sync.DeviceEnvironment.IsMuted)
 			{
 				sequence.Selected =
-				App.Sync.DeviceEnvironment.IsRecording() ? anchorRight : ( App.Sync.DeviceEnvironment.IsDebug() ? anchorTop : anchorLeft)
+				App.Sync.DeviceEnvironment.IsRecording ? anchorRight : ( App.Sync.DeviceEnvironment.IsDebug ? anchorTop : anchorLeft)
 				;
 
 				pendingItems.Remove( sequence.Selected);
@@ -195,7 +195,7 @@ namespace GamePlacement {
 			else
 			{
 				sequence.Selected =
-				App.Sync.DeviceEnvironment.IsRecording() ? anchorFront : ( App.Sync.DeviceEnvironment.IsDebug() ? anchorBack : anchorBottom)
+				App.Sync.DeviceEnvironment.IsRecording ? anchorFront : ( App.Sync.DeviceEnvironment.IsDebug ? anchorBack : anchorBottom)
 				;
 
 				activeItems.Remove( sequence.Selected);
@@ -203,7 +203,7 @@ namespace GamePlacement {
 				ReorderMatchingItems( pendingItems,activeItems);
 			}
 
-			Effects2.ViewSprite.RunAnimation(0.5, sequence.Run);
+			Effects2.ViewSprite.RunAnimation(0.5, sequence.HighlightSelected);
 			return;
 		}
 

@@ -40,7 +40,7 @@ namespace GamePlacement
             if (checksCatalogue)
             {
                 bool wasOverFetcher = view.Object.OverFetcher;
-                float offsetY = (768f - DeviceEnvironment.TimeScale()) / 2f;
+                float offsetY = (768f - DeviceEnvironment.TimeScale) / 2f;
                 if (view.MPCisLocalTouch && CGRect.ContainsPoint(CGRect.Make(570f, offsetY - 200f, 454f, 350f), ObjectPager.Instance.ConvertPointFrom(view.GetLogicalPosition(), view.FindParentView())))
                 {
                     view.Object.OverFetcher = true;
@@ -101,20 +101,20 @@ namespace GamePlacement
                         || CGRect.ContainsPoint(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).GetRect(), touch.GetLocationInView(holder));
                     if (attach)
                     {
-                        rotation.Q8Zi6alsnM = (float)holder.Object.NumberValue(Strings.ReadResourceString(11072)) - 0.2f;
+                        rotation.Angle = (float)holder.Object.NumberValue(Strings.ReadResourceString(11072)) - 0.2f;
                         rotation.Position = new CCPoint(CGRect.GetMidX(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).GetRect()), CGRect.GetMidY(holder.Object.GetRectFor(Strings.ReadResourceString(10824)).GetRect()));
                         rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770), true);
                         if (rotation.Owner.View.GetFrameRect().size.Height > 200f)
-                            rotation.Owner.View.Presenter.MoveToIndex(1);
+                            rotation.Owner.View.Presenter.Index = 1;
                         else
-                            rotation.Owner.View.Presenter.MoveToIndex(402000);
+                            rotation.Owner.View.Presenter.Index = 402000;
                     }
                     else
                     {
                         rotation.Position = touch.GetLocationInView(rotation.Owner.View.FindParentView());
-                        rotation.Q8Zi6alsnM = (float)(-holder.Object.NumberValue(Strings.ReadResourceString(11022)));
+                        rotation.Angle = (float)(-holder.Object.NumberValue(Strings.ReadResourceString(11022)));
                         rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770), false);
-                        rotation.Owner.View.Presenter.MoveToIndex(400200);
+                        rotation.Owner.View.Presenter.Index = 400200;
                     }
 
                     bool attachedNow = rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770));
@@ -127,7 +127,7 @@ namespace GamePlacement
                         }
                         else
                         {
-                            rotation.Owner.View.SetRotationAngle((float)(rotation.Q8Zi6alsnM * 180f / Math.PI) % 360f);
+                            rotation.Owner.View.SetRotationAngle((float)(rotation.Angle * 180f / Math.PI) % 360f);
                             rotation.Owner.View.SetLogicalPosition(rotation.Position);
                         }
                     }
@@ -137,7 +137,7 @@ namespace GamePlacement
                     }
 
                     if (rotation.Owner.View.GetFrameRect().size.Height < 200f)
-                        rotation.Owner.View.Presenter.MoveToIndex(402000);
+                        rotation.Owner.View.Presenter.Index = 402000;
                     rotation.Owner.View.Object.Center = rotation.Owner.View.GetLogicalPosition();
                     return;
                 }
@@ -159,8 +159,8 @@ namespace GamePlacement
                     float newX = current.X + deltaX;
                     if (!view.Object.IsHeld && !view.ForFetcher)
                     {
-                        if (newX > view.Object.Room.wQV1TqIlFw())
-                            newX = view.Object.Room.wQV1TqIlFw();
+                        if (newX > view.Object.Room.GetWidth())
+                            newX = view.Object.Room.GetWidth();
                         if (newX < 0f)
                             newX = 0f;
                     }
@@ -193,7 +193,7 @@ namespace GamePlacement
                         linked.Object.Center = new CCPoint(linked.Object.Center.X + view.Object.Vector_x, linked.Object.Center.Y + view.Object.Vector_y);
                         linked.SetLogicalPosition(linked.Object.Center);
                         if (linked.Object.Surface)
-                            linked.Object.Room.HFL10iMFif(linked.Object);
+                            linked.Object.Room.UpdateStackedSurface(linked.Object);
                     }
 
                     CCPoint newPosition = new CCPoint(newX, newY);
@@ -204,21 +204,21 @@ namespace GamePlacement
                     if (view.Object.Surface)
                     {
                         view.Object.Center = view.GetLogicalPosition();
-                        view.Object.Room.HFL10iMFif(view.Object);
+                        view.Object.Room.UpdateStackedSurface(view.Object);
                     }
 
                     DHObject firstAttached = view.Object.GetObjectOn(Strings.ReadResourceString(11394));
                     if (firstAttached != null && firstAttached.Surface)
                     {
                         view.Object.Center = view.GetLogicalPosition();
-                        view.Object.Room.HFL10iMFif(view.Object.GetObjectOn(Strings.ReadResourceString(11394)));
+                        view.Object.Room.UpdateStackedSurface(view.Object.GetObjectOn(Strings.ReadResourceString(11394)));
                     }
 
                     DHObject secondAttached = view.Object.GetObjectOn(Strings.ReadResourceString(11414));
                     if (secondAttached != null && secondAttached.Surface)
                     {
                         view.Object.Center = view.GetLogicalPosition();
-                        view.Object.Room.HFL10iMFif(view.Object.GetObjectOn(Strings.ReadResourceString(11414)));
+                        view.Object.Room.UpdateStackedSurface(view.Object.GetObjectOn(Strings.ReadResourceString(11414)));
                     }
 
                     foreach (ViewSprite child in view.GetSubviews())

@@ -116,6 +116,7 @@ namespace GamePlacement
 		public PhysicsLayer CurrentRoom
 		{
 			get { return currentRoom; }
+			set { currentRoom = value; }
 		}
 
 		public void ReplaceTileMap(DeviceEnvironment a)
@@ -158,10 +159,10 @@ namespace GamePlacement
 				num /= scaleX;
 				Height /= scaleY;
 				BackgroundSprite.SetUniformBaseScale (Height / 700f);
-				DeviceEnvironment.TimeScale (700f);
+				DeviceEnvironment.TimeScale = 700f;
 				if (1024f * BackgroundSprite.GetBaseScaleX () > num) {
 					BackgroundSprite.SetUniformBaseScale (1f);
-					DeviceEnvironment.TimeScale (768f);
+					DeviceEnvironment.TimeScale = 768f;
 				} else {
 					DeviceEnvironment.EnableLoaded ();
 				}
@@ -195,14 +196,14 @@ namespace GamePlacement
 			}
 			IsBusy = true;
 			ApplyToGroup (currentRoom);
-			HudLayer.SetTarget (null);
+			HudLayer.SetCurrentRoom (null);
 			currentRoom = Inventory.GetItemViewAt (a, b);
 			if (currentRoom == null || currentRoom.Target != a) {
 				IsBusy = false;
 			} else {
 				SelectedTile = a;
-				HudLayer.SetTarget (currentRoom);
-				UpdateSelectionView ();
+				HudLayer.SetCurrentRoom (currentRoom);
+				UpdateHighlights ();
 				ViewSprite.RunAnimationCore (UseFastAnimation () ? 0.6 : 0.3, 0d, Easing.EaseType.Linear, sequence.Run, sequence.ClearFlag);
 			}
 		}

@@ -24,7 +24,7 @@ namespace BriroVia
 					offset += 13;
 				}
 				v.SetLogicalPosition (obj.Center);
-				v.Presenter.MoveToIndex (i * 10);
+				v.Presenter.Index = i * 10;
 				v.FindParentView ().MoveToTop (v);
 			}
 		}
@@ -78,7 +78,7 @@ namespace BriroVia
 				    lastView.SetLogicalPosition (obj.Center);
 			    else
 				    lastView.UpdatePosition ();
-			    lastView.Presenter.MoveToIndex (200 - i * 10);
+			    lastView.Presenter.Index = 200 - i * 10;
 			    lastView.SetTouchEnabled (false);
 			    obj.State = "";
 			    lastView.UpdateImage ();
@@ -108,7 +108,7 @@ namespace BriroVia
 				var v = trayholder.FindObjectView (obj);
 				obj.Center = new CCPoint (50.0f, (float)(i * -7 - (offset == 0 ? 7 : 0)));
 				v.UpdatePosition ();
-				v.Presenter.MoveToIndex (i * 10);
+				v.Presenter.Index = i * 10;
 				v.SetTouchEnabled (false);
 				obj.State = "Falling";
 				v.UpdateImage ();
@@ -138,7 +138,7 @@ namespace BriroVia
 				if (obj.Center.Y != i * -4)
 					obj.Center = new CCPoint (28 + AppUtilities.AppHelper.NextRandomValue() % 3, (float)(i * -4));
 				v.UpdatePosition ();
-				v.Presenter.MoveToIndex (i * 10);
+				v.Presenter.Index = i * 10;
 				v.SetTouchEnabled (false);
 				lastView = v;
 				v.FindParentView ().MoveToBottom (v);
@@ -165,7 +165,7 @@ namespace BriroVia
 				var v = cupholder.FindObjectView (obj);
 				obj.Center = new CCPoint (28, (float)(i * -4));
 				v.UpdatePosition ();
-				v.Presenter.MoveToIndex (i * 10);
+				v.Presenter.Index = i * 10;
 				v.SetTouchEnabled (false);
                 lastView = v;
                 v.FindParentView ().MoveToBottom (v);
@@ -194,7 +194,7 @@ namespace BriroVia
 				obj.Center = new CCPoint ((float)(cupholder.Object.Width / 2 + AppUtilities.AppHelper.NextRandomValue() % 5 - 2), (float)(25 - AppUtilities.AppHelper.NextRandomValue() % 7));
 				v.Presenter.ApplyAnchor (new CCPoint (0.5f, 0.8f));
 				v.UpdatePosition ();
-				v.Presenter.MoveToIndex (i * 10);
+				v.Presenter.Index = i * 10;
 				v.SetRotationAngle (AppUtilities.AppHelper.NextRandomValue() % maxRotation - maxRotation / 2);
 				lastView = v;
 			}
@@ -217,7 +217,7 @@ namespace BriroVia
 			    var v = cone.FindObjectView (obj);
 			    obj.Center = new CCPoint (12f, (float)(position * 5));
 			    v.SetLogicalPosition (obj.Center);
-			    v.Presenter.MoveToIndex (200 + position * 10);
+			    v.Presenter.Index = 200 + position * 10;
 			    v.SetTouchEnabled (false);
 			    lastView = v;
 			    position++;
@@ -232,7 +232,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if(v == null) // catch detached item's
 					continue;
-				v.Presenter.MoveToIndex ((int)(v.Object.Center.Y + v.Object.Height / 2));
+				v.Presenter.Index = (int)(v.Object.Center.Y + v.Object.Height / 2);
 			}
 		}
 
@@ -247,9 +247,9 @@ namespace BriroVia
 					continue;
 				v.Object.Center = new CCPoint (bucket.Object.Width / 2 + 3, 0);
 				if (i == 1f)
-					v.Presenter.MoveToIndex (10);
+					v.Presenter.Index = 10;
 				else
-					v.Presenter.MoveToIndex (0);
+					v.Presenter.Index = 0;
 				if (v.GetRotationAngle () == 0f)
 					v.SetRotationAngle (i);
 				i += 20f;
@@ -267,7 +267,7 @@ namespace BriroVia
 					v.Object.Center = v.GetLogicalPosition();
 					v.SetUniformBaseScale (0.8f);
 					v.SetRotationAngle (10);
-					v.Presenter.MoveToIndex (1);
+					v.Presenter.Index = 1;
 				}
 			}
 		}
@@ -282,7 +282,7 @@ namespace BriroVia
 					v.SetLogicalPosition (new CCPoint (84f, 110f));
 					v.Object.Center = v.GetLogicalPosition();
 					v.SetUniformBaseScale (0.97f);
-					v.Presenter.MoveToIndex (1);
+					v.Presenter.Index = 1;
 					v.SetRotationAngle (5);
 				}
 			}
@@ -318,10 +318,10 @@ namespace BriroVia
 				v.Object.Center = new CCPoint (9, 47);
 				v.UpdatePosition ();
 				if (!v.Object.Name.IsEqualToString ("squid")) {
-					v.Presenter.MoveToIndex (1);
+					v.Presenter.Index = 1;
 					continue;
 				}
-				v.Presenter.MoveToIndex (0);
+				v.Presenter.Index = 0;
 				if (itemExists) {
 					v.Object.Position_state = bottomItem ? "Container Back Row3" : "";
 					v.UpdateImage ();
@@ -345,9 +345,9 @@ namespace BriroVia
 				v.Object.Center = new CCPoint (hook.Object.Width / 2, v.Object.Height / 2 + hook.Object.Height / 2);
 				v.UpdatePosition ();
 				if (v.Object.IsType("Key"))
-					v.Presenter.MoveToIndex (10);
+					v.Presenter.Index = 10;
 				else
-					v.Presenter.MoveToIndex (1);
+					v.Presenter.Index = 1;
 			}
 		}
 
@@ -484,7 +484,7 @@ namespace BriroVia
 					continue;
 				v.Object.Center = new CCPoint (dock.Object.Width / 2, dock.Object.Height / 2);
 				v.UpdatePosition ();
-				v.Presenter.MoveToIndex (-100);
+				v.Presenter.Index = -100;
 			}
 		}
 
@@ -662,7 +662,7 @@ namespace BriroVia
 				if (p.X + v.GetFrameRect().size.Width / 2f > surface.Object.Width - 15)
 					v.Object.Center = new CCPoint (surface.Object.Width - 15 - v.GetFrameRect().size.Width / 2f, v.Object.Center.Y);
 				v.UpdatePosition ();
-				v.Presenter.MoveToIndex (1);
+				v.Presenter.Index = 1;
 			}
 		}
 
@@ -740,7 +740,7 @@ namespace BriroVia
 		        return;
 		    }
 		    bandage.SetUniformBaseScale (1f);
-		    bandage.Presenter.MoveToIndex (0);
+		    bandage.Presenter.Index = 0;
 		    bandage.FindParentView ().MoveToBottom (bandage);
 		    CCPoint bcenter = o.Center;
 		    string savedState = ExtensionMethods.MyExtensions.Copy (o.Position_state);
@@ -865,13 +865,13 @@ namespace BriroVia
 					continue;
 				if (v.Object.IsType ("Container")) {
 					v.SetRotationAngle (-90);
-					v.Presenter.MoveToIndex (1000);
+					v.Presenter.Index = 1000;
 				} else if (v.Object.IsType ("OnPlate")) {
-					v.Presenter.MoveToIndex (10);
+					v.Presenter.Index = 10;
 				} else if (v.Object.IsType ("Carrot")) {
-					v.Presenter.MoveToIndex (5);
+					v.Presenter.Index = 5;
 				} else {
-					v.Presenter.MoveToIndex (100);
+					v.Presenter.Index = 100;
 				}
 				v.Object.Position_state = "";
 				v.UpdateImage ();
@@ -882,19 +882,19 @@ namespace BriroVia
 			foreach (var item in tray.GetSubviews()) {
 				var v = (ObjectView)item;
 				if (v.Object.Movable)
-					v.Presenter.MoveToIndex (15);
+					v.Presenter.Index = 15;
 				else
-					v.Presenter.MoveToIndex (5);
+					v.Presenter.Index = 5;
 			}
 			var list = (Collections2.ObjectList)tray.Object.GetObjectsOn ("Container Top");
 			if (list.Count > 0)
-				tray.FindObjectView ((DHObject)list [0]).Presenter.MoveToIndex (10);
+				tray.FindObjectView ((DHObject)list [0]).Presenter.Index = 10;
 			list = (Collections2.ObjectList)tray.Object.GetObjectsOn ("Container Middle");
 			if (list.Count > 0)
-				tray.FindObjectView ((DHObject)list [0]).Presenter.MoveToIndex (1);
+				tray.FindObjectView ((DHObject)list [0]).Presenter.Index = 1;
 			list = (Collections2.ObjectList)tray.Object.GetObjectsOn ("Container Bottom");
 			if (list.Count > 0)
-				tray.FindObjectView ((DHObject)list [0]).Presenter.MoveToIndex (0);
+				tray.FindObjectView ((DHObject)list [0]).Presenter.Index = 0;
 		}
 		public static void Food2 (ObjectView tray)
 		{
@@ -922,7 +922,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null)
 					continue;
-				v.Presenter.MoveToIndex ((int)v.Object.Center.Y - 105 + (int)(v.Object.Height / 2));
+				v.Presenter.Index = (int)v.Object.Center.Y - 105 + (int)(v.Object.Height / 2);
 			}
 		}
 		public static void Copies (ObjectView trolley)
@@ -967,9 +967,9 @@ namespace BriroVia
 				if (v == null)
 					continue;
 				if (ExtensionMethods.MyExtensions.IsEqualToString(v.Object.Name, "Toaster_Bread_3")) {
-					v.Presenter.MoveToIndex (-20);
+					v.Presenter.Index = -20;
 				} else if (!ExtensionMethods.MyExtensions.IsEqualToString(v.Object.Name, "Toaster_Bread_0")) {
-					v.Presenter.MoveToIndex (v.Object.Center.X > 26 ? -30 : -10);
+					v.Presenter.Index = v.Object.Center.X > 26 ? -30 : -10;
 					if (v.Object.Center.Y > 10)
 						v.SetTouchEnabled (false);
 				}
@@ -985,7 +985,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null) // catch detached item's
 					continue;
-				v.Presenter.MoveToIndex (5);
+				v.Presenter.Index = 5;
 				v.Object.Center = new CCPoint (52, 28);
 				v.SetLogicalPosition (v.Object.Center);
 				v.Object.Position_state = "";
@@ -1003,7 +1003,7 @@ namespace BriroVia
 			o.Object.Center = new CCPoint (cup.Object.Width / 2, 10);
 			o.UpdatePosition ();
 			cup.MoveToBottom (o);
-			o.Presenter.MoveToIndex (-100);
+			o.Presenter.Index = -100;
 		}
 		public static void Straws (ObjectView cup)
 		{
@@ -1014,7 +1014,7 @@ namespace BriroVia
 					continue;
 				var o = cup.FindObjectView (a);
 				o.SetLogicalPosition (new CCPoint (cup.Object.Width / 2, cup.Object.Height / 2));
-				o.Presenter.MoveToIndex (-100);
+				o.Presenter.Index = -100;
 			}
 		}
 		public static void ArrangeBag (ObjectView bag)
@@ -1106,7 +1106,7 @@ namespace BriroVia
                     continue;
                 if (v.Object.Moving)
                     continue;
-                v.Presenter.MoveToIndex((int)-v.GetLogicalPosition ().X);
+                v.Presenter.Index = (int)-v.GetLogicalPosition ().X;
                 v.Object.Position_state = "Down";
                 v.Object.StringValue ("Position_State", "Lowered");
                 v.UpdateImage();
@@ -1126,10 +1126,10 @@ namespace BriroVia
                     continue;
                 if (rail.Object.Bool("SnakeToTheRight")) {
                     rail.AddSubview(i);
-                    i.Presenter.MoveToIndex(0);
+                    i.Presenter.Index = 0;
                 } else {
                     rail.InsertSubview(i, 0);
-                    i.Presenter.MoveToIndex(count * 200);
+                    i.Presenter.Index = count * 200;
                     count--;
                 }
                 i.Presenter.ApplyAnchor(new CCPoint(0.5f, 0));
@@ -1155,7 +1155,7 @@ namespace BriroVia
 				var v = item as ObjectView;
 				if (v == null)
 					continue;
-				v.Presenter.MoveToIndex((int)(100 + CGRect.GetMaxY (v.GetFrameRect ()) + v.Object.Value ("CycleOffsetY")));
+				v.Presenter.Index = (int)(100 + CGRect.GetMaxY (v.GetFrameRect ()) + v.Object.Value ("CycleOffsetY"));
 			}
 		}
 	}

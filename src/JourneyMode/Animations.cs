@@ -18,11 +18,11 @@ namespace BriroVia
 	{
 		public static void Lightswitch(ObjectView objectView)
 		{
-			ObjectView lightswitch = objectView.RoomView.FindObjectView(StringResources.ReadResourceString(19526));
+			ObjectView lightswitch = objectView.RoomView.FindObjectViewByName(StringResources.ReadResourceString(19526));
 
 			ObjectView light;
 			lightswitch.Object.BoolValue("DDOn", !lightswitch.Object.Bool("DDOn"));
-			light = objectView.RoomView.FindObjectView("Bedroom_Lamp");
+			light = objectView.RoomView.FindObjectViewByName("Bedroom_Lamp");
 			if (light == null) { return; }
 			light.SetNormalizedOpacity(1f);
 			if (lightswitch.Object.Bool("DDOn")) { light.SetNormalizedOpacity(0f); }
@@ -34,7 +34,7 @@ namespace BriroVia
 			AudioPlayer sound;
 
 			sound = piano.RoomView.GetOrCreateEffect(list[AppHelper.NextRandomValue() % list.Count], false);
-			sound.SetVolume(0.35f);
+			sound.Volume = 0.35f;
 		}
 
 		public static void Auditorium_togglemusic(ObjectView v)
@@ -56,7 +56,7 @@ namespace BriroVia
 		public static void School_bell_init(ObjectView bell)
 		{
 			{
-				ObjectView stick = bell.RoomView.FindObjectView("School_Bell_2_Stick");
+				ObjectView stick = bell.RoomView.FindObjectViewByName("School_Bell_2_Stick");
 				bell.AddSubview(stick);
 				stick.Presenter.ApplyAnchor(new CCPoint(0, 0));
 				stick.SetLogicalPosition(new CCPoint(42, 8));
@@ -73,7 +73,7 @@ namespace BriroVia
 
 			a.footerView.PlaySound();
 			Bother_dog(a.footerView);
-			a.headerView = a.footerView.RoomView.FindObjectView("School_Bell_2_Stick");
+			a.headerView = a.footerView.RoomView.FindObjectViewByName("School_Bell_2_Stick");
 
 			ViewSprite.RunAnimationCore(0.04, 0, EaseType.SineInOut, a.PlayIntro, a.OnIntroFinished);
 		}
@@ -82,7 +82,7 @@ namespace BriroVia
 		{
 			ObjectView o, o2;
 
-			o = view.RoomView.FindObjectView("School_Photocopy_body");
+			o = view.RoomView.FindObjectViewByName("School_Photocopy_body");
 			o.SetIsHidden(true);
 
 			Collections2.ObjectList copies = view.Object.GetObjectsOn("School_Photocopied_Note") as Collections2.ObjectList;
@@ -100,7 +100,7 @@ namespace BriroVia
 		{
 			PhotocopierState a;
 			a = new PhotocopierState();
-			a.truckView = view.RoomView.FindObjectView("School_Photocopy_body");
+			a.truckView = view.RoomView.FindObjectViewByName("School_Photocopy_body");
 			if (view.SoundPlaying)
 			{ return; }
 

@@ -10,7 +10,7 @@ namespace BriroVia
         {
             if (objectView.Object.Name.Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12542)))
             {
-                float factor = App.Sync.DeviceEnvironment.FrameScale();
+                float factor = App.Sync.DeviceEnvironment.FrameScale;
                 Do_light_source(objectView);
                 objectView.SetNormalizedOpacity(factor);
 
@@ -42,15 +42,15 @@ namespace BriroVia
             ((CCNode)objectViewParent).Children[0].Opacity = (byte)0;
 
             var aniSpriteView = (Effects2.ViewSprite)objectViewParent.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12674));
-            aniSpriteView?.SetNormalizedOpacity(App.Sync.DeviceEnvironment.FrameScale());
+            aniSpriteView?.SetNormalizedOpacity(App.Sync.DeviceEnvironment.FrameScale);
 
-            if (App.Sync.DeviceEnvironment.IsRecording())
+            if (App.Sync.DeviceEnvironment.IsRecording)
             {
                 mrain.SetNormalizedOpacity(Math.Min(mrain.GetNormalizedOpacity() + 0.01f, 1f));
                 fire.Start();
                 emitter.Stop();
             }
-            else if (App.Sync.DeviceEnvironment.IsDebug())
+            else if (App.Sync.DeviceEnvironment.IsDebug)
             {
                 mrain.SetNormalizedOpacity(Math.Min(mrain.GetNormalizedOpacity() + 0.01f, 1f));
                 fire.Stop();
@@ -81,9 +81,9 @@ namespace BriroVia
 
             var frame = new Counters.SpriteNode();
             var sprite = Frames.SpriteCache.CreateFromName(window.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5206)));
-            frame.Frame(new CGRect(0, 0, sprite.GetContentSize().Width, sprite.GetContentSize().Height));
+            frame.Frame = new CGRect(0, 0, sprite.GetContentSize().Width, sprite.GetContentSize().Height);
             frame.SetContent(sprite.GetOrLoadSprite());
-            rainWindowView.Presenter.Owner(frame);
+            rainWindowView.Presenter.Owner = frame;
 
             if (!window.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12686)))
             {
@@ -93,7 +93,7 @@ namespace BriroVia
                 field.SetLogicalPosition(new CCPoint(sprite.GetContentSize().Width / 2, sprite.GetContentSize().Height / 2));
                 window.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12674), field);
 
-                if (App.Sync.DeviceEnvironment.IsMuted())
+                if (App.Sync.DeviceEnvironment.IsMuted)
                 {
                     field.SetNormalizedOpacity(0f);
                 }
@@ -112,7 +112,7 @@ namespace BriroVia
 
             window.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12634), windEmitter);
 
-            if (!App.Sync.DeviceEnvironment.IsRecording())
+            if (!App.Sync.DeviceEnvironment.IsRecording)
             {
                 rainWindowView.SetNormalizedOpacity(0f);
             }
@@ -126,24 +126,24 @@ namespace BriroVia
 
             if (App.Sync.DeviceEnvironment.GetOne() > 1)
             {
-                if ((sun != null || moon != null) && objectView?.Presenter.Owner() == null)
+                if ((sun != null || moon != null) && objectView?.Presenter.Owner == null)
                 {
                     if (sun?.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12184)) == true || moon?.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12184)) == true)
                     {
                         var ls = sun != null ? Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12766)) : Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12808));
 
                         var lightNode = new Counters.SpriteNode();
-                        lightNode.Frame(CGRect.Make(0, 0, ls.GetContentSize().Width * 2, ls.GetContentSize().Height * 2));
+                        lightNode.Frame = CGRect.Make(0, 0, ls.GetContentSize().Width * 2, ls.GetContentSize().Height * 2);
                         lightNode.SetContent(ls.GetOrLoadSprite());
-                        objectView.Presenter.Owner(lightNode);
+                        objectView.Presenter.Owner = lightNode;
 
                         if (lamp != null)
                         {
                             var selfLightNode = new Counters.SpriteNode();
-                            selfLightNode.Frame(CGRect.Make(0, 0, ls.GetContentSize().Width * 2, ls.GetContentSize().Height * 2));
+                            selfLightNode.Frame = CGRect.Make(0, 0, ls.GetContentSize().Width * 2, ls.GetContentSize().Height * 2);
                             selfLightNode.SetContent(ls.GetOrLoadSprite());
 
-                            lamp.Presenter.Owner(selfLightNode);
+                            lamp.Presenter.Owner = selfLightNode;
                         }
                     }
                 }
@@ -152,21 +152,21 @@ namespace BriroVia
                 {
                     if (sun.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12184)))
                     {
-                        var lightNode = objectView.Presenter.Owner();
+                        var lightNode = objectView.Presenter.Owner;
                         lightNode.ScaleX = sun.ScaleX;
                         lightNode.ScaleY = sun.ScaleY;
                         lightNode.SetLocalPosition(new CCPoint(sun.GetLogicalPosition().X / 4, sun.GetLogicalPosition().Y / 4));
                     }
                     else
                     {
-                        objectView.Presenter.Owner(null);
+                        objectView.Presenter.Owner = null;
                     }
                 }
                 else if (moon != null)
                 {
                     if (moon.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12184)))
                     {
-                        var lightNode = objectView.Presenter.Owner();
+                        var lightNode = objectView.Presenter.Owner;
 
                         float factor = (float)4 / (float)objectView.Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8220));
                         lightNode.Scale = factor;
@@ -176,7 +176,7 @@ namespace BriroVia
 
                         if (lamp != null)
                         {
-                            var lampLightNode = lamp.Presenter.Owner();
+                            var lampLightNode = lamp.Presenter.Owner;
 
                             factor = 4f;
                             lampLightNode.Scale = factor;
@@ -187,12 +187,12 @@ namespace BriroVia
                     }
                     else
                     {
-                        objectView.Presenter.Owner(null);
+                        objectView.Presenter.Owner = null;
                     }
                 }
                 else
                 {
-                    objectView.Presenter.Owner(null);
+                    objectView.Presenter.Owner = null;
                 }
             }
         }

@@ -42,15 +42,15 @@ namespace BriroVia
 			{
 				return;
 			}
-			var y = rm.Target.ScreenHeight();
-			if(!DeviceEnvironment.IsAlwaysTrue() && rm.Target.MountainHeightAdjust() != 0)
+			var y = rm.Target.GetHeight();
+			if(!DeviceEnvironment.IsAlwaysTrue() && rm.Target.GetHeight() - rm.Target.GetMenuHeight() != 0)
 			{
-				y -= rm.Target.MountainHeightAdjust();
+				y -= rm.Target.GetHeight() - rm.Target.GetMenuHeight();
 			}
 			me.FindParentView().MoveToTop(me);
 			bool placed = true;
 			CCPoint p = new CCPoint(me.GetLogicalPosition().X, me.GetLogicalPosition().Y + o.Height / 2f);
-			float maxz = me.Presenter.Height() / 200;
+			float maxz = me.Presenter.Index / 200;
 			if(!me.Object.IsType("Lift"))
 			{
 				foreach(var n in rm.CollectDescendants())
@@ -154,7 +154,7 @@ namespace BriroVia
 				else
 				{
 					me.UpdateImage();
-					System.Tuple<CCPoint, DHObject> r = rm.Target.GetStackableSurface(o, p, min_z);
+					System.Tuple<CCPoint, DHObject> r = rm.Target.FindSurfaceAtLevel(o, p, min_z);
 					bool is_success = false;
 					if(r.Item2 != null)
 					{
@@ -241,7 +241,7 @@ namespace BriroVia
 						}
 						if(o.Surface)
 						{
-							o.Room.RefreshSurfaces();
+							o.Room.ClearSurfaceCaches();
 						}
 					}
 				}
@@ -296,14 +296,14 @@ namespace BriroVia
 		}
 		public void Destroy()
 		{
-			DeviceEnvironment.GetInstance().ReleaseView(this);
+			DeviceEnvironment.Discard(this);
 			GameClock.GetInstance().Detach(this);
 			bool held = Object.Held;
 			ObjectView holder = null;
 			string prev_holder = null;
 			if(held)
 			{
-				holder = (ObjectView)GetHolderView();
+				holder = (ObjectView)FindParentView();
 				if(holder != null)
 				{
 					prev_holder = holder.Object.WhereHolding(Object);

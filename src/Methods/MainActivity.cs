@@ -101,8 +101,8 @@ namespace App.Host
                 application.ApplicationDelegate = new GameAppDelegate();
                 ((GameAppDelegate)application.ApplicationDelegate).SetOnExit(delegate ()
                 {
-                    SplashScene scene = ((GameAppDelegate)application.ApplicationDelegate).session.rL6k61Y0xo();
-                    if (!scene.IsActive())
+                    SplashScene scene = ((GameAppDelegate)application.ApplicationDelegate).session.Mode;
+                    if (!scene.IsActive)
                     {
                         scene.ShowOverlay();
                         return;

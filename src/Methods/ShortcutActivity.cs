@@ -16,7 +16,7 @@ namespace App.Shortcut
 
         protected override void OnCreate(Android.OS.Bundle savedInstanceState)
         {
-            AppBootstrap.ewivflCFlw1ya(this);
+            AppBootstrap.Initialize(this);
             base.OnCreate(savedInstanceState);
             DeviceEnvironment.CurrentActivity = this;
             HandleLaunchRequest();
@@ -49,7 +49,7 @@ namespace App.Shortcut
 
                 appVersionName = Strings.ReadResourceString(34960);
             }
-            DeviceEnvironment.gEAtgEOkAv();
+            DeviceEnvironment.Prepare();
             Intent intent = Intent;
             AppHelper.InitLogging(intent.GetStringExtra(Strings.ReadResourceString(6628)));
             string[] dataArray = intent.GetStringExtra(Strings.ReadResourceString(6628)).Split('/');

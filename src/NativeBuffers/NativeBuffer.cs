@@ -74,6 +74,10 @@ internal class NativeBuffer
       return new BufferLayout (valid > 0, (int) stride, (int) width, (int) height, (int) offset);
     }
 
+    public Status.NativeBridge.DecodeStatus Decode (byte [] data, int offset, int length, out int bytesUsed) {
+      return Status.NativeBridge.Decode (handle.Handle, data, offset, length, out bytesUsed);
+    }
+
     internal struct BufferLayout {
       public bool IsValid; public int Stride; public int Width; public int Height; public int Offset; public BufferLayout (bool isValid, int stride, int width, int height, int offset) {
         IsValid = isValid;

@@ -144,7 +144,7 @@ namespace BriroVia
 				particles.Stop();
 			}
 
-			view.Presenter.MoveToIndex(room.Presenter.GetZOrder() - 1);
+			view.Presenter.Index = room.Presenter.Index - 1;
 		}
 
 		public static void MPC_slidingDoor(ObjectView objectView)
@@ -164,11 +164,11 @@ namespace BriroVia
 				if (edge == obj.Value(Localization.ReadResourceString(11324)) || edge == obj.Value(Localization.ReadResourceString(11348)))
 				{
 					var stopSound = objectView.RoomView.GetOrCreateEffect(Localization.ReadResourceString(16180), false);
-					stopSound.SetVolume(sound.Volume);
+					stopSound.Volume = sound.Volume;
 				}
 			}
 
-			sound.SetVolume(Math.Abs(obj.Vector_x) / 3f);
+			sound.Volume = Math.Abs(obj.Vector_x) / 3f;
 
 			if (sound.Volume < 0.05 && !obj.Moving)
 			{
@@ -232,7 +232,7 @@ namespace BriroVia
 				else
 				{
 					sound = Localization.ReadResourceString(16234);
-					batch.RoomView.PlaySound(sound);
+					batch.RoomView.GetOrCreateEffect(sound, false);
 					batch.Object.BoolValue(Localization.ReadResourceString(12184), true);
 
 					CCRotateBy value = new CCRotateBy(0.1f, -90f);

@@ -162,15 +162,15 @@ namespace BriroVia {
 		}
 			
 		public void UpdateParticles(float timer) {
-			if (parentObjectView == null && GetSuperview() is ObjectView) {
-				parentObjectView = (ObjectView)GetSuperview();
+			if (parentObjectView == null && FindParentView() is ObjectView) {
+				parentObjectView = (ObjectView)FindParentView();
 			}
 
 			if (parentObjectView != null) {
 				PhysicsLayer roomView = parentObjectView.RoomView;
 				bool dragging = roomView != null && roomView.IsDragging;
 				if (dragging == false) {
-					if (roomView == null || DeviceEnvironment.GetCurrent().IsActive(roomView.Target) == false) {
+					if (roomView == null || DeviceEnvironment.Options.IsSlotOccupied(roomView.Target) == false) {
 						parentObjectView = null;
 					}
 					return;
@@ -232,7 +232,7 @@ namespace BriroVia {
 			if (objectView.BackgroundSound == null) {
 				objectView.PlayBackgroundSound(Sound);
 			}
-			objectView.BackgroundSound.EnsurePlaying();
+			objectView.BackgroundSound.Play();
 			float level = (float)spriteBatchNode.ChildrenCount / (float)max_particles;
 			if (level != objectView.BackgroundSound.GetVolume()) {
 				objectView.BackgroundSound.SetVolume(level);

@@ -14,7 +14,7 @@ namespace App.Sync
             List<List<BriroVia.DHObject>> liste = new List<List<BriroVia.DHObject>>(5);
 
             var objectArray = new List<BriroVia.DHObject>(5);
-            var bd = ObjectIndex();
+            var bd = ObjectIndex;
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36486)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37266)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37282)]);
@@ -25,7 +25,7 @@ namespace App.Sync
             {
                 objectArray = new List<BriroVia.DHObject>(5);
 
-                bd = ObjectIndex();
+                bd = ObjectIndex;
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37298)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37314)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37330)]);
@@ -33,7 +33,7 @@ namespace App.Sync
             }
 
             objectArray = new List<BriroVia.DHObject>(5);
-            bd = ObjectIndex();
+            bd = ObjectIndex;
 
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36502)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37346)]);
@@ -45,7 +45,7 @@ namespace App.Sync
             {
                 objectArray = new List<BriroVia.DHObject>(5);
 
-                bd = ObjectIndex();
+                bd = ObjectIndex;
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37378)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37394)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37410)]);
@@ -57,7 +57,7 @@ namespace App.Sync
             {
                 objectArray = new List<BriroVia.DHObject>(5);
 
-                bd = ObjectIndex();
+                bd = ObjectIndex;
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37442)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37458)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37474)]);
@@ -66,7 +66,7 @@ namespace App.Sync
             }
 
             objectArray = new List<BriroVia.DHObject>(5);
-            bd = ObjectIndex();
+            bd = ObjectIndex;
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36518)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37506)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37520)]);
@@ -75,7 +75,7 @@ namespace App.Sync
             liste.Add(objectArray);
 
             objectArray = new List<BriroVia.DHObject>(5);
-            bd = ObjectIndex();
+            bd = ObjectIndex;
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36532)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37562)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37574)]);
@@ -87,7 +87,7 @@ namespace App.Sync
             {
                 objectArray = new List<BriroVia.DHObject>(5);
 
-                bd = ObjectIndex();
+                bd = ObjectIndex;
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37610)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37630)]);
                 objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37650)]);
@@ -96,7 +96,7 @@ namespace App.Sync
             }
 
             objectArray = new List<BriroVia.DHObject>(5);
-            bd = ObjectIndex();
+            bd = ObjectIndex;
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37690)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37704)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37718)]);
@@ -107,7 +107,7 @@ namespace App.Sync
             liste.Add(objectArray);
 
             objectArray = new List<BriroVia.DHObject>(6);
-            bd = ObjectIndex();
+            bd = ObjectIndex;
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37760)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37782)]);
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37802)]);
@@ -117,7 +117,7 @@ namespace App.Sync
             liste.Add(objectArray);
 
             objectArray = new List<BriroVia.DHObject>(1);
-            bd = ObjectIndex();
+            bd = ObjectIndex;
             objectArray.Add(bd[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37886)]);
             liste.Add(objectArray);
 

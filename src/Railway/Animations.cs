@@ -27,7 +27,7 @@ namespace BriroVia
 				ExtensionMethods.MyExtensions.SetValueForKey(properties, Conversion.ObjectItem.ToDoubleObject(subject.Object.SurfaceElevation - 1f), RedK47D6Q0EhlUjlpLq.ReadResourceString(5174));
 				ExtensionMethods.MyExtensions.SetValueForKey(properties, Conversion.ObjectItem.ToDoubleObject(0.3), "angle");
 				DHObject emitter = new DHObject(properties, subject.Object.Room);
-				subject.Object.Room.JG61vsC32r(emitter);
+				subject.Object.Room.UpdateStackedSurface(emitter);
 				emitter.Vector_x = (AppHelper.NextRandomValue() % 10 - 5f) / 10f;
 				emitter.Vector_y = AppHelper.NextRandomValue() % 10 / -10f - 0.5f;
 				subject.RoomView.UpdateObjectViews();
@@ -68,7 +68,7 @@ namespace BriroVia
 			}
 			objectView.SetNormalizedOpacity(num - num2);
 			emitter.Center = new CocosSharp.CCPoint(emitter.Center.X + emitter.Vector_x, emitter.Center.Y + emitter.Vector_y);
-			smoke.Presenter.MoveToIndex((int)(emitter.SurfaceElevation * 200f));
+			smoke.Presenter.Index = (int)(emitter.SurfaceElevation * 200f);
 			smoke.SetLogicalPosition(emitter.Center);
         }
 
@@ -77,7 +77,7 @@ namespace BriroVia
 			for (int i = 1; i < 4; i++)
 			{
 				string hex = "board_" + i;
-				board.RoomView.GetOrCreateEffect(hex, false).tfHvT9LHow();
+				board.RoomView.GetOrCreateEffect(hex, false).Play();
 			}
 			RenderCanvas canvas = (RenderCanvas)board.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)).ToObject();
 			if (canvas == null)
@@ -88,7 +88,7 @@ namespace BriroVia
 			ViewSprite sprite = new ViewSprite(board.GetContentBounds());
 			board.AddSubview(sprite);
 			sprite.ScaleY = -1f;
-			sprite.Presenter.o0F3q100yA(canvas.CaptureTexture());
+			sprite.Presenter.Sprite.Texture = canvas.CaptureTexture();
 			board.AnchorPoint = board.AnchorPoint;
 			sprite.ScaleY = -0.5f;
 			sprite.ScaleX = 0.5f;
@@ -103,7 +103,7 @@ namespace BriroVia
 			{
 				return;
 			}
-			board.GetSubviews()[0].Presenter.o0F3q100yA(board2.CaptureTexture());
+			board.GetSubviews()[0].Presenter.Sprite.Texture = board2.CaptureTexture();
         }
 
         public static void Init_oscilloscope(ObjectView view)
@@ -159,24 +159,24 @@ namespace BriroVia
 					}
 					else
 					{
-						if (oscilloscope.SampleBuffer() != null)
+						if (oscilloscope.SampleBuffer != null)
 						{
-							num2 = oscilloscope.SampleBuffer()[i * oscilloscope.ViewportHeight() * oscilloscope.ViewportWidth() / 100];
+							num2 = oscilloscope.SampleBuffer[i * oscilloscope.ViewportHeight * oscilloscope.ViewportWidth / 100];
 						}
 						else
 						{
 							num2 = (float)((AppHelper.NextRandomValue() % 100 / 1000.0 - 0.05) * num3);
 						}
-						if (oscilloscope.HMB9ULsacE() > 0.1)
+						if (oscilloscope.Volume > 0.1)
 						{
-							num2 = num2 / oscilloscope.HMB9ULsacE() / 10f;
+							num2 = num2 / oscilloscope.Volume / 10f;
 						}
 						cCPoint = cCPoint2;
 						cCPoint2 = new CCPoint((float)i * 2.5f, num2 * 200f + 100f);
 					}
 					canvas.DrawLine(cCPoint.X, cCPoint.Y, cCPoint2.X, cCPoint2.Y);
 				}
-				view.GetSubviews()[0].Presenter.o0F3q100yA(canvas.CaptureTexture());
+				view.GetSubviews()[0].Presenter.Sprite.Texture = canvas.CaptureTexture();
 			}
 			else
 			{

@@ -119,9 +119,9 @@ namespace BriroVia {
 			view.Object.StringValue("o_file",cur_file);
 			SpriteCache image=SpriteCache.CreateFromName(cur_file);
 			SpriteNode clip=new SpriteNode();
-			clip.Frame(CGRect.Make(0,0,image.GetContentSize().Width,image.GetContentSize().Height));
+			clip.Frame = CGRect.Make(0,0,image.GetContentSize().Width,image.GetContentSize().Height);
 			clip.SetContent(image.GetOrLoadSprite());
-			view.Presenter.Owner(clip);
+			view.Presenter.Owner = clip;
 		}
 
 		public static void Blanket_bottom_bunk(ObjectView view) {
@@ -168,23 +168,23 @@ namespace BriroVia {
       view.Object.StringValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13836), blanket.Object.CurrentImageFile());
 			SpriteCache mask = SpriteCache.CreateFromName(blanket.Object.CurrentImageFile());
       	SpriteNode clip=new SpriteNode();
-      	clip.Frame(CGRect.Make(0,0,mask.GetContentSize().Width,mask.GetContentSize().Height));
+      	clip.Frame = CGRect.Make(0,0,mask.GetContentSize().Width,mask.GetContentSize().Height);
       	clip.SetContent(mask.GetOrLoadSprite());
-      	view.Presenter.Owner(clip);
+      	view.Presenter.Owner = clip;
     }
 		
 		public static void Alarm(ObjectView objectView) {
 			AlarmState state=new AlarmState();
-			state.View=objectView;
-			if (state.View.SoundPlaying) {
+			state.Target=objectView;
+			if (state.Target.SoundPlaying) {
 				return;
 			}
-			state.View.PlaySound();
+			state.Target.PlaySound();
 			if (DeviceEnvironment.GetOne()==0) {
 				return;
 			}
-			ViewSprite.RunAnimationCore(0.1, 0, EaseType.SineLoop, state.OnStep, state.OnFinished);
-			Bother_dog(state.View);
+			ViewSprite.RunAnimationCore(0.1, 0, EaseType.SineLoop, state.Shake, state.OnShakeFinished);
+			Bother_dog(state.Target);
 		}
 		public static void Blowbubble(ObjectView objectView) {
 			DHObject o=objectView.Object;
@@ -214,21 +214,21 @@ namespace BriroVia {
 			o.Vector_y *= 0.95f;
 			o.Vector_y += AppHelper.NextRandomValue()%100/200f-0.22f;
 			o.Center = new CCPoint(o.Center.X + o.Vector_x, o.Center.Y + o.Vector_y);
-			objectView.Presenter.Index((int)(o.SurfaceElevation*200));
+			objectView.Presenter.Index = (int)(o.SurfaceElevation*200);
 			objectView.SetLogicalPosition(o.Center);
 		}
 		public static void Bubblepop(ObjectView objectView) {
 			BubblepopState state=new BubblepopState();
 			state.Target=objectView;
 			state.Target.Object.BoolValue("popped",true);
-			ViewSprite.RunAnimationCore(0.05, 0, EaseType.EaseOut, state.OnStep, state.OnFinished);
+			ViewSprite.RunAnimationCore(0.05, 0, EaseType.EaseOut, state.Pop, state.OnPopFinished);
 			AudioPlayer sound = state.Target.RoomView.GetOrCreateEffect("BubblePop", true);
 			if(((DateTime)state.Target.Object.ObjectValue("pop_until")).ToUtc() < DateTime.UtcNow) {
-				sound.SetVolume(0.3f);
+				sound.Volume = 0.3f;
 				sound.Position=0.5f+(float)(AppHelper.NextRandomValue()%50/50f);
 				return;
 			}
-			sound.SetVolume(1);
+			sound.Volume = 1;
 			sound.Position=1;
 		}
 		

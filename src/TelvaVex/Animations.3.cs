@@ -111,7 +111,7 @@ namespace BriroVia
                 smokeLight.SetValueForKey(ObjectItem.ToNumberValue(1L), Localization.ReadResourceString(23096));
                 light = new DHObject(smokeLight, view.Object.Room);
             }
-            view.Object.Room.Add(light);
+            view.Object.Room.AddObject(light);
             view.RoomView.ResetState();
         }
 
@@ -157,7 +157,7 @@ namespace BriroVia
             {
                 beaker_emitter.Stop();
                 smoke_emitter.Stop();
-                if (beaker_emitter.Presenter.GetParticles().Count == 0 && smoke_emitter.Presenter.GetParticles().Count == 0)
+                if (beaker_emitter.spriteBatchNode.ChildrenCount == 0 && smoke_emitter.spriteBatchNode.ChildrenCount == 0)
                 {
                     view.Destroy();
                 }
@@ -172,7 +172,7 @@ namespace BriroVia
             {
                 beaker_emitter.Start();
             }
-            ObjectView below = view.RoomView.FindObjectViewByObject(Localization.ReadResourceString(23114));
+            ObjectView below = view.RoomView.FindObjectViewByName(Localization.ReadResourceString(23114));
             CCPoint position = beaker_emitter.ConvertPointFrom(below.GetLogicalPosition(), below.FindParentView());
             beaker_emitter.Source(position);
             if (smoke.Bool(Localization.ReadResourceString(14186)))
@@ -204,11 +204,11 @@ namespace BriroVia
         public static void Ps_atm_init(ObjectView atm)
         {
             LabelView label = new LabelView(CGRect.Make(28, 65, 30, 12));
-            label.SetIgnoreBodyRotation(false);
+            label.SetFlag(false);
             label.SetFont(NamedValue.Create(Localization.ReadResourceString(7854), 11f));
             label.SetTextColor(ColorPalette.GetGreen());
             label.SetOutlineColor(ColorPalette.GetTransparent());
-            label.SetAlignment(CCTextAlignment.Center);
+            label.SetTextAlignment(CCTextAlignment.Center);
             label.SetText(Localization.ReadResourceString(23130));
 
             atm.AddSubview(label);
@@ -236,26 +236,26 @@ namespace BriroVia
                 state.Text.SetText(Localization.ReadResourceString(23216));
                 atm.Object.ValueValue(Localization.ReadResourceString(23136), 0);
                 atm.PlaySound();
-                atm.RoomView.SetFlag(Localization.ReadResourceString(23168), false);
+                atm.RoomView.GetOrCreateEffect(Localization.ReadResourceString(23168), false);
                 ObjectList held = atm.Object.Holding.ObjectForKey("object") as ObjectList;
                 state.Target = ((DHObject)held[0]).Copy();
                 state.View = new ObjectView(state.Target);
-                atm.RoomView.TempBack2(state.View);
+                atm.RoomView.AddObjectView(state.View);
                 state.View.SetLogicalPosition(new CCPoint(140, 400));
                 atm.Hold(state.View, Localization.ReadResourceString(23226));
                 state.Target.Position_state = Localization.ReadResourceString(23248);
                 state.View.UpdateImage();
                 state.Target.Center = new CCPoint(90, 64);
-                state.View.UpdateLayout();
+                state.View.UpdateLayout(0f);
                 state.View.SetLogicalPosition(state.Target.Center);
                 state.View.SetTouchEnabled(false);
-                ViewSprite.RunAnimationCore(1, 2.1, EaseType.CubicInOut, state.CenterTarget, state.OnAnimationFinished);
+                ViewSprite.RunAnimationCore(1, 2.1, EaseType.CubicInOut, state.CenterTarget, state.EnableTouchAndLabel);
                 return;
             }
 
             value++;
             atm.Object.ValueValue(Localization.ReadResourceString(23136), (double)value);
-            atm.RoomView.SetFlag(Localization.ReadResourceString(23168), false);
+            atm.RoomView.GetOrCreateEffect(Localization.ReadResourceString(23168), false);
 
             if (value == 3)
             {

@@ -20,7 +20,7 @@ namespace BriroVia {
 			}
 			revealer.StateView.PlaySound();
 
-			DHObject printerObject = (DHObject) view.Object.GetObjectsOn( "Printer")[0];
+			DHObject printerObject = (DHObject) ((FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn( "Printer"))[0];
 
 			revealer.Target = printerObject.Copy();
 			revealer.View = new ObjectView(revealer.Target);
@@ -37,7 +37,7 @@ namespace BriroVia {
 			revealer.View.SetIsHidden(false);
 
 			ViewSprite.RunAnimationCore(3.4, 3, Easing.EaseType.EaseInOut, revealer.MoveToTarget, revealer.ShowView);
-			ViewSprite.RunAnimationCore(3.4, 3, Easing.EaseType.EaseInOut, revealer.AnimateStateView, revealer.ResetStateView);
+			ViewSprite.RunAnimationCore(3.4, 3, Easing.EaseType.EaseInOut, revealer.SnapToTarget, revealer.ResetStateView);
 		}
 
 		/// <summary>
@@ -74,7 +74,7 @@ namespace BriroVia {
 			if (product.Object.Bool("grace")) {
 				return;
 			}
-			view.RoomView.SetViewHidden("put_product_dot", false);
+			view.RoomView.GetOrCreateEffect("put_product_dot", false);
 			view.Object.ValueValue("scale", 1.1);
 			product.Object.BoolValue("grace", true);
 			view.Object.BoolValue("grace", true);
@@ -193,18 +193,18 @@ namespace BriroVia {
 			}
 
 			if (tipDHO.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24274))) {
-				view.Presenter.MoveToIndex(200);
+				view.Presenter.Index = 200;
 				height = 43;
 				inc = 0;
 			} else {
-				view.Presenter.MoveToIndex((int) view.Object.Z * 200);
+				view.Presenter.Index = (int) view.Object.SurfaceElevation * 200;
 			}
 
 			if (!pe.Stopped() && pe.Max_particles > 1) {
 				Ic_slurpee_fillFrom(vind.FindObjectView(tipDHO), view);
 			}
 
-			if (view.RoomView.Target.GetLevelName().IsEqualToString("0")) {
+			if (view.RoomView.Target.GetTitle().IsEqualToString("0")) {
 
 				height = height - 4;
 			}
@@ -231,7 +231,7 @@ namespace BriroVia {
 
 			}
 			pe.StartAtParticle(new CCPoint(view.Object.Width / 2.0f - 5, 4), typeof(RainStartView), 10, 1, null);
-			pe.Presenter.MoveToIndex(82000);
+			pe.Presenter.Index = 82000;
 
 			ObjectView modf = view.RoomView.FindObjectViewByName("foodprep_" + view.Object.String("vremove_fill"));
 			modf.Object.Bool("grace", false);
@@ -253,13 +253,13 @@ namespace BriroVia {
 			state.Emitter.Max_particles = 10;
 			view.PlaySound();
 			state.Emitter.ScaleX = 0.5f;
-			ViewSprite.RunAnimationCore(1.4, 0, Easing.EaseType.Linear, state.SetEmitterScaleLarge, state.OnScaleFinished);
+			ViewSprite.RunAnimationCore(1.4, 0, Easing.EaseType.Linear, state.SetEmitterScaleLarge, state.StartSmokePuff);
 		}
 
 
 	public static void Coffee_vend_init(ObjectView view) {
 		view.SetUsesRenderTexture(true);
-		DHObject cup_ = (DHObject) view.Object.GetObjectsOn("box")[0] ;
+		DHObject cup_ = (DHObject) ((FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn("box"))[0] ;
 			var vx = view.FindObjectView(cup_);
 			vx.SetIsHidden(true);
 			 ParticleEmitter pe;
@@ -270,7 +270,7 @@ namespace BriroVia {
 				pe.StartAtParticle(new CCPoint(view.Object.Width / 2.0f - 5, 0), typeof(RainStartView), 10, 1, null);
 
             pe.SetUniformBaseScale(0.5f);
-			pe.Presenter.MoveToIndex(200);
+			pe.Presenter.Index = 200;
 	}
 }
 }

@@ -69,7 +69,7 @@ namespace BriroVia
 
             internal void PlayOffset(bool finished)
             {
-                ViewSprite.RunAnimationCore(0.2, 0d, Easing.EaseType.SineOut, ApplyOffset, SortKeys.Shared.I73BOJEPJZ);
+                ViewSprite.RunAnimationCore(0.2, 0d, Easing.EaseType.SineOut, ApplyOffset, SortKeys.Shared.IgnoreFinished3);
             }
 
             internal void ApplyOffset()
@@ -204,7 +204,7 @@ namespace BriroVia
             internal void EnableTouchAndLabel(bool finished)
             {
                 View.SetTouchEnabled(true);
-                Text?.AV54uqDyFP(RedK47D6Q0EhlUjlpLq.ReadResourceString(23130));
+                Text?.SetText(RedK47D6Q0EhlUjlpLq.ReadResourceString(23130));
             }
         }
 

@@ -15,9 +15,9 @@ namespace BriroVia
             if (parent != null && !parent.Object.Moving)
             {
                 if (parent.GetFrameRect().Size.Height > 200f)
-                    parent.Presenter.ResumeAction(1);
+                    parent.Presenter.Index = 1;
                 else
-                    parent.Presenter.ResumeAction(400000);
+                    parent.Presenter.Index = 400000;
             }
             double dt = System.Math.Round(Timing.GameClock.GetDeltaTime() / 0.02);
             var dhObject = objectView.Object;
@@ -34,7 +34,7 @@ namespace BriroVia
             if (System.Math.Abs(vt) < 0.002 && AppHelper.NextRandomValue() % 10 > 6)
                 vt -= 0.0004;
 
-            double tilt = DeviceEnvironment.GetInstance().Rotation();
+            double tilt = DeviceEnvironment.GetInstance().Rotation;
             if (tilt > 1d)
                 tilt = 1d;
             if (tilt < -1d)
@@ -54,7 +54,7 @@ namespace BriroVia
             if ((lastA < 0d && a >= 0d) || (lastA > 0d && a <= 0d))
             {
                 var sound = objectView.PlaySound();
-                sound.SetVolume((float)(System.Math.Abs(vt) * 10d));
+                sound.Volume = (float)(System.Math.Abs(vt) * 10d);
             }
         }
 
@@ -62,8 +62,8 @@ namespace BriroVia
         {
             ParticleEmitter showerEmitter = null;
             ParticleEmitter fontainEmitter = null;
-            var shower = view.RoomView.FindObjectView("faucet");
-            var fontain = view.RoomView.FindObjectView("vana ports");
+            var shower = view.RoomView.FindObjectViewByName("faucet");
+            var fontain = view.RoomView.FindObjectViewByName("vana ports");
             if (shower == null)
                 return;
 
@@ -83,7 +83,7 @@ namespace BriroVia
                 shower.Object.BoolValue("particles", true);
                 showerEmitter.Start();
                 fontainEmitter.Start();
-                view.RoomView.BoolValue("fonatin_in_use", false);
+                view.RoomView.GetOrCreateEffect("fonatin_in_use", false);
             }
             else
             {
@@ -147,7 +147,7 @@ namespace BriroVia
 
         public static void Scare_fish(ObjectView objectView)
         {
-            var fish = objectView.RoomView.FindObjectView("fish aquarium");
+            var fish = objectView.RoomView.FindObjectViewByName("fish aquarium");
             if (fish.Object.Value("shocked") != 0)
                 return;
             fish.Object.ValueValue("shocked", 400);
@@ -165,7 +165,7 @@ namespace BriroVia
             else
                 steamEmitter.StartAtParticle(new CCPoint(1024f, 768f), typeof(GrowingParticle), 25, 0.01f, null);
 
-            var faucet = view.RoomView.Target.FindObject("faucet");
+            var faucet = view.RoomView.Target.FindObjectByName("faucet");
             if (faucet != null && faucet.Bool("particles"))
                 steamEmitter.Start();
         }

@@ -6,6 +6,7 @@ using App.Host;
 using App.Sync;
 using ExtensionMethods;
 using Java.Util;
+using Serilog;
 using Serilog.Events;
 using System;
 using System.IO;

@@ -123,7 +123,7 @@ namespace BriroVia
                 RenderCanvas ld = targetObject.Object.ObjectValue("linedata") as RenderCanvas;
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
 
-                targetObject.GetSubviews()[0].Presenter.SetTexture(ld.CaptureTexture());
+                targetObject.GetSubviews()[0].Presenter.Sprite.Texture = ld.CaptureTexture();
 
             } else if (touch.GetPhase() == TouchPhase.Ended || touch.GetPhase() == TouchPhase.Cancelled)
             {
@@ -133,7 +133,7 @@ namespace BriroVia
                 RenderCanvas ld = (RenderCanvas)targetObject.Object.ObjectValue("linedata");
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
 
-                targetObject.GetSubviews()[0].Presenter.SetTexture(ld.CaptureTexture());
+                targetObject.GetSubviews()[0].Presenter.Sprite.Texture = ld.CaptureTexture();
             }
 
             return true;
@@ -155,7 +155,7 @@ namespace BriroVia
             if (targetObject.Object.State.IsEqualToString("frozen"))
                 return false;
 
-            if (!(DeviceEnvironment.MasterVolume() > 0.8))
+            if (!(DeviceEnvironment.MasterVolume > 0.8))
                 return true;
 
             if (touch.GetPhase() != TouchPhase.Began)
@@ -234,11 +234,11 @@ namespace BriroVia
 
             var targetObject = (ObjectView)touch.TargetView;
 
-            if (targetObject.Presenter.GetDragMode() != 0)
+            if (targetObject.Presenter.Index != 0)
             {
                 foreach (ObjectView o in targetObject.GetParentView().GetSubviews())
                 {
-                    if (o.Presenter.GetDragMode() == 0)
+                    if (o.Presenter.Index == 0)
                         targetObject = o;
                 }
             }

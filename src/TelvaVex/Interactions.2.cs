@@ -78,14 +78,14 @@ namespace BriroVia {
             if (waterEmitter == null) return false;
             if (waterEmitter.Stopped()) return false;
 
-            person.Presenter.MoveToIndex(fountain.Presenter.Index - 1);
+            person.Presenter.Index = fountain.Presenter.Index - 1;
 
             return true;
         }
 
         public static bool Drinking_fountain_z_stop(ObjectView xobject) {
 
-            xobject.Presenter.MoveToIndex(200000);
+            xobject.Presenter.Index = 200000;
             return true;
         }
 
@@ -187,7 +187,7 @@ namespace BriroVia {
 
             syringe.Object.Center = new CCPoint(box.GetLogicalPosition().X, box.GetLogicalPosition().Y + 10);
             syringe.Object.SurfaceElevation = box.Object.SurfaceElevation - 1;
-            syringe.Presenter.MoveToIndex((int) (syringe.Object.SurfaceElevation * 200));
+            syringe.Presenter.Index = (int) (syringe.Object.SurfaceElevation * 200);
 
             if (syringe.Object.Width > 50) {
                 scale = 50 / syringe.Object.Width;
@@ -345,7 +345,7 @@ namespace BriroVia {
 
             hotdog = DeviceEnvironment.GetCachedObject2(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(31816))
                 .Copy();
-            bun.RoomView.get_Target().AddObject(hotdog);
+            bun.RoomView.Target.AddObject(hotdog);
 
             hotdogView = new ObjectView(hotdog);
 
@@ -372,7 +372,7 @@ namespace BriroVia {
             hotdogView.SetLogicalPosition(position);
             hotdogView.Object.Center = position;
             hotdog.SurfaceElevation = z;
-            hotdogView.Presenter.MoveToIndex((int) zOrder);
+            hotdogView.Presenter.Index = (int) zOrder;
 
             if (moving) hotdogView.PutDown();
 

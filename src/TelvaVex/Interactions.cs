@@ -78,13 +78,13 @@ namespace BriroVia
             ExtensionMethods.MyExtensions.SetObjectForKey(package, DateTime.UtcNow, "timestamp");
 
             var f = new DHObject(package, glass.Object.Room);
-            clone.View = new ObjectView(f);
-            glass.AddSubview(clone.View);
-            clone.View.SetNormalizedOpacity(0.1f);
+            clone.ScaledView = new ObjectView(f);
+            glass.AddSubview(clone.ScaledView);
+            clone.ScaledView.SetNormalizedOpacity(0.1f);
             f.Center = point;
-            clone.View.SetLogicalPosition(point);
-            clone.View.SetUniformBaseScale(0.5f);
-            clone.View.SetRotationAngle(AppHelper.NextRandomValue() % 360);
+            clone.ScaledView.SetLogicalPosition(point);
+            clone.ScaledView.SetUniformBaseScale(0.5f);
+            clone.ScaledView.SetRotationAngle(AppHelper.NextRandomValue() % 360);
             ViewSprite.RunAnimation(0.1, clone.ApplyScale);
             return true;
         }
@@ -97,7 +97,7 @@ namespace BriroVia
             if (point.X < 0) return false;
             if (point.X > surface.Object.Width) return false;
             if (thing.Object.Height > surface.Object.Height) return false;
-            surface.Hold(thing, item_key: "Closet_candidates");
+            surface.Hold(thing, "Closet_candidates");
             thing.PlayDropSound();
             return true;
         }
@@ -118,7 +118,7 @@ namespace BriroVia
 
         public static Boolean Put_in_microwave(ObjectView thing, ObjectView surface)
         {
-            surface.Hold(thing, item_key: ItemsGrouping.In1_items);
+            surface.Hold(thing, ItemsGrouping.In1_items);
             thing.PlayDropSound();
             thing.Object.Center = new CCPoint(surface.Object.Width / 2f, 0f);
             return true;
@@ -135,7 +135,7 @@ namespace BriroVia
             {
                 if (Math.Abs(Object.Object.Vector_x) < 10)
                 {
-                    subject.Hold(Object, item_key: StatusKey.Objects_in);
+                    subject.Hold(Object, StatusKey.Objects_in);
                     Object.SetLogicalPosition(new CocosSharp.CCPoint(Object.Object.Center.X, -Object.Object.Height / 2f));
                 }
                 else return true;
@@ -155,7 +155,7 @@ namespace BriroVia
             {
                 if (cup.Object.Held_by.Name.IsEqualToString("Table area")) return false;
             }
-            cup.Hold(straw, item_key: "ic_straw");
+            cup.Hold(straw, "ic_straw");
             straw.Object.BoolValue(StatusKey.Drinkable, true);
             Holders.Straw(cup);
             return true;
@@ -180,9 +180,9 @@ namespace BriroVia
         public static Boolean Pay(ObjectView till, ObjectView money)
         {
             var payment = new PaymentContext();
-            payment.MovedView = money;
+            payment.MovingView = money;
             payment.AnimatedView = till;
-            payment.MovedView.Object.SurfaceElevation = payment.AnimatedView.Object.SurfaceElevation + 5f;
+            payment.MovingView.Object.SurfaceElevation = payment.AnimatedView.Object.SurfaceElevation + 5f;
             payment.AnchorView = payment.AnimatedView.RoomView.FindObjectViewByName("anime_sprite_$_count");
 
             if (payment.AnimatedView.Object.Bool(StatusKey.Grabable))

@@ -94,7 +94,7 @@ namespace Behaviors
 
 		public override void DrawRect(BriroVia.CGRect a)
 		{
-			if (!App.Sync.DeviceEnvironment.GetInstance().IsPaused())
+			if (!App.Sync.DeviceEnvironment.GetInstance().IsPaused)
 				return;
 
 			AppUtilities.AppHelper.InitLogging (Strings.ReadResourceString (11778));
@@ -116,7 +116,7 @@ namespace Behaviors
 				scroller.SetNormalizedOpacity (0.75f);
 			}
 
-			rootObjects = App.Sync.DeviceEnvironment.GetInstance ().GetRootObjects ();
+			rootObjects = App.Sync.DeviceEnvironment.GetInstance ().GetDefaultObjects ();
 			objectLayers = App.Sync.DeviceEnvironment.GetInstance ().GetObjectGroups ();
 			pageNames = App.Sync.DeviceEnvironment.GetInstance ().GetObjectNames ();
 
@@ -147,7 +147,7 @@ namespace Behaviors
 					o.SetUniformBaseScale (0.5f);
 					o.FetcherScale = 0.5f;
 
-					if (c_object.Room == currentRoom?.get_Target () ||
+					if (c_object.Room == currentRoom?.Target ||
 						(c_object.IsHeld && c_object.held_by.IsType (Strings.ReadResourceString (5042)))) {
 						o.SetNormalizedOpacity (0f);
 						o.SetTouchEnabled (false);
@@ -202,7 +202,7 @@ namespace Behaviors
 
 						x -= BriroVia.CGRect.GetWidth (o.GetContentBounds ()) * s + c_gap;
 
-						if (c_object.Room == currentRoom?.get_Target ())
+						if (c_object.Room == currentRoom?.Target)
 							o.SetNormalizedOpacity (0.2f);
 
 						o.FetcherScale = s;
@@ -307,7 +307,7 @@ namespace Behaviors
 				}
 			}
 
-			Levels.Room2 c_room = currentRoom.get_Target ();
+			Levels.Room2 c_room = currentRoom.Target;
 			Notification.ObjectHandlers.GetSharedHandler ();
 
 			foreach (BriroVia.DHObject o in selectedObjects)
@@ -377,10 +377,10 @@ namespace Behaviors
 							float c_alpha;
 							bool c_on_first_page = o.FindParentView () == pages [0];
 
-							if (object_work.Room == currentRoom.get_Target () || object_work.Room == c_room ||
+							if (object_work.Room == currentRoom.Target || object_work.Room == c_room ||
 								(c_on_first_page && object_work.IsHeld && object_work.held_by.IsType (Strings.ReadResourceString (5042))))
 							{
-								if (object_work.Room == currentRoom.get_Target () && object_work.OverFetcher)
+								if (object_work.Room == currentRoom.Target && object_work.OverFetcher)
 								{
 									o.SetTouchEnabled (false);
 									c_alpha = 0.7f;

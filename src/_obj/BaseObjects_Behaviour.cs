@@ -44,7 +44,7 @@ namespace BriroVia
             }
 
             AudioPlayer sound = car.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), true);
-            sound.SetVolume(0F);
+            sound.Volume = 0F;
 
             foreach (ObjectView x in carparts)
             {
@@ -76,7 +76,7 @@ namespace BriroVia
                     }
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14838), x);
                     x.SetUniformBaseScale(0.9F);
-                    x.Presenter.MoveToIndex(190);
+                    x.Presenter.Index = 190;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14908)))
                 {
@@ -89,7 +89,7 @@ namespace BriroVia
                     }
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14932), x);
                     x.SetUniformBaseScale(0.9F);
-                    x.Presenter.MoveToIndex(190);
+                    x.Presenter.Index = 190;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14946)))
                 {
@@ -102,7 +102,7 @@ namespace BriroVia
                     }
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14970), x);
                     x.SetUniformBaseScale(0.8F);
-                    x.Presenter.MoveToIndex(170);
+                    x.Presenter.Index = 170;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14984)))
                 {
@@ -115,7 +115,7 @@ namespace BriroVia
                     }
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15008), x);
                     x.SetUniformBaseScale(0.8F);
-                    x.Presenter.MoveToIndex(170);
+                    x.Presenter.Index = 170;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15022)))
                 {
@@ -128,7 +128,7 @@ namespace BriroVia
                     }
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15052), x);
                     x.SetUniformBaseScale(0.85F);
-                    x.Presenter.MoveToIndex(180);
+                    x.Presenter.Index = 180;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15072)))
                 {
@@ -141,7 +141,7 @@ namespace BriroVia
                     }
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15100), x);
                     x.SetUniformBaseScale(0.85F);
-                    x.Presenter.MoveToIndex(180);
+                    x.Presenter.Index = 180;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15118)))
                 {
@@ -154,27 +154,27 @@ namespace BriroVia
                     }
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15138), x);
                     x.SetUniformBaseScale(0.85F);
-                    x.Presenter.MoveToIndex(181);
+                    x.Presenter.Index = 181;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15156)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(90F, 228F);
                     x.SetLogicalPosition(x.Object.Center);
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15182), x);
-                    x.Presenter.MoveToIndex(800000);
+                    x.Presenter.Index = 800000;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15198)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(481F, 227F);
                     x.SetLogicalPosition(x.Object.Center);
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15224), x);
-                    x.Presenter.MoveToIndex(800000);
+                    x.Presenter.Index = 800000;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15240)))
                 {
                     x.Object.Center = new CocosSharp.CCPoint(65F, 127F);
                     x.SetLogicalPosition(x.Object.Center);
-                    x.Presenter.MoveToIndex(800000);
+                    x.Presenter.Index = 800000;
                 }
                 else if (x.Object.Name.IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15262)))
                 {
@@ -185,7 +185,7 @@ namespace BriroVia
                 {
                     x.Object.Center = new CocosSharp.CCPoint(34F, 110F);
                     x.SetLogicalPosition(x.Object.Center);
-                    x.Presenter.MoveToIndex(800000);
+                    x.Presenter.Index = 800000;
                     car.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15308), x);
                 }
             }
@@ -207,19 +207,19 @@ namespace BriroVia
             scale = cj0.GetBaseScaleX();
             cj0.SetLogicalPosition(cj2.GetLogicalPosition());
             cj0.SetUniformBaseScale(cj2.GetBaseScaleX());
-            cj0.Presenter.MoveToIndex(cj2.Presenter.Index);
+            cj0.Presenter.Index = cj2.Presenter.Index;
             cj2.SetLogicalPosition(position);
-            cj2.Presenter.MoveToIndex(order);
+            cj2.Presenter.Index = order;
             cj2.SetUniformBaseScale(scale);
 
             order = cj1.Presenter.Index;
             position = cj1.GetLogicalPosition();
             scale = cj1.GetBaseScaleX();
             cj1.SetLogicalPosition(cj3.GetLogicalPosition());
-            cj1.Presenter.MoveToIndex(cj3.Presenter.Index);
+            cj1.Presenter.Index = cj3.Presenter.Index;
             cj1.SetUniformBaseScale(cj3.GetBaseScaleX());
             cj3.SetLogicalPosition(position);
-            cj3.Presenter.MoveToIndex(order);
+            cj3.Presenter.Index = order;
             cj3.SetUniformBaseScale(scale);
 
             cj4.SetLogicalPosition(new CocosSharp.CCPoint(cj4.GetLogicalPosition().X - 20F, cj4.GetLogicalPosition().Y));

@@ -31,7 +31,7 @@ namespace BriroVia
     {
         public override void DrawRect(CGRect rect)
         {
-            DeviceEnvironment.GetInstance().ActiveScene(new ClockSource(DateTime.Now));
+            DeviceEnvironment.GetInstance().ActiveScene = new ClockSource(DateTime.Now);
             ObjectSyncVal = Object.ObjectSyncVal;
             GetContentTarget()?.RemoveFromParent();
 
@@ -116,7 +116,7 @@ namespace BriroVia
                     if (Object.door) AttachContentNode(GetContentTarget());
                     else AttachContentNode(GetContentTarget());
                     GetContentTarget().AnchorPoint = new CCPoint(0.5f, 0.5f);
-                    if (Object.BoolValue("loop_sound")) { Presenter.Selected(true); }
+                    if (Object.BoolValue("loop_sound")) { Presenter.Selected = true; }
                     GetContentTarget().ZOrder = (-1);
                 }
             }
@@ -128,9 +128,9 @@ namespace BriroVia
                 SetContentTarget(null);
                 SpriteNode container = new SpriteNode();
                 container.SetContent(tex.GetOrLoadSprite());
-                container.ContentBounds(GetContentBounds());
+                container.ContentBounds = GetContentBounds();
                 Presenter.AddChildNode(container);
-                if (Object.BoolValue("loop_sound")) { container.Selected(true); }
+                if (Object.BoolValue("loop_sound")) { container.Selected = true; }
 
                 ObjectList array = (ObjectList)Object.ObjectValue("hotspots");
                 foreach (ObjectItem hotspot in array)
@@ -138,9 +138,9 @@ namespace BriroVia
                     DeviceEnvironment.LoadTexture(hotspot.ToString());
                     SpriteNode overlay = new SpriteNode();
                     overlay.SetContent(tex.GetOrLoadSprite());
-                    overlay.ContentBounds(GetContentBounds());
-                    if (Object.BoolValue("loop_sound")) { overlay.Selected(true); }
-                    container.Hidden(true);
+                    overlay.ContentBounds = GetContentBounds();
+                    if (Object.BoolValue("loop_sound")) { overlay.Selected = true; }
+                    container.Hidden = true;
                     Presenter.AddChildNode(container);
                 }
             }
@@ -152,11 +152,11 @@ namespace BriroVia
                 SpriteNode maskNode = new SpriteNode();
                 SpriteCache image = DeviceEnvironment.LoadTexture(maskimage);
 
-                maskNode.Frame(CGRect.Make(0, 0, image.GetContentSize().Width, image.GetContentSize().Height));
+                maskNode.Frame = CGRect.Make(0, 0, image.GetContentSize().Width, image.GetContentSize().Height);
                 if (image != null && image.GetContentSize().Width > 0)
                 {
                     maskNode.SetContent(image.GetOrLoadSprite());
-                    Presenter.Owner(maskNode);
+                    Presenter.Owner = maskNode;
                 }
             }
 
@@ -210,7 +210,7 @@ namespace BriroVia
                             if (thisfetcher == true && ((DHObject)possiblething).BoolValue("temporary_hold") == true) continue;
                             ObjectView thingOn = new ObjectView((DHObject)possiblething, thisfetcher, GetObjectName());
                             AddSubview(thingOn);
-                            thingOn.Presenter.Index(0);
+                            thingOn.Presenter.Index = 0;
                             CGRect frame = Object.GetRectForFetcher(key, fetcher)?.GetRect() ?? default(CGRect);
                             if (frame != null)
                             {
@@ -233,12 +233,12 @@ namespace BriroVia
                                     thingOn.SetRotationAngle((float)((double)Object.NumberValue("woman_rotation") * (180 / Math.PI)));
                                     if (ExtensionMethods.MyExtensions.IsEqualToString(thingOn.Object.Name, "maid"))
                                     {
-                                        thingOn.Presenter.Index(100);
+                                        thingOn.Presenter.Index = 100;
 
                                     }
                                     else
                                     {
-                                        thingOn.Presenter.Index(1);
+                                        thingOn.Presenter.Index = 1;
                                     }
                                 }
 
@@ -260,7 +260,7 @@ namespace BriroVia
                                     ObjectView thingOn = new ObjectView(part, ForFetcher, GetObjectName());
                                     AddSubview(thingOn);
                                     thingOn.DrawRect(new CGRect(0, 0, 0, 0));
-                                    thingOn.Presenter.Index(0);
+                                    thingOn.Presenter.Index = 0;
                                     if (float.IsNaN(thingOn.Object.Center.X))
                                     {
                                         thingOn.Object.Center = new CCPoint(0, 0);
@@ -342,7 +342,7 @@ namespace BriroVia
                 }
                 if (obj.Object.Animator_method != null)
                 {
-                    GameClock.GetInstance().PingAnimator(obj, obj.Object.Animator_method);
+                    GameClock.GetInstance().RunAnimator(obj, obj.Object.Animator_method);
                 }
                 foreach (ConfigData point in obj.Object.Interactions)
                 {

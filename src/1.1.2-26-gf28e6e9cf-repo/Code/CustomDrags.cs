@@ -94,7 +94,7 @@ namespace BriroVia
 				if (view.GetLogicalPosition().Y < 500f)
 				{
 					var name = string.Concat(view.Object.Name, Localization.ReadResourceString(18290));
-					var parts = view.Object.Room.FindObjectsByName(name);
+					var parts = view.Object.Room.FindAllByName(name);
 					parts.Add(view.Object);
 					foreach (var part in parts)
 					{
@@ -102,7 +102,7 @@ namespace BriroVia
 						for (var fixture = partView.B2Body.FixtureList; fixture != null; fixture = fixture.Next)
 							fixture.IsSensor = false;
 						part.SurfaceElevation = 450f;
-						partView.Presenter.MoveToIndex(200 * (int)part.SurfaceElevation);
+						partView.Presenter.Index = 200 * (int)part.SurfaceElevation;
 					}
 				}
 				view.Object.StopMoving();

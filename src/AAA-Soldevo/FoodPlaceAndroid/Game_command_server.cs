@@ -84,7 +84,7 @@ namespace BriroVia
 						continue;
 					}
 					movie.SetIsHidden(false);
-					movie.Presenter.MoveToIndex(herb * 100);
+					movie.Presenter.Index = herb * 100;
 					movie.SetChildIndex(1);
 				}
 				else if (movie.Object.Name.IsEqualToString("milk"))
@@ -96,7 +96,7 @@ namespace BriroVia
 						continue;
 					}
 					movie.SetIsHidden(false);
-					movie.Presenter.MoveToIndex(labo * 100);
+					movie.Presenter.Index = labo * 100;
 					movie.SetChildIndex(1);
 				}
 			}
@@ -141,17 +141,17 @@ namespace BriroVia
 			if (next != null)
 				next.SetTouchEnabled(true);
 
-			List<DHObject> objects = straw.RoomView.Target.FindAllByName(straw.Object.Name).OrderBy<DHObject, object>(SortKeys.Shared.SelectKey).ToList();
+			List<DHObject> objects = straw.RoomView.Target.FindAllByName(straw.Object.Name).OrderBy<DHObject, object>(SortKeys.Shared.GameKey1).ToList();
 
 			while (objects.Count > 20)
 			{
 				var holder = new ChopstickHolder();
 				var o = objects[0];
-				holder.Target = straw.RoomView.FindObjectView(o);
+				holder.Target = straw.RoomView.FindObjectViewByObject(o);
 				if (null == holder.Target)
 					o.Destroy();
 				else
-					ViewSprite.ScheduleRepeat(0.5, holder.Hide, holder.Destroy3);
+					ViewSprite.RunAnimationWithCallback(0.5, holder.Hide, holder.Destroy3);
 				objects.RemoveAt(0);
 			}
 		}
@@ -186,7 +186,7 @@ namespace BriroVia
 				view.Hold(fade.Target, "food tray");
 				newtray.ValueValue("cake_begin", n);
 				fade.Target.SetNormalizedOpacity(0);
-				ViewSprite.Schedule(0.5, fade.ResetOpacity);
+				ViewSprite.RunAnimation(0.5, fade.ResetOpacity);
 			}
 			Arrange_sushi(view);
 		}
@@ -201,7 +201,7 @@ namespace BriroVia
 				ft.Object.State = "board"+ (ncbegin / 4 + 1).ToString();
 				ft.UpdateImage();
 				ft.SetLogicalPosition(new CCPoint(ncbegin/2 * 24 + (ncbegin%2>0 ? 0:9), ncbegin % 2 > 0 ? -6:-14));
-				ft.Presenter.MoveToIndex(ncbegin % 2 > 0 ? 40 : 20);
+				ft.Presenter.Index = ncbegin % 2 > 0 ? 40 : 20;
 			}
 		}
 

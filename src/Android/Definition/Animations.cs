@@ -52,7 +52,7 @@ namespace BriroVia
 
             // Siren sound starts muted
             AudioPlayer siren_sound = car.RoomView.GetOrCreateEffect(Strings.ReadResourceString(15554), true);
-            siren_sound.SetVolume(0f);
+            siren_sound.Volume = 0f;
 
             ObjectView body = null;
             foreach (ObjectView subview in car.GetSubviews())
@@ -80,7 +80,7 @@ namespace BriroVia
                     part.SetLogicalPosition(part.Object.Center);
                     car.Object.TempObject(Strings.ReadResourceString(14838), part);
                     part.SetUniformBaseScale(0.9f);
-                    part.Presenter.MoveToIndex(190);
+                    part.Presenter.Index = 190;
                     body.AddSubview(part);
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15636)))
@@ -89,7 +89,7 @@ namespace BriroVia
                     part.SetLogicalPosition(part.Object.Center);
                     car.Object.TempObject(Strings.ReadResourceString(14970), part);
                     part.SetUniformBaseScale(0.8f);
-                    part.Presenter.MoveToIndex(170);
+                    part.Presenter.Index = 170;
                     body.AddSubview(part);
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15672)))
@@ -99,14 +99,14 @@ namespace BriroVia
                     car.Object.TempObject(Strings.ReadResourceString(15718), part);
                     ((CCNode)part).ScaleY = 0.7f;
                     ((CCNode)part).ScaleX = -0.7f;
-                    part.Presenter.MoveToIndex(170);
+                    part.Presenter.Index = 170;
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15728)))
                 {
                     part.Object.Center = new CCPoint(222f, 160f);
                     part.SetLogicalPosition(part.Object.Center);
                     car.Object.TempObject(Strings.ReadResourceString(15766), part);
-                    part.Presenter.MoveToIndex(180);
+                    part.Presenter.Index = 180;
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15784)))
                 {
@@ -114,27 +114,27 @@ namespace BriroVia
                     part.SetLogicalPosition(part.Object.Center);
                     car.Object.TempObject(Strings.ReadResourceString(15138), part);
                     part.SetUniformBaseScale(0.85f);
-                    part.Presenter.MoveToIndex(181);
+                    part.Presenter.Index = 181;
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15816)))
                 {
                     part.Object.Center = new CCPoint(98f, 301f);
                     part.SetLogicalPosition(part.Object.Center);
                     car.Object.TempObject(Strings.ReadResourceString(15182), part);
-                    part.Presenter.MoveToIndex(800000);
+                    part.Presenter.Index = 800000;
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15854)))
                 {
                     part.Object.Center = new CCPoint(440f, 305f);
                     part.SetLogicalPosition(part.Object.Center);
                     car.Object.TempObject(Strings.ReadResourceString(15224), part);
-                    part.Presenter.MoveToIndex(800000);
+                    part.Presenter.Index = 800000;
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15240)))
                 {
                     part.Object.Center = new CCPoint(65f, 127f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800000);
+                    part.Presenter.Index = 800000;
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15262)))
                 {
@@ -145,14 +145,14 @@ namespace BriroVia
                 {
                     part.Object.Center = new CCPoint(34f, 110f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800000);
+                    part.Presenter.Index = 800000;
                     car.Object.TempObject(Strings.ReadResourceString(15308), part);
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15892)))
                 {
                     part.Object.Center = new CCPoint(375f, 41f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800200);
+                    part.Presenter.Index = 800200;
                     car.Object.TempObject(Strings.ReadResourceString(15892), part);
                     part.SetUniformBaseScale(1.5f);
                 }
@@ -160,7 +160,7 @@ namespace BriroVia
                 {
                     part.Object.Center = new CCPoint(406f, 21f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800000);
+                    part.Presenter.Index = 800000;
                     car.Object.TempObject(Strings.ReadResourceString(15908), part);
                     part.SetUniformBaseScale(1.5f);
                 }
@@ -168,21 +168,21 @@ namespace BriroVia
                 {
                     part.Object.Center = new CCPoint(128f, 41f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800000);
+                    part.Presenter.Index = 800000;
                     car.Object.TempObject(Strings.ReadResourceString(15924), part);
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15940)))
                 {
                     part.Object.Center = new CCPoint(315f, 39f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800000);
+                    part.Presenter.Index = 800000;
                     car.Object.TempObject(Strings.ReadResourceString(15940), part);
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(15956)))
                 {
                     part.Object.Center = new CCPoint(410f, 60f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800400);
+                    part.Presenter.Index = 800400;
                     car.Object.TempObject(Strings.ReadResourceString(15956), part);
                     part.SetUniformBaseScale(0.8f);
                 }
@@ -190,7 +190,7 @@ namespace BriroVia
                 {
                     part.Object.Center = new CCPoint(426f, 46f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800200);
+                    part.Presenter.Index = 800200;
                     car.Object.TempObject(Strings.ReadResourceString(15972), part);
                     part.SetUniformBaseScale(0.8f);
                 }
@@ -198,27 +198,27 @@ namespace BriroVia
                 {
                     part.Object.Center = new CCPoint(156f, 38f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800200);
+                    part.Presenter.Index = 800200;
                     car.Object.TempObject(Strings.ReadResourceString(15988), part);
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(16004)))
                 {
                     part.Object.Center = new CCPoint(294f, 40f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800200);
+                    part.Presenter.Index = 800200;
                     car.Object.TempObject(Strings.ReadResourceString(16004), part);
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(16020)))
                 {
                     part.Object.Center = new CCPoint(345f, 40f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800800);
+                    part.Presenter.Index = 800800;
                 }
                 else if (IsEqualToString(part.Object.Name, Strings.ReadResourceString(16060)))
                 {
                     part.Object.Center = new CCPoint(140f, 40f);
                     part.SetLogicalPosition(part.Object.Center);
-                    part.Presenter.MoveToIndex(800800);
+                    part.Presenter.Index = 800800;
                 }
             }
 
@@ -235,10 +235,10 @@ namespace BriroVia
 
             first.SetLogicalPosition(second.GetLogicalPosition());
             first.SetUniformBaseScale(second.GetBaseScaleX());
-            first.Presenter.MoveToIndex(second.Presenter.Index);
+            first.Presenter.Index = second.Presenter.Index;
 
             second.SetLogicalPosition(position);
-            second.Presenter.MoveToIndex((int)z_order);
+            second.Presenter.Index = (int)z_order;
             second.SetUniformBaseScale(scale);
         }
     }

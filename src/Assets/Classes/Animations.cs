@@ -54,10 +54,10 @@ namespace BriroVia
                 ov.Vector_y += (float)Math.Pow(1.3, ScaleMultiplier);
             }
 
-            if (ov.Center.X + ov.Width / 2 >= ov.Room.Width())
+            if (ov.Center.X + ov.Width / 2 >= ov.Room.GetWidth())
             {
                 ov.Vector_x = -ov.Vector_x * (float)Math.Pow(bounce, ScaleMultiplier);
-                ov.Center = new CCPoint(ov.Room.Width() - ov.Width / 2 + ov.Vector_x * ScaleMultiplier, ov.Center.Y);
+                ov.Center = new CCPoint(ov.Room.GetWidth() - ov.Width / 2 + ov.Vector_x * ScaleMultiplier, ov.Center.Y);
                 bounced = true;
             }
             if (ov.Center.X < ov.Width / 2)
@@ -87,14 +87,14 @@ namespace BriroVia
 
             objectView.SetLogicalPosition(ov.Center);
             ov.SurfaceElevation = ov.Center.Y + ov.Height / 2;
-            objectView.Presenter.Index((int)ov.SurfaceElevation * 200);
+            objectView.Presenter.Index = (int)ov.SurfaceElevation * 200;
 
             if (bounced)
             {
                 var sound = objectView.PlaySound();
                 if (sound != null)
                 {
-                    sound.SetVolume(Math.Abs(ov.Vector_x - startVector_x) / 40f);
+                    sound.Volume = Math.Abs(ov.Vector_x - startVector_x) / 40f;
                 }
             }
 
@@ -103,7 +103,7 @@ namespace BriroVia
                 return;
             }
 
-            ov.Room.BoundObj(ov);
+            ov.Room.UpdateStackedSurface(ov);
         }
 
         public static void Xray(ObjectView xray)
@@ -121,7 +121,7 @@ namespace BriroVia
                 }
                 var film = new SequenceNode(SpriteCache.CreateFromName(filmPage));
                 clipView.AddSubview(film);
-                clipView.Presenter.Index(-10);
+                clipView.Presenter.Index = -10;
                 xray.SetNormalizedOpacity(0.9f);
                 film.SetLogicalPosition(new CCPoint(xray.Object.Value(StringResources.ReadResourceString(23326)), xray.Object.Value(StringResources.ReadResourceString(23334))));
             }
@@ -153,22 +153,22 @@ namespace BriroVia
             var clip = xray.GetSubviews()[0];
             if (xray.SkewX > 0)
             {
-                if (clip.Presenter.Owner() == null)
+                if (clip.Presenter.Owner == null)
                 {
                     var mask = new SpriteNode();
                     var maskSprite = SpriteCache.CreateFromName(StringResources.ReadResourceString(23360));
-                    mask.Frame(CGRect.Make(0, 0, maskSprite.GetContentSize().Width, maskSprite.GetContentSize().Height));
+                    mask.Frame = CGRect.Make(0, 0, maskSprite.GetContentSize().Width, maskSprite.GetContentSize().Height);
                     mask.SetContent(maskSprite.GetOrLoadSprite());
-                    clip.Presenter.Owner(mask);
+                    clip.Presenter.Owner = mask;
                     xray.SetNormalizedOpacity(0.5f);
                     clip.SetUsesRenderTexture(false);
                     xray.SetUsesRenderTexture(false);
                 }
             }
-            else if (clip.Presenter.Owner() != null)
+            else if (clip.Presenter.Owner != null)
             {
                 xray.SetNormalizedOpacity(0.9f);
-                clip.Presenter.Owner(null);
+                clip.Presenter.Owner = null;
             }
 
             xray.Object.State = "";
@@ -290,7 +290,7 @@ namespace BriroVia
 
             if (balloon.Room != holder.Object.Room)
             {
-                balloon.Room.MoveObjectToRoom(balloon, holder.Object.Room);
+                balloon.Room.MoveObjectTo(balloon, holder.Object.Room);
                 if (!holder.Object.Held)
                 {
                     holder.Object.Center = new CCPoint(holder.Object.Center.X, 600f);

@@ -174,7 +174,7 @@ namespace BriroVia
 				}
 
 				CursorSprite.Object.SurfaceElevation = (int)(CursorSprite.Object.Center.Y + CursorSprite.Object.Height * CursorSprite.ScaleY / 2d);
-				CursorSprite.Presenter.MoveToIndex((int)(200f * CursorSprite.Object.SurfaceElevation));
+				CursorSprite.Presenter.Index = (int)(200f * CursorSprite.Object.SurfaceElevation);
 				CursorSprite.Object.Center = CursorSprite.GetLogicalPosition();
 
 				if (CursorSprite.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)) == true)
@@ -223,7 +223,7 @@ namespace BriroVia
 							CursorSprite.ScaleX = -Math.Abs(CursorSprite.ScaleX);
 						}
 
-						Effects2.ViewSprite.Schedule(0.3, new Action(Context.Update));
+						Effects2.ViewSprite.RunAnimation(0.3, new Action(Context.Update));
 						CursorSprite.Object.ValueValue("looking", 1d);
 					}
 				}
@@ -269,11 +269,11 @@ namespace BriroVia
 				{
 					if (ExtensionMethods.MyExtensions.IsEqualToString(CursorSprite.Object.Name, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740)) == true)
 					{
-						CursorSprite.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740));
+						CursorSprite.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12740), false);
 					}
 					else
 					{
-						CursorSprite.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554));
+						CursorSprite.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(15554), false);
 					}
 
 					CursorSprite.Object.Room.MoveObjectTo(CursorSprite.Object, Car);

@@ -40,7 +40,7 @@ namespace BriroVia
 			while (fi < ar)
 			{
 				int frames;
-				var e = buffer.DecodeFrame(b, (int)fd, (int)(b.Length - fd), out frames);
+				var e = buffer.Decode(b, (int)fd, (int)(b.Length - fd), out frames);
 				fd += (uint)frames;
 				if (fd >= b.Length)
 				{
@@ -48,7 +48,7 @@ namespace BriroVia
 					Tv_init_video(tv);
 					return;
 				}
-				if (e == NativeBridge.DecodeStatus.Success) fi++;
+				if (e == Status.NativeBridge.DecodeStatus.Success) fi++;
 			}
 			tv.Object.NumberValue("file.d", fd);
 			tv.Object.NumberValue("file.i", fi);
@@ -81,7 +81,7 @@ namespace BriroVia
 			if (!layout.IsValid)
 			{
 				t.SetData(fr);
-				vlc.Presenter.SetTexture(t);
+				vlc.Presenter.SetContent(t);
 				return;
 			}
 			int stride = buffer.GetColumnBytes();
@@ -90,7 +90,7 @@ namespace BriroVia
 				Buffer.BlockCopy(fr, i * stride * 4, rows, i * layout.Height * 4, layout.Height * 4);
 			}
 			t.SetData(rows, 0, layout.Height * layout.Offset);
-			vlc.Presenter.SetTexture(t);
+			vlc.Presenter.SetContent(t);
 		}
 	}
 }

@@ -9,7 +9,7 @@ public static bool Balloon(Input.TouchHandler touch) {
 ObjectView holderView = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body holderBody = holderView.B2Body;
 if (holderBody == null) return false;
-CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(holderView.RoomView);
+CocosSharp.CCPoint location = touch.GetLocationInView(holderView.RoomView);
 switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 holderView.Object.StartMoving();
@@ -48,7 +48,7 @@ joint_mouse_holder2.SetMaxForce(0);
 holderView.Object.BoolValue("stethoscope_hold", true);
 ObjectView holder_obj = holderView.RoomView.FindObjectViewByName(holderView.Object.String("holdername"));
 if (holder_obj != null) {
-holder_obj.RoomView.removeObject("stethoscopesocket");
+holder_obj.RoomView.RemoveEffect("stethoscopesocket");
 holder_obj.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(18090), 0d);
 }
 holderBody.SetFixedRotation(false);
@@ -61,7 +61,7 @@ public static bool Balloon_holder(Input.TouchHandler touch) {
 ObjectView balloonView = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body balloonBody = balloonView.B2Body;
 if (balloonBody == null) return false;
-CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(balloonView.RoomView);
+CocosSharp.CCPoint location = touch.GetLocationInView(balloonView.RoomView);
 switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 balloonView.Object.StartMoving();
@@ -97,10 +97,10 @@ return false;
 return true;
 }
 public static bool Stethoscope(Input.TouchHandler touch) {
-ObjectView TargetView = (ObjectView)touch.TargetView;
+ObjectView objectView = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body object_body = objectView.B2Body;
 if (object_body == null) return false;
-CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(objectView.RoomView);
+CocosSharp.CCPoint location = touch.GetLocationInView(objectView.RoomView);
 switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 objectView.Object.StartMoving();
@@ -128,11 +128,11 @@ joint_mouse_object2.SetMaxForce(0);
 objectView.Object.BoolValue("stethoscope_hold", true);
 ObjectView dest_obj = objectView.RoomView.FindObjectViewByName(objectView.Object.String("holdername"));
 if (dest_obj != null) {
-dest_obj.RoomView.removeObject("stethoscopesocket");
+dest_obj.RoomView.RemoveEffect("stethoscopesocket");
 dest_obj.Object.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(18090), 0d);
 }
 objectView.Object.StopMoving();
-if (!objectView.Object.held_by.held) {
+if (!objectView.Object.held_by.Held) {
 return false;
 }
 CGRect ball_socket_rect = objectView.Object.Held_by.Held_by.GetRectFor("ball_socket").GetRect();
@@ -149,7 +149,7 @@ public static bool Stethoscope_end(Input.TouchHandler touch) {
 ObjectView v = (ObjectView)touch.TargetView;
 Box2D.Dynamics.b2Body object_body = v.B2Body;
 if (object_body == null) return false;
-CocosSharp.CCPoint GetLocationInView = touch.GetLocationInView(v.RoomView);
+CocosSharp.CCPoint location = touch.GetLocationInView(v.RoomView);
 switch (touch.GetPhase()) {
 case TouchPhase.TouchPhase.Began:
 v.Object.StartMoving();

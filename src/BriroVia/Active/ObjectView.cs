@@ -120,7 +120,7 @@ namespace BriroVia
 				}
 				ObjectView objectView2 = objectView.CreateGhostView();
 				objectView2.SetUniformBaseScale(GetBaseScaleX());
-				objectView2.Presenter.MoveToIndex((int)(num * 200f));
+				objectView2.Presenter.Index = (int)(num * 200f);
 			}
 		}
 
@@ -143,7 +143,7 @@ namespace BriroVia
 			Ghost = ghostView;
 			if (RoomView == null)
 			{
-				DeviceEnvironment.GetCurrentScene().GetRoomLayer().AddObjectView(ghostView);
+				DeviceEnvironment.Options.CurrentRoom.AddObjectView(ghostView);
 			}
 			else
 			{

@@ -73,7 +73,7 @@ namespace BriroVia
             if (now.GetTime() < r.GetTime()) return;
             r = new Clocks.ClockSource(System.DateTime.UtcNow.AddSeconds(11));
             view.Object.ObjectValue("restock_randomizer", r);
-            List<DHObject> objects = view.RoomView.Target.ObjectsWithName("fridge");
+            List<DHObject> objects = view.RoomView.Target.FindAllByName("fridge");
             uint count = (uint)objects.Count;
             if (count <= 1) return;
             for (int i = 0; i < count - 1; i++)
@@ -106,7 +106,7 @@ namespace BriroVia
                 context.Target.SetNormalizedOpacity(0f);
                 Effects2.ViewSprite.RunAnimation(0.3, context.Raise);
                 context.Step = 4 - count;
-                context.Target.Presenter.MoveToIndex(1000 - count * 100);
+                context.Target.Presenter.Index = 1000 - count * 100;
                 Effects2.ViewSprite.RunAnimationCore(0.3 * context.Step, 0d, Easing.EaseType.EaseOut, context.Shake, null);
 
                 return true;
@@ -175,7 +175,7 @@ namespace BriroVia
                     else n.SetTouchEnabled(false);
                     n.Object.Center = v;
                     n.SetLogicalPosition(v);
-                    n.Presenter.MoveToIndex(z);
+                    n.Presenter.Index = z;
                     z -= 100;
                     v = new CCPoint(v.X + 7f, v.Y - 14f);
                     n.SetUniformBaseScale(0.9f);
@@ -213,7 +213,7 @@ namespace BriroVia
             foreach (ObjectView n in view.GetSubviews()) {
                 if (n.GetIsHidden()) continue;
                 n.SetLogicalPosition(v);
-                n.Presenter.MoveToIndex((int)v.Y);
+                n.Presenter.Index = (int)v.Y;
                 v = new CCPoint(v.X + 30f, v.Y);
                 if (column++ > 3) {
                     x -= 7;

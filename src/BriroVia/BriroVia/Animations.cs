@@ -40,7 +40,7 @@ namespace BriroVia
 
             var jump = false;
 
-            double tilt = DeviceEnvironment.GetInstance().Rotation();
+            double tilt = DeviceEnvironment.GetInstance().Rotation;
             tilt /= 2;
             if (tilt > 0 && tilt < 0.1)
                 tilt = 0;
@@ -125,8 +125,8 @@ namespace BriroVia
                         o.Vector_x = (other.GetLogicalPosition().X - objectView.GetLogicalPosition().X) / 10f;
                         o.Vector_y += (1f - o.Vector_y) / 2f;
                         o.SurfaceElevation = 600f;
-                        var target = objectView.RoomView.FindObjectViewByObject(ResourceStrings.ReadResourceString(16444));
-                        target.Presenter.SetAnchor(new CCPoint(0.5f, 0f));
+                        var target = objectView.RoomView.FindObjectViewByName(ResourceStrings.ReadResourceString(16444));
+                        target.Presenter.ApplyAnchor(new CCPoint(0.5f, 0f));
                         target.SetLogicalPosition(new CCPoint(target.GetLogicalPosition().X,
                             target.Object.Center.Y - target.Object.Height / 2f));
                         if (o.Center.Y > other.GetLogicalPosition().Y)
@@ -136,9 +136,9 @@ namespace BriroVia
                     else if (other.Object.Bool(ResourceStrings.ReadResourceString(16476)))
                     {
                         var state = new AnimationState();
-                        state.Target = objectView.RoomView.FindObjectViewByObject(ResourceStrings.ReadResourceString(16444));
+                        state.Target = objectView.RoomView.FindObjectViewByName(ResourceStrings.ReadResourceString(16444));
                         other.Object.BoolValue(ResourceStrings.ReadResourceString(16476), false);
-                        ViewSprite.RunAnimation(0.1, state.Run);
+                        ViewSprite.RunAnimation(0.1, state.ResetScale);
                     }
                 }
 
@@ -265,7 +265,7 @@ namespace BriroVia
 
             o.Center = new CCPoint(o.Center.X + o.Vector_x * (float)elapsedSeconds, o.Center.Y + o.Vector_y * (float)elapsedSeconds);
             objectView.SetLogicalPosition(o.Center);
-            objectView.Presenter.MoveToIndex((int)o.SurfaceElevation * 200);
+            objectView.Presenter.Index = (int)o.SurfaceElevation * 200;
 
             if (jump)
             {

@@ -94,9 +94,9 @@ namespace Game.Scenes
             
             foreach (var touch in touches) {
                 
-                if (DeviceEnvironment.getInstance().isVisible())
+                if (DeviceEnvironment.GetProgressView() != null)
                 {
-                    if (DeviceEnvironment.getInstance().getCurrentView().getView().GetTouchEnabled())
+                    if (DeviceEnvironment.GetProgressView().getView().GetTouchEnabled())
                         continue;
                 }
 
@@ -133,7 +133,7 @@ namespace Game.Scenes
                     if(ViewSprite.RegisterTouch(touch, flyItem))
                     {
                         if(flyItem is BriroVia.ObjectView)
-                            DeviceEnvironment.getInstance().TouchesBegan(new TouchEvent(new ObjectItem[] { ViewSprite.GetTouchTracker(touch, TouchPhase.TouchPhase.Began) }));
+                            DeviceEnvironment.GetInstance().TouchesBegan(new TouchEvent(new ObjectItem[] { ViewSprite.GetTouchTracker(touch, TouchPhase.TouchPhase.Began) }));
                         else
                             flyItem.TouchesBegan(new TouchEvent(new ObjectItem[] { ViewSprite.GetTouchTracker(touch, TouchPhase.TouchPhase.Began) }));
                     }
@@ -147,7 +147,7 @@ namespace Game.Scenes
                 if (typeTouch != null)
                 {
                     if(typeTouch.TargetView is BriroVia.ObjectView)
-                        DeviceEnvironment.getInstance().TouchesMoved(new TouchEvent(new ObjectItem[] { typeTouch }));
+                        DeviceEnvironment.GetInstance().TouchesMoved(new TouchEvent(new ObjectItem[] { typeTouch }));
                     else
                         typeTouch.TargetView.TouchesMoved(new TouchEvent(new ObjectItem[] { typeTouch }));
                 }
@@ -161,7 +161,7 @@ namespace Game.Scenes
                 if (typeTouch != null)
                 {
                     if(typeTouch.TargetView is BriroVia.ObjectView)
-                        DeviceEnvironment.getInstance().TouchesEnded(new TouchEvent(new ObjectItem[] { typeTouch }));
+                        DeviceEnvironment.GetInstance().TouchesEnded(new TouchEvent(new ObjectItem[] { typeTouch }));
                     else
                         typeTouch.TargetView.TouchesEnded(new TouchEvent(new ObjectItem[] { typeTouch }));
                 }

@@ -56,7 +56,7 @@ namespace BriroVia
             {
                 x.SetNormalizedOpacity(0.0f);
             }
-            person.Presenter.MoveToIndex(10);
+            person.Presenter.Index = 10;
             return true;
         }
         public static bool Return_umbrella(ObjectView umbrella, ObjectView holder)
@@ -113,13 +113,13 @@ namespace BriroVia
                 person.Object.Center = new CCPoint(person.Object.Width / 2 + 22, xrayBed.Object.Height - person.Object.Height / 2);
             }
 
-            person.RefreshView();
+            person.UpdateImage();
             person.SetLogicalPosition(person.Object.Center);
             foreach (var j in person.GetSubviews())
             {
                 j.SetNormalizedOpacity(0.0f);
             }
-            person.Presenter.MoveToIndex(10);
+            person.Presenter.Index = 10;
             return true;
         }
         public static bool No_sleep_test(DHObject Object, DHObject subject)
@@ -189,7 +189,7 @@ namespace BriroVia
                 itemView.Object.PlaceAt(new CCPoint(itemView.GetLogicalPosition().X, Object.GetLogicalPosition().Y));
                 itemView.UpdatePosition();
                 itemView.UpdateImage();
-                itemView.Presenter.MoveToIndex((int)(itemView.Object.SurfaceElevation * 200 + itemView.Object.Value(k.oxygenfilter_pos)));
+                itemView.Presenter.Index = (int)(itemView.Object.SurfaceElevation * 200 + itemView.Object.Value(k.oxygenfilter_pos));
 
                 indexPath = true;
             }

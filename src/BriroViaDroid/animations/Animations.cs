@@ -24,7 +24,7 @@ namespace BriroVia
             {
                 return;
             }
-            if (vend.StateView.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24332)).Count > 0)
+            if (((FFSfZwiZ2YPCeakbbT.ObjectList)vend.StateView.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24332))).Count > 0)
             {
                 return;
             }
@@ -41,17 +41,17 @@ namespace BriroVia
             }
             vend.Emitter.Max_particles = 10;
 
-            DHObject coffee = vend.StateView.Object.GetObjectsOn("jitter_cup")[0] as DHObject;
+            DHObject coffee = ((FFSfZwiZ2YPCeakbbT.ObjectList)vend.StateView.Object.GetObjectsOn("jitter_cup"))[0] as DHObject;
             vend.Target = coffee.Copy();
             vend.View = new ObjectView(vend.Target);
             vend.StateView.Object.HoldOn(vend.Target, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24332));
             vend.StateView.AddSubview(vend.View);
             vend.Target.Center = new CCPoint(vend.StateView.Object.Width / 2f, vend.StateView.Object.Height / 2f);
             vend.View.SetLogicalPosition(new CCPoint(vend.StateView.Object.Width / 2f, -vend.Target.Height));
-            vend.View.Presenter.MoveToIndex(100);
+            vend.View.Presenter.Index = 100;
             vend.View.SetTouchEnabled(false);
 
-            view.RoomView.TempConditionalBool("Done_vending", false);
+            view.RoomView.GetOrCreateEffect("Done_vending", false);
 
             ViewSprite.RunAnimationCore(0.25, 0.15, Easing.EaseType.EaseOut, new Action(vend.MoveToTarget), new Action<bool>(vend.PlayFireSequence));
         }
@@ -181,7 +181,7 @@ namespace BriroVia
         }
         public static void Hospital_bed(ObjectView bed)
         {
-            if (bed.Object.GetObjectsOn("Wheels").Count > 0)
+            if (((FFSfZwiZ2YPCeakbbT.ObjectList)bed.Object.GetObjectsOn("Wheels")).Count > 0)
             {
                 bed.Object.State = "Rail";
             }
@@ -211,7 +211,7 @@ namespace BriroVia
             {
                 l = new RenderCanvas(62, 50, false);
                 l.SetSaveEnabled(true);
-                l.SetColor(ColorPalette.GetGreen());
+                l.SetDrawColor(ColorPalette.GetGreen());
                 view.Object.ObjectValue("graph", l);
             }
 
@@ -227,7 +227,7 @@ namespace BriroVia
         public static void Ecg_toggle(ObjectView view)
         {
             view.Object.BoolValue("ecg_active", !view.Object.Bool("ecg_active"));
-            view.RoomView.TempConditionalBool("Done_plotting", false);
+            view.RoomView.GetOrCreateEffect("Done_plotting", false);
         }
     }
 }

@@ -47,7 +47,7 @@ namespace BriroVia
                     mouthCheckRect = CGRect.Make(person.Object.Width / 3f * 2f, person.Object.Height / 2f, 5f, person.Object.Height / 2f);
             }
 
-            CGRect move = food.FindParentView().xIjA3FOYHE(food.GetFrameRect(), person);
+            CGRect move = food.FindParentView().ConvertRect(food.GetFrameRect(), person);
             //return when it doesnt even intersect
             if (!CGRect.IntersectsRect(move, mouthCheckRect))
                 return false;
@@ -164,7 +164,7 @@ namespace BriroVia
                         {
                             if (food.Object.Held && food.Object.Held_by.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(28020)))
                                 food.Object.Held_by.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(28184), false);
-                            GameClock.GetInstance().CQpOgSTKTH(food);
+                            GameClock.GetInstance().Detach(food);
                             food.SetLogicalPosition(new CCPoint(500f, 0f));
                             food.Destroy();
                         }
@@ -253,7 +253,7 @@ namespace BriroVia
         #region Pet Interactions
         public static bool Pour_dogfood_to_bowl(ObjectView milk, ObjectView bowl)
         {
-            if (Pour(bowl, milk))
+            if (Pour_into_cup(milk, bowl))
             {
                 bowl.ChangeSound(RedK47D6Q0EhlUjlpLq.ReadResourceString(28294));
                 bowl.Object.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766), RedK47D6Q0EhlUjlpLq.ReadResourceString(26254));

@@ -203,7 +203,7 @@ namespace BriroVia
 
             if (StringValue(StringTable.ReadResourceString(39990)) != null)
             {
-                DHObject ch = DeviceEnvironment.ObjectIndex()[StringValue(StringTable.ReadResourceString(39990))];
+                DHObject ch = DeviceEnvironment.ObjectIndex[StringValue(StringTable.ReadResourceString(39990))];
                 if (ch != null)
                 {
                     if (ch.IsHeld)

@@ -32,7 +32,7 @@ namespace BriroVia
 						return 0f;
 					}
 					if(objectView.Object.Center.X - deltax + 11f < objectView2.Object.Center.X) {
-						objectView.RoomView.TriggerEvent(Strings.ReadResourceString(33732), false);
+						objectView.RoomView.GetOrCreateEffect(Strings.ReadResourceString(33732), false);
 					}
 					float push = objectView.Object.Center.X + start - objectView2.Object.Center.X;
 					objectView2.Object.Center = new CCPoint(objectView2.Object.Center.X + push, objectView2.Object.Center.Y);
@@ -56,7 +56,7 @@ namespace BriroVia
 					return 0f;
 				}
 				if(objectView.Object.Center.X - deltax - start - 1f > otherView.Object.Center.X) {
-					objectView.RoomView.TriggerEvent(Strings.ReadResourceString(33732), false);
+					objectView.RoomView.GetOrCreateEffect(Strings.ReadResourceString(33732), false);
 				}
 				float push2 = objectView.Object.Center.X - start - otherView.Object.Center.X;
 				otherView.Object.Center = new CCPoint(otherView.Object.Center.X + push2, otherView.Object.Center.Y);
@@ -115,14 +115,14 @@ namespace BriroVia
 					state.View.Object.Held_by.DropFrom(state.View.Object, Strings.ReadResourceString(29366));
 					state.View.Object.StartMoving();
 					state.View.RoomView.AddObjectView(state.View);
-					state.View.Presenter.MoveToIndex(200000);
+					state.View.Presenter.Index = 200000;
 					state.View.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.5f));
 					state.View.Object.Center = state.View.FindParentView().ConvertPointFrom(new CCPoint(cCPoint2.X, cCPoint2.Y - 30f), layer);
 					state.View.SetLogicalPosition(state.View.Object.Center);
 					ViewSprite.RunAnimationCore(0.2, 0.0, EaseType.EaseOut, new Action(state.Enlarge), null);
 					state.View.Object.StringValue(Strings.ReadResourceString(10788), null);
 					state.View.Object.StringValue(Strings.ReadResourceString(11436), null);
-					state.View.RoomView.TriggerEvent(Strings.ReadResourceString(31418), true);
+					state.View.RoomView.GetOrCreateEffect(Strings.ReadResourceString(31418), true);
 				}
 				return true;
 			}
@@ -168,7 +168,7 @@ namespace BriroVia
 			objectView2.RoomView.Target.AddObject(dHObject);
 			objectView2.Hold(objectView3, Strings.ReadResourceString(33834));
 			objectView2.PlaySound();
-			List<DHObject> list = objectView.RoomView.Target.FindObjectsByName(objectView.Object.Name);
+			List<DHObject> list = objectView.RoomView.Target.FindAllByName(objectView.Object.Name);
 			list.Sort(DateComparer.Default.CompareDates);
 			if(list.Count <= 7) {
 				return false;

@@ -14,6 +14,7 @@ using Actions2;
 using Frames;
 using Rooms;
 using Events;
+using Items;
 using Gameplay;
 using SplashScreens;
 using Timing;
@@ -43,7 +44,7 @@ namespace GamePlacement
                     continue;
                 
                 BriroVia.ObjectView c = (BriroVia.ObjectView)b;
-                if (c.Object.held && c.GhostOf == null)
+                if (c.Object.IsHeld && c.GhostOf == null)
                     continue;
                 
                 if (c.GhostOf != null)
@@ -76,7 +77,7 @@ namespace GamePlacement
             
             CurrentRoom = null;
             Inventory.ClearViews();
-            HudLayer.SetContent(null);
+            HudLayer.SetCurrentRoom(null);
             
             GameClock.GetInstance().EndDrop();
             
@@ -238,7 +239,7 @@ namespace GamePlacement
             Inventory.ClearViews();
             
             AppHelper.InitLogging(StringResources.ReadResourceString (11754));
-            HudLayer.SetContent(null);
+            HudLayer.SetCurrentRoom(null);
             
             AppHelper.InitLogging(StringResources.ReadResourceString (11760));
             Inventory.ClearCurrentEntry();
@@ -291,7 +292,7 @@ namespace GamePlacement
             {
                 b.SetTouchEnabled (true);
                 b.SetNormalizedOpacity (1f);
-                b.SetLogicalPosition (new CCPoint (a * 75f, DeviceEnvironment.IsMuted () ? 0f : 67.5f));
+                b.SetLogicalPosition (new CCPoint (a * 75f, DeviceEnvironment.IsMuted ? 0f : 67.5f));
                 b.SetUniformBaseScale (0.9f);
                 a++;
             }
@@ -302,7 +303,7 @@ namespace GamePlacement
             {
                 b.SetTouchEnabled (true);
                 b.SetNormalizedOpacity (1f);
-                b.SetLogicalPosition (new CCPoint (a * 75f, DeviceEnvironment.IsMuted () ? 67.5f : 0));
+                b.SetLogicalPosition (new CCPoint (a * 75f, DeviceEnvironment.IsMuted ? 67.5f : 0));
                 b.SetUniformBaseScale (0.9f);
                 a++;
             }

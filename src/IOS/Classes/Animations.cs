@@ -65,11 +65,11 @@ namespace BriroVia{
 			SpriteCache blanket_image = SpriteCache.CreateFromName (this_view.Object.CurrentImageFile ());
 			SpriteNode new_image = new SpriteNode ();
 
-			new_image.Frame (CGRect.Make (0, 0, blanket_image.GetContentSize ().Width, blanket_image.GetContentSize ().Height));
+			new_image.Frame = CGRect.Make (0, 0, blanket_image.GetContentSize ().Width, blanket_image.GetContentSize ().Height);
 
 			new_image.SetContent (blanket_image.GetOrLoadSprite ());
 
-			view.Presenter.Owner (new_image);
+			view.Presenter.Owner = new_image;
 		}
 		
 		public static void Cook (ObjectView view)
@@ -79,7 +79,7 @@ namespace BriroVia{
 
 			if (start > 0) {
 				if (view.Object.StringValue ("mp3") != null)
-					view.PlayBackgroundSound (view.Object.StringValue ("mp3")).pgTV9a2gIt (0.1f);
+					view.PlayBackgroundSound (view.Object.StringValue ("mp3")).SetVolume (0.1f);
 
 				end = -1f;
 			}
@@ -100,7 +100,7 @@ namespace BriroVia{
 			if (view.BackgroundSound == null)
 				return;
 
-			view.BackgroundSound.pgTV9a2gIt (start / 300);
+			view.BackgroundSound.SetVolume (start / 300);
 
 			if (!view.Object.IsHeld)
 				return;
@@ -112,7 +112,7 @@ namespace BriroVia{
 			if (!isUsing)
 				return;
 
-			view.BackgroundSound.pgTV9a2gIt (0);
+			view.BackgroundSound.SetVolume (0);
 		}
 	}
 }

@@ -392,5 +392,26 @@ namespace Counters
 		{
 			Dispose(false);
 		}
+
+		// The node's transform, as UIView.transform is copied from one view to another.
+		public CCAffineTransform GetTransform()
+		{
+			return AffineLocalTransform;
+		}
+
+		// Takes the rotation and scale of a transform (the position stays the node's own).
+		public void SetTransform(CCAffineTransform transform)
+		{
+			CCPoint origin = transform.Transform(CCPoint.Zero);
+			CCPoint xAxis = transform.Transform(new CCPoint(1f, 0f));
+			CCPoint yAxis = transform.Transform(new CCPoint(0f, 1f));
+			float ax = xAxis.X - origin.X;
+			float ay = xAxis.Y - origin.Y;
+			float bx = yAxis.X - origin.X;
+			float by = yAxis.Y - origin.Y;
+			ScaleX = (float)Math.Sqrt(ax * ax + ay * ay);
+			ScaleY = (float)Math.Sqrt(bx * bx + by * by);
+			Rotation = -(float)(Math.Atan2(ay, ax) * 180.0 / Math.PI);
+		}
 	}
 }

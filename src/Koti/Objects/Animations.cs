@@ -88,7 +88,7 @@ namespace BriroVia
                 if (otherCar != null && otherCar.Object.Bool("on_off"))
                     car.Object.State = RedK47D6Q0EhlUjlpLq.ReadResourceString(17462);
             }
-            foreach (DHObject dhObject in objectView.RoomView.Target.HittableObjects(RedK47D6Q0EhlUjlpLq.ReadResourceString(17474)))
+            foreach (DHObject dhObject in objectView.RoomView.Target.FindAllByType(RedK47D6Q0EhlUjlpLq.ReadResourceString(17474)))
             {
                 if (car.Object.Bool("on_off"))
                     dhObject.State = "on_off";
@@ -280,10 +280,10 @@ namespace BriroVia
 
             SpriteCache sprite = SpriteCache.CreateFromName(objectView.Object.CurrentImageFile());
             SpriteNode node = new SpriteNode();
-            node.Frame(CGRect.Make(0, 0, sprite.GetContentSize().Width,
-                sprite.GetContentSize().Height));
+            node.Frame = CGRect.Make(0, 0, sprite.GetContentSize().Width,
+                sprite.GetContentSize().Height);
             node.SetContent(sprite.GetOrLoadSprite());
-            view.Presenter.Owner(node);
+            view.Presenter.Owner = node;
         }
     }
 }

@@ -30,7 +30,7 @@ namespace BriroVia
 			if (emitter == null) {
 				emitter = new ParticleEmitter (view.GetContentBounds ());
 				view.AddSubview (emitter);
-				emitter.StartAtParticle (new CCPoint (10, 10), typeof(ParticleView), 5, 5);
+				emitter.StartAtParticle (new CCPoint (10, 10), typeof(ParticleView), 5, 5, null);
 			}
 			view.Object.BoolValue ("on", false);
 		}

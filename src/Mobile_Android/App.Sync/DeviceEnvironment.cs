@@ -19,13 +19,13 @@ namespace App.Sync
 				var pair = k + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11742);
 				if (pair.IsEqualToString(dataStore[k].ToString()))
 					continue;
-				var found = BH3tOtFPEF(dataStore[k].ToString());
+				var found = FindObjectsByName(dataStore[k].ToString());
 				if (found.Count <= 0)
 					continue;
 				var o = (DHObject)found[0];
 				if (o.Room.GetTitle() != null)
 					continue;
-				var mo = (DHObject)BH3tOtFPEF(pair)[0];
+				var mo = (DHObject)FindObjectsByName(pair)[0];
 				var room = o.Room;
 				room.MoveObjectTo(o, mo.Room);
 				mo.Room.MoveObjectTo(mo, room);
@@ -145,16 +145,16 @@ namespace App.Sync
 
 		private void InitWithPlist(qMiglTloP2Mgj3wnET.PropertyBag p)
 		{
-			ObjectIndex(new Dictionary<string, DHObject>());
+			ObjectIndex = new Dictionary<string, DHObject>();
 			objectSlots = new CCRawList<DHObject>(false); 
 			activeObjects = new System.Collections.Generic.List<DHObject>();
 			activeObjects2 = new System.Collections.Generic.List<DHObject>();
 			PendingEntries = FromPlistValue(p.ObjectForKey("[]")) as Collections2.ObjectList;
-			IsMuted(!p.ObjectForKey("@@@@").BoolValue());
-			IsRecording(p.ObjectForKey("refresh").BoolValue());
-			IsDebug(p.ObjectForKey("restore").BoolValue());
-			if (!IsMuted())
-				FrameScale(1);
+			IsMuted = !p.ObjectForKey("@@@@").BoolValue();
+			IsRecording = p.ObjectForKey("refresh").BoolValue();
+			IsDebug = p.ObjectForKey("restore").BoolValue();
+			if (!IsMuted)
+				FrameScale = 1;
 			LoadSettingsFile();
 			System.GC.Collect();
 		}
@@ -163,9 +163,9 @@ namespace App.Sync
 		{
 			var p = new qMiglTloP2Mgj3wnET.PropertyBag();
 			p["[]"] = PendingEntries;
-			p["@@@@"] = Conversion.ObjectItem.ToBoolValue(!IsMuted());
-			p["refresh"] = Conversion.ObjectItem.ToBoolValue(IsRecording());
-			p["restore"] = Conversion.ObjectItem.ToBoolValue(IsDebug());
+			p["@@@@"] = Conversion.ObjectItem.ToBoolValue(!IsMuted);
+			p["refresh"] = Conversion.ObjectItem.ToBoolValue(IsRecording);
+			p["restore"] = Conversion.ObjectItem.ToBoolValue(IsDebug);
 			return p;
 		}
 

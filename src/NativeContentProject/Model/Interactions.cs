@@ -90,7 +90,7 @@ namespace BriroVia
                 contains.UpdateImage();
             }
 
-            pan.RoomView.StopSound("Impact_Plop.aifc", false);
+            pan.RoomView.RemoveEffect("Impact_Plop.aifc");
 
             return egg.Object.Moving;
         }

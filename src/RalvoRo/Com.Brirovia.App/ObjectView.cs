@@ -38,7 +38,7 @@ namespace BriroVia
 				ViewSprite parent = FindParentView();
 				RoomView.AddObjectView(this);
 				SetLogicalPosition(parent.ComputeConvertedPoint(pos, FindParentView()));
-				Mover.Delay(400000);
+				Presenter.Index = 400000;
 
 				DHObject obj = Object.held_by;
 				if (obj.IsType("object.gun"))
@@ -50,7 +50,7 @@ namespace BriroVia
 
 			if (!Object.BoolValue("held_and_frozen"))
 			{
-				Mover.Delay(200000);
+				Presenter.Index = 200000;
 			}
 		}
 
@@ -176,7 +176,7 @@ namespace BriroVia
 			{
 				o.Center = FindParentView().ComputeConvertedPoint(GetLogicalPosition(), RoomView);
 				o.SurfaceElevation = Object.SurfaceElevation + 25f;
-				float top = RoomView.Target.MaxDepth();
+				float top = RoomView.Target.GetHeight();
 				if (o.SurfaceElevation > top)
 				{
 					o.SurfaceElevation = top;

@@ -15,7 +15,7 @@ namespace BriroVia
             {
                 sound = objectView.PlaySound();
 
-                if (strct.Moving && sound.get_Volume() > 0f
+                if (strct.Moving && sound.Volume > 0f
                     && strct.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(16154)) > 0f
                     && strct.Vector_x == 0f)
                 {
@@ -24,13 +24,13 @@ namespace BriroVia
                         || leftEdge == strct.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(11348)))
                     {
                         AudioPlayback.AudioPlayer bump = objectView.RoomView.GetOrCreateEffect(RedK47D6Q0EhlUjlpLq.ReadResourceString(16180), false);
-                        bump.dKLvonvdAC(sound.get_Volume());
+                        bump.Volume = sound.Volume;
                     }
                 }
 
-                sound.dKLvonvdAC(Math.Abs(strct.Vector_x) / 3f);
+                sound.Volume = Math.Abs(strct.Vector_x) / 3f;
 
-                if (sound.get_Volume() < 0.05 && !strct.Moving)
+                if (sound.Volume < 0.05 && !strct.Moving)
                 {
                     sound.Stop();
                 }
@@ -80,7 +80,7 @@ namespace BriroVia
 
             strct.Center = new CCPoint(strct.Center.X + strct.Vector_x, strct.Center.Y);
             objectView.SetLogicalPosition(strct.Center);
-            objectView.Presenter.MoveToIndex((int)(strct.SurfaceElevation * 200f));
+            objectView.Presenter.Index = (int)(strct.SurfaceElevation * 200f);
 
             return;
         }
@@ -139,13 +139,13 @@ namespace BriroVia
 
         public static void Alarm_toggle(ObjectView view)
         {
-            if (view.BackgroundSound != null && view.BackgroundSound.uMPVwVEDHI())
+            if (view.BackgroundSound != null && view.BackgroundSound.IsPlaying())
             {
-                view.BackgroundSound.KIHVkOxDTF();
+                view.BackgroundSound.Stop();
             }
             else if (view.BackgroundSound != null)
             {
-                view.BackgroundSound.mHUVOSXasy();
+                view.BackgroundSound.Play();
             }
             else
             {
@@ -194,18 +194,18 @@ namespace BriroVia
                 {
                     return;
                 }
-                if (!shaver.BackgroundSound.uMPVwVEDHI())
+                if (!shaver.BackgroundSound.IsPlaying())
                 {
                     return;
                 }
-                shaver.BackgroundSound.KIHVkOxDTF();
+                shaver.BackgroundSound.Stop();
                 return;
             }
-            if (shaver.BackgroundSound != null && shaver.BackgroundSound.uMPVwVEDHI())
+            if (shaver.BackgroundSound != null && shaver.BackgroundSound.IsPlaying())
             {
                 return;
             }
-            shaver.PlayBackgroundSound(VarNames.Buzzsound).pgTV9a2gIt(1.0f);
+            shaver.PlayBackgroundSound(VarNames.Buzzsound).SetVolume(1.0f);
         }
 
         public static void Fireplace(ObjectView fire)
@@ -218,7 +218,7 @@ namespace BriroVia
                     return;
                 }
                 fire.PlayBackgroundSound(VarNames.Fire);
-                fire.BackgroundSound.pgTV9a2gIt(0.47f);
+                fire.BackgroundSound.SetVolume(0.47f);
                 fire.SetIsHidden(false);
 
                 if (fire.Object.Value(VarNames.Burntime) < 1)

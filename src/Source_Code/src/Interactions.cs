@@ -113,7 +113,7 @@ namespace BriroVia
                     item.Object.Center = new CCPoint(item.Object.Width / 2 + min, 0);
             }
 
-            item.RoomView.UpdateLayer(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27716), false);
+            item.RoomView.GetOrCreateEffect(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27716), false);
 
             if (narrowMargin)
                 item.Object.Center = new CCPoint(item.Object.Center.X, item.Object.Height / 2 + AppHelper.NextRandomValue() % 4 - 4);
@@ -128,7 +128,7 @@ namespace BriroVia
 
             item.UpdatePosition();
 
-            if (bag.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27676)).Count >= bag.Object.Value("space_number")
+            if (((FFSfZwiZ2YPCeakbbT.ObjectList)bag.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27676))).Count >= bag.Object.Value("space_number")
                 && !bag.Object.Moving
                 && bag.Object.IsHeld
                 && bag.Object.held_by.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5042)))
@@ -215,7 +215,7 @@ namespace BriroVia
 
             if (person.MPCisLocalTouch)
             {
-                DeviceEnvironment.GetCurrent().LoadRoom(targetRoom, (int)door.Object.Value("RoomType"), false);
+                DeviceEnvironment.Options.PlaceTileAt(targetRoom, (int)door.Object.Value("RoomType"), false);
                 ViewSprite.RunAnimationWithCallback(0.3, dismiss.Apply, dismiss.RemoveView);
                 return true;
             }

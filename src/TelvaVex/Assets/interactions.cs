@@ -35,7 +35,7 @@ namespace BriroVia
             {
                 item.Object.Center = new CCPoint(item.Object.Width / 2 + 10, 0);
             }
-            item.RoomView.FindObjectViewByObject("in_trolley", false);
+            item.RoomView.GetOrCreateEffect("in_trolley", false);
             item.Object.Center = new CCPoint(item.Object.Center.X, (item.Object.Height * 0.6f) / 2 - 32 + AppUtilities.AppHelper.NextRandomValue() % 6);
             item.UpdateImage();
             item.UpdatePosition();
@@ -112,7 +112,7 @@ namespace BriroVia
             fruit.Animating = true;
             fruit.Object.SurfaceElevation = 0;
             fruit.Object.Position_state = "";
-            fruit.Presenter.MoveToIndex(0);
+            fruit.Presenter.Index = 0;
             Effects2.ViewSprite.RunAnimationCore(0.15, 0, Easing.EaseType.QuadInOut, juice.ApplyPosition, juice.StartSlide);
             return true;
         }
@@ -135,7 +135,7 @@ namespace BriroVia
             }
             beep.Object.BoolValue("scanned", true);
             beep.Object.ObjectValue("entered", entered);
-            DHObject before = App.Sync.DeviceEnvironment.ObjectIndex()["door"];
+            DHObject before = App.Sync.DeviceEnvironment.ObjectIndex["door"];
             scan.ScanView = item.RoomView.FindObjectViewByObject(before);
             scan.ScanView.StopAllActions();
             scan.ScanView.SetNormalizedOpacity(1);
@@ -226,10 +226,10 @@ namespace BriroVia
                 }
             }
             item.PlayDropSound();
-            item.RoomView.FindObjectViewByObject(bag.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13698)), false).SetOpacityLevel(0.6f);
+            item.RoomView.FindObjectViewByName(bag.Object.String(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13698))).SetNormalizedOpacity(0.6f);
             float n = AppUtilities.AppHelper.NextRandomValue() % 21;
             item.Object.Center = new CCPoint(item.Object.Center.X, -item.Object.Height / 2 + 105 + n);
-            item.Presenter.MoveToIndex((int)n);
+            item.Presenter.Index = (int)n;
             item.UpdatePosition();
             return true;
         }
@@ -282,7 +282,7 @@ namespace BriroVia
             n = AppUtilities.AppHelper.NextRandomValue() % 20;
             item.Object.Center = new CCPoint(item.Object.Center.X, -item.Object.Height / 2 + n);
             item.UpdatePosition();
-            item.Presenter.MoveToIndex((int)n);
+            item.Presenter.Index = (int)n;
             return true;
         }
 

@@ -79,15 +79,15 @@ namespace BriroVia
 					canvas.SetDrawColor(new CCColor4F(0f, 0.5f, 0f, 1f));
 					canvas.DrawLineWidth(k / 4, arr[k] / 4f, (k + 1) / 4, arr[(k + 1) % 250] / 4f, 1f);
 					k = (c + 234) % 250;
-					canvas.SetLineColor(ColorPalette.GetGreen());
+					canvas.SetDrawColor(ColorPalette.GetGreen());
 					canvas.DrawLineWidth(k / 4, arr[k] / 4f, (k + 1) / 4, arr[(k + 1) % 250] / 4f, 1f);
-					canvas.SetLineColor(ColorPalette.GetWhite());
+					canvas.SetDrawColor(ColorPalette.GetWhite());
 				}
 				else
 					canvas.ClearCanvas();
 				canvas.DrawLineWidth((c - 1) / 4, last / 4f, c / 4, r / 4f, 1f);
 			}
-			view.GetSubviews()[0].Presenter.SetTexture(canvas.CaptureTexture());
+			view.GetSubviews()[0].Presenter.Sprite.Texture = canvas.CaptureTexture();
 		}
 
 		public static bool _return_to_mask_holderHolder(ObjectView mask, string holder)
@@ -160,14 +160,14 @@ namespace BriroVia
 				if (screen.GetNormalizedOpacity() > 0d)
 					screen.SetNormalizedOpacity(screen.GetNormalizedOpacity() - 0.01f);
 				warning.SetIsHidden(true);
-				firsttable.Presenter.MoveToIndex(1);
+				firsttable.Presenter.Index = 1;
 				if (patient != null)
-					bed.FindObjectView(patient).Presenter.MoveToIndex(1000);
+					bed.FindObjectView(patient).Presenter.Index = 1000;
 				glow.SetNormalizedOpacity(0f);
 			}
 			else
 			{
-				firsttable.Presenter.MoveToIndex(1000);
+				firsttable.Presenter.Index = 1000;
 				if (MyExtensions.IsEqualToString(patient.PersonType, "Grownup") || MyExtensions.IsEqualToString(patient.PersonType, "Kid"))
 					firsttable.Object.State = "xray";
 				else

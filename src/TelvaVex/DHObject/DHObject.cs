@@ -23,7 +23,7 @@ namespace BriroVia
 			if (val == (float)NumberValue(key)) return;
 
 			StoreState();
-			values.SetValue(key, val);
+			values.SetObjectForKey(val, key);
 			DirtyValues.Add(key);
 			ObjectHandlers.ProcessDHObject(this);
 		}
@@ -104,8 +104,8 @@ namespace BriroVia
 
 			if (surface == null)
 			{
-				z = GetBottomCenterPoint().Y;
-				z += (float)NumberValue("z_rise");
+				Depth = GetBottomCenterPoint().Y;
+				Depth += (float)NumberValue("z_rise");
 				return null;
 			}
 
@@ -119,20 +119,20 @@ namespace BriroVia
 			}
 
 			if (surface.BoolValue("heavy"))
-				Z = GetBottomCenterPoint().Y - offset;
+				SurfaceElevation = GetBottomCenterPoint().Y - offset;
 			else
-				Z = surface.Z - offset;
+				SurfaceElevation = surface.SurfaceElevation - offset;
 
-			z += (float)NumberValue("z_rise");
-			z += (float)surface.NumberValue("z_rise");
+			Depth += (float)NumberValue("z_rise");
+			Depth += (float)surface.NumberValue("z_rise");
 
 			if (margin > 0 && risen.Y >= y_rock && risen.Y <= y_rock + margin)
 			{
 				Center = new CCPoint(risen.X, risen.Y);
 				float depth = margin - (Center.Y - y_rock);
-				z = surface.Z - depth;
-				z += (float)NumberValue("z_rise");
-				z += (float)surface.NumberValue("z_rise");
+				Depth = surface.SurfaceElevation - depth;
+				Depth += (float)NumberValue("z_rise");
+				Depth += (float)surface.NumberValue("z_rise");
 			}
 
 			return surface;
@@ -190,7 +190,7 @@ namespace BriroVia
 			Collections2.ObjectList d = new Collections2.ObjectList(new Conversion.ObjectItem[]
 				{
 					new PointValue(p),
-					Conversion.ObjectItem.FromObject(ObjectTime()),
+					Conversion.ObjectItem.FromObject(ObjectTime().Value),
 					Conversion.ObjectItem.ToDoubleObject(speed),
 					Conversion.ObjectItem.ToDoubleObject(dx),
 					Conversion.ObjectItem.ToDoubleObject(dy)
@@ -211,11 +211,11 @@ namespace BriroVia
 			Center = point;
 			if ((float)NumberValue(StringResources.ReadResourceString(5174)) > 0)
 			{
-				z = (float)NumberValue(StringResources.ReadResourceString(5174));
+				Depth = (float)NumberValue(StringResources.ReadResourceString(5174));
 			}
 			else
 			{
-				z = GetBottomCenterPoint().Y;
+				Depth = GetBottomCenterPoint().Y;
 			}
 
 			if (BoolValue(StringResources.ReadResourceString(8252))) return null;

@@ -253,7 +253,7 @@ namespace BriroVia
             if (reposition.SecondaryAnchor != null)
                 reposition.SecondaryAnchor.Center = new CCPoint(reposition.SecondaryAnchor.Center.X, reposition.SecondaryAnchor.Center.Y + 13f);
 
-            ViewSprite.RunAnimationCore(0.25, 0, Easing.EaseType.Linear, new Action(reposition.pYcbpaHsSj), null);
+            ViewSprite.RunAnimationCore(0.25, 0, Easing.EaseType.Linear, new Action(reposition.Apply), null);
 
             if (reposition.Primary != null)
                 reposition.Primary.SetTouchEnabled(false);

@@ -19,7 +19,7 @@ namespace BriroVia
 				((CCNode)View).ScaleX = View.Object.Bool(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13354)) ? -1f : 1f;
 				((CCNode)View).ScaleY = 1f;
 				View.Object.SurfaceElevation = View.Object.Center.Y + View.Object.Height / 2f;
-				View.Presenter.MoveToIndex((int)(200f * View.Object.SurfaceElevation));
+				View.Presenter.Index = (int)(200f * View.Object.SurfaceElevation);
 			}
 		}
 

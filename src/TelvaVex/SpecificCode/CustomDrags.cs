@@ -49,7 +49,7 @@ namespace BriroVia
                         obj.Object.Held_by.Drop(obj.Object);
                         obj.SetLogicalPosition(obj.RoomView.ConvertPointFrom(obj.GetLogicalPosition(), obj.FindParentView()));
                         obj.RoomView.AddSubview(obj);
-                        obj.Presenter.MoveToIndex(200000);
+                        obj.Presenter.Index = 200000;
                         ViewSprite.RunAnimation(0.3D, context.Pulse);
                         return false;
                     }
@@ -167,7 +167,7 @@ namespace BriroVia
 
             }
             else obj.Object.SurfaceElevation = 2000; //reset
-            obj.Presenter.MoveToIndex((int)obj.Object.SurfaceElevation * 200); //resort
+            obj.Presenter.Index = (int)obj.Object.SurfaceElevation * 200; //resort
             var cont = (HomeLayer)obj.RoomView.FindParentView();
             if (touch.GetPhase() == TouchPhase.TouchPhase.Start)
             {
@@ -250,7 +250,7 @@ namespace BriroVia
                                 {
                                 if (touch.GetPhase() == TouchPhase.TouchPhase.Start)
                                 {
-                                    ViewSprite.RunAnimationCore(0.2, 0, EaseType.End, context.ApplyPoint, null);
+                                    ViewSprite.RunAnimationCore(0.2, 0, EaseType.End, context.Apply, null);
                                     break;
                                 }
                                 obj.SetLogicalPosition(context.Point);

@@ -19,25 +19,25 @@ namespace BriroVia
 		public static void MPC_ambulanceXXX(ObjectView car)
 		{
 			AudioPlayer siren = car.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(15554), true);
-			siren.set_Position(car.Object.Value(ResourceStrings.ReadResourceString(15384)));
-			siren.set_Looping(true);
-			float level = siren.get_Volume();
+			siren.Position = car.Object.Value(ResourceStrings.ReadResourceString(15384));
+			siren.Looping = true;
+			float level = siren.Volume;
 			if (car.Object.Bool(ResourceStrings.ReadResourceString(15554)))
 			{
-				level = siren.get_Position() - 0.5f;
-				if (level > siren.get_Volume())
+				level = siren.Position - 0.5f;
+				if (level > siren.Volume)
 				{
-					level = siren.get_Volume() + 0.05f;
+					level = siren.Volume + 0.05f;
 				}
 			}
 			else
 			{
 				level -= 0.01f;
-				siren.set_Position(level + 0.5f);
+				siren.Position = level + 0.5f;
 			}
 			level = Math.Min(level, 1f);
 			level = Math.Max(level, 0f);
-			siren.set_Volume(level);
+			siren.Volume = level;
 		}
 
 		public static void Ambulance(ObjectView car)
@@ -194,7 +194,7 @@ namespace BriroVia
 			}
 			AudioPlayer siren = car.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(15554), true);
 			float rate = car.Object.Value(ResourceStrings.ReadResourceString(15384));
-			siren.set_Looping(true);
+			siren.Looping = true;
 			float targetRate = Math.Abs(recentTravel) / 500f + 1f;
 			if (rate < targetRate)
 			{
@@ -205,13 +205,13 @@ namespace BriroVia
 				rate -= 0.01f;
 			}
 
-			float level = siren.get_Volume();
+			float level = siren.Volume;
 			if (car.Object.Bool(ResourceStrings.ReadResourceString(15554)))
 			{
 				level = rate - 0.5f;
-				if (level > siren.get_Volume())
+				if (level > siren.Volume)
 				{
-					level = siren.get_Volume() + 0.05f;
+					level = siren.Volume + 0.05f;
 				}
 			}
 			else
@@ -221,15 +221,15 @@ namespace BriroVia
 			}
 			level = Math.Min(level, 1f);
 			level = Math.Max(level, 0f);
-			siren.set_Volume(level);
-			siren.set_Position(rate);
+			siren.Volume = level;
+			siren.Position = rate;
 			car.Object.ValueValue(ResourceStrings.ReadResourceString(15384), (double)rate);
 			if (car.Object.Moving)
 			{
 				return;
 			}
 			car.Object.SurfaceElevation = car.Object.Center.Y + car.Object.Height * car.ScaleY / 2f;
-			car.Presenter.MoveToIndex(200 * (int)car.Object.SurfaceElevation);
+			car.Presenter.Index = 200 * (int)car.Object.SurfaceElevation;
 			double frameFactor = GameClock.GetDeltaTime() / 0.02;
 			float friction = 0.95f;
 			bool atEdge = false;

@@ -24,13 +24,13 @@ namespace BriroVia
 			{
 				return;
 			}
-			var view = (ObjectView)cup.Parent();
+			var view = (ObjectView)cup.Parent;
 			if (!view.Object.Name.IsEqualToString(ResourceStrings.ReadResourceString(20438)))
 			{
 				return;
 			}
 			cup.SetRotationAngle(0f);
-			((ObjectView)cup.Parent()).PlaySound();
+			((ObjectView)cup.Parent).PlaySound();
 			var dHObject = view.Object;
 			var list = ((ObjectList)dHObject.GetObjectsOn(ResourceStrings.ReadResourceString(20078))).Copy();
 			using (var enumerator = ((ObjectList)dHObject.GetObjectsOn(ResourceStrings.ReadResourceString(20078))).GetEnumerator())
@@ -48,7 +48,7 @@ namespace BriroVia
 			if (list.Count > 0)
 			{
 				DHObject item2 = list[0] as DHObject;
-				ObjectView firstView = ((ObjectView)cup.Parent()).FindObjectView(item2);
+				ObjectView firstView = ((ObjectView)cup.Parent).FindObjectView(item2);
 				if (firstView.GetIsHidden())
 				{
 					flag = false;
@@ -73,7 +73,7 @@ namespace BriroVia
 			{
 				objectView.SetTouchEnabled(true);
 			}
-			GameClock.GetInstance().MinimizeObjectAnimated(cup, cup.Object.Animator_method);
+			GameClock.GetInstance().RunAnimator(cup, cup.Object.Animator_method);
 		}
 
 		public static void Setup_finished_tray(ObjectView holder)
@@ -139,16 +139,16 @@ namespace BriroVia
 			{
 				return;
 			}
-			ObjectView objectView = (ObjectView)item.Parent();
+			ObjectView objectView = (ObjectView)item.Parent;
 			if (!objectView.Object.IsType(ResourceStrings.ReadResourceString(16428)))
 			{
 				return;
 			}
 			item.Object.StartMoving();
 			item.RoomView.GetOrCreateEffect(item.Object.String(ResourceStrings.ReadResourceString(20266)), false);
-			Init_lollipops((ObjectView)item.Parent());
-			List<DHObject> list = (from e in (IEnumerable<DHObject>)item.RoomView.Target.GetAllObjectsOn(ResourceStrings.ReadResourceString(20620))
-				orderby SortKeys.Shared.GetSortKey(e)
+			Init_lollipops((ObjectView)item.Parent);
+			List<DHObject> list = (from e in (IEnumerable<DHObject>)item.RoomView.Target.FindAllByType(ResourceStrings.ReadResourceString(20620))
+				orderby SortKeys.Shared.GameKey2(e)
 				select e).ToList();
 			while (list.Count > 15)
 			{
@@ -161,7 +161,7 @@ namespace BriroVia
 				}
 				else
 				{
-					ViewSprite.RunAnimationWithCallback(0.5, d.Animate, d.DestroyView);
+					ViewSprite.RunAnimationWithCallback(0.5, d.FadeOutAndDestroy, d.DestroyView);
 				}
 				list.RemoveAt(0);
 			}
@@ -206,7 +206,7 @@ namespace BriroVia
 		public static void Record_announcement(ObjectView mic)
 		{
 			DeviceEnvironment audioRecorder = DeviceEnvironment.GetInstance();
-			if (audioRecorder.IsReady())
+			if (audioRecorder.IsReady)
 			{
 				return;
 			}

@@ -261,7 +261,7 @@ namespace BriroVia
 			{
 				Animations.Ps_till(AnimatedView);
 
-				MovingView.Presenter.MoveToIndex(AnchorView.Presenter.Index + 1);
+				MovingView.Presenter.Index = AnchorView.Presenter.Index + 1;
 
 				Effects2.ViewSprite.RunAnimationCore(1d, 0d, Easing.EaseType.Quad, OnMoved, OnFadeDone);
 			}
@@ -373,7 +373,7 @@ namespace BriroVia
 				Behaviors.ObjectPager.Instance.SelectObject(ItemView.Object);
 				Behaviors.ObjectPager.Instance.RequestRedraw();
 
-				FloatAction.FloatingView.Object.PlaceAtMinz(FloatAction.FloatingView.GetLogicalPosition(), ItemView.Object.Z);
+				FloatAction.FloatingView.Object.PlaceAtMinz(FloatAction.FloatingView.GetLogicalPosition(), ItemView.Object.SurfaceElevation);
 
 				Effects2.ViewSprite.RunAnimation(0.1, FloatAction.Finish);
 

@@ -19,7 +19,7 @@ namespace BriroVia
 			
 			ViewSprite.RunAnimationWithCallback (0.3, delegate {
 				
-				ad.SetLogicalPosition (new CCPoint (ad.GetLogicalPosition ().X, current_car.Object.Position.Y - 500));
+				ad.SetLogicalPosition (new CCPoint (ad.GetLogicalPosition ().X, current_car.Object.Center.Y - 500));
 			
 			}, delegate {
 				
@@ -46,13 +46,13 @@ namespace BriroVia
 				
 				arrow.Object.State = "Down";
 				
-				if (arrow.Object.Room.PhH1q9oktc () == 3) {
+				if (arrow.Object.Room.GetIndex () == 3) {
 					
-					arrow.RoomView.Target.FmiSvCnuyB (false);
+					arrow.RoomView.Target.SetLocked (false);
 				}
 			} else {
 				
-				arrow.RoomView.Target.FmiSvCnuyB (true);
+				arrow.RoomView.Target.SetLocked (true);
 				
 				if (!DeviceEnvironment.IsEnabledWithDefault (RedK47D6Q0EhlUjlpLq.ReadResourceString (6976), false)) {
 					
@@ -94,17 +94,17 @@ namespace BriroVia
 		public static void Arrow_to_street (ObjectView arrow)
 		{
 			
-			if (arrow.RoomView.Target.j6Y1B1SrZD () >= arrow.GetLogicalPosition ().Y) {
+			if (arrow.RoomView.Target.GetMenuHeight () >= arrow.GetLogicalPosition ().Y) {
 				
 				return;
 
 			} else {
 				
-				arrow.SetLogicalPosition (new CCPoint (arrow.GetLogicalPosition ().X, (float)arrow.RoomView.Target.j6Y1B1SrZD ()));
+				arrow.SetLogicalPosition (new CCPoint (arrow.GetLogicalPosition ().X, (float)arrow.RoomView.Target.GetMenuHeight ()));
 				
 				arrow.Object.SurfaceElevation = arrow.GetLogicalPosition ().Y;
 				
-				arrow.Presenter.MoveToIndex ((int)arrow.Object.SurfaceElevation * 200);
+				arrow.Presenter.Index = (int)arrow.Object.SurfaceElevation * 200;
 			}
 		}
 
@@ -304,7 +304,7 @@ namespace BriroVia
 		public static void Cot_mobile_animal (ObjectView horse)
 		{
 			
-			DHObject carousel = horse.RoomView.Target.Jqr17tfyaY ("Mobile");
+			DHObject carousel = horse.RoomView.Target.FindObjectByName ("Mobile");
 			
 			float angle_y = (carousel.Value ("horse_x") + horse.Object.Value ("horse_offset")) % 360;
 			
@@ -316,7 +316,7 @@ namespace BriroVia
 			
 			horse.Object.SurfaceElevation = zoom * 50 + 51;
 			
-			horse.Presenter.MoveToIndex ((int)horse.Object.SurfaceElevation * 200);
+			horse.Presenter.Index = (int)horse.Object.SurfaceElevation * 200;
 			
 			float rotation = angle_y;
 			
@@ -361,7 +361,7 @@ namespace BriroVia
 			
 			DHObject toggle = DeviceEnvironment.GetCachedObject2 (RedK47D6Q0EhlUjlpLq.ReadResourceString (21712));
 			
-			DHObject c = v.Object.Room.Jqr17tfyaY ("Mobile");
+			DHObject c = v.Object.Room.FindObjectByName ("Mobile");
 			
 			if (!c.Bool ("on")) {
 				

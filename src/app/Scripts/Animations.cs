@@ -52,18 +52,18 @@ namespace BriroVia
             {
                 ButtonFadeStep step = new ButtonFadeStep();
                 step.Touch = door;
-                step.Target = step.Touch.Screen.RoomView.FindObjectViewByObject(StringResources.ReadResourceString(11934));
+                step.Target = step.Touch.Screen.RoomView.FindObjectViewByName(StringResources.ReadResourceString(11934));
                 step.Target.SetIsHidden(false);
                 step.Target.SetNormalizedOpacity(0f);
                 ViewSprite.RunAnimation(0.4, new Action(step.FadeIn));
                 return;
             }
 
-            DHObject key = door.Screen.RoomView.Target.FindObject(door.Screen.Object.StringValue(StringResources.ReadResourceString(11950)));
+            DHObject key = door.Screen.RoomView.Target.FindObjectByName(door.Screen.Object.StringValue(StringResources.ReadResourceString(11950)));
             if (key != null && !key.Open)
                 return;
 
-            door.Button = door.Screen.RoomView.FindObjectViewByObject(StringResources.ReadResourceString(11980));
+            door.Button = door.Screen.RoomView.FindObjectViewByName(StringResources.ReadResourceString(11980));
             if (door.Button != null)
                 door.Button.SetNormalizedOpacity(0.5f);
 
@@ -76,7 +76,7 @@ namespace BriroVia
                 door.Item = environment.FindFloorByLevel((int)door.Screen.Object.NumberValue(StringResources.ReadResourceString(12012)), (int)door.Screen.Object.NumberValue(StringResources.ReadResourceString(12062)));
             }
 
-            ViewSprite.RunAnimationWithCallback(0.1, SortKeys.OnPlain ?? (SortKeys.OnPlain = new Action(SortKeys.Shared.Tick)), new Action<bool>(door.Finish));
+            ViewSprite.RunAnimationWithCallback(0.1, SortKeys.OnPlain ?? (SortKeys.OnPlain = new Action(SortKeys.Shared.Ignore)), new Action<bool>(door.OnTouchFinished));
         }
 
         public static void Ovenheat(ObjectView oven)
@@ -114,20 +114,20 @@ namespace BriroVia
         public static void Bunsen(ObjectView bunsen)
         {
             AudioPlayer sound = bunsen.PlaySound();
-            ObjectView flame = bunsen.RoomView.FindObjectViewByObject("flame");
+            ObjectView flame = bunsen.RoomView.FindObjectViewByName("flame");
 
             if (!flame.Object.BoolValue(StringResources.ReadResourceString(12184)))
             {
                 flame.Object.BoolValue(StringResources.ReadResourceString(12184), true);
                 sound.Looping = true;
-                sound.SetVolume(1f);
-                bunsen.RoomView.ActivateBunsenBurnersInReach("bunsen_transition", false);
+                sound.Volume = 1f;
+                bunsen.RoomView.GetOrCreateEffect("bunsen_transition", false);
             }
             else
             {
                 flame.Object.BoolValue(StringResources.ReadResourceString(12184), false);
                 sound.Looping = false;
-                sound.SetVolume(0f);
+                sound.Volume = 0f;
             }
 
         }
@@ -149,8 +149,8 @@ namespace BriroVia
 
         public static void Newtons_cradle_init(ObjectView cradle)
         {
-            List<DHObject> strings = cradle.Object.Room.ChildrenByName("newtons_string");
-            List<DHObject> balls = cradle.Object.Room.ChildrenByName("newtons_ball");
+            List<DHObject> strings = cradle.Object.Room.FindAllByName("newtons_string");
+            List<DHObject> balls = cradle.Object.Room.FindAllByName("newtons_ball");
             cradle.RoomView.CreateBody(cradle);
             cradle.B2Body.SetType(b2BodyType.b2_staticBody);
 
@@ -187,8 +187,8 @@ namespace BriroVia
 
         public static void MPC_newtons_cradle(ObjectView cradle)
         {
-            List<DHObject> strings = cradle.Object.Room.ChildrenByName("newtons_string");
-            List<DHObject> balls = cradle.Object.Room.ChildrenByName("newtons_ball");
+            List<DHObject> strings = cradle.Object.Room.FindAllByName("newtons_string");
+            List<DHObject> balls = cradle.Object.Room.FindAllByName("newtons_ball");
             
 
             for (int i = 0; i < strings.Count; i++)
@@ -203,8 +203,8 @@ namespace BriroVia
 
         public static void Newtons_cradle(ObjectView cradle)
         {
-            List<DHObject> strings = cradle.Object.Room.ChildrenByName("newtons_string");
-            List<DHObject> balls = cradle.Object.Room.ChildrenByName("newtons_ball");
+            List<DHObject> strings = cradle.Object.Room.FindAllByName("newtons_string");
+            List<DHObject> balls = cradle.Object.Room.FindAllByName("newtons_ball");
             ObjectView ball, String;
 
             for (int i = 0; i < strings.Count; i++)
@@ -229,7 +229,7 @@ namespace BriroVia
             bodyDef = new b2BodyDef();
             bodyDef.type = b2BodyType.b2_dynamicBody;
             CCPoint posBall = ball.GetLogicalPosition();
-            bodyDef.position.Set(posBall.X / 90.0f, (cradle.Object.Room.GetRoomHeight() - posBall.Y) / 90.0f);
+            bodyDef.position.Set(posBall.X / 90.0f, (cradle.Object.Room.GetHeight() - posBall.Y) / 90.0f);
             bodyDef.userData = ball;  // save ball to simulation environment
             body = String.B2Body.World.CreateBody(bodyDef);
 
@@ -257,8 +257,8 @@ namespace BriroVia
 
             ball.Object.SurfaceElevation = 311;
             String.Object.SurfaceElevation = 310;
-            ball.Presenter.MoveToIndex(62200);
-            String.Presenter.MoveToIndex(62000);
+            ball.Presenter.Index = 62200;
+            String.Presenter.Index = 62000;
 
             return String;
         }

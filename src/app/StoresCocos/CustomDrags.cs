@@ -37,7 +37,7 @@ namespace BriroVia
 					DHObject holder = me.Object.MoveToSurface(me.Object.Value (pp.Default.A1_product_overlay));
 					float y = me.Object.Center.Y;
 					me.Object.Center = center;
-					me.Presenter.MoveToIndex ((int)(200 * (y + me.Object.Height / 2)));
+					me.Presenter.Index = (int)(200 * (y + me.Object.Height / 2));
 					return true;
 			}
 			return false;
@@ -45,10 +45,10 @@ namespace BriroVia
 
 		public static bool Po_drawer(TouchHandler touch) {
 			ObjectView me = (ObjectView)touch.TargetView;
-			if (me.Presenter.GetTag() != 0) {
+			if (me.Presenter.Index != 0) {
 				foreach (ViewSprite sibling in me.FindParentView().GetSubviews()) {
 					ObjectView drawer = (ObjectView)sibling;
-					if (drawer.Presenter.GetTag() == 0) {
+					if (drawer.Presenter.Index == 0) {
 						me = drawer;
 					}
 				}
@@ -163,7 +163,7 @@ namespace BriroVia
 						context.View.Object.StartMoving();
 						context.View.SetLogicalPosition (context.View.RoomView.ConvertPointFrom (context.View.GetLogicalPosition(), context.View.FindParentView()));
 						context.View.RoomView.AddSubview (context.View);
-						context.View.Presenter.MoveToIndex (200000);
+						context.View.Presenter.Index = 200000;
 						ViewSprite.RunAnimation (0.3, new Action (context.Move));
 						context.View.Object.Drop_position_state = "";
 						context.View.Object.ObjectValue (pp.Default.A1_joint, null);

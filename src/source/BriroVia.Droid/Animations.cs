@@ -20,14 +20,14 @@ namespace BriroVia
 			DHObject rope_object = DeviceEnvironment.GetCachedObject2(balloon.Object.String(ResourceStrings.ReadResourceString(17956)));
 			if (rope_object.Room != balloon.Object.Room)
 			{
-				balloon.Object.Room.MoveChild(balloon.Object, rope_object.Room);
+				balloon.Object.Room.MoveObjectTo(balloon.Object, rope_object.Room);
 				balloon.RemoveFromSuperview();
 				return;
 			}
-			ObjectView rope_end = balloon.RoomView.FindObjectView(balloon.Object.String(ResourceStrings.ReadResourceString(17956)));
+			ObjectView rope_end = balloon.RoomView.FindObjectViewByName(balloon.Object.String(ResourceStrings.ReadResourceString(17956)));
 			if (rope_end == null)
 				return;
-			rope_end.RoomView.EnsureLoaded(ResourceStrings.ReadResourceString(18138));
+			rope_end.RoomView.LoadEffect(ResourceStrings.ReadResourceString(18138), false);
 			if (rope_end.B2Body == null)
 			{
 				if (!Rope_init(balloon, rope_end))
@@ -100,7 +100,7 @@ namespace BriroVia
 			}
 			double mass = balloon.B2Body.Mass;
 			balloon.B2Body.ApplyForce(new b2Vec2(0f, (float)(9.8 * mass * 3.5)), balloon.B2Body.WorldCenter);
-			bool fg = ExtensionMethods.MyExtensions.BoolValue(balloon.Object.Room.TheGame().GetSetting("foreground"));
+			bool fg = ExtensionMethods.MyExtensions.BoolValue(balloon.Object.Room.GetConfig().GetSetting("foreground"));
 
 			if (!rope_end.Object.Held)
 			{
@@ -133,7 +133,7 @@ namespace BriroVia
 
 			if (fg)
 			{
-				if (DeviceEnvironment.IsRecording())
+				if (DeviceEnvironment.IsRecording)
 				{
 					if (AppHelper.NextRandomValue() % 10 > 2)
 					{
@@ -172,12 +172,12 @@ namespace BriroVia
 				}
 			}
 
-			balloon.Presenter.MoveToIndex((int)(rope_end.Object.SurfaceElevation + 5f) * 200 + 10);
+			balloon.Presenter.Index = (int)(rope_end.Object.SurfaceElevation + 5f) * 200 + 10;
 			balloon.Object.SurfaceElevation = rope_end.Object.SurfaceElevation;
 			DHObject holding = rope_end.Object.Held_by;
 			if (holding != null && holding.Moving)
 			{
-				balloon.Presenter.MoveToIndex(400000);
+				balloon.Presenter.Index = 400000;
 			}
 
 			CCPoint p2 = rope_end.RoomView.ConvertPointFrom(rope_end.GetLogicalPosition(), rope_end.FindParentView());
@@ -198,9 +198,9 @@ namespace BriroVia
 
 		public static void Dial(ObjectView view)
 		{
-			ObjectView dial = view.RoomView.FindObjectView(view.Object.String("dial"));
+			ObjectView dial = view.RoomView.FindObjectViewByName(view.Object.String("dial"));
 			dial.StopSound();
-			view.RoomView.GetOrCreateEffect("police/policekeypad", false).DelayDone(0.2f);
+			view.RoomView.GetOrCreateEffect("police/policekeypad", false).FadeOut(0.2f);
 			DHObject holder = dial.Object.Held_by;
 			if (holder != null && holder.IsType("police"))
 				return;
@@ -211,7 +211,7 @@ namespace BriroVia
 			tones.Add(ResourceStrings.ReadResourceString(23742));
 			tones.Add(ResourceStrings.ReadResourceString(23748));
 			string sound = ResourceStrings.ReadResourceString(23754) + tones[AppHelper.NextRandomValue() % tones.Count].ToString();
-			view.RoomView.GetOrCreateEffect(sound, false).DelayDone(0.1f);
+			view.RoomView.GetOrCreateEffect(sound, false).FadeOut(0.1f);
 			var d = (int)dial.Object.Value("counting") + 1;
 			dial.Object.ValueValue("counting", d);
 			if (d == 8)

@@ -159,6 +159,12 @@ namespace CocosSharp
             return Array.IndexOf(Elements, item, 0, count);
         }
 
+        // Index of an element, or -1 (BriroVia's Hanger_rail drag looks up a view among its siblings).
+        public int FastIndexOf(T item)
+        {
+            return IndexOf(item);
+        }
+
         internal void RemoveAt(int index)
         {
             if ((uint)index >= (uint)count)

@@ -125,7 +125,7 @@ namespace BriroVia
 				xobject.UpdateImage();
 				subject.PlaySound();
 				xobject.UpdatePosition();
-				xobject.Presenter.MoveToIndex(1);
+				xobject.Presenter.Index = 1;
 
 				return true;
 			}

@@ -16,7 +16,7 @@ namespace BriroVia
 	{
 		static void RemoveOldestObjectsMax(ObjectView thing, int max)
 		{
-			var objectsSimilarToThing = thing.RoomView.Target.GetObjectsByName(thing.Object.Name).OrderBy(
+			var objectsSimilarToThing = thing.RoomView.Target.FindAllByName(thing.Object.Name).OrderBy(
 				o => o.Value("rawArg")).ToList();
 
 			while (objectsSimilarToThing.Count > max)
@@ -122,7 +122,7 @@ namespace BriroVia
 			if (v.Object.GetObjectOn("arg") != null)
 				return;
 
-			var o = v.Object.Room.GetObjectById("Pizza_Dough");
+			var o = v.Object.Room.FindObjectByName("Pizza_Dough");
 
 			if (o.GetObjectOn("Pizza_Flour") != null)
 				return;
@@ -133,7 +133,7 @@ namespace BriroVia
 
 			foreach(string s in emptyToppingIDs)
 			{
-				DHObject potentialTopping = v.Object.Room.GetObjectById(s);
+				DHObject potentialTopping = v.Object.Room.FindObjectByName(s);
 				DHObject fill = potentialTopping.GetObjectOn("Pizza_Fill");
 				if(fill != null && fill.Value("Pizza_Amt") == 0)
 				{
@@ -144,7 +144,7 @@ namespace BriroVia
 			if (!foundEmpty)
 				return;
 
-			foreach (var o1 in v.RoomView.Target.GetObjectsByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(26904)))
+			foreach (var o1 in v.RoomView.Target.FindAllByName(RedK47D6Q0EhlUjlpLq.ReadResourceString(26904)))
 			{
 				if (o1.Moving)
 					return;
@@ -284,15 +284,15 @@ namespace BriroVia
 
 			iconholder.SetIsHidden(false);
 
-			if (iconholder.Presenter.Owner() == null)
+			if (iconholder.Presenter.Owner == null)
 			{
 				var clipFrame = SpriteCache.CreateFromName(RedK47D6Q0EhlUjlpLq.ReadResourceString(26972));
 				var rectClip = new SpriteNode();
 
-				rectClip.Frame(CGRect.Make(0f, 0f, clipFrame.GetContentSize().Width, clipFrame.GetContentSize().Height));
+				rectClip.Frame = CGRect.Make(0f, 0f, clipFrame.GetContentSize().Width, clipFrame.GetContentSize().Height);
 				rectClip.SetContent(clipFrame.GetOrLoadSprite());
 
-				iconholder.Presenter.Owner(rectClip);
+				iconholder.Presenter.Owner = rectClip;
 			}
 
 			float cookFade = pizza.Value("CookFade") / 1000f;

@@ -66,32 +66,32 @@ namespace GameApp
 
 			b.RunWithScene(scene);
 
-			if (DeviceEnvironment.GetCurrentScene() != null)
+			if (DeviceEnvironment.Options != null)
 			{
 				GameClock.GetInstance().Reset();
 				GC.Collect();
 			}
-			DeviceEnvironment.Options(new GameScene());
+			DeviceEnvironment.Options = new GameScene();
 
-			session = DeviceEnvironment.GetCurrentScene();
+			session = DeviceEnvironment.Options;
 			session.Initialize();
 			ViewSprite background = session.GetBackgroundSprite();
 
 			SplashScene _sceneFrontground = new SplashScene();
-			_sceneFrontground.Popup(session);
+			_sceneFrontground.Popup = session;
 			ViewSprite root = (ViewSprite)scene.Children[0].Children[0];
-			root.AddSubview(_sceneFrontground.SceneRoot2());
+			root.AddSubview(_sceneFrontground.SceneRoot2);
 			session.Mode = _sceneFrontground;
 			_sceneFrontground.BuildLayout();
-			_sceneFrontground.MainLayer().AddSubview(background);
-			_sceneFrontground.MainLayer().SetLogicalPosition(new CCPoint(765f, 236f));
-			_sceneFrontground.MainLayer().SetContentBounds(new CGRect(0, 0, 1024, 768));
+			_sceneFrontground.MainLayer.AddSubview(background);
+			_sceneFrontground.MainLayer.SetLogicalPosition(new CCPoint(765f, 236f));
+			_sceneFrontground.MainLayer.SetContentBounds(new CGRect(0, 0, 1024, 768));
 			float s = 0.3659f;
-			_sceneFrontground.MainLayer().SetUniformBaseScale(s);
-			_sceneFrontground.MainLayer().SetRotationAngle(3.6f);
-			_sceneFrontground.MainLayer().SetNormalizedOpacity(0f);
-			_sceneFrontground.MainLayer().SetTouchEnabled(false);
-			_sceneFrontground.SceneRoot2().SetLogicalPosition(new CCPoint(root.GetContentBounds().size.Width / root.GetBaseScaleX() / 2f, -root.GetContentBounds().size.Height / root.GetBaseScaleX() / 2f));
+			_sceneFrontground.MainLayer.SetUniformBaseScale(s);
+			_sceneFrontground.MainLayer.SetRotationAngle(3.6f);
+			_sceneFrontground.MainLayer.SetNormalizedOpacity(0f);
+			_sceneFrontground.MainLayer.SetTouchEnabled(false);
+			_sceneFrontground.SceneRoot2.SetLogicalPosition(new CCPoint(root.GetContentBounds().size.Width / root.GetBaseScaleX() / 2f, -root.GetContentBounds().size.Height / root.GetBaseScaleX() / 2f));
 
 			AppHelper.SetBool(ReadResourceString(6302), true);
 			AppHelper.SetBool(ReadResourceString(6344), true);
@@ -113,7 +113,7 @@ namespace GameApp
 			InitializeAll(application, mainWindow);
 			if (firstLaunch)
 			{
-				DeviceEnvironment.GetCurrentScene().Refresh(false);
+				DeviceEnvironment.Options.Refresh(false);
 				HandleLaunchExtra();
 			}
 			DeviceEnvironment.StartAsyncSync();
@@ -152,7 +152,7 @@ namespace GameApp
 
 		public void ResumeGame()
 		{
-			DeviceEnvironment.GetCurrentScene().ShowStatus();
+			DeviceEnvironment.Options.ShowStatus();
 		}
 
 		private string GetLaunchExtra()
@@ -172,7 +172,7 @@ namespace GameApp
 			AppHelper.InitLogging(ReadResourceString(6898));
 			if (session == null)
 			{
-				session = DeviceEnvironment.GetCurrentScene();
+				session = DeviceEnvironment.Options;
 			}
 			string b = string.Concat(AppHelper.GetFilesDirPath(), ReadResourceString(6954));
 			Directory.CreateDirectory(b);
@@ -248,7 +248,7 @@ namespace GameApp
 			DeviceEnvironment.GetInstance().RefreshPackageFlags();
 			if (DeviceEnvironment.GetInstance().IsEnabled())
 			{
-				GameScene a = DeviceEnvironment.GetCurrentScene();
+				GameScene a = DeviceEnvironment.Options;
 				if (a != null)
 				{
 					SplashScene b2 = a.Mode;
@@ -257,7 +257,7 @@ namespace GameApp
 						b2.ShowOverlay();
 					}
 				}
-				GameScene a2 = DeviceEnvironment.GetCurrentScene();
+				GameScene a2 = DeviceEnvironment.Options;
 				if (a2 != null)
 				{
 					SplashScene spinner = a2.Mode;
@@ -274,7 +274,7 @@ namespace GameApp
 			string logFile = latest?.Item1;
 			if (logFile != null && !logFile.Equals(ReadResourceString(7156)))
 			{
-				GameScene a = DeviceEnvironment.GetCurrentScene();
+				GameScene a = DeviceEnvironment.Options;
 				if (a != null)
 				{
 					SplashScene b2 = a.Mode;
@@ -283,7 +283,7 @@ namespace GameApp
 						b2.ShowOverlay();
 					}
 				}
-				GameScene bb = DeviceEnvironment.GetCurrentScene();
+				GameScene bb = DeviceEnvironment.Options;
 				if (bb != null)
 				{
 					bb.Refresh(false);
@@ -305,7 +305,7 @@ namespace GameApp
 
 		private void OnDelayedResume()
 		{
-			GameScene a = DeviceEnvironment.GetCurrentScene();
+			GameScene a = DeviceEnvironment.Options;
 			if (a != null)
 			{
 				SplashScene splash = a.Mode;
@@ -314,7 +314,7 @@ namespace GameApp
 					splash.PlayIntro();
 				}
 			}
-			GameScene current = DeviceEnvironment.GetCurrentScene();
+			GameScene current = DeviceEnvironment.Options;
 			if (current != null)
 			{
 				current.ClearSelectedNode();

@@ -20,8 +20,8 @@ namespace BriroVia
         public static void Cradle_ball(ObjectView ball, b2Contact contact, float impulse)
         {
             var player = ball.PlaySound();
-            player.SetVolume(impulse / 4f);
-            player.SetVolume(impulse / 20f);
+            player.Volume = impulse / 4f;
+            player.Volume = impulse / 20f;
         }
 
         #endregion
@@ -30,7 +30,7 @@ namespace BriroVia
 
         public static bool Hang_schoolbag(ObjectView bag, ObjectView hook)
         {
-            var objects = hook.Object.GetObjectsOn("onhook");
+            var objects = hook.Object.GetObjectsOn("onhook") as FFSfZwiZ2YPCeakbbT.ObjectList;
             if (objects != null && objects.Count > 0)
             {
                 var step = new CenterStep();
@@ -214,7 +214,7 @@ namespace BriroVia
                 return true;
             }
 
-            beaker.RoomView.TriggerEvent("there_is_no_water_left", true);
+            beaker.RoomView.GetOrCreateEffect("there_is_no_water_left", true);
 
             var experiments = (PropertyBag)beaker.Object.ObjectValue("food_experiment");
             foreach (string key in new List<string>(experiments.Keys))
@@ -266,7 +266,7 @@ namespace BriroVia
 
             holding_view.DrawShadowSegment(temp.Value.X, temp.Value.Y, point.X, point.Y);
             eraser.Object.TempObject("eraser_temp_coord", point);
-            boardView.GetSubviews()[0].Presenter.SetTexture(holding_view.CaptureTexture());
+            boardView.GetSubviews()[0].Presenter.Sprite.Texture = holding_view.CaptureTexture();
 
             if (eraser.Object.Name.IsEqualToString("blackboard_rag"))
             {

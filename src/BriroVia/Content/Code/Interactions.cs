@@ -408,7 +408,7 @@ namespace BriroVia
 
             fruit.Object.Center = new CCPoint (basket.GetLogicalPosition ().X, basket.GetLogicalPosition ().Y - basket.Object.Height / 2);
 
-            fruit.Object.Z = basket.Object.Z - 1;
+            fruit.Object.SurfaceElevation = basket.Object.SurfaceElevation - 1;
 
             fruit.SetUniformBaseScale (0.85f);
 

@@ -38,7 +38,7 @@ namespace BriroVia
                 if (book.Object.IsType("book_paper_34mm_165"))
                 {
                     pencil.StopSound();
-                    pencil.RoomView.Set("markerCounter", false);
+                    pencil.RoomView.GetOrCreateEffect("markerCounter", false);
                 }
             }
             book.Object.ValueValue("Talking", talking_counter);
@@ -63,7 +63,7 @@ namespace BriroVia
             person.Object.Position_state = "up";
             person.UpdateImage();
             person.SetUniformBaseScale(0.8f);
-            person.Presenter.MoveToIndex(19800);
+            person.Presenter.Index = 19800;
             person.SetRotationAngle(-35f);
             person.SetLogicalPosition(new CCPoint(person.GetLogicalPosition().X, 225 + ((person.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 1.5f)));
             return true;
@@ -74,7 +74,7 @@ namespace BriroVia
                 return true;
             person.Object.Position_state = "";
             person.UpdateImage();
-            person.Presenter.MoveToIndex(200000);
+            person.Presenter.Index = 200000;
             person.SetRotationAngle(0f);
             return true;
         }
@@ -98,7 +98,7 @@ namespace BriroVia
             slideAction.RoomHostView.SetTouchEnabled(false);
             slideAction.RoomHostView.Object.Position_state = "up";
             slideAction.RoomHostView.UpdateImage();
-            slideAction.RoomHostView.Presenter.MoveToIndex((int)slide.Object.Z * 200);
+            slideAction.RoomHostView.Presenter.Index = (int)slide.Object.SurfaceElevation * 200;
             slide.PlaySound();
             slideAction.RoomHostView.SetRotationAngle(-35f);
             slideAction.RoomHostView.SetUniformBaseScale(0.8f);
@@ -131,7 +131,7 @@ namespace BriroVia
             person.Object.Position_state = "up";
             person.UpdateImage();
             person.SetUniformBaseScale(0.8f);
-            person.Presenter.MoveToIndex(19800);
+            person.Presenter.Index = 19800;
             person.SetRotationAngle(65f);
             person.SetLogicalPosition(new CCPoint(person.GetLogicalPosition().X, 215 - ((person.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 2)));
             return true;
@@ -144,7 +144,7 @@ namespace BriroVia
 
             person.Object.Position_state = "";
             person.UpdateImage();
-            person.Presenter.MoveToIndex(200000);
+            person.Presenter.Index = 200000;
             person.SetRotationAngle(0f);
 
             if (!person.Object.Held)
@@ -178,12 +178,12 @@ namespace BriroVia
             popupAction.PopupView.ClearRotationState();
             popupAction.PopupView.UpdateImage();
             slide.PlaySound();
-            popupAction.PopupView.Presenter.MoveToIndex(19800);
+            popupAction.PopupView.Presenter.Index = 19800;
             popupAction.PopupView.SetRotationAngle(65f);
             popupAction.PopupView.SetUniformBaseScale(0.8f);
             popupAction.PopupView.SetLogicalPosition(new CCPoint(popupAction.PopupView.GetLogicalPosition().X, 215 - (popupAction.PopupView.GetLogicalPosition().X - slide.GetLogicalPosition().X) / 2));
 
-            ViewSprite.RunAnimationCore(0.7, 0d, Easing.EaseType.EaseOut, new Action(popupAction.UpdatePopup), new Action<bool>(popupAction.ShowPopup));
+            ViewSprite.RunAnimationCore(0.7, 0d, Easing.EaseType.EaseOut, new Action(popupAction.MoveToStart), new Action<bool>(popupAction.ShowPopup));
 
             return false;
         }
@@ -211,7 +211,7 @@ namespace BriroVia
             if (!CGRect.ContainsPoint(bucket.GetContentBounds(), bucketPoint))
                 return false;
             bucket.Hold(mop, "in_hand");
-            bucket.RoomView.Set("stallsCount", false);
+            bucket.RoomView.GetOrCreateEffect("stallsCount", false);
             return true;
         }
 

@@ -62,7 +62,7 @@ namespace BriroVia
             if (AppHelper.NextRandomValue () % 100 > 10)
                 return;
 
-            int existing = view.Object.Room.Nx31WDOCyy (Strings.ReadResourceString (21280)).Count;
+            int existing = view.Object.Room.FindAllByName (Strings.ReadResourceString (21280)).Count;
 
             if (existing > 5)
                 return;
@@ -85,26 +85,26 @@ namespace BriroVia
 
             DHObject model = new DHObject (data, view.Object.Room);
 
-            view.Object.Room.JG61vsC32r (model);
+            view.Object.Room.UpdateStackedSurface (model);
 
             float x = (int)model.Center.X;
             int y = (int)model.Center.Y;
 
             float opacity = model.Value (Strings.ReadResourceString (21244));
 
-            while (x < view.Object.Room.wQV1TqIlFw () - 150f)
+            while (x < view.Object.Room.GetWidth () - 150f)
             {
                 x += model.Width * 1.2f;
 
                 DHObject paw = model.Copy ();
 
-                view.Object.Room.JG61vsC32r (paw);
+                view.Object.Room.UpdateStackedSurface (paw);
 
                 y += AppHelper.NextRandomValue () % 20 - 10;
 
                 paw.Center = new CCPoint (x, (float)y);
 
-                if (x > view.Object.Room.wQV1TqIlFw () / 2f) {
+                if (x > view.Object.Room.GetWidth () / 2f) {
                     opacity -= 0.08f;
                 }
                 else {
@@ -186,7 +186,7 @@ namespace BriroVia
 
             smoke_model.Center = new CCPoint (smoke_model.Center.X + smoke_model.Vector_x, smoke_model.Center.Y + smoke_model.Vector_y);
 
-            smoke.Presenter.Index ((int)smoke_model.SurfaceElevation * 200);
+            smoke.Presenter.Index = (int)smoke_model.SurfaceElevation * 200;
 
             smoke.SetLogicalPosition (smoke_model.Center);
         }
@@ -253,10 +253,10 @@ namespace BriroVia
                 SpriteCache bg = SpriteCache.CreateFromName (Strings.ReadResourceString (21600));
 
                 SpriteNode background = new SpriteNode ();
-                background.Frame (CGRect.Make (0f, 0f, bg.GetContentSize ().Width, bg.GetContentSize ().Height));
+                background.Frame = CGRect.Make (0f, 0f, bg.GetContentSize ().Width, bg.GetContentSize ().Height);
                 background.SetContent (bg.GetOrLoadSprite ());
 
-                holder.Presenter.Owner (background);
+                holder.Presenter.Owner = background;
             }
             else
             {

@@ -81,7 +81,7 @@ namespace BriroVia
                     if (item is DHObject)
                         list.Add(item);
                     else if (item is ObjectList)
-                        list = ((ObjectList)item).Clone();
+                        list = ((ObjectList)item).Copy();
 
                     foreach (DHObject held in list)
                     {
@@ -178,7 +178,7 @@ namespace BriroVia
             }
 
             Object.HoldOn(thingview.Object, part);
-            thingview.Presenter.MoveToIndex(0);
+            thingview.Presenter.Index = 0;
             AddSubview(thingview);
             thingview.UpdateImage();
 
@@ -205,7 +205,7 @@ namespace BriroVia
                 }
             }
 
-            if (Object.held && Object.held_by.NumberValue(ResourceStrings.ReadResourceString(39670)) != 0 && !Object.Moving)
+            if (Object.Held && Object.held_by.NumberValue(ResourceStrings.ReadResourceString(39670)) != 0 && !Object.Moving)
             {
                 CreateHoldingGhostViews();
                 if (thingview.Ghost != null)
@@ -243,7 +243,7 @@ namespace BriroVia
                 }
             }
 
-            if (Object.held)
+            if (Object.Held)
             {
                 var point = GetLogicalPosition();
                 var parent = FindParentView();
@@ -252,7 +252,7 @@ namespace BriroVia
 
                 SetLogicalPosition(parent.ComputeConvertedPoint(point, FindParentView()));
 
-                Presenter.MoveToIndex(400000);
+                Presenter.Index = 400000;
 
                 var holder = Object.held_by;
                 var which = Object.held_by.WhereHolding(Object);
@@ -289,7 +289,7 @@ namespace BriroVia
             if (Object.BoolValue(ResourceStrings.ReadResourceString(8252)))
                 return;
 
-            Presenter.MoveToIndex(200000);
+            Presenter.Index = 200000;
         }
 
     }

@@ -318,7 +318,7 @@ namespace BriroVia
                     meat.Object.BoolValue("on_fire", false);
                     kr.Touch.SetNormalizedOpacity(0);
 
-                    ViewSprite.RunAnimation(3, kr.FadeIn);
+                    ViewSprite.RunAnimation(3, kr.Show);
                 }
             }
             else

@@ -43,7 +43,7 @@ namespace BriroVia
                 msg.SetValueForKey(-10, "faith");
                 DHObject noodles1 = new DHObject(msg, chopsticks.Object.Room);
                 noodles1.State = has_noodles;
-                chopsticks.Object.Room.Place(noodles1);
+                chopsticks.Object.Room.AddObject(noodles1);
                 noodles1.StringValue(noodles, box.Object.String(noodles));
                 ObjectView noodles1View = new ObjectView(noodles1);
                 chopsticks.RoomView.AddObjectView(noodles1View);
@@ -51,7 +51,7 @@ namespace BriroVia
                 chopsticks.Hold(noodles1View, chopsticks_stick);
                 chopsticks.UpdateImage();
                 noodles1View.UpdatePosition();
-                box.RoomView.Setting_found(box.Object.String(noodle_setting), false);
+                box.RoomView.GetOrCreateEffect(box.Object.String(noodle_setting), false);
                 box.Object.State = noodle_tipped + Convert.ToString(int.Parse(box.Object.State.Substring(5, 1)) + 1) + box.Object.State.Substring(6);
                 box.UpdateImage();
                 return true;
@@ -66,7 +66,7 @@ namespace BriroVia
             if (!fork.Object.Moving)
                 return false;
 
-            if (fork.Object.GetObjectsOn(chopsticks_stick).Count > 0)
+            if (((FFSfZwiZ2YPCeakbbT.ObjectList)fork.Object.GetObjectsOn(chopsticks_stick)).Count > 0)
                 return false;
 
             if (!food.GetTouchEnabled())

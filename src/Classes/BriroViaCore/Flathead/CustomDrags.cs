@@ -80,7 +80,7 @@ namespace BriroVia {
 			else if (touch.GetPhase() == TouchPhase.Moved)
 			{
 				context.Point = touch.GetLocationInView(roomView);
-				var current = touch.GetStartLocation(roomView);
+				var current = touch.GetPreviousLocationInView(roomView);
 				dY = (context.Point.Y - current.Y) / 10f;
 				if (dY > 0f)
 				{
@@ -94,7 +94,7 @@ namespace BriroVia {
 				if (context.View.Object.Value(StringTable.ReadResourceString(33702)) + context.View.Object.Height / 2f - context.View.GetLogicalPosition().Y > 40f)
 				{
 					context.View.Object.StartMoving();
-					context.View.Presenter.MoveToIndex(200000);
+					context.View.Presenter.Index = 200000;
 					ViewSprite.RunAnimationCore(0.2, 0d, EaseType.EaseOut, context.Move, null);
 					context.View.Object.StringValue(StringTable.ReadResourceString(10788), null);
 					context.View.Object.StringValue(StringTable.ReadResourceString(11436), null);
@@ -133,7 +133,7 @@ namespace BriroVia {
 			}
 			else if (touch.GetPhase() == TouchPhase.Moved) {
 				context.Point = touch.GetLocationInView(roomView);
-				var current = touch.GetStartLocation(roomView);
+				var current = touch.GetPreviousLocationInView(roomView);
 				float dY = (context.Point.Y - current.Y) / 10f;
 				if (dY > 0f) {
 					return true;
@@ -145,7 +145,7 @@ namespace BriroVia {
 
 				if (context.View.Object.Value(StringTable.ReadResourceString(33702)) + context.View.Object.Height / 2f - context.View.GetLogicalPosition().Y > 15f) {
 					context.View.Object.StartMoving();
-					context.View.Presenter.MoveToIndex(200000);
+					context.View.Presenter.Index = 200000;
 					context.View.Presenter.ApplyAnchor(new CCPoint(0.5f, 0.5f));
 					ViewSprite.RunAnimationCore(0.2, 0d, EaseType.EaseOut, context.Move, null);
 					context.View.Object.StringValue(StringTable.ReadResourceString(10788), null);
@@ -157,7 +157,7 @@ namespace BriroVia {
 					src.ObjectValue(StringTable.ReadResourceString(12420), DateTime.UtcNow);
 					roomView.RequestRedraw();
 
-					var list = new List<object>(DeviceEnvironment.GetInstance().GetCollection(StringTable.ReadResourceString(27886)).GetItems() as object[]);
+					var list = new List<object>(DeviceEnvironment.GetInstance().FindObjectsOfType(StringTable.ReadResourceString(27886)).GetArray());
 					list.Sort(DateComparer.Default.CompareObjects);
 					if (list.Count > 20)
 					{
@@ -170,7 +170,7 @@ namespace BriroVia {
 						}
 						else
 						{
-							ViewSprite.RunAnimationWithCallback(0.5, holder.Remove, holder.OnComplete);
+							ViewSprite.RunAnimationWithCallback(0.5, holder.Remove, holder.HandleDestroyed);
 						}
 					}
 				}

@@ -58,7 +58,7 @@ namespace BriroVia
 
             strawBelow.SetTouchEnabled(true);
 
-            List<DHObject> availableStrawsInFridge = straw.RoomView.Target.GetObjectsNamed(straw.Object.Name).OrderBy(x => x).ToList();
+            List<DHObject> availableStrawsInFridge = straw.RoomView.Target.FindAllByName(straw.Object.Name).OrderBy(x => x).ToList();
             while (availableStrawsInFridge.Count > 7)
             {
                 StrawState strawState = new StrawState();
@@ -134,7 +134,7 @@ namespace BriroVia
 
             float darkedLevel = DeviceEnvironment.FrameScale;
 
-            if (DeviceEnvironment.IsMuted())
+            if (DeviceEnvironment.IsMuted)
             {
                 darkedLevel -= 0.01f;
                 if (darkedLevel < 0)
@@ -190,7 +190,7 @@ namespace BriroVia
             DeviceEnvironment.GetInstance();
 
             float darkness = DeviceEnvironment.FrameScale;
-            if (!DeviceEnvironment.IsMuted())
+            if (!DeviceEnvironment.IsMuted)
             {
                 darkness += 0.01f;
                 if (darkness > 1)

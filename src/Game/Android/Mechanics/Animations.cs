@@ -42,7 +42,7 @@ namespace BriroVia
 
         public static void Rain_init(ObjectView view)
         {
-            if (!App.Sync.DeviceEnvironment.IsRecording() && !App.Sync.DeviceEnvironment.IsDebug())
+            if (!App.Sync.DeviceEnvironment.IsRecording && !App.Sync.DeviceEnvironment.IsDebug)
                 view.SetNormalizedOpacity(0f);
 
             ParticleEmitter outside_particles = (ParticleEmitter)view.Object.TempObject(Localization.ReadResourceString(26518));
@@ -57,7 +57,7 @@ namespace BriroVia
                 int ParticleSize = 150;
 
                 PolygonRendering.PolygonOutline window_particles;
-                window_particles = new PolygonRendering.PolygonOutline(new CGRect(0, 0, view.RoomView.GetRoomSize().GetWidth(), 768));
+                window_particles = new PolygonRendering.PolygonOutline(new CGRect(0, 0, view.RoomView.Target.GetWidth(), 768));
                 CCPoint[] window_particle_windows = new CCPoint[]
                     {
                         new CCPoint(-window_particles.GetContentBounds().size.Width / 2, -window_particles.GetContentBounds().size.Height / 2),
@@ -70,17 +70,17 @@ namespace BriroVia
                 window_particles.SetPoints(window_particle_windows);
                 view.AddSubview(window_particles);
 
-                outside_particles = new ParticleEmitter(new CGRect(0, 0, view.RoomView.GetRoomSize().GetWidth() + particle_width, 768));
+                outside_particles = new ParticleEmitter(new CGRect(0, 0, view.RoomView.Target.GetWidth() + particle_width, 768));
                 view.AddSubview(outside_particles);
                 outside_particles.StartAtParticle(new CCPoint(512, 20), typeof(App.Particles.Slide.SlideView), ParticleSize, 5, null);
                 view.Object.TempObject(Localization.ReadResourceString(26518), outside_particles);
 
-                wind_particles = new ParticleEmitter(new CGRect(-100, 0, view.RoomView.GetRoomSize().GetWidth() + particle_width, 768));
+                wind_particles = new ParticleEmitter(new CGRect(-100, 0, view.RoomView.Target.GetWidth() + particle_width, 768));
                 view.AddSubview(wind_particles);
                 wind_particles.StartAtParticle(new CCPoint(512, 20), typeof(App.Particles.Wind.WindView), ParticleSize + 50, 5, null);
                 view.Object.TempObject(Localization.ReadResourceString(12634), wind_particles);
 
-                if (App.Sync.DeviceEnvironment.IsDebug())
+                if (App.Sync.DeviceEnvironment.IsDebug)
                 {
                     wind_particles.Start();
                     wind_particles.JumpFrames(100);
@@ -88,7 +88,7 @@ namespace BriroVia
                 }
             }
 
-            if (App.Sync.DeviceEnvironment.IsRecording())
+            if (App.Sync.DeviceEnvironment.IsRecording)
                 outside_particles.Start();
             else
                 outside_particles.Stop();
@@ -116,9 +116,9 @@ namespace BriroVia
 
                 Counters.SpriteNode glass_node = new Counters.SpriteNode();
                 Frames.SpriteCache glass_sprite = Frames.SpriteCache.CreateFromName(view.Object.String(Localization.ReadResourceString(26540)));
-                glass_node.Frame(CGRect.Make(0, 0, glass_sprite.GetContentSize().Width, glass_sprite.GetContentSize().Height));
+                glass_node.Frame = CGRect.Make(0, 0, glass_sprite.GetContentSize().Width, glass_sprite.GetContentSize().Height);
                 glass_node.SetContent(glass_sprite.GetOrLoadSprite());
-                glass.Presenter.Owner(glass_node);
+                glass.Presenter.Owner = glass_node;
                 view.MoveToTop(glass);
             }
 
@@ -151,9 +151,9 @@ namespace BriroVia
             string rules = a.GetPageKey();
             PolygonRendering.PolygonOutline window_particle_fx = (PolygonRendering.PolygonOutline)shower.GetSubviews()[0];
             tint.ScalableNode = window_particle_fx;
-            if (!App.Sync.DeviceEnvironment.IsRecording())
+            if (!App.Sync.DeviceEnvironment.IsRecording)
             {
-                if (!App.Sync.DeviceEnvironment.IsDebug())
+                if (!App.Sync.DeviceEnvironment.IsDebug)
                 {
                     ParticleEmitter outside_particle_fx = (ParticleEmitter)shower.Object.TempObject(Localization.ReadResourceString(12634));
                     outside_particle_fx.Stop();
@@ -167,7 +167,7 @@ namespace BriroVia
                     a.GetEntryCached(shower.Object.String(Localization.ReadResourceString(26596)), true);
                 }
             }
-            if (App.Sync.DeviceEnvironment.IsDebug())
+            if (App.Sync.DeviceEnvironment.IsDebug)
             {
                 if (window_particle_fx.GetNormalizedOpacity() < .6f)
                     window_particle_fx.SetNormalizedOpacity(window_particle_fx.GetNormalizedOpacity() + 0.01f);
@@ -176,7 +176,7 @@ namespace BriroVia
                 if (shower.GetNormalizedOpacity() < 1)
                     shower.SetNormalizedOpacity(shower.GetNormalizedOpacity() + 0.01f);
             }
-            else if (App.Sync.DeviceEnvironment.IsRecording())
+            else if (App.Sync.DeviceEnvironment.IsRecording)
             {
                 if (window_particle_fx.GetNormalizedOpacity() > 0.4)
                     window_particle_fx.SetNormalizedOpacity(window_particle_fx.GetNormalizedOpacity() - 0.01f);
@@ -195,7 +195,7 @@ namespace BriroVia
                 if (shower.GetNormalizedOpacity() < 1)
                     shower.SetNormalizedOpacity(shower.GetNormalizedOpacity() + 0.01f);
             }
-            if (!App.Sync.DeviceEnvironment.IsRecording() || shower.GetNormalizedOpacity() < 1)
+            if (!App.Sync.DeviceEnvironment.IsRecording || shower.GetNormalizedOpacity() < 1)
                 return;
             if (AppUtilities.AppHelper.NextRandomValue() % 1000 > 998)
             {
@@ -246,7 +246,7 @@ namespace BriroVia
         }
         public static void Snow(ObjectView snow)
         {
-            snow.SetNormalizedOpacity(Math.Min(App.Sync.DeviceEnvironment.MasterVolume(), 1f));
+            snow.SetNormalizedOpacity(Math.Min(App.Sync.DeviceEnvironment.MasterVolume, 1f));
         }
     }
 }

@@ -370,7 +370,7 @@ namespace BriroVia
             }
             else
             {
-                values.SetString(key, val);
+                values.SetObjectForKey(val, key);
             }
 
             /* Notify owning room */
@@ -406,7 +406,7 @@ namespace BriroVia
             StoreState();
 
             /* Set the value */
-            values.SetBool(key, val);
+            values.SetObjectForKey(val, key);
 
             /* If this is the open property then store the new surface as well */
             if (key.IsEqualToString(RedK47D6Q0EhlUjlpLq.ReadResourceString(5660)))

@@ -13,7 +13,7 @@ namespace BriroVia
         {
             if (pencil.Object.Held)
             {
-                var cup = (ObjectView)pencil.Holder;
+                var cup = (ObjectView)pencil.FindParentView();
 
                 if (cup == null || !cup.Object.Name.IsEqualToString ("ic_cup"))
                     return;
@@ -21,11 +21,11 @@ namespace BriroVia
                 pencil.Object.StartMoving();
                 pencil.Object.ObjectValue ("last_history_time", DateTime.UtcNow);
 
-                Init_pencil_box ((ObjectView)pencil.Holder);
+                Init_pencil_box ((ObjectView)pencil.FindParentView());
 
                 var holders = pencil.RoomView.Target
-                    .GetObjectsByName (pencil.Object.Name)
-                    .OrderBy (h => h.RGFALknk2u ())
+                    .FindAllByName (pencil.Object.Name)
+                    .OrderBy (h => h.ObjectId)
                     .ToList ();
 
                 while (holders.Count > 10)
@@ -33,7 +33,7 @@ namespace BriroVia
                     var holder = holders [0];
                     var state = new PencilAnimationState ();
 
-                    state.view = pencil.RoomView.FindObjectView (holder);
+                    state.view = pencil.RoomView.FindObjectViewByObject (holder);
 
                     if (state.view == null)
                         holder.Destroy ();
@@ -49,18 +49,18 @@ namespace BriroVia
         {
             if (pencil.Object.Held)
             {
-                var cup = (ObjectView)pencil.Holder;
+                var cup = (ObjectView)pencil.FindParentView();
 
                 if (!cup.Object.Name.IsEqualToString (Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString (19266)))
                     return;
 
                 pencil.Object.StartMoving();
 
-                Init_pencil_box ((ObjectView)pencil.Holder);
+                Init_pencil_box ((ObjectView)pencil.FindParentView());
 
                 var holders = pencil.RoomView.Target
-                    .GetObjectsByName (pencil.Object.Name)
-                    .OrderBy (h => h.XHAA01bRxv ())
+                    .FindAllByName (pencil.Object.Name)
+                    .OrderBy (h => h.ObjectId)
                     .ToList ();
 
                 while (holders.Count > 7)
@@ -68,7 +68,7 @@ namespace BriroVia
                     var holder = holders [0];
                     var state = new SyringeAnimationState ();
 
-                    state.view = pencil.RoomView.FindObjectView (holder);
+                    state.view = pencil.RoomView.FindObjectViewByObject (holder);
 
                     if (state.view == null)
                         holder.Destroy ();
@@ -83,7 +83,7 @@ namespace BriroVia
         public static void Ic_init_cone_stack(ObjectView view)
         {
             var cones = view.Object
-                .GetObjectsOn (holderName: "cone") as Collections2.ObjectList;
+                .GetObjectsOn ("cone") as Collections2.ObjectList;
 
             var firstCone = cones [0] as DHObject;
             var firstView = view.FindObjectView (firstCone);
@@ -103,7 +103,7 @@ namespace BriroVia
         public static void Ic_init_cup_stack(ObjectView view)
         {
             var cups = view.Object
-                .GetObjectsOn (holderName: "ic_cup") as Collections2.ObjectList;
+                .GetObjectsOn ("ic_cup") as Collections2.ObjectList;
             var firstCup = cups [0] as DHObject;
             var firstView = view.FindObjectView (firstCup);
 
@@ -129,7 +129,7 @@ namespace BriroVia
         public static void Ic_init_straws(ObjectView view)
         {
             var straws = view.Object
-                .GetObjectsOn (holderName: "ic_straw") as Collections2.ObjectList;
+                .GetObjectsOn ("ic_straw") as Collections2.ObjectList;
             var straw = straws [0] as DHObject;
             var strawView = view.FindObjectView (straw);
 
@@ -150,7 +150,7 @@ namespace BriroVia
 
         public static void Init_pencil_box(ObjectView view)
         {
-            var pencils = view.Object.GetObjectsOn (holderName: "pencil") as Collections2.ObjectList;
+            var pencils = view.Object.GetObjectsOn ("pencil") as Collections2.ObjectList;
             var firstPencil = pencils [0] as DHObject;
             var firstView = view.FindObjectView (firstPencil);
 

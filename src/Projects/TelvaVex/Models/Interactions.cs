@@ -15,7 +15,7 @@ namespace BriroVia
 			pencil.UpdateImage();
 			pencil.Object.Center = new CCPoint(box.GetLogicalPosition().X,box.GetLogicalPosition().Y);
 			pencil.Object.SurfaceElevation = box.Object.SurfaceElevation -1;
-			pencil.Presenter.MoveToIndex((int)(pencil.Object.SurfaceElevation * 200));
+			pencil.Presenter.Index = (int)(pencil.Object.SurfaceElevation * 200);
 
 			if (pencil.Object.Width > 50){
 				pencil.SetUniformBaseScale(50/pencil.Object.Width);
@@ -46,7 +46,7 @@ namespace BriroVia
 			}
 			CGRect state = CGRect.Make(person.Object.Width / 2 - 1, v, 2, 2);
 
-			CGRect noseColidingsNose = tissue.GetParentView().ConvertRectTo(tissue.GetFrameRect(), person);
+			CGRect noseColidingsNose = tissue.GetParentView().ConvertRect(tissue.GetFrameRect(), person);
 			if (!CGRect.IntersectsRect(noseColidingsNose, state))
 			{
 				return false;
@@ -90,7 +90,7 @@ namespace BriroVia
 			float scale = 1;
 			if (subjectSurface == null || subjectSurface.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13556)) == 0)
 			{
-				person.Presenter.MoveToIndex(400000);
+				person.Presenter.Index = 400000;
 			}
 			else
 			{
@@ -112,7 +112,7 @@ namespace BriroVia
 					body.SurfaceElevation = minElevation + 1;
 					scale = ceiling + (body.SurfaceElevation - surfaceTop) / subjectSurface.Height * (floor - ceiling);
 				}
-				person.Presenter.MoveToIndex((int)(body.SurfaceElevation * 200));
+				person.Presenter.Index = (int)(body.SurfaceElevation * 200);
 			}
 
 			person.SetUniformBaseScale(scale);
@@ -288,7 +288,7 @@ namespace BriroVia
 			}
 
 			subject.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29768), (object)null);
-			Effects2.ViewSprite.RunAnimation(0.2, reset.Execute);
+			Effects2.ViewSprite.RunAnimation(0.2, reset.ResetRotation);
 		}
 
 

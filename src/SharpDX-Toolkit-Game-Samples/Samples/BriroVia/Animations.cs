@@ -54,7 +54,7 @@ namespace BriroVia
                 fX.SetNormalizedOpacity(0f);
                 fX.Stop();
             }
-            Stereo_playmusic(objectView.Object, (HomeLayer)DeviceEnvironment.GetCurrent().GetRootView().FindParentView());
+            Stereo_playmusic(objectView.Object, (HomeLayer)DeviceEnvironment.Options.CurrentRoom.FindParentView());
         }
         public static void Stereoinit(ObjectView objectView){
             if(objectView.GetSubviews().Count==0){
@@ -80,7 +80,7 @@ namespace BriroVia
                 }
             }
             objectView.SetUsesRenderTexture(true);
-            ObjectView body=objectView.RoomView.FindObjectViewByObject(objectView.Object.String($"music"));
+            ObjectView body=objectView.RoomView.FindObjectViewByName(objectView.Object.String($"music"));
             body.SetLogicalPosition(body.FindParentView().ComputeConvertedPoint(body.GetLogicalPosition(), objectView));
             objectView.AddSubview(body);
             body.SetTouchEnabled(false);
@@ -107,7 +107,7 @@ namespace BriroVia
             dHObject.Vector_x=(float)(dHObject.Vector_x*Math.Pow(0.99, rea));
             bool hasJump=false;
             ObjectView hit=null;
-            double tilt=DeviceEnvironment.GetInstance().Rotation();
+            double tilt=DeviceEnvironment.GetInstance().Rotation;
             tilt/=2d;
             if(tilt>0 && tilt<0.1){
                 tilt=0;
@@ -168,7 +168,7 @@ namespace BriroVia
             }else{
                 dHObject.Vector_y+=(float)Math.Pow(1.3, rea);
             }
-            bool wraps=ExtensionMethods.MyExtensions.BoolValue(dHObject.Room.GetAttributes().ValueForKey(Localization.ReadResourceString(5512)));
+            bool wraps=ExtensionMethods.MyExtensions.BoolValue(dHObject.Room.GetSource().ObjectForKey(Localization.ReadResourceString(5512)));
             if(!wraps){
                 if(dHObject.Center.X+dHObject.Width/2f>=dHObject.Room.GetWidth()){
                     dHObject.Vector_x=-dHObject.Vector_x*(float)Math.Pow(QM, rea);
@@ -190,12 +190,12 @@ namespace BriroVia
             }
             dHObject.Center=new CCPoint(dHObject.Center.X + dHObject.Vector_x*rea, dHObject.Center.Y + dHObject.Vector_y*rea);
             objectView.SetLogicalPosition(dHObject.Center);
-            objectView.Presenter.MoveToIndex((int)dHObject.SurfaceElevation*200);
+            objectView.Presenter.Index = (int)dHObject.SurfaceElevation*200;
             if(!hasJump){
                 return;
             }
             var pp=objectView.PlaySound();
-            pp.SetVolume((float)Math.Sqrt(dHObject.Vector_squared)/50f);
+            pp.Volume = (float)Math.Sqrt(dHObject.Vector_squared)/50f;
             pp.Position=0.5f+(float)(AppHelper.NextRandomValue()%100/200d);
             ParticleEmitter e=new ParticleEmitter(CGRect.Make(0, 0, 400, 400));
             e.StartAtParticle(new CCPoint(200, 200), typeof(SparkParticle), 50, 50, null, objectView);
@@ -209,7 +209,7 @@ namespace BriroVia
             objectView.SetRotationAngle(0f);
             objectView.SetTouchEnabled(false);
             if(hit!=null){
-                objectView.Presenter.MoveToIndex(hit.Presenter.Index+100);
+                objectView.Presenter.Index = hit.Presenter.Index+100;
             }
             ((CCNode)objectView).ScheduleOnce(objectView.Destroy, 1.0f);
         }

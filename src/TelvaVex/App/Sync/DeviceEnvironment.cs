@@ -38,7 +38,7 @@ Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36756));
             jd.TextureCache.Clear();
             jd.DataCache.Clear();
             jd.ObjectCache.Clear();
-            jd.Timestamp(1L);
+            jd.Timestamp = 1L;
 
             string assetName = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(10064);
             AppUtilities.AppHelper.InitLogging(
@@ -203,10 +203,10 @@ Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37086));
             jd.isLoaded2 = false;
             jd.objectsById = null;
 
-            IsMuted(f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37188)].BoolValue());
-            IsRecording(f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12646)].BoolValue());
-            IsDebug(f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36700)].BoolValue());
-            MasterVolume(f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37198)].FloatValue());
+            IsMuted = f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37188)].BoolValue();
+            IsRecording = f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12646)].BoolValue();
+            IsDebug = f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36700)].BoolValue();
+            MasterVolume = f[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37198)].FloatValue();
 
             jd.flushPending = true;
             jd.LastCheck = DateTime.Now;
@@ -246,13 +246,13 @@ Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37218));
         {
             string id = dataStore[key].ToString();
 
-            if (id == null || this.ObjectIndex()[id] == null)
+            if (id == null || ObjectIndex[id] == null)
             {
                 AppUtilities.AppHelper.InitLogging(
 key + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37242));
                 id = key + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11742);
             }
-            return this.ObjectIndex()[id];
+            return ObjectIndex[id];
         }
         #endregion
     }

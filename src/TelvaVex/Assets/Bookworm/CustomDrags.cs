@@ -38,13 +38,13 @@ namespace BriroVia
 			objectView.Object.Vector_y = vectorY;
 
 			float z = objectView.Object.Center.Y + objectView.Object.Height/2f - 350f;
-			objectView.Object.Z = z;
+			objectView.Object.SurfaceElevation = z;
 			if(z < 160)
-				objectView.Object.Z += 100;
+				objectView.Object.SurfaceElevation += 100;
 			if(z < 110)
-				objectView.Object.Z += 200;
+				objectView.Object.SurfaceElevation += 200;
 			if (z > 200)
-				objectView.Object.Z = 1200;
+				objectView.Object.SurfaceElevation = 1200;
 
 			if(objectView.Object.Center.X > 865 && z < 90)
 				objectView.Object.State = "changable";
@@ -54,7 +54,7 @@ namespace BriroVia
 				objectView.Object.State = "";
 
 			objectView.UpdateImage();
-			objectView.Presenter.MoveToIndex((int)(200*objectView.Object.Z));
+			objectView.Presenter.Index = (int)(200*objectView.Object.SurfaceElevation);
 			
 			return true;
 		}
@@ -82,7 +82,7 @@ namespace BriroVia
 			if (touch.GetPhase() == DragPhase.Ended || touch.GetPhase() == DragPhase.Cancelled)
 			{
 				objectView.StopBackgroundSound();
-				objectView.RoomView.SetState("neutral", false);
+				objectView.RoomView.GetOrCreateEffect("neutral", false);
 				if (objectView.Object.Held)
 					objectView.StartMoving();
 				
@@ -155,11 +155,11 @@ namespace BriroVia
 				int obj = (int)clerk.Object.Value("height");
 				if (obj == 0)
 					obj = 544;
-				clerk.Object.Z = obj;
+				clerk.Object.SurfaceElevation = obj;
 			}
 			else
-				clerk.Object.Z = 2000f;
-			clerk.Presenter.MoveToIndex((int)clerk.Object.Z * 200);
+				clerk.Object.SurfaceElevation = 2000f;
+			clerk.Presenter.Index = (int)clerk.Object.SurfaceElevation * 200;
 
 			if (touch.GetPhase() == DragPhase.Began)
 			{

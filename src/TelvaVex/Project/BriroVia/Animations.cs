@@ -22,7 +22,7 @@ namespace BriroVia {
             item.Object.StartMoving();
             item.RoomView.GetOrCreateEffect(item.Object.String("m_target"), false);
             Fs_init_basket((ObjectView)item.FindParentView());
-            List<DHObject> items = item.RoomView.Target.Htv1xQMkAH(item.Object.Name).OrderBy((o) => o.ID).ToList();
+            List<DHObject> items = item.RoomView.Target.FindAllByName(item.Object.Name).OrderBy((o) => o.ObjectId).ToList();
             if (item.Object.IsType("basket"))
             {
                 foreach (DHObject o in new List<DHObject>(items))
@@ -96,7 +96,7 @@ namespace BriroVia {
             DHObject ob = v.Object;
             ob.BoolValue("filling", false);
             particleEmitter.Stop();
-            DHObject o = App.Sync.DeviceEnvironment.ObjectIndex()["juice"];
+            DHObject o = App.Sync.DeviceEnvironment.ObjectIndex["juice"];
             o.TempObject("emitter_juicer", particleEmitter);
         }
         public static void Fs_juicer(ObjectView juicer)
@@ -104,7 +104,7 @@ namespace BriroVia {
             FloatingEffect effect = new FloatingEffect();
             effect.View = juicer;
             string jui = effect.View.Object.String("juice");
-            effect.Target = App.Sync.DeviceEnvironment.ObjectIndex()["juice"];
+            effect.Target = App.Sync.DeviceEnvironment.ObjectIndex["juice"];
             effect.Target.StringValue("juice", jui);
             if (jui == null)
             {

@@ -73,7 +73,7 @@ namespace BriroVia
                             obj1.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(18138), true);
                         if (creak > 30f)
                         {
-                            obj1.RoomView.StopSound(ResourceStrings.ReadResourceString(18138));
+                            obj1.RoomView.RemoveEffect(ResourceStrings.ReadResourceString(18138));
                             ((ObjectView)obj1.GetParentView()).Drop(obj1);
                             creak = 0f;
                         }
@@ -84,7 +84,7 @@ namespace BriroVia
                         if (creak < 0f)
                         {
                             creak = 0f;
-                            obj1.RoomView.StopSound(ResourceStrings.ReadResourceString(18138));
+                            obj1.RoomView.RemoveEffect(ResourceStrings.ReadResourceString(18138));
                         }
                     }
                     obj1.Object.ValueValue(ResourceStrings.ReadResourceString(18128), strain);

@@ -50,7 +50,7 @@ namespace BriroVia
 			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
 			DHObject value = new DHObject(item, spatula.Object.Room);
 			value.State = RedK47D6Q0EhlUjlpLq.ReadResourceString(22060);
-			spatula.Object.Room.JG61vsC32r(value);
+			spatula.Object.Room.UpdateStackedSurface(value);
 			value.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766), subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766)));
 			ObjectView itemView = new ObjectView(value);
 			spatula.RoomView.AddObjectView(itemView);
@@ -157,7 +157,7 @@ namespace BriroVia
 			}
 
 			// 更新食物显示和位置
-			foodView.EN7N2ousvS();
+			foodView.UpdateImage();
 			foodView.SetLogicalPosition(center);
 			foodView.UpdatePosition();
 
@@ -224,14 +224,14 @@ namespace BriroVia
 			{
 				return false;
 			}
-			ViewSprite.RunAnimation(0.2, new Action(halfTurn.zPteBladnG));
+			ViewSprite.RunAnimation(0.2, new Action(halfTurn.TurnHalf));
 			return true;
 		}
 		
 		public static void Put_over_plate_stop(ObjectView subject)
 		{
 			SubjectContext context = new SubjectContext();
-			context.H3Ieln7f28 = subject;
+			context.SubjectView = subject;
 			if (subject.Object.State.IsEqualToString(RedK47D6Q0EhlUjlpLq.ReadResourceString(20164)))
 			{
 				return;
@@ -248,7 +248,7 @@ namespace BriroVia
 			int depth = (int)surface.Object.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(30062));
 			if (depth != 0)
 			{
-				thing.Presenter.MoveToIndex(depth * 200);
+				thing.Presenter.Index = depth * 200;
 			}
 			thing.PutDownAtMinZ(depth);
 			return true;

@@ -20,7 +20,7 @@ namespace BriroVia
 				if(!held.Bool(K.food)) return false;
 			}
 
-			GameClock.GetInstance().RemoveObject(Object);
+			GameClock.GetInstance().Detach(Object);
 
             Object.Object.Center = bin.GetLogicalPosition();
             Object.Object.SurfaceElevation = bin.Object.SurfaceElevation - 1f;
@@ -43,8 +43,8 @@ namespace BriroVia
 
 			Object.PlayDropSound();
 
-			if(subject.Object.Name.IsEqualToString(K.fire)) stove = Object.RoomView.FindObjectView(LookUpString.ReadResourceString(28588));
-			else stove = Object.RoomView.FindObjectView(K.resource);
+			if(subject.Object.Name.IsEqualToString(K.fire)) stove = Object.RoomView.FindObjectViewByName(LookUpString.ReadResourceString(28588));
+			else stove = Object.RoomView.FindObjectViewByName(K.resource);
 
 			if(Object.Object.Name.IsEqualToString(LookUpString.ReadResourceString(28620))) return true;
 
@@ -65,7 +65,7 @@ namespace BriroVia
 			if (thing.Object.Height > 100f) return false;
 			if (thing.Object.Width > 100f) return false;
 
-			if (plateView.Object.GetObjectsOn(LookUpString.ReadResourceString(28664)).Count > 8) return false;
+			if (((ObjectList)plateView.Object.GetObjectsOn(LookUpString.ReadResourceString(28664))).Count > 8) return false;
 
 			CCPoint platePoint = plateView.RoomView.ConvertPointFrom(plateView.GetLogicalPosition(), plateView.GetParentView());
 			CCPoint thingPoint = plateView.RoomView.ConvertPointFrom(thing.GetLogicalPosition(), thing.GetParentView());
@@ -156,7 +156,7 @@ namespace BriroVia
 			pan.Drop(food);
 			plate.Hold(food, churnedProductHolder);
 
-			food.RefreshZOrder();
+			food.RefreshLayerIndex();
 
 			food.Object.Center = new CCPoint(plate.Object.Width/2f, plate.Object.Height/2f);
 
@@ -168,7 +168,7 @@ namespace BriroVia
 				plate.Object.GetHolderOfType(K.block_holder).NeedsFetcherUpdate = true;
 			}
 
-			plate.RoomView.SetObjectEnabled(K.table, false);
+			plate.RoomView.GetOrCreateEffect(K.table, false);
 
 			pan.Object.StringValue(LookUpString.ReadResourceString(13860), LookUpString.ReadResourceString(19708));
 			pan.StopBackgroundSound();

@@ -23,15 +23,15 @@ internal partial class DeviceEnvironment
 	{
 		cacheTimeout = 10f;
 		pageSizes = new Dictionary<string, CCSize>();
-		IsMuted(true);
-		IsRecording(false);
-		IsDebug(false);
-		FrameScale(0f);
+		IsMuted = true;
+		IsRecording = false;
+		IsDebug = false;
+		FrameScale = 0f;
 		RefreshPackageFlags();
 		TextureCache = new Dictionary<string, WeakReference>();
 		DataCache = new Dictionary<string, WeakReference>();
 		ObjectCache = new Dictionary<string, WeakReference>();
-		Timestamp(1L);
+		Timestamp = 1L;
 		Console.WriteLine("XGameText lines");
 		Stream stream = AppHelper.OpenAsset("Content/XGameText.txt");
 		StreamReader streamReader = new StreamReader(stream);

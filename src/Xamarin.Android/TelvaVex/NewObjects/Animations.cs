@@ -121,7 +121,7 @@ namespace BriroVia
 					child.ScaleX = -1;
 			}
 
-			child.Presenter.MoveToIndex(0);
+			child.Presenter.Index = 0;
 			for (int i = 0; i < 11; i++)
 			{
 				ObjectView copylatestchild = new ObjectView(child.Object.Copy());
@@ -129,7 +129,7 @@ namespace BriroVia
 				view.AddSubview(copylatestchild);
 				if (mirror)
 					copylatestchild.ScaleX = -1;
-				copylatestchild.Presenter.MoveToIndex(2);
+				copylatestchild.Presenter.Index = 2;
 			}
 			Blinds(view);
 		}
@@ -155,7 +155,7 @@ namespace BriroVia
 				else
 				{
 					child.SetLogicalPosition(new CCPoint(blinds.GetContentBounds().Size.Width / 2, lastchild.GetLogicalPosition().Y / count * i));
-					child.Presenter.MoveToIndex(100 - i);
+					child.Presenter.Index = 100 - i;
 					i += 1;
 				}
 				child.Object.Center = child.GetLogicalPosition();

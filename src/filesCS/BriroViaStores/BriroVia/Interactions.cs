@@ -97,7 +97,7 @@ namespace BriroVia
             flower.UpdateImage();
             flower.UpdatePosition();
             bucket.PlaySound();
-            flower.Presenter.MoveToIndex(1);
+            flower.Presenter.Index = 1;
             return true;
         }
         public static bool Fs_put_bag_back(ObjectView bag, ObjectView dispenser)
@@ -179,11 +179,11 @@ namespace BriroVia
         }
         public static bool Return_phone(ObjectView phone, ObjectView view)
         {
-            ObjectView holder = view.RoomView.FindObjectViewByObject(ResourceStrings.ReadResourceString(23714)) as ObjectView;
+            ObjectView holder = view.RoomView.FindObjectViewByName(ResourceStrings.ReadResourceString(23714)) as ObjectView;
             holder.Hold(phone, ResourceStrings.ReadResourceString(31050));
             view.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31078), false);
             phone.StopSound();
-            view.RoomView.EndPhoneCall(ResourceStrings.ReadResourceString(23788));
+            view.RoomView.RemoveEffect(ResourceStrings.ReadResourceString(23788));
             return true;
         }
         public static bool Return_payphone(ObjectView phone, ObjectView holder)
@@ -191,7 +191,7 @@ namespace BriroVia
             holder.Hold(phone, ResourceStrings.ReadResourceString(31106));
             phone.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31126), false);
             phone.StopSound();
-            phone.RoomView.EndPhoneCall(ResourceStrings.ReadResourceString(23788));
+            phone.RoomView.RemoveEffect(ResourceStrings.ReadResourceString(23788));
             return true;
         }
         public static bool Return_balloon(ObjectView balloon, ObjectView holder)
@@ -203,7 +203,7 @@ namespace BriroVia
             }
             if (balloon.Object.IsType(ResourceStrings.ReadResourceString(23514)))
             {
-                holder.Hold(balloon.RoomView.FindObjectViewByObject(balloon.Object.String(ResourceStrings.ReadResourceString(17956))), ResourceStrings.ReadResourceString(23582));
+                holder.Hold(balloon.RoomView.FindObjectViewByName(balloon.Object.String(ResourceStrings.ReadResourceString(17956))), ResourceStrings.ReadResourceString(23582));
                 return true;
             }
             return false;
@@ -265,7 +265,7 @@ namespace BriroVia
         }
         public static void Stethoscope_stop(ObjectView stethoscope)
         {
-            stethoscope.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31196), true).RunHandlerChoice();
+            stethoscope.RoomView.GetOrCreateEffect(ResourceStrings.ReadResourceString(31196), true).Stop();
         }
         public static bool Return_syringe_test(DHObject Object, DHObject subject)
         {
@@ -285,7 +285,7 @@ namespace BriroVia
             syringe.UpdateImage();
             syringe.Object.Center = new CCPoint(box.GetLogicalPosition().X, box.GetLogicalPosition().Y + 10);
             syringe.Object.SurfaceElevation = box.Object.SurfaceElevation - 1;
-            syringe.Presenter.MoveToIndex((int)syringe.Object.SurfaceElevation * 200);
+            syringe.Presenter.Index = (int)syringe.Object.SurfaceElevation * 200;
             if(syringe.Object.Width > 50)
             {
                 float temp = 50f / syringe.Object.Width;

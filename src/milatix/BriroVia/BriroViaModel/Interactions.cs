@@ -66,7 +66,7 @@ namespace BriroVia
                 Object.Object.StringValue("z_index", "0");
             }
 
-            Object.Presenter.MoveToIndex(200000);
+            Object.Presenter.Index = 200000;
             return true;
         }
 
@@ -75,7 +75,7 @@ namespace BriroVia
         {
             CCPoint p = doll.FindParentView().ComputeConvertedPoint(new CCPoint(doll.GetLogicalPosition().X, doll.GetLogicalPosition().Y + doll.GetFrameRect().Size.Height / 2f), house);
             if (CGRect.ContainsPoint(house.GetContentBounds(), p)) {
-                doll.Presenter.MoveToIndex((int)(200f * doll.Object.Z));
+                doll.Presenter.Index = (int)(200f * doll.Object.SurfaceElevation);
                 doll.Object.Position_state = "closet";
                 doll.SetUniformBaseScale(1f);
                 return true;
@@ -407,7 +407,7 @@ namespace BriroVia
                 pot.PlaySound();
                 pot.Hold(food, "in_pot");
                 food.Object.Center = new CCPoint(18, pot.Object.Height - (food.Object.Height / 4f));
-                ViewSprite.RunAnimationCore(0.3, 0, EaseType.EaseOut, action.OnUpdate, action.OnFinished);
+                ViewSprite.RunAnimationCore(0.3, 0, EaseType.EaseOut, action.CenterAndShrink, action.OnFinished);
                 return true;
             }
             return false;
@@ -416,7 +416,7 @@ namespace BriroVia
 
         public static bool Garden_splash(ObjectView v1, ObjectView v2)
         {
-            v1.RoomView.SetBoolValue("splashed_crosswalk", false);
+            v1.RoomView.GetOrCreateEffect("splashed_crosswalk", false);
             return false;
         }
 
@@ -456,7 +456,7 @@ namespace BriroVia
             }
             bread.SetLogicalPosition(bread_position);
             bread.Object.Center = bread_position;
-            bread.Presenter.MoveToIndex((int)z_index);
+            bread.Presenter.Index = (int)z_index;
             bread.SetTouchEnabled(true);
             return true;
         }

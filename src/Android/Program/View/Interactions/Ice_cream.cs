@@ -54,7 +54,7 @@ namespace BriroVia
             list.Add(parameters_2);
             parameters.SetObjectForKey(list, RedK47D6Q0EhlUjlpLq.ReadResourceString(30740));
             DHObject scoop_dho = new DHObject(parameters, Object.Object.Room);
-            Object.Object.Room.JG61vsC32r(scoop_dho);
+            Object.Object.Room.UpdateStackedSurface(scoop_dho);
             scoop_dho.StringValue(flavorKey, flavor);
             ObjectView scoop = new ObjectView(scoop_dho);
             Object.RoomView.AddObjectView(scoop);

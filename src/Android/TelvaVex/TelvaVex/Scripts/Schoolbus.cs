@@ -153,7 +153,7 @@ namespace BriroVia
             }
             volume = Math.Min(volume, 1f);
             volume = Math.Max(volume, 0f);
-            engineSound.dKLvonvdAC(volume);
+            engineSound.Volume = volume;
             engineSound.Position = pitch;
 
             if (car.Object.Moving)
@@ -161,8 +161,8 @@ namespace BriroVia
                 return;
             }
 
-            car.Object.Z = car.Object.Center.Y + car.Object.Height * ((CCNode)car).ScaleY / 2f;
-            car.Presenter.MoveToIndex(200 * (int)car.Object.Z);
+            car.Object.SurfaceElevation = car.Object.Center.Y + car.Object.Height * ((CCNode)car).ScaleY / 2f;
+            car.Presenter.Index = 200 * (int)car.Object.SurfaceElevation;
 
             double frames = GameClock.GetDeltaTime() / 0.02;
             float friction = 0.95f;
@@ -192,7 +192,7 @@ namespace BriroVia
             }
 
             // Right room edge
-            if (car.Object.Center.X > car.Object.Room.wQV1TqIlFw())
+            if (car.Object.Center.X > car.Object.Room.GetWidth())
             {
                 if (DeviceEnvironment.GetInstance().FindNeighborTile(car.Object.Room, 1, 0) != null)
                 {

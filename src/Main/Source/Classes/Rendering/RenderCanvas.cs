@@ -123,10 +123,10 @@ namespace App.Rendering
 			{
 				do
 				{
-					string d = a.Label();
+					string d = a.Label;
 					App.Sync.DeviceEnvironment e = App.Sync.DeviceEnvironment.GetInstance();
-					long b = e.P3etsabEhH();
-					e.Timestamp(b + 1);
+					long b = e.Timestamp;
+					e.Timestamp = b + 1;
 					Uuid = d + b.ToString();
 				}
 				while (App.Sync.DeviceEnvironment.GetCachedObject(Uuid) != null);
@@ -154,14 +154,14 @@ namespace App.Rendering
 				imageData = null;
 			}
 			a = new CocosSharp.CCSprite(canvasTexture.Texture);
-			((CocosSharp.CCNode)a).Position = new CocosSharp.CCPoint(((CocosSharp.CCNode)a).ContentSize.Width / 2f - App.Sync.DeviceEnvironment.Dn3RecuDaN(), ((CocosSharp.CCNode)a).ContentSize.Height / 2f + App.Sync.DeviceEnvironment.Dn3RecuDaN());
+			((CocosSharp.CCNode)a).Position = new CocosSharp.CCPoint(((CocosSharp.CCNode)a).ContentSize.Width / 2f - App.Sync.DeviceEnvironment.GetOriginOffset(), ((CocosSharp.CCNode)a).ContentSize.Height / 2f + App.Sync.DeviceEnvironment.GetOriginOffset());
 			compositeTexture.Begin();
 			((CocosSharp.CCNode)a).Visit();
 			compositeTexture.End();
 			compositeTexture.ForceRender();
 			canvasTexture.Texture.IsAntialiased = false;
 			b = new CocosSharp.CCSprite(compositeTexture.Texture);
-			((CocosSharp.CCNode)b).Position = new CocosSharp.CCPoint(((CocosSharp.CCNode)a).ContentSize.Width / 2f - App.Sync.DeviceEnvironment.Dn3RecuDaN(), ((CocosSharp.CCNode)a).ContentSize.Height / 2f + App.Sync.DeviceEnvironment.Dn3RecuDaN());
+			((CocosSharp.CCNode)b).Position = new CocosSharp.CCPoint(((CocosSharp.CCNode)a).ContentSize.Width / 2f - App.Sync.DeviceEnvironment.GetOriginOffset(), ((CocosSharp.CCNode)a).ContentSize.Height / 2f + App.Sync.DeviceEnvironment.GetOriginOffset());
 			canvasTexture.Begin();
 			((CocosSharp.CCNode)b).Visit();
 			((CocosSharp.CCNode)Painter).Visit();

@@ -273,7 +273,7 @@ namespace Gameplay
 			if (!isRefreshing)
 			{
 				isRefreshing = true;
-				GameClock.GetInstance().Tick();
+				GameClock.GetInstance().Tick(this, dt);
 				isRefreshing = false;
 			}
 		}
@@ -315,7 +315,7 @@ namespace Gameplay
 			animation.Offset = 0f;
 			if (SelectedItem.GetLayer() > 0)
 			{
-				animation.Offset = (SelectedItem.GetLayer() - DeviceEnvironment.TimeScale()) / 2f;
+				animation.Offset = (SelectedItem.GetLayer() - DeviceEnvironment.TimeScale) / 2f;
 			}
 			if (animation.Offset < 0f)
 			{
@@ -339,7 +339,7 @@ namespace Gameplay
 			animation.Offset = 0f;
 			if (SelectedItem.GetLayer() > 0)
 			{
-				animation.Offset = (SelectedItem.GetLayer() - DeviceEnvironment.TimeScale()) / 2f;
+				animation.Offset = (SelectedItem.GetLayer() - DeviceEnvironment.TimeScale) / 2f;
 			}
 			if (animation.Offset < 0f)
 			{
@@ -351,7 +351,7 @@ namespace Gameplay
 		private void LaunchLinkedApp(Room2 item)
 		{
 			DeviceEnvironment.StartBackgroundThread();
-			DeviceEnvironment.GetProgressView().Dismiss();
+			DeviceEnvironment.GetProgressView()?.Dismiss();
 			int mode = 0;
 			if (item.GetTag().IsEqualToString(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7046)))
 			{
@@ -506,7 +506,7 @@ namespace Gameplay
 			float targetOffset = 0f;
 			if (state.Item.GetLayer() > 0)
 			{
-				itemOffset = (state.Item.GetLayer() - DeviceEnvironment.TimeScale()) / 2f;
+				itemOffset = (state.Item.GetLayer() - DeviceEnvironment.TimeScale) / 2f;
 			}
 			if (itemOffset < 0f)
 			{
@@ -514,7 +514,7 @@ namespace Gameplay
 			}
 			if (state.Target != null && state.Target.GetLayer() > 0)
 			{
-				targetOffset = (state.Target.GetLayer() - DeviceEnvironment.TimeScale()) / 2f;
+				targetOffset = (state.Target.GetLayer() - DeviceEnvironment.TimeScale) / 2f;
 			}
 			if (targetOffset < 0f)
 			{
@@ -545,7 +545,7 @@ namespace Gameplay
 					columnDistance--;
 				}
 			}
-			if (state.ItemView != null && (columnDistance + rowDistance > 1 || state.Target.GetGroup() != state.Item.GetGroup() || (rowDistance != 0 && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6976)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9550)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9582)) && !SelectedItem.GetReversed())))
+			if (state.ItemView != null && (columnDistance + rowDistance > 1 || state.Target.GetTag() != state.Item.GetTag() || (rowDistance != 0 && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6976)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9550)) && !SelectedItem.GetTag().Equals(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9582)) && !SelectedItem.GetReversed())))
 			{
 				TransitionEffect transition = new TransitionEffect();
 				transition.State = state;
@@ -562,7 +562,7 @@ namespace Gameplay
 				SetLogicalPosition(new CocosSharp.CCPoint((float)(1024 * -transition.State.Item.GetOffsetX() - GetPageIndex() * 512 + 512), (float)(-768 * -transition.State.Item.GetOffsetY() + 384)));
 				if (transition.View != null)
 				{
-					transition.View.Presenter.MoveToIndex(100);
+					transition.View.Presenter.Index = 100;
 				}
 				transition.State.ItemView.Presenter.ApplyAnchor(new CocosSharp.CCPoint((float)((index + 1) / (GetMaxIndex() + 2.0)), 0.5f));
 				transition.State.ItemView.SetFrameRect(BriroVia.CGRect.Make(1024 * transition.State.Item.GetOffsetX(), -768 * transition.State.Item.GetOffsetY() - transition.State.Spacing - itemOffset, (GetMaxIndex() + 2) * 512, 768f));

@@ -46,7 +46,7 @@ namespace BriroVia
 			dhobject.BoolValue(StringResources.ReadResourceString(5902), false);
 			if (!dhobject.Bool(StringResources.ReadResourceString(20980)))
 			{
-				cv.RoomView.SetObjectAnimation(StringResources.ReadResourceString(21110), false);
+				cv.RoomView.GetOrCreateEffect(StringResources.ReadResourceString(21110), false);
 				ObjectView objectByName = cv.RoomView.FindObjectViewByName(StringResources.ReadResourceString(20888));
 				objectByName.StopSound();
 				objectByName.PlaySound();
@@ -147,14 +147,14 @@ namespace BriroVia
 					origin.MoveObjectTo(dhobject2, destination);
 				}
 			}
-			if (DeviceEnvironment.GetScene().GetCurrentRoomView().GetRoom() == destination)
+			if (DeviceEnvironment.Options.CurrentRoom.Target == destination)
 			{
-				DeviceEnvironment.GetScene().GetCurrentRoomView().RefreshObjects();
+				DeviceEnvironment.Options.CurrentRoom.UpdateObjectViews();
 				ObjectPager.Instance.RequestRedraw();
 			}
-			if (DeviceEnvironment.GetScene().GetCurrentRoomView().GetRoom() == origin)
+			if (DeviceEnvironment.Options.CurrentRoom.Target == origin)
 			{
-				DeviceEnvironment.GetScene().ShowRoom(destination, 0, false);
+				DeviceEnvironment.Options.PlaceTileAt(destination, 0, false);
 			}
 			liftController.BoolValue(StringResources.ReadResourceString(21058), false);
 			new DelayedCallback<DHObject>(new Action<DHObject>(Animations.Lift_open_door), liftController, 2f);
@@ -165,8 +165,8 @@ namespace BriroVia
 			liftController.BoolValue(StringResources.ReadResourceString(20980), true);
 			liftController.StringValue(StringResources.ReadResourceString(21088), "");
 			liftController.BoolValue(StringResources.ReadResourceString(5902), false);
-			DeviceEnvironment.GetScene().GetCurrentRoomView().SetObjectAnimation(StringResources.ReadResourceString(21110), false);
-			ObjectView objectByName = DeviceEnvironment.GetScene().GetCurrentRoomView().GetObjectByName(StringResources.ReadResourceString(20888));
+			DeviceEnvironment.Options.CurrentRoom.GetOrCreateEffect(StringResources.ReadResourceString(21110), false);
+			ObjectView objectByName = DeviceEnvironment.Options.CurrentRoom.FindObjectViewByName(StringResources.ReadResourceString(20888));
 			if (objectByName != null)
 			{
 				objectByName.StopSound();

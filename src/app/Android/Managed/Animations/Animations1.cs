@@ -23,7 +23,7 @@ namespace BriroVia
 			
 			internal void Run(bool f2)
 			{
-				ViewSprite.RunAnimationCore(0.05, 0.0, Easing.EaseType.CurveEaseInOut, new Action(this.FadeViews), (Animations.SortKeys.OnFinishedBool ?? (Animations.SortKeys.OnFinishedBool = new Action<bool>(Animations.SortKeys.Shared.OnFadeFinished))));
+				ViewSprite.RunAnimationCore(0.05, 0.0, Easing.EaseType.CurveEaseInOut, new Action(this.FadeViews), (Animations.SortKeys.OnFinishedBool ?? (Animations.SortKeys.OnFinishedBool = new Action<bool>(Animations.SortKeys.Shared.IgnoreFinished))));
 			}
 			
 			internal void FadeViews()
@@ -168,7 +168,7 @@ namespace BriroVia
 			
 			internal void OnIntroFinished(bool finished)
 			{
-				ViewSprite.RunAnimationCore(0.04, 0.1, Easing.EaseType.CurveEaseOut | Easing.EaseType.AllowUserInteraction, new Action(this.ResetViews), (Animations.SortKeys.OnResetFinishedBool ?? (Animations.SortKeys.OnResetFinishedBool = new Action<bool>(Animations.SortKeys.Shared.OnResetFinished))));
+				ViewSprite.RunAnimationCore(0.04, 0.1, Easing.EaseType.CurveEaseOut | Easing.EaseType.AllowUserInteraction, new Action(this.ResetViews), (Animations.SortKeys.OnFinishedBool ?? (Animations.SortKeys.OnFinishedBool = new Action<bool>(Animations.SortKeys.Shared.IgnoreFinished2))));
 			}
 			
 			internal void ResetViews()
@@ -346,7 +346,7 @@ namespace BriroVia
 						droppedView.SetLogicalPosition(droppedView.Object.Center);
 						droppedView.Object.Center = new CCPoint(340 + AppHelper.NextRandomValue() % 20, 632 + AppHelper.NextRandomValue() % 10);
 						droppedView.Object.SurfaceElevation = droppedView.Object.Center.Y + 5.0f;
-						droppedView.Presenter.MoveToIndex((int)droppedView.Object.SurfaceElevation * 200);
+						droppedView.Presenter.Index = (int)droppedView.Object.SurfaceElevation * 200;
 						droppedView.UpdatePosition();
 					}
 				}

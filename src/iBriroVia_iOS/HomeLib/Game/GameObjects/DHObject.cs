@@ -69,7 +69,7 @@ namespace BriroVia {
 
 			if (StringValue(Localization.ReadResourceString(23012)) != null) {
 				Uid = MyExtensions.Copy(StringValue(Localization.ReadResourceString(23012)));
-				DeviceEnvironment.ObjectIndex()[Uid] = this;
+				DeviceEnvironment.ObjectIndex[Uid] = this;
 			}
 
 			ObjectItem imageValue = this.values.ObjectForKey(Localization.ReadResourceString(5206));

@@ -43,7 +43,7 @@ namespace BriroVia {
 			var interacted = false;
             CGRect rect = GetFrameRect();
             if (FindParentView() != myRoomView) {
-                rect = FindParentView().ConvertRect(GetFrameRect(), myRoomView);
+                rect = FindParentView().ComputeConvertedRect(GetFrameRect(), myRoomView);
             }
 			foreach (var interacteeView in objectViews) {
 				var interactee = interacteeView.Object;
@@ -67,7 +67,7 @@ namespace BriroVia {
                     continue;
                 }
                 if (interacteeView.FindParentView() != myRoomView) {
-                    interactee1Rect = interacteeView.FindParentView().ConvertRect(interacteeView.GetFrameRect(), myRoomView);
+                    interactee1Rect = interacteeView.FindParentView().ComputeConvertedRect(interacteeView.GetFrameRect(), myRoomView);
                 }
 				if (!CGRect.IntersectsRect(interactee1Rect, rect)) {
 					continue;
@@ -124,7 +124,7 @@ namespace BriroVia {
 				if (interacterWithView.Object.IsType("Dragon") && !interacterWithView.Object.IsHeld && interactee1.IsType("Person") && !interactee1.IsType("Player") && interactee1.GetRectFor("HoldLeft") != null) {
 					if (!interactee1.Bool("Flying") && interacteeView.IntersectsWith(interacterWithView) && !interactee1.PersonType.IsEqualToString("Animal")) {
 						ObjectView dragonView = interacterWithView;
-                        CGRect intersection = dragonView.FindParentView().ConvertRect(dragonView.GetFrameRect(), interacteeView);
+                        CGRect intersection = dragonView.FindParentView().ComputeConvertedRect(dragonView.GetFrameRect(), interacteeView);
                         string type = interactee1.PersonType;
 						var personObjectsOn = new PropertyBag();
                         if (interactee1.GetObjectsOn("Hat") is ObjectList hats) {
@@ -175,9 +175,9 @@ namespace BriroVia {
                             CGRect rect1 = interacteeView.Object.GetRectFor("Hat")?.GetRect() ?? default(CGRect);
                             if (rect1 != null) {
                                 CGRect holderPart = CGRect.Make(rect1.origin.X, rect1.origin.Y + 20f, CGRect.GetWidth(rect1), CGRect.GetHeight(rect1));
-                                CGRect hatIntersection = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
+                                CGRect hatIntersection = interacterWithView.FindParentView().ComputeConvertedRect(interacterWithView.GetFrameRect(), interacteeView);
                                 if (CGRect.IntersectsRect(holderPart, hatIntersection)) {
-                                    if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(holderPart, interacteeView.RoomView), interacterWithView)) {
+                                    if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ComputeConvertedRect(holderPart, interacteeView.RoomView), interacterWithView)) {
                                         if (interacteeView.Object.HasPart("Hat") && interacterWithView.Object.Hat) {
                                             interacteeView.Hold(interacterWithView, "Hat");
                                             this.InteractingWith = null;
@@ -197,9 +197,9 @@ namespace BriroVia {
 
                         if (!moving && interacterWithView.Object.IsType("Paper")) {
                             CGRect paperRect = interacteeView.Object.GetRectFor("Paper")?.GetRect() ?? default(CGRect);
-                            CGRect interaction = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
+                            CGRect interaction = interacterWithView.FindParentView().ComputeConvertedRect(interacterWithView.GetFrameRect(), interacteeView);
                             if (interacteeView.Object.HasPart("Paper") && CGRect.IntersectsRect(paperRect, interaction)) {
-                                if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(paperRect, interacteeView.RoomView), interacterWithView)) {
+                                if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ComputeConvertedRect(paperRect, interacteeView.RoomView), interacterWithView)) {
                                     interacteeView.Hold(interacterWithView, "Paper");
                                     this.InteractingWith = null;
                                     return true;
@@ -211,9 +211,9 @@ namespace BriroVia {
                     if (moving) {
                     } else if (interacterWithView.Object.Glasses) {
                         CGRect glassesRect = interacteeView.Object.GetRectFor("Glasses")?.GetRect() ?? default(CGRect);
-                        CGRect interaction = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
+                        CGRect interaction = interacterWithView.FindParentView().ComputeConvertedRect(interacterWithView.GetFrameRect(), interacteeView);
                         if (interacteeView.Object.HasPart("Glasses") && CGRect.IntersectsRect(glassesRect, interaction)) {
-                            if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(glassesRect, interacteeView.RoomView), interacterWithView)) {
+                            if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ComputeConvertedRect(glassesRect, interacteeView.RoomView), interacterWithView)) {
                                 interacteeView.Hold(interacterWithView, "Glasses");
                                 this.InteractingWith = null;
                                 return true;
@@ -223,18 +223,18 @@ namespace BriroVia {
 
                     if (!moving && interacterWithView.Object.Holdable) {
 						CGRect rect2 = interacteeView.Object.GetRectFor("HoldLeft")?.GetRect() ?? default(CGRect);
-						CGRect interaction2 = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
+						CGRect interaction2 = interacterWithView.FindParentView().ComputeConvertedRect(interacterWithView.GetFrameRect(), interacteeView);
 						if (interacteeView.Object.HasPart("HoldLeft") && CGRect.IntersectsRect(rect2, interaction2)) {
-                            if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(rect2, interacteeView.RoomView), interacterWithView)) {
+                            if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ComputeConvertedRect(rect2, interacteeView.RoomView), interacterWithView)) {
                                 interacteeView.Hold(interacterWithView, "HoldLeft");
 								this.InteractingWith = null;
 								return true;
 							}
 						}
 						rect2 = interacteeView.Object.GetRectFor("HoldRight")?.GetRect() ?? default(CGRect);
-						interaction2 = interacterWithView.FindParentView().ConvertRect(interacterWithView.GetFrameRect(), interacteeView);
+						interaction2 = interacterWithView.FindParentView().ComputeConvertedRect(interacterWithView.GetFrameRect(), interacteeView);
 						if (interacteeView.Object.HasPart("HoldRight") && CGRect.IntersectsRect(rect2, interaction2)) {
-                            if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ConvertRect(rect2, interacteeView.RoomView), interacterWithView)) {
+                            if (interacteeView.RoomView.IsFrontmostAt(interacteeView, interacteeView.ComputeConvertedRect(rect2, interacteeView.RoomView), interacterWithView)) {
                                 interacteeView.Hold(interacterWithView, "HoldRight");
 								this.InteractingWith = null;
 								return true;
@@ -280,7 +280,7 @@ namespace BriroVia {
 								interacterWithView.Sit(interacteewWithView);
 							}
 							if (moving) {
-								interacterWithView.Presenter.Delay(400000);
+								interacterWithView.Presenter.Index = 400000;
 							}
 							interacterWithView.InteractingWithInteraction(interacteewWithView, ConfigData.CreateFromString("Pick"));
 							if (!interacterWithView.Object.Position_state.IsEqualToString(termPosiOldState)) {
@@ -314,7 +314,7 @@ namespace BriroVia {
                             interacteewWithView.GetLogicalPosition().Y - interacteewWithView.Object.Height / 2f,
                             interacteewWithView.Object.Width,
                             interacteewWithView.Object.Height);
-                        interactee1Rect = interacteewWithView.FindParentView().ConvertRect(point, myRoomView);
+                        interactee1Rect = interacteewWithView.FindParentView().ComputeConvertedRect(point, myRoomView);
 						if (!interacteewWithView.IntersectsWith(interacterWithView)) {
 							overlaps = false;
 						}
@@ -330,7 +330,7 @@ namespace BriroVia {
                             interacteewWithView.GetLogicalPosition().Y - interacteewWithView.Object.Height / 2f,
                             interacteewWithView.Object.Width,
                             interacteewWithView.Object.Height);
-                        interactee1Rect = interacteewWithView.FindParentView().ConvertRect(point, myRoomView);
+                        interactee1Rect = interacteewWithView.FindParentView().ComputeConvertedRect(point, myRoomView);
 						if (!interacteewWithView.IntersectsWith(interacterWithView)) {
 							overlaps = false;
 						}

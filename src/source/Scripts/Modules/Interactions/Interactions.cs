@@ -41,7 +41,7 @@ namespace BriroVia
 				View.Drop(Parent.LinkedView);
 				ObjectPager.Instance.SelectObject(View.Object);
 				ObjectPager.Instance.RequestRedraw();
-				Parent.LinkedView.Object.PlaceAtMinz(Parent.LinkedView.GetLogicalPosition(), View.Object.Z);
+				Parent.LinkedView.Object.PlaceAtMinz(Parent.LinkedView.GetLogicalPosition(), View.Object.SurfaceElevation);
 				ViewSprite.RunAnimation(0.1, Parent.CenterObject);
 				Parent.LinkedView.RoomView.GetOrCreateEffect(StringTable.ReadResourceString(34106), false);
 			}

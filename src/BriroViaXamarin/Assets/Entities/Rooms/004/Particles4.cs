@@ -26,7 +26,7 @@ namespace App.Particles.Wind
 		public override void Reset()
 		{
 			base.Reset();
-			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().Target.wQV1TqIlFw() + 400)), 1);
+			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().Target.GetWidth() + 400)), 1);
 			float helper = AppHelper.NextRandomValue() % 20 / 12f;
 			helper += 0.5f;
 			Alpha = 1;
@@ -42,7 +42,7 @@ namespace App.Particles.Wind
 
 		public override void Update()
 		{
-			bool lispad = DeviceEnvironment.IsRecording();
+			bool lispad = DeviceEnvironment.IsRecording;
 			if (lispad)
 				Alpha *= 0.95f;
 			if (this.Position.Y > 500 && vector_y < 4)
@@ -68,7 +68,7 @@ namespace App.Particles.Wind
 			float offset = angler * multiplier;
 			counter += 0.1f;
 			this.Position = new CCPoint(this.Position.X + offset + vector_x * (lispad ? 5 : 1), this.Position.Y + vector_y * (lispad ? 2 : 1));
-			this.Visible = this.Position.X > 100 && this.PositionX - 100 < emitter.RoomView().Target.wQV1TqIlFw();
+			this.Visible = this.Position.X > 100 && this.PositionX - 100 < emitter.RoomView().Target.GetWidth();
 		}
 	}
 }
@@ -84,7 +84,7 @@ namespace App.Particles.WindWide
 		public override void Reset()
 		{
 			base.Reset();
-			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().Target.wQV1TqIlFw() + 200)), 1);
+			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().Target.GetWidth() + 200)), 1);
 			Bounds = BriroVia.CGRect.Make(0, 0, Bounds.size.Width * 0.5f, Bounds.size.Height * 0.5f);
 		}
 

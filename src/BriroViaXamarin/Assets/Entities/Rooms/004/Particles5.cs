@@ -19,9 +19,9 @@ namespace App.Particles.Slide
 		public override void Reset()
 		{
 			base.Reset();
-			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().Target.wQV1TqIlFw() + 200)), 1);
+			this.Position = new CCPoint((float)(AppHelper.NextRandomValue() % ((int)emitter.RoomView().Target.GetWidth() + 200)), 1);
 			float helper;
-			if (ExtensionMethods.MyExtensions.BoolValue(Emitter.RoomView().Target.idBSrObBBa()[RedK47D6Q0EhlUjlpLq.ReadResourceString(5512)]))
+			if (ExtensionMethods.MyExtensions.BoolValue(Emitter.RoomView().Target.GetSource()[RedK47D6Q0EhlUjlpLq.ReadResourceString(5512)]))
 				helper = AppHelper.NextRandomValue() % 40 / 20f;
 			else
 				helper = AppHelper.NextRandomValue() % 20 / 40f;

@@ -32,7 +32,7 @@ namespace BriroVia
             dhobject.Center = position;
             float bounce = 0.5f;
             bool flag = false;
-            double tilt = DeviceEnvironment.GetInstance().Rotation();
+            double tilt = DeviceEnvironment.GetInstance().Rotation;
             tilt /= 2d;
             if (tilt > 0d && tilt < 0.1)
             {
@@ -121,13 +121,13 @@ namespace BriroVia
             }
             dhobject.Center = new CocosSharp.CCPoint(dhobject.Center.X + dhobject.Vector_x * t, dhobject.Center.Y + dhobject.Vector_y * t);
             objectView.SetLogicalPosition(dhobject.Center);
-            objectView.Presenter.MoveToIndex((int)dhobject.SurfaceElevation * 200);
+            objectView.Presenter.Index = (int)dhobject.SurfaceElevation * 200;
             if (!flag)
             {
                 return;
             }
             AudioPlayer player = objectView.PlaySound();
-            player.SetVolume((float)Math.Sqrt((double)dhobject.Vector_squared) / 50f);
+            player.Volume = (float)Math.Sqrt((double)dhobject.Vector_squared) / 50f;
         }
 
         public static void Fountain_init(ObjectView view)
@@ -213,8 +213,8 @@ namespace BriroVia
         public static void Keyboard(ObjectView keyboard)
         {
             AudioPlayer player = keyboard.PlaySound();
-            player.SetVolume(AppHelper.NextRandomValue() % 10 / 20f + 0.25f);
-            player.set_Position(AppHelper.NextRandomValue() % 10 / 200f + 1f);
+            player.Volume = AppHelper.NextRandomValue() % 10 / 20f + 0.25f;
+            player.Position = AppHelper.NextRandomValue() % 10 / 200f + 1f;
         }
 
         public static void Change_monitor(ObjectView view)

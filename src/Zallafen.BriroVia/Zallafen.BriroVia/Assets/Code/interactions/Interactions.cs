@@ -142,7 +142,7 @@ namespace BriroVia
 				thing.Object.Center = new CocosSharp.CCPoint (thing.Object.Center.X, trayView.Object.Height - 24f - (thing.Object.Height / 2f) +
 				(AppUtilities.AppHelper.NextRandomValue () % 20));
 			}
-			thing.Presenter.MoveToIndex ((int)thing.Object.Center.Y + 50);
+			thing.Presenter.Index = (int)thing.Object.Center.Y + 50;
 
 			if (thing.Object.IsType ("fork")) {
 				thing.SetRotationAngle (-90);
@@ -235,7 +235,7 @@ namespace BriroVia
 
 		public static bool Drag_perspective_stop (ObjectView Object) {
 			Object.Object.StringValue ("6zhSAqXvjA", "standing");
-			Object.Presenter.MoveToIndex(200000);
+			Object.Presenter.Index = 200000;
 			return true;
 		}
 

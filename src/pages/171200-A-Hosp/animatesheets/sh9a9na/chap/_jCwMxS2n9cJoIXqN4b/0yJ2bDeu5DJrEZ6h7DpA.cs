@@ -24,7 +24,7 @@ namespace BriroVia
         {
             PhysicsLayer rope_room = rope_start.RoomView;
             string rope_queueName = rope_end.Object.Name + RedK47D6Q0EhlUjlpLq.ReadResourceString(18290);
-            List<DHObject> rope_list = rope_start.Object.Room.Htv1xQMkAH(rope_queueName);
+            List<DHObject> rope_list = rope_start.Object.Room.FindAllByName(rope_queueName);
             string relationship = null;
             if (rope_start.Object.Held_by != null)
             {
@@ -82,7 +82,7 @@ namespace BriroVia
                 {
                     DHObject rope_mark = new DHObject(rope_parms, rope_start.Object.Room);
                     rope_mark.Hidden = true;
-                    rope_start.Object.Room.JG61vsC32r(rope_mark);
+                    rope_start.Object.Room.UpdateStackedSurface(rope_mark);
                     if (relationship != null)
                     {
                         rope_start.Object.Held_by.HoldOn(rope_mark, relationship);

@@ -1,0 +1,227 @@
+using System;
+using System.Collections.Generic;
+using BriroVia;
+using CocosSharp;
+using App.Sync;
+using AppUtilities;
+using Levels;
+using Effects2;
+using Events;
+using Input;
+using Frames;
+using Items;
+using Timing;
+using SplashScreens;
+using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
+
+namespace GamePlacement
+{
+	internal partial class GameScene
+	{
+		/// <summary>
+		/// Builds the scene (house picture, navigation buttons, tray, weather picker) and loads the house
+		/// from the asset S(10064) (HouseLoadSequence), restoring the saved play state over it.
+		/// </summary>
+		public void Initialize()
+		{
+			SetupScene ();
+			HouseLoadSequence load = new HouseLoadSequence ();
+			load.Owner = this;
+			load.HouseName = ResourceStrings.ReadResourceString (10064);
+			load.Load ();
+		}
+
+		/// <summary>
+		/// Shows the house's room: when no room is shown (first start, or after ReleaseSelection) the room
+		/// of the preferences S(6568)/S(6588)/S(6604) or else the start room (101,100) is placed.
+		/// A room already shown only brings its views up to date with the house, unless reload is set
+		/// and the house was loaded again: then the new house's room at the same place is shown.
+		/// </summary>
+		public void Refresh(bool reload)
+		{
+			if (Inventory == null) {
+				return;
+			}
+			DeviceEnvironment house = DeviceEnvironment.GetInstance ();
+			if (currentRoom == null || currentRoom.Target == null) {
+				IsLoading = false;
+				GameClock.GetInstance ().EndDrag ();
+				ReplaceTileMap (house);
+				if (CurrentMode != null) {
+					CurrentMode.ShowHousePicture (SelectedTile);
+				}
+				return;
+			}
+			Room2 shown = currentRoom.Target;
+			Room2 same = house.FindFloorByLevel (shown.GetOffsetX (), shown.GetOffsetY ());
+			if (reload && same != null && same != shown) {
+				int page = Inventory.GetPageIndex ();
+				ApplyToGroup (currentRoom);
+				currentRoom = null;
+				HudLayer.SetCurrentRoom (null);
+				Inventory.ClearViews ();
+				PlaceTileAt (same, page, true);
+				return;
+			}
+			currentRoom.MarkLayoutDirty ();
+			HudLayer.RequestRedraw ();
+		}
+
+		/// <summary>
+		/// The app goes to the background (after ReleaseSelection): remembers the room and page shown,
+		/// which ReplaceTileMap and ClearSelectedNode place again.
+		/// </summary>
+		public void Suspend()
+		{
+			if (SelectedTile == null) {
+				return;
+			}
+			AppHelper.SetInt (ResourceStrings.ReadResourceString (6568), SelectedTile.GetOffsetX ());
+			AppHelper.SetInt (ResourceStrings.ReadResourceString (6588), SelectedTile.GetOffsetY ());
+			AppHelper.SetInt (ResourceStrings.ReadResourceString (6604), Inventory.GetPageIndex ());
+		}
+
+		/// <summary>Puts down whatever the fingers hold, clears the drag markers and the selection.</summary>
+		public void EndSelection()
+		{
+			ApplyToGroup (currentRoom);
+			if (ViewReferences != null) {
+				CompactViewRefs ();
+			}
+			DeviceEnvironment.SelectedObject = null;
+		}
+
+		/// <summary>The button at the top left of the room: back to the title screen.</summary>
+		public void ReturnToTitle()
+		{
+			if (CurrentMode != null) {
+				CurrentMode.ShowOverlay ();
+			}
+		}
+
+		/// <summary>
+		/// The information about the app and the suite (installed apps, version, device) in a dialog:
+		/// the title's info button, shown when the apps of the suite do not match.
+		/// </summary>
+		public static void Trace()
+		{
+			AppHelper.ShowDialog (DeviceEnvironment.BuildDiagnosticInfo ());
+		}
+
+		/// <summary>
+		/// What the title's parent gate opens once held long enough: a dialog for the parents, with the
+		/// diagnostics (the long hold of over 10 s, which closes the gate's hint for good, shows the
+		/// version only). Closing it gives the title its play and gate buttons back.
+		/// </summary>
+		public void OpenParentMenu(bool withDiagnostics)
+		{
+			string text;
+			if (withDiagnostics) {
+				text = DeviceEnvironment.BuildDiagnosticInfo ();
+			} else {
+				text = DeviceEnvironment.CurrentActivity.PackageManager.GetPackageInfo (DeviceEnvironment.CurrentActivity.PackageName, 0).VersionName;
+			}
+			SplashScene title = CurrentMode;
+			AppHelper.ShowDialog (text, "My BriroVia Stores", delegate {
+				if (title != null) {
+					title.OnPanelHidden (true);
+				}
+			});
+		}
+
+		/// <summary>
+		/// One icon of the weather / time-of-day picker: day or night, with rain or snow or neither.
+		/// The first tap opens the picker, a tap on an icon then chooses it (ShowItemDetails).
+		/// </summary>
+		ItemData CreateAnchor(bool day, bool rain, bool snow)
+		{
+			ItemData item = new ItemData (day, rain, snow);
+			string name = (day ? "weather_day" : "weather_night") + (rain ? "_rain" : (snow ? "_snow" : "")) + ".png";
+			SpriteCache icon = SpriteCache.CreateFromName (name);
+			item.ConfigureSprite (icon, TextLayout.TextAlignment.Left);
+			item.SetFrameRect (CGRect.Make (0f, 0f, icon.GetContentSize ().Width, icon.GetContentSize ().Height));
+			item.RegisterAction (delegate {
+				ShowItemDetails (item);
+			}, TouchFlags.TouchUpInside);
+			return item;
+		}
+
+		/// <summary>
+		/// The end of a touch on an object (DispatchCommand), also made up by ApplyToGroup for objects
+		/// still held: the drop. A custom drag ends itself; swinging and sliding things stop where they
+		/// are; anything else interacts with what it is dropped on and is put down (PutDown), or, over
+		/// the tray, goes back to the storage room.
+		/// </summary>
+		public void UpdatePlacement(TouchEvent touchEvent)
+		{
+			TouchHandler touch = touchEvent.OANEsFI1i0 () as TouchHandler;
+			if (touch == null || !(touch.TargetView is ObjectView)) {
+				return;
+			}
+			ObjectView view = (ObjectView)touch.TargetView;
+			if (view.GhostOf != null) {
+				return;
+			}
+			if (view.Ghost != null) {
+				view = view.Ghost;
+			}
+			UnregisterView (view);
+			DHObject o = view.Object;
+			if (o == null || o.Destroyed) {
+				return;
+			}
+			if (!o.Movable) {
+				if (!view.ForFetcher) {
+					view.UpdateImage ();
+				}
+				return;
+			}
+
+			string dragKey = o.StringValue (ResourceStrings.ReadResourceString (10788));
+			if (dragKey != null && !dragKey.Equals ("") && !view.ForFetcher && CustomDrags.DoDrag (dragKey, touch)) {
+				bool interacted = view.DoInteractions (false);
+				foreach (ObjectView subView in view.GetSubViewsForInteractions ()) {
+					interacted |= subView.DoInteractions (false);
+				}
+				HudLayer.RequestRedraw ();
+				return;
+			}
+
+			if (o.BoolValue (ResourceStrings.ReadResourceString (10974))) {
+				o.StopMoving ();
+				view.UpdateImage ();
+				return;
+			}
+			if (o.IsHeld && o.held_by.BoolValue (ResourceStrings.ReadResourceString (10974))) {
+				o.held_by.StopMoving ();
+				o.StopMoving ();
+				view.UpdateImage ();
+				return;
+			}
+			if (o.StringValue (ResourceStrings.ReadResourceString (11094)) != null) {
+				view.UpdateImage ();
+				return;
+			}
+
+			view.DoInteractions (false);
+			foreach (ObjectView subView in view.GetSubViewsForInteractions ()) {
+				subView.DoInteractions (false);
+			}
+			if (o.Destroyed || view.RoomView == null) {
+				HudLayer.RequestRedraw ();
+				return;
+			}
+			view.PutDown ();
+			if (o.Moving) {
+				o.StopMoving ();
+			}
+			if (!o.Destroyed && view.RoomView != null) {
+				view.UpdateImage ();
+			}
+			if (DeviceEnvironment.SelectedObject == o) {
+				DeviceEnvironment.SelectedObject = null;
+			}
+			HudLayer.RequestRedraw ();
+		}
+	}
+}
