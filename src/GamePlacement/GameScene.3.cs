@@ -152,7 +152,7 @@ namespace GamePlacement
                         return;
 
                     CCPoint roomTouch = touch.GetLocationInView(CurrentRoom);
-                    CCPoint roomPrevious = touch.GetLocationInView(CurrentRoom);
+                    CCPoint roomPrevious = touch.GetPreviousLocationInView(CurrentRoom);
                     float deltaX = roomTouch.X - roomPrevious.X;
                     float deltaY = roomTouch.Y - roomPrevious.Y;
                     CCPoint current = view.GetLogicalPosition();

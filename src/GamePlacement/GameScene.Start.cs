@@ -110,8 +110,8 @@ namespace GamePlacement
 
 		/// <summary>
 		/// What the title's parent gate opens once held long enough: a dialog for the parents, with the
-		/// diagnostics (the long hold of over 10 s, which closes the gate's hint for good, shows the
-		/// version only). Closing it gives the title its play and gate buttons back.
+		/// diagnostics (the long hold of over 10 s, which also sets S(9286), shows the version only).
+		/// Closing it gives the title its play and gate buttons back.
 		/// </summary>
 		public void OpenParentMenu(bool withDiagnostics)
 		{
@@ -122,7 +122,7 @@ namespace GamePlacement
 				text = DeviceEnvironment.CurrentActivity.PackageManager.GetPackageInfo (DeviceEnvironment.CurrentActivity.PackageName, 0).VersionName;
 			}
 			SplashScene title = CurrentMode;
-			AppHelper.ShowDialog (text, "My BriroVia Stores", delegate {
+			AppHelper.ShowDialog (text, onClose: delegate {
 				if (title != null) {
 					title.OnPanelHidden (true);
 				}
@@ -211,6 +211,10 @@ namespace GamePlacement
 				HudLayer.RequestRedraw ();
 				return;
 			}
+			DragContext drop = new DragContext ();
+			drop.View = view;
+			drop.Data = o;
+			ViewSprite.RunAnimationCore (0.1, 0d, Easing.EaseType.Quadratic, drop.AnimateValue, null);
 			view.PutDown ();
 			if (o.Moving) {
 				o.StopMoving ();

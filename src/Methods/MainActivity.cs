@@ -23,7 +23,7 @@ using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace App.Host
 {
-    [Activity(Label = "Mainactivity", MainLauncher = true, LaunchMode = LaunchMode.SingleTask, Icon = "@mipmap/icon", ScreenOrientation = ScreenOrientation.SensorLandscape, ConfigurationChanges = ConfigChanges.Keyboard | ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenSize)]
+    [Activity(Label = "Mainactivity", MainLauncher = false, LaunchMode = LaunchMode.SingleTask, Icon = "@mipmap/icon", ScreenOrientation = ScreenOrientation.SensorLandscape, ConfigurationChanges = ConfigChanges.Keyboard | ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenSize)]
     internal class MainActivity : AndroidGameActivity, View.IOnSystemUiVisibilityChangeListener
     {
         static CCApplication application;

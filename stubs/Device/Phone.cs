@@ -146,6 +146,15 @@ namespace Device
             Frame();
         }
 
+        // A finger held down in one place for `seconds` (the parent gate wants a long press).
+        public void Hold(float x, float y, double seconds)
+        {
+            Guard(() => DeviceHost.TouchBegan(x, y));
+            Wait(seconds);
+            Guard(() => DeviceHost.TouchEnded(x, y));
+            Frame();
+        }
+
         public void Drag(float x1, float y1, float x2, float y2)
         {
             const int steps = 10;
@@ -220,6 +229,9 @@ namespace Device
                     case "tap":
                         Tap(Number(queue, step), Number(queue, step));
                         break;
+                    case "hold":
+                        Hold(Number(queue, step), Number(queue, step), Number(queue, step));
+                        break;
                     case "drag":
                         Drag(Number(queue, step), Number(queue, step), Number(queue, step), Number(queue, step));
                         break;
@@ -233,6 +245,7 @@ namespace Device
                         Resume();
                         break;
                     case "screen":
+                        Output.WriteLine("--- screen");
                         foreach (string line in Screen())
                         {
                             Output.WriteLine(line);

@@ -368,14 +368,11 @@ namespace CocosSharp
             transformIsDirty = false;
         }
 
+        // As the 1.6 engine does: through this node's own world transform (the game's root view
+        // flips y and then negates the result, LaunchScene.cs and TouchHandler.GetLocationInView).
         public CCPoint WorldToParentspace(CCPoint point)
         {
-            if (Parent == null)
-            {
-                return point;
-            }
-
-            return Parent.AffineWorldTransform.Inverse.Transform(point);
+            return AffineWorldTransform.Inverse.Transform(point);
         }
 
         // Opacity and colour

@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+
+namespace BriroVia.Tests
+{
+    // Runs the program on the device (stubs/Device) in its own process, as the README's start command
+    // does, so every run starts from a fresh process; the screen lines and the data folder are what a
+    // test looks at.
+    internal sealed class DeviceRun
+    {
+        private DeviceRun(string dataDir, int exitCode, string output, string errors)
+        {
+            DataDir = dataDir;
+            ExitCode = exitCode;
+            Output = output;
+            Errors = errors;
+        }
+
+        public string DataDir { get; }
+
+        public int ExitCode { get; }
+
+        public string Output { get; }
+
+        public string Errors { get; }
+
+        // The sprites the last `screen` step printed: "Class image x y w h" lines.
+        public IReadOnlyList<string> LastScreen
+        {
+            get
+            {
+                string[] blocks = Output.Split("--- screen", StringSplitOptions.None);
+                return blocks[blocks.Length - 1].Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToList();
+            }
+        }
+
+        public static string NewDataDir()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "briro-test-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        // Starts the app with `steps` ("wait 2 tap 512 600 screen ...").
+        public static DeviceRun Start(string steps, string dataDir = null, params string[] options)
+        {
+            dataDir = dataDir ?? NewDataDir();
+            var info = new ProcessStartInfo("dotnet")
+            {
+                RedirectStandardOutput = true,
+                RedirectStandardError = true,
+                UseShellExecute = false,
+                WorkingDirectory = AppContext.BaseDirectory
+            };
+            info.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Device.dll"));
+            info.ArgumentList.Add("--fast");
+            info.ArgumentList.Add("--data");
+            info.ArgumentList.Add(dataDir);
+            foreach (string option in options)
+            {
+                info.ArgumentList.Add(option);
+            }
+            foreach (string step in steps.Split(' ', StringSplitOptions.RemoveEmptyEntries))
+            {
+                info.ArgumentList.Add(step);
+            }
+            using (Process process = Process.Start(info))
+            {
+                var errors = process.StandardError.ReadToEndAsync();
+                string output = process.StandardOutput.ReadToEnd();
+                if (!process.WaitForExit(180000))
+                {
+                    process.Kill(true);
+                    throw new TimeoutException("The device did not finish: " + steps);
+                }
+                return new DeviceRun(dataDir, process.ExitCode, output, errors.Result);
+            }
+        }
+    }
+}
