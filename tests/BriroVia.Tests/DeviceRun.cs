@@ -44,6 +44,19 @@ namespace BriroVia.Tests
             return dir;
         }
 
+        // Starts the app with the room at grid (x, y) as the one to open (the preferences the game keeps
+        // for the last room shown), taps play, then takes `steps`.
+        public static DeviceRun StartInRoom(int x, int y, string steps, string dataDir = null)
+        {
+            dataDir = dataDir ?? NewDataDir();
+            string prefs = Path.Combine(dataDir, "shared_prefs");
+            Directory.CreateDirectory(prefs);
+            File.WriteAllText(Path.Combine(prefs, "settings.xml"), "<?xml version='1.0' encoding='utf-8' standalone='yes' ?>\n<map>\n"
+                + "    <int name=\"level_no\" value=\"" + x + "\" />\n    <int name=\"storey\" value=\"" + y + "\" />\n"
+                + "    <int name=\"page_index\" value=\"0\" />\n</map>\n");
+            return Start("wait 2 tap 824 568 wait 2 " + steps, dataDir);
+        }
+
         // Starts the app with `steps` ("wait 2 tap 512 600 screen ...").
         public static DeviceRun Start(string steps, string dataDir = null, params string[] options)
         {
