@@ -217,6 +217,7 @@ namespace GamePlacement
                 }
 
                 drag.Data.Room.ClearSurfaceCaches();
+                _ = drag.Data.Room.Objects; // works out again which objects the doors now hide
                 CurrentRoom.UpdateObjectViews();
             }
 

@@ -9,7 +9,7 @@ namespace BriroVia
         public static void Sm_conveyer(ObjectView objectView)
         {
             DHObject o = objectView.Object;
-            ObjectView v = o.TempObject("conveyer_sand") as ObjectView;
+            ObjectView v = o.TempObject("conveyer") as ObjectView;
             int phase = (int)v.Object.Value("fazakons1");
             float x_start = 0f;
             float x_left = o.Width;

@@ -75,13 +75,13 @@ namespace QnIJHXHyM8V8VdFR2IR
             }
         }
 
-        /// <summary>Length of the sound (SoundPlayer: seconds; SoundEffect2: milliseconds, as the players give it).</summary>
+        /// <summary>Length of the sound in milliseconds (SoundPlayer gives seconds, SoundEffect2 milliseconds).</summary>
         public float Duration
         {
             get
             {
                 SoundPlayer effect = this as SoundPlayer;
-                return effect != null ? effect.Duration : Pool().Duration;
+                return effect != null ? effect.Duration * 1000f : Pool().Duration;
             }
         }
 

@@ -614,7 +614,13 @@ namespace SplashScreens
 				return;
 			}
 			System.Net.WebClient client = new System.Net.WebClient();
-			System.Uri address = new System.Uri(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42242) + App.Sync.DeviceEnvironment.BuildDiagnosticInfo());
+			// The banner server is one on this machine (S(42242) names an outside one): the setting, else the loopback default.
+			string bannerAddress = AppUtilities.AppHelper.GetString("banner_address");
+			if (bannerAddress.Length == 0)
+			{
+				bannerAddress = "http://127.0.0.1:8242/diag?info=";
+			}
+			System.Uri address = new System.Uri(bannerAddress + App.Sync.DeviceEnvironment.BuildDiagnosticInfo());
 			byte[] data = null;
 			try
 			{

@@ -23,14 +23,14 @@ namespace BriroVia
 			if (firstSlice == null && lastSlice == null) {
 				return;
 			}
-			if (toaster.Object.ObjectValue ("lastBuzzTime").ToObject () == null) {
+			if (toaster.Object.ObjectValue ("lastChange").ToObject () == null) {
 				return;
 			}
 			state.First = toaster.FindObjectView (firstSlice);
 			state.Last = toaster.FindObjectView (lastSlice);
 			state.RepeatedAnchor = toaster.Object.GetObjectOn (Localization.ReadResourceString (18988));
 			state.Repeated = toaster.FindObjectView (state.RepeatedAnchor);
-			DateTime? lastBuzzTime = toaster.Object.ObjectValue ("lastBuzzTime").ToObject () as DateTime?;
+			DateTime? lastBuzzTime = toaster.Object.ObjectValue ("lastChange").ToObject () as DateTime?;
 			DateTime now = DateTime.UtcNow;
 			TimeSpan elapsed = now.Subtract (lastBuzzTime.Value);
 			if (elapsed.TotalSeconds > 2.5) {
@@ -73,7 +73,7 @@ namespace BriroVia
 			}
 			state.RepeatedAnchor.Center = new CCPoint (state.RepeatedAnchor.Center.X, state.RepeatedAnchor.Center.Y - 13);
 			ViewSprite.RunAnimationCore (0.12, 0, EaseType.Linear, state.RunBounce, state.OnBounceComplete);
-			toaster.Object.ObjectValue ("lastBuzzTime", null);
+			toaster.Object.ObjectValue ("lastChange", null);
 			if (state.First != null) {
 				state.First.SetTouchEnabled (true);
 			}

@@ -108,11 +108,15 @@ namespace App.Sync
             }
         }
 
-        /// <summary>The save of StartBackgroundThread: the play state (when due) and the family choice.</summary>
+        /// <summary>
+        /// The save of StartBackgroundThread (the app leaves the screen and may be ended): the play state,
+        /// whenever the last save was, and the family choice.
+        /// </summary>
         private static void RunBackgroundWork()
         {
             try
             {
+                GetInstance().LastCheck = DateTime.MinValue;
                 ArchiveLogs();
                 SaveStateToFile();
             }

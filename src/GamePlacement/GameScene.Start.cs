@@ -215,7 +215,9 @@ namespace GamePlacement
 			drop.View = view;
 			drop.Data = o;
 			ViewSprite.RunAnimationCore (0.1, 0d, Easing.EaseType.Quadratic, drop.AnimateValue, null);
-			view.PutDown ();
+			if (!o.IsHeld) {
+				view.PutDown ();
+			}
 			if (o.Moving) {
 				o.StopMoving ();
 			}

@@ -251,10 +251,10 @@ namespace BriroVia
             AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12956));
 
             tv.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12994), video);
-            tv.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13012), buffer);
-            tv.Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13030), bytePos);
-            tv.Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13052), 0);
-            tv.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13066), new Clocks.ClockSource(DateTime.UtcNow));
+            tv.Object.TempObject("file.b", buffer);
+            tv.Object.NumberValue("file.d", bytePos);
+            tv.Object.NumberValue("file.i", 0);
+            tv.Object.ObjectValue("RE", new Clocks.ClockSource(DateTime.UtcNow));
 
             afd.Close();
         }
@@ -262,8 +262,8 @@ namespace BriroVia
         public static void Tv_init(ObjectView tv)
         {
             tv.SetUsesRenderTexture(true);
-            tv.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13066), new Clocks.ClockSource(DateTime.UtcNow));
-            tv.Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13052), 0);
+            tv.Object.ObjectValue("RE", new Clocks.ClockSource(DateTime.UtcNow));
+            tv.Object.NumberValue("file.i", 0);
 
             var video = tv.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12994)) as NativeBuffers.NativeBuffer;
             if (video == null)
@@ -273,7 +273,7 @@ namespace BriroVia
             }
 
             var brush = new Effects2.ViewSprite(tv.GetContentBounds());
-            tv.Object.TempObject(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13078), brush);
+            tv.Object.TempObject("vlc.aspx", brush);
             tv.AddSubview(brush);
             tv.MoveToBottom(brush);
 
@@ -293,16 +293,16 @@ namespace BriroVia
 
         public static void Tv(ObjectView tv)
         {
-            if (tv.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12184)))
+            if (tv.Object.BoolValue("canavas.game"))
             {
-                tv.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12184), false);
+                tv.Object.BoolValue("canavas.game", false);
             }
             else
             {
-                tv.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(12184), true);
-                tv.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13066), new Clocks.ClockSource(DateTime.UtcNow));
+                tv.Object.BoolValue("canavas.game", true);
+                tv.Object.ObjectValue("RE", new Clocks.ClockSource(DateTime.UtcNow));
                 //Reset
-                tv.Object.NumberValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13052), 0);
+                tv.Object.NumberValue("file.i", 0);
             }
         }
     }

@@ -52,7 +52,7 @@ namespace App.Shortcut
             DeviceEnvironment.Prepare();
             Intent intent = Intent;
             AppHelper.InitLogging(intent.GetStringExtra(Strings.ReadResourceString(6628)));
-            string[] dataArray = intent.GetStringExtra(Strings.ReadResourceString(6628)).Split('/');
+            string[] dataArray = (intent.GetStringExtra(Strings.ReadResourceString(6628)) ?? "").Split('/');
             if (dataArray.Length > 2)
             {
                 Intent launchIntent = new Intent(dataArray[1] + Strings.ReadResourceString(7540));

@@ -27,7 +27,7 @@ namespace BriroVia
 				ExtensionMethods.MyExtensions.SetValueForKey(properties, Conversion.ObjectItem.ToDoubleObject(subject.Object.SurfaceElevation - 1f), RedK47D6Q0EhlUjlpLq.ReadResourceString(5174));
 				ExtensionMethods.MyExtensions.SetValueForKey(properties, Conversion.ObjectItem.ToDoubleObject(0.3), "angle");
 				DHObject emitter = new DHObject(properties, subject.Object.Room);
-				subject.Object.Room.UpdateStackedSurface(emitter);
+				subject.Object.Room.AddObject(emitter);
 				emitter.Vector_x = (AppHelper.NextRandomValue() % 10 - 5f) / 10f;
 				emitter.Vector_y = AppHelper.NextRandomValue() % 10 / -10f - 0.5f;
 				subject.RoomView.UpdateObjectViews();

@@ -74,13 +74,13 @@ namespace BriroVia
             b = scales.Object.Value("value");
             b = b + ((a - b) / 20);
             scales.Object.ValueValue("value", b);
-            LabelView label = scales.Object.TempObject("label") as LabelView;
+            LabelView label = scales.Object.TempObject(Localization.ReadResourceString(22846)) as LabelView;
             if (label == null)
             {
                 return;
             }
             label.SetText(b.ToString("0"));
-            label = scales.Object.TempObject(Localization.ReadResourceString(22876)) as LabelView;
+            label = scales.Object.TempObject("scales_text_2") as LabelView;
             if (label == null)
             {
                 return;

@@ -42,6 +42,8 @@ namespace BriroVia
         {
             var targetObject = (ObjectView)touch.TargetView;
             b2Body groundBody = targetObject.B2Body;
+            if (groundBody == null)
+                return false;
             b2World world = groundBody.World;
             CCPoint location = touch.GetLocationInView(targetObject.RoomView);
 

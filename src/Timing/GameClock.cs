@@ -42,6 +42,8 @@ namespace Timing
         private readonly Dictionary<ObjectView, AnimatorEntry> animatorByView = new Dictionary<ObjectView, AnimatorEntry>();
         private readonly List<InteractionEntry> interactions = new List<InteractionEntry>();
         private double deltaTime = 1.0 / 60.0;
+
+        private static DateTime frameNow = DateTime.Now;
         private bool suspended;
 
         private GameClock()
@@ -55,6 +57,15 @@ namespace Timing
                 instance = new GameClock();
             }
             return instance;
+        }
+
+        /// <summary>
+        /// The game's clock: the start time plus the frames run since (each at most MaxDeltaTime), which
+        /// on the phone keeps with the wall clock. Drag speeds are measured with it.
+        /// </summary>
+        public static DateTime FrameNow
+        {
+            get { return frameNow; }
         }
 
         /// <summary>Length of the current frame in seconds (the engine's frame time, at most MaxDeltaTime).</summary>
@@ -190,6 +201,7 @@ namespace Timing
         public void Tick(HomeLayer rooms, float dt)
         {
             deltaTime = dt > MaxDeltaTime ? MaxDeltaTime : (dt < 0f ? 0.0 : dt);
+            frameNow = frameNow.AddSeconds(deltaTime);
             if (suspended)
             {
                 return;
@@ -218,7 +230,7 @@ namespace Timing
             foreach (ViewSprite child in new List<ViewSprite>(rooms.GetSubviews()))
             {
                 PhysicsLayer room = child as PhysicsLayer;
-                if (room == null || room.IsSuspended || room.FindParentView() != rooms)
+                if (room == null || !room.IsSuspended || room.FindParentView() != rooms)
                 {
                     continue;
                 }

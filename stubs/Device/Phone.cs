@@ -60,6 +60,9 @@ namespace Device
 
         public TextWriter Output { get; set; } = Console.Out;
 
+        // Extras put on the launch intent (what a sibling app or a shortcut adds).
+        public Dictionary<string, string> LaunchExtras { get; } = new Dictionary<string, string>();
+
         public Activity Current => ActivityThread.Top;
 
         public IReadOnlyList<Intent> OtherAppIntents => ActivityThread.OtherAppIntents;
@@ -82,6 +85,10 @@ namespace Device
                 Context context = Application.Context;
                 intent = context.PackageManager.GetLaunchIntentForPackage(context.PackageName);
             }
+            foreach (KeyValuePair<string, string> extra in LaunchExtras)
+            {
+                intent.PutExtra(extra.Key, extra.Value);
+            }
             Activity activity = null;
             Guard(() => activity = ActivityThread.Launch(type, intent));
             clock.Restart();
@@ -94,6 +101,15 @@ namespace Device
         {
             Application.Context.StartActivity(intent);
             Guard(ActivityThread.RunPending);
+        }
+
+        // Another app opening this one with an extra (KEY=VALUE), as a sibling app's room does: the launch intent, single-top.
+        public void Open(string extra)
+        {
+            Context context = Application.Context;
+            Intent intent = context.PackageManager.GetLaunchIntentForPackage(context.PackageName);
+            intent.PutExtra(extra.Substring(0, extra.IndexOf('=')), extra.Substring(extra.IndexOf('=') + 1));
+            StartActivity(intent.AddFlags(ActivityFlags.SingleTop));
         }
 
         public void InstallPackage(string packageName, int versionCode, string versionName, params string[] actions)
@@ -135,6 +151,23 @@ namespace Device
             for (long i = 0; i < count; i++)
             {
                 Frame();
+            }
+        }
+
+        // S seconds of frames at wall-clock pace even under --fast: what times itself by wall time (sounds, the TV, a download) runs its course.
+        public void Pace(double seconds)
+        {
+            bool realTime = RealTime;
+            RealTime = true;
+            clock.Restart();
+            frames = 0;
+            try
+            {
+                Wait(seconds);
+            }
+            finally
+            {
+                RealTime = realTime;
             }
         }
 
@@ -214,7 +247,7 @@ namespace Device
             Guard(dialog.ClickPositiveButton);
         }
 
-        // Runs steps: wait S | tap X Y | drag X1 Y1 X2 Y2 | back | pause | resume | screen | dialog | ok.
+        // Runs steps: wait S | pace S | tap X Y | drag X1 Y1 X2 Y2 | back | pause | resume | open KEY=VALUE | screen | dialog | ok.
         public void Run(IEnumerable<string> steps)
         {
             var queue = new Queue<string>(steps);
@@ -243,6 +276,12 @@ namespace Device
                         break;
                     case "resume":
                         Resume();
+                        break;
+                    case "pace":
+                        Pace(Number(queue, step));
+                        break;
+                    case "open":
+                        Open(queue.Dequeue());
                         break;
                     case "screen":
                         Output.WriteLine("--- screen");

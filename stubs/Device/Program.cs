@@ -6,13 +6,16 @@ namespace Device
 {
     public static class Program
     {
-        // Device [--activity Full.Type.Name] [--data DIR] [--assets DIR] [--fast] steps...
+        // Device [--activity Full.Type.Name] [--data DIR] [--assets DIR] [--fast] [--extra KEY=VALUE]... [--install NAME,CODE,VERSION[,ACTION...]]... [--wifi on] steps...
         public static int Main(string[] args)
         {
             string activity = null;
             string data = null;
             string assets = null;
             bool fast = false;
+            bool wifi = false;
+            var extras = new List<string>();
+            var installs = new List<string>();
             var steps = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
@@ -27,6 +30,15 @@ namespace Device
                     case "--assets":
                         assets = Value(args, ref i);
                         break;
+                    case "--extra":
+                        extras.Add(Value(args, ref i));
+                        break;
+                    case "--install":
+                        installs.Add(Value(args, ref i));
+                        break;
+                    case "--wifi":
+                        wifi = Value(args, ref i) == "on";
+                        break;
                     case "--fast":
                         fast = true;
                         break;
@@ -38,6 +50,16 @@ namespace Device
             try
             {
                 var phone = new Phone(data, assets) { RealTime = !fast };
+                Android.DeviceSettings.WifiEnabled = wifi;
+                foreach (string install in installs)
+                {
+                    string[] p = install.Split(',');
+                    phone.InstallPackage(p[0], int.Parse(p[1]), p[2], p[3..]);
+                }
+                foreach (string extra in extras)
+                {
+                    phone.LaunchExtras[extra.Split('=')[0]] = extra.Substring(extra.IndexOf('=') + 1);
+                }
                 phone.Launch(activity);
                 phone.Run(steps);
                 return 0;

@@ -47,8 +47,9 @@ namespace BriroVia
                     mouthCheckRect = CGRect.Make(person.Object.Width / 3f * 2f, person.Object.Height / 2f, 5f, person.Object.Height / 2f);
             }
 
-            CGRect move = food.FindParentView().ConvertRect(food.GetFrameRect(), person);
+            CGRect move = food.FindParentView().ComputeConvertedRect(food.GetFrameRect(), person);
             //return when it doesnt even intersect
+            System.Console.Error.WriteLine("DBGIA eat move " + move.origin.X + "," + move.origin.Y + " " + move.size.Width + "x" + move.size.Height + " mouth " + mouthCheckRect.origin.X + "," + mouthCheckRect.origin.Y);
             if (!CGRect.IntersectsRect(move, mouthCheckRect))
                 return false;
 

@@ -31,14 +31,14 @@ namespace BriroVia
 			CCPoint screenPos = view.FindParentView().ComputeConvertedPoint(view.GetLogicalPosition(), view.RoomView.FindParentView().FindParentView());
 			if (screenPos.X < 0f || screenPos.X > 1024f)
 				return;
-			RenderCanvas canvas = view.Object.ObjectValue("Canvas") as RenderCanvas;
+			RenderCanvas canvas = view.Object.ObjectValue("graph") as RenderCanvas;
 			ObjectView nh = view.RoomView.FindObjectViewByName(view.Object.String("Helper_name"));
 			DHObject helper = nh.Object.GetObjectOn("Helper");
 			int picMax;  // How many frames in one full wave cycle
 
 			picMax = (int)nh.Object.Value("Ticks");
 			ObjectView light = view.RoomView.FindObjectViewByName(view.Object.String("Light_name"));
-			float[] arr = view.Object.TempObject("array") as float[];
+			float[] arr = view.Object.TempObject("graph_data") as float[];
 			for (int i = 0; i < steps; i++)
 			{
 				int count_ecg = (int)view.Object.Value("ecgX");

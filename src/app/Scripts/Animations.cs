@@ -26,7 +26,7 @@ namespace BriroVia
             {
                 MethodInfo methodInfo = typeof(Animations).GetMethod(action.Substring(0, 1).ToUpper() + action.Substring(1), new Type[] { typeof(ObjectView) });
                
-                if (methodInfo != null)
+                if (methodInfo != null && methodInfo.ReturnType == typeof(void))
                    act = (Action<ObjectView>) Delegate.CreateDelegate(typeof(Action<ObjectView>), methodInfo);
                 
                 DelegateCache[action] = act;

@@ -4,6 +4,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 using Android.Content;
 using Android.Content.PM;
 
@@ -53,6 +54,8 @@ namespace Android.App
         // Starts an activity as the launcher does: constructor, OnCreate(null), OnResume.
         public static Activity Launch(Type activityType, Intent intent)
         {
+            // The launching thread is the main thread: what is awaited on it comes back to it, through the queue.
+            SynchronizationContext.SetSynchronizationContext(new LooperContext());
             PauseTop();
             TaskInBackground = false;
             return Create(activityType, intent, null, -1);
@@ -142,6 +145,16 @@ namespace Android.App
                 if (component != null)
                 {
                     otherApps.Add(intent);
+                    if (caller != null && requestCode >= 0)
+                    {
+                        // Nothing of the other app runs here: its activity shows and answers at once, as one that sets no result.
+                        PauseTop();
+                        Post(() =>
+                        {
+                            caller.PerformActivityResult(requestCode, Result.Canceled, null);
+                            ResumeTop();
+                        });
+                    }
                 }
                 DeviceSettings.Log("ActivityManager", (component != null ? "START (another app: nothing runs here) " : "No Activity found to handle ") + intent);
                 return;
@@ -194,6 +207,7 @@ namespace Android.App
                 Paused?.Invoke(activity);
             }
             stack.Remove(activity);
+            DeviceSettings.Log("ActivityManager", "FINISH " + PackageManager.ComponentClass(activity.GetType()) + " result=" + activity.ResultCode + (activity.ResultData != null ? " " + activity.ResultData : ""));
             if (activity.ResultTo != null && activity.RequestCode >= 0 && stack.Contains(activity.ResultTo))
             {
                 activity.ResultTo.PerformActivityResult(activity.RequestCode, activity.ResultCode, activity.ResultData);
@@ -222,6 +236,20 @@ namespace Android.App
                 Resuming?.Invoke(top);
                 top.PerformResume();
             }
+        }
+    }
+
+    // The main looper's SynchronizationContext (Xamarin.Android has one): continuations run with the queued work, once a frame.
+    internal sealed class LooperContext : SynchronizationContext
+    {
+        public override void Post(SendOrPostCallback d, object state)
+        {
+            ActivityThread.Post(() => d(state));
+        }
+
+        public override SynchronizationContext CreateCopy()
+        {
+            return this;
         }
     }
 }

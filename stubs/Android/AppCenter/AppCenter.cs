@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.AppCenter, .Analytics and .Crashes: no network; events and error reports are kept in memory and written to the log.
+// Stand-in for Microsoft.AppCenter, .Analytics and .Crashes: no network; events and error reports are kept in memory and written to the log (stderr and the app's Serilog log).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +15,7 @@ namespace Microsoft.AppCenter
         internal static void Log(string message)
         {
             Console.Error.WriteLine("[AppCenter] " + message);
+            Serilog.Log.Information("[AppCenter] {Message:l}", message);
         }
 
         internal static string Describe(IDictionary<string, string> properties)

@@ -1,6 +1,5 @@
-// Stand-in for MonoGame's Microsoft.Xna.Framework.Audio: no audio device; a sound knows its length from its PCM data and plays for that long.
+// Stand-in for MonoGame's Microsoft.Xna.Framework.Audio: no audio device; a sound knows its length from its PCM data and plays for that long (on the device's clock).
 using System;
-using System.Diagnostics;
 
 namespace Microsoft.Xna.Framework.Audio
 {
@@ -73,8 +72,6 @@ namespace Microsoft.Xna.Framework.Audio
 
     public class SoundEffectInstance : IDisposable
     {
-        private static readonly Stopwatch clock = Stopwatch.StartNew();
-
         private readonly SoundEffect effect;
         private float volume = 1f;
         private float pitch;
@@ -123,7 +120,7 @@ namespace Microsoft.Xna.Framework.Audio
                 {
                     return SoundState.Stopped;
                 }
-                if (IsLooped || (clock.Elapsed.TotalSeconds - startedAt) * rate < effect.Duration.TotalSeconds)
+                if (IsLooped || (Android.DeviceClock.Seconds - startedAt) * rate < effect.Duration.TotalSeconds)
                 {
                     return SoundState.Playing;
                 }
@@ -139,7 +136,7 @@ namespace Microsoft.Xna.Framework.Audio
                 return;
             }
             rate = Math.Pow(2.0, float.IsNaN(pitch) ? 0 : pitch);
-            startedAt = clock.Elapsed.TotalSeconds;
+            startedAt = Android.DeviceClock.Seconds;
         }
 
         public virtual void Stop()

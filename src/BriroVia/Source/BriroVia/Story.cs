@@ -85,7 +85,7 @@ namespace BriroVia
 
             DHObject model = new DHObject (data, view.Object.Room);
 
-            view.Object.Room.UpdateStackedSurface (model);
+            view.Object.Room.AddObject (model);
 
             float x = (int)model.Center.X;
             int y = (int)model.Center.Y;

@@ -46,7 +46,7 @@ namespace BriroVia
 			}
 			CGRect state = CGRect.Make(person.Object.Width / 2 - 1, v, 2, 2);
 
-			CGRect noseColidingsNose = tissue.GetParentView().ConvertRect(tissue.GetFrameRect(), person);
+			CGRect noseColidingsNose = tissue.GetParentView().ComputeConvertedRect(tissue.GetFrameRect(), person);
 			if (!CGRect.IntersectsRect(noseColidingsNose, state))
 			{
 				return false;

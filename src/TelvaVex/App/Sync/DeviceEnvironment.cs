@@ -102,6 +102,7 @@ Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36994));
 
             #endregion
 
+            tartalom = tartalom ?? ReadOwnSave();
             if (tartalom == null)
             {
                 jd.flushPending = true;

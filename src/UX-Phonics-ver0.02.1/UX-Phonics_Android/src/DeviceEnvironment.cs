@@ -82,7 +82,7 @@ internal partial class DeviceEnvironment
 		}
 		catch (Exception ex)
 		{
-			if (ex is Java.IO.FileNotFoundException)
+			if (!(ex is Java.IO.FileNotFoundException))
 			{
 				AppHelper.InitLogging(RedK47D6Q0EhlUjlpLq.ReadResourceString(35574));
 			}
@@ -151,7 +151,7 @@ internal partial class DeviceEnvironment
 		}
 		try
 		{
-			result = CurrentActivity.PackageManager.GetPackageInfo("com.daldetec.Brirovia" + suffix, 0).VersionName;
+			result = CurrentActivity.PackageManager.GetPackageInfo(RedK47D6Q0EhlUjlpLq.ReadResourceString(7086) + suffix, 0).VersionName;
 		}
 		catch
 		{
@@ -168,7 +168,7 @@ internal partial class DeviceEnvironment
 		}
 		try
 		{
-			result = CurrentActivity.CreatePackageContext("com.daldetec.Brirovia" + suffix, Android.Content.PackageContextFlags.IgnoreSecurity).FilesDir.AbsolutePath;
+			result = CurrentActivity.CreatePackageContext(RedK47D6Q0EhlUjlpLq.ReadResourceString(7086) + suffix, Android.Content.PackageContextFlags.IgnoreSecurity).FilesDir.AbsolutePath;
 		}
 		catch
 		{

@@ -128,8 +128,8 @@ namespace BriroVia
 			}
 			else
 			{
-				// or the current time
-				return DateTime.Now;
+				// or the game's clock
+				return Timing.GameClock.FrameNow;
 			}
 		}
 

@@ -197,7 +197,14 @@ namespace Box2D.Dynamics
 
             float invDt = 1f / dt;
             float dtRatio = previousInvDt > 0f ? previousInvDt * dt : 1f;
+            Dictionary<b2Body, Vec2> starts = new Dictionary<b2Body, Vec2>();
+            for (b2Body body = BodyList; body != null && ContinuousPhysics; body = body.Next)
+            {
+                starts[body] = body.Center;
+            }
+
             Solve(dt, dtRatio, Math.Max(1, velocityIterations), Math.Max(1, positionIterations));
+            SolveContinuous(starts);
             previousInvDt = invDt;
             for (b2Body body = BodyList; body != null; body = body.Next)
             {
@@ -433,6 +440,113 @@ namespace Box2D.Dynamics
                 b2ContactImpulse impulse = constraint.Impulses();
                 listener.PostSolve(contact, ref impulse);
             }
+        }
+
+        // Continuous physics, as far as the game needs it: a fast dynamic body whose centre passed through a
+        // static edge or polygon side during the step is moved back along its path to where it touches it, so
+        // the next step's contact bounces it off instead of letting it tunnel out of the room.
+        private void SolveContinuous(Dictionary<b2Body, Vec2> starts)
+        {
+            foreach (KeyValuePair<b2Body, Vec2> start in starts)
+            {
+                b2Body body = start.Key;
+                if (!body.IsDynamic || body.Destroyed || body.FixtureList == null)
+                {
+                    continue;
+                }
+
+                float radius = float.MaxValue;
+                for (b2Fixture fixture = body.FixtureList; fixture != null; fixture = fixture.Next)
+                {
+                    radius = Math.Min(radius, CoreRadius(fixture.Shape));
+                }
+
+                Vec2 c0 = start.Value;
+                float best = 1f;
+                for (b2Body other = BodyList; other != null; other = other.Next)
+                {
+                    for (b2Fixture fixture = other.IsDynamic ? null : other.FixtureList; fixture != null; fixture = fixture.Next)
+                    {
+                        if (fixture.IsSensor || !ShouldCollide(body.FixtureList, fixture))
+                        {
+                            continue;
+                        }
+
+                        if (fixture.Shape.Kind == ShapeKind.Edge)
+                        {
+                            b2EdgeShape edge = (b2EdgeShape)fixture.Shape;
+                            best = Math.Min(best, SweepSide(other.Transform.Apply(edge.Vertex1), other.Transform.Apply(edge.Vertex2), c0, body.Center, radius, true));
+                        }
+                        else if (fixture.Shape.Kind == ShapeKind.Polygon)
+                        {
+                            b2PolygonShape polygon = (b2PolygonShape)fixture.Shape;
+                            for (int i = 0; i < polygon.Count; i++)
+                            {
+                                best = Math.Min(best, SweepSide(other.Transform.Apply(polygon.Vertices[i]), other.Transform.Apply(polygon.Vertices[(i + 1) % polygon.Count]), c0, body.Center, radius, false));
+                            }
+                        }
+                    }
+                }
+
+                if (best < 1f)
+                {
+                    body.Center = c0 + best * (body.Center - c0);
+                    body.SynchronizeTransform();
+                }
+            }
+        }
+
+        // The fraction of the move c0 -> c1 at which a body of this radius touches the side v1 v2, when its
+        // centre crosses the side's line within the side; 1 when it does not. A polygon's sides (counter-
+        // clockwise) are crossed from outside only; an edge from either side.
+        private static float SweepSide(Vec2 v1, Vec2 v2, Vec2 c0, Vec2 c1, float radius, bool twoSided)
+        {
+            Vec2 along = v2 - v1;
+            float length = along.Normalize();
+            if (length <= 0f)
+            {
+                return 1f;
+            }
+
+            Vec2 normal = new Vec2(along.Y, -along.X);
+            float d0 = Vec2.Dot(c0 - v1, normal);
+            if (twoSided && d0 < 0f)
+            {
+                normal = -normal;
+                d0 = -d0;
+            }
+
+            float d1 = Vec2.Dot(c1 - v1, normal);
+            if (d0 < 0f || d1 >= 0f)
+            {
+                return 1f;
+            }
+
+            Vec2 crossing = c0 + (d0 / (d0 - d1)) * (c1 - c0);
+            float s = Vec2.Dot(crossing - v1, along);
+            if (s < -radius || s > length + radius)
+            {
+                return 1f;
+            }
+
+            return Math.Max(0f, (d0 - radius) / (d0 - d1));
+        }
+
+        private static float CoreRadius(b2Shape shape)
+        {
+            b2PolygonShape polygon = shape as b2PolygonShape;
+            if (polygon == null)
+            {
+                return shape.Radius;
+            }
+
+            float radius = float.MaxValue;
+            for (int i = 0; i < polygon.Count; i++)
+            {
+                radius = Math.Min(radius, Math.Abs(Vec2.Dot(polygon.Vertices[i] - polygon.Centroid, polygon.Normals[i])));
+            }
+
+            return radius;
         }
 
         private void DestroyContact(b2Contact contact)

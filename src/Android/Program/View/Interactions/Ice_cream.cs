@@ -135,6 +135,7 @@ namespace BriroVia
                 return false;
             }
             ObjectView lastscoop = scoop.GetSubviews()[0] as ObjectView;
+            System.Console.Error.WriteLine("DBGIA fill cone " + cone.FindParentView().ComputeConvertedPoint(cone.GetLogicalPosition(), cone.RoomView) + " ball " + lastscoop.FindParentView().ComputeConvertedPoint(lastscoop.GetLogicalPosition(), cone.RoomView) + " inter " + lastscoop.IntersectsWith(topper) + " state '" + cone.Object.State + "' te " + cone.GetTouchEnabled() + " n " + scoop.GetSubviews().Count);
             if ((cone.FindParentView().ComputeConvertedPoint(cone.GetLogicalPosition(), cone.RoomView).Y < lastscoop.FindParentView().ComputeConvertedPoint(lastscoop.GetLogicalPosition(), cone.RoomView).Y))
             {
                 return false;

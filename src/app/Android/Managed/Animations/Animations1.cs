@@ -309,7 +309,7 @@ namespace BriroVia
 			
 			internal void ClearFlag(bool f)
 			{
-				this.flaggedView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5902), false);
+				this.flaggedView.Object.BoolValue("Reverse", false);
 			}
 			
 			internal void RecenterView()
@@ -319,7 +319,7 @@ namespace BriroVia
 			
 			internal void ClearFlagNow(bool f)
 			{
-				this.flaggedView.Object.BoolValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5902), false);
+				this.flaggedView.Object.BoolValue("Reverse", false);
 			}
 		}
 

@@ -82,7 +82,7 @@ namespace BriroVia
                 {
                     DHObject rope_mark = new DHObject(rope_parms, rope_start.Object.Room);
                     rope_mark.Hidden = true;
-                    rope_start.Object.Room.UpdateStackedSurface(rope_mark);
+                    rope_start.Object.Room.AddObject(rope_mark);
                     if (relationship != null)
                     {
                         rope_start.Object.Held_by.HoldOn(rope_mark, relationship);
@@ -194,7 +194,7 @@ namespace BriroVia
             mouseJointDef.maxForce = 0f;
             mouseJointDef.frequencyHz = 60f;
             b2MouseJoint m_mouseJoint = (b2MouseJoint)world.CreateJoint(mouseJointDef);
-            rope_end.Object.TempObject("box2d_jointObjectView", m_mouseJoint);
+            rope_end.Object.TempObject("mojo", m_mouseJoint);
             ObjectView ropeView_start = rope_room.FindObjectViewByName(rope_start.Object.String("rope_start"));
             if (ropeView_start != null)
             {

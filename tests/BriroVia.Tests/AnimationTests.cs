@@ -1,0 +1,180 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace BriroVia.Tests
+{
+    // Object animations (issues 16-18): an object's data names an init animation ("animation", run when
+    // its view is made), a per-frame animator ("animator_method", run by the GameClock every frame) and
+    // a touch handler ("drag_handler_id", run on a tap), each an Animations method found by name. The
+    // rooms are in the house data at grid x 160-166, y 100.
+    public class AnimationTests
+    {
+        // Every screen the run printed: one list of "Class image x y w h" lines per `screen` step.
+        private static List<List<string>> Screens(DeviceRun run)
+        {
+            return run.Output.Split("--- screen").Skip(1)
+                .Select(b => b.Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToList()).ToList();
+        }
+
+        // The rectangle (x, y, w, h) of the first sprite drawing `image` on the screen, or null.
+        private static int[] Box(IEnumerable<string> screen, string image)
+        {
+            string line = screen.FirstOrDefault(l => l.Split(' ')[1] == image);
+            return line == null ? null : line.Split(' ').Skip(2).Select(int.Parse).ToArray();
+        }
+
+        private static int Count(IEnumerable<string> screen, string image)
+        {
+            return screen.Count(l => l.Split(' ')[1] == image);
+        }
+
+        private static string Log(DeviceRun run)
+        {
+            string log = Path.Combine(run.DataDir, "cache", "log.txt");
+            return File.Exists(log) ? File.ReadAllText(log) : "";
+        }
+
+        // House (issue 16).
+
+        [Fact]
+        public void TheDogWalksAboutOnItsOwn()
+        {
+            // Its animator wakes it, then after some seconds of (real) time sends it walking.
+            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen wait 1500 screen wait 1500 screen");
+            List<int> xs = Screens(run).Select(screen => (Box(screen, "an_dog.png") ?? Box(screen, "an_dog_walk.png"))[0]).ToList();
+            Assert.True(xs.Distinct().Count() > 1, string.Join(",", xs));
+        }
+
+        [Fact]
+        public void TheShowerInitMakesTheWaterThatItsTapTurnsOnAndOff()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 740 280 wait 1 screen tap 740 280 wait 0.5 screen");
+            List<List<string>> screens = Screens(run);
+            Assert.Equal(0, Count(screens[0], "FADE32"));
+            Assert.True(screens[1].Count(l => l.StartsWith("ParticleView ") && int.Parse(l.Split(' ')[2]) > 700) > 10, run.Output);
+            Assert.Equal(0, Count(screens[2], "FADE32"));
+        }
+
+        [Fact]
+        public void TheLightSwitchTurnsTheLampOffAndOn()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(160, 100, "tap 80 330 wait 0.5 screen tap 80 330 wait 0.5 screen");
+            List<List<string>> screens = Screens(run);
+            Assert.Null(Box(screens[0], "an_lamp_light.png"));
+            Assert.NotNull(Box(screens[1], "an_lamp_light.png"));
+        }
+
+        [Fact]
+        public void TappingTheToasterLowersTheBreadAndTurnsItOn()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 360 610 wait 0.5 screen");
+            List<List<string>> screens = Screens(run);
+            Assert.NotNull(Box(screens[0], "an_toaster.png"));
+            Assert.NotNull(Box(screens[1], "an_toaster_on.png"));
+            Assert.Equal(Box(screens[0], "an_bread.png")[1] + 13, Box(screens[1], "an_bread.png")[1]);
+        }
+
+        // Shops and food court (issue 17).
+
+        [Fact]
+        public void TheConveyorBeltRunsFrameByFrame()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen wait 0.1 screen");
+            List<List<string>> screens = Screens(run);
+            Assert.NotEqual(Box(screens[0], "an_conveyer_stripes.png")[0], Box(screens[1], "an_conveyer_stripes.png")[0]);
+        }
+
+        [Fact]
+        public void TheCupStackInitFillsTheDispenserWithCups()
+        {
+            // Ten cups on the dispenser, the one from the data hidden under the copies.
+            DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen");
+            Assert.Equal(9, Count(run.LastScreen, "an_ic_cup.png"));
+        }
+
+        [Fact]
+        public void TheScalesSinkUnderTheirLoadAndTheTillDrawerOpensAndCloses()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen tap 800 470 wait 1.5 screen tap 800 470 wait 1.5 screen");
+            List<List<string>> screens = Screens(run);
+            Assert.Equal(467, Box(screens[0], "an_scales.png")[1]);
+            Assert.Equal(540, Box(screens[0], "an_till_drawer.png")[1]);
+            Assert.Equal(580, Box(screens[1], "an_till_drawer.png")[1]);
+            Assert.Equal(540, Box(screens[2], "an_till_drawer.png")[1]);
+        }
+
+        [Fact]
+        public void ThePizzaOvenFireFlickersAndBakesThePizza()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(162, 100, "screen wait 0.1 screen wait 10 screen");
+            List<List<string>> screens = Screens(run);
+            string fire0 = screens[0].Single(l => l.Contains(" an_fire")).Split(' ')[1];
+            string fire1 = screens[1].Single(l => l.Contains(" an_fire")).Split(' ')[1];
+            Assert.NotEqual(fire0, fire1);
+            Assert.NotNull(Box(screens[0], "an_pizza_dough.png"));
+            Assert.NotNull(Box(screens[2], "an_pizza_baked.png"));
+        }
+
+        // Hospital, school, street (issue 18).
+
+        [Fact]
+        public void TheSchoolBellSwingsWhenTapped()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(164, 100, "screen tap 145 185 wait 0.3 screen wait 3 screen");
+            List<List<string>> screens = Screens(run);
+            Assert.Equal(new[] { 100, 140, 90, 90 }, Box(screens[0], "an_school_bell.png"));
+            Assert.NotEqual(90, Box(screens[1], "an_school_bell.png")[2]);
+            Assert.NotEqual(10, Box(screens[1], "an_bell_stick.png")[2]);
+            Assert.Equal(new[] { 100, 140, 90, 90 }, Box(screens[2], "an_school_bell.png"));
+        }
+
+        [Fact]
+        public void TheClockInitPutsTheHandsOnTheClockAndTheyTurnAboutItsCentre()
+        {
+            // The hands start in a corner of the room; the clock's init takes them in and their
+            // animators turn them about the clock's centre (510, 150).
+            DeviceRun run = DeviceRun.StartInRoom(164, 100, "screen");
+            foreach (string hand in new[] { "an_hour_hand.png", "an_minute_hand.png", "an_second_hand.png" })
+            {
+                int[] box = Box(run.LastScreen, hand);
+                Assert.True(box[0] <= 510 && 510 <= box[0] + box[2] && box[1] <= 150 && 150 <= box[1] + box[3], hand + " " + string.Join(",", box));
+            }
+        }
+
+        // Dispatch rules.
+
+        [Fact]
+        public void NamesThatAreNoAnimationAreSkippedAndLogged()
+        {
+            // An unknown init, animator and touch handler, and an animator naming a method that returns
+            // a value (Animations.CreateSmokePuff): none runs, the animators are dropped with a log line.
+            DeviceRun run = DeviceRun.StartInRoom(166, 100, "tap 150 450 wait 0.5 screen");
+            Assert.True(run.ExitCode == 0, run.Errors);
+            Assert.NotNull(Box(run.LastScreen, "an_box.png"));
+            string log = Log(run);
+            Assert.Contains("GameClock: no animator no_such_animator for unknown_names", log);
+            Assert.Contains("GameClock: no animator createSmokePuff for not_an_animation", log);
+        }
+
+        [Fact]
+        public void AFailingAnimatorIsReportedOnceAndStoppedWhileTheOthersGoOn()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(166, 100, "screen wait 0.1 screen");
+            List<List<string>> screens = Screens(run);
+            Assert.Single(Log(run).Split('\n'), l => l.Contains("Handled error") && l.Contains("{Animator=sm_conveyer}"));
+            string fire0 = screens[0].Single(l => l.Contains(" an_fire")).Split(' ')[1];
+            string fire1 = screens[1].Single(l => l.Contains(" an_fire")).Split(' ')[1];
+            Assert.NotEqual(fire0, fire1);
+        }
+
+        [Fact]
+        public void ADoorTapFindsEntranceByNameThoughItTakesAnyObject()
+        {
+            // Animations.Entrance(object): the lookup by name takes a method whose parameter an ObjectView fits.
+            DeviceRun run = DeviceRun.StartInRoom(101, 100, "tap 940 490 wait 3 screen");
+            Assert.Contains("ShearSprite room_kitchen.png 0 0 1024 768", run.LastScreen);
+        }
+    }
+}

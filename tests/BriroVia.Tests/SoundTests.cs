@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.IO.Compression;
+using Nb4W4rDicAHvwKk6dq7;
+using Xunit;
+
+namespace BriroVia.Tests
+{
+    // Sound effects and music (issue 20): the music rooms at grid (180,100) and (181,100) of the house data.
+    public class SoundTests
+    {
+        private const string Room = "tap 340 600 wait 1";
+
+        // Length in seconds of a decoded sound cache (CacheDir/<name>.ocby: gzip of rate, byte length, channels, 16-bit PCM).
+        private static double CachedLength(DeviceRun run, string name)
+        {
+            string path = Path.Combine(run.DataDir, "cache", name + ".ocby");
+            Assert.True(File.Exists(path), name + " was not decoded into the cache:\n" + Log(run));
+            using (BinaryReader reader = new BinaryReader(new GZipStream(File.OpenRead(path), CompressionMode.Decompress)))
+            {
+                int rate = reader.ReadInt32();
+                int length = reader.ReadInt32();
+                int channels = reader.ReadByte();
+                Assert.Equal(length, reader.ReadBytes(length + 1).Length);
+                return length / (2.0 * channels * rate);
+            }
+        }
+
+        // Length in seconds of a sound asset of the app (an Ogg Vorbis file).
+        private static double AssetLength(string name)
+        {
+            using (NVorbis.VorbisReader reader = new NVorbis.VorbisReader(Path.Combine(AppContext.BaseDirectory, "Assets", "Sound", "android", name)))
+            {
+                return reader.TotalTime.TotalSeconds;
+            }
+        }
+
+        private static string Log(DeviceRun run)
+        {
+            string path = Path.Combine(run.DataDir, "cache", "log.txt");
+            return File.Exists(path) ? File.ReadAllText(path) : "";
+        }
+
+        private static string S(int id)
+        {
+            return RedK47D6Q0EhlUjlpLq.ReadResourceString(id);
+        }
+
+        [Fact]
+        public void TappingAnObjectWithASoundDecodesAndPlaysIt()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(180, 100, Room);
+            Assert.True(run.ExitCode == 0, run.Errors);
+            Assert.Equal(AssetLength("bell.estcb"), CachedLength(run, "bell.estcb"), 2);
+            Assert.Contains(S(41762) + "bell.estcb", Log(run));
+        }
+
+        // The alarm shakes when tapped unless its sound is still playing: it plays for the sound file's length (1 s).
+        [Fact]
+        public void AnObjectsSoundPlaysForTheFilesLength()
+        {
+            const string Shaking = "ShearSprite alarm.png 113 573 75 75";
+            const string Still = "ShearSprite alarm.png 120 580 60 60";
+            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 150 610 wait 0.5 screen wait 5 tap 150 610 wait 0.5 screen pace 1.2 tap 150 610 wait 0.5 screen");
+            string[] screens = run.Output.Split("--- screen");
+            Assert.Contains(Shaking, screens[1]);
+            Assert.Contains(Still, screens[2]);
+            Assert.Contains(Shaking, screens[3]);
+            Assert.Equal(1.0, AssetLength("alarm.estcb"), 2);
+        }
+
+        [Fact]
+        public void MovingToAnotherRoomSwitchesTheBackgroundMusic()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 940 490 wait 3 screen");
+            Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
+            string log = Log(run);
+            int first = log.IndexOf(S(41762) + "music_a.estcb", StringComparison.Ordinal);
+            int second = log.IndexOf(S(41762) + "music_b.estcb", StringComparison.Ordinal);
+            int firstEnded = log.IndexOf(S(41972) + "music_a.estcb", StringComparison.Ordinal);
+            Assert.True(first >= 0 && second > first, log);
+            Assert.True(firstEnded > first, "the first room's music did not stop:\n" + log);
+            Assert.DoesNotContain(S(41972) + "music_b.estcb", log);
+            Assert.Equal(AssetLength("music_b.estcb"), CachedLength(run, "music_b.estcb"), 2);
+        }
+
+        // A tapped door plays its open sound; a dropped object its drop sound.
+        [Fact]
+        public void DoorsAndDropsPlayTheirSounds()
+        {
+            DeviceRun door = DeviceRun.StartInRoom(181, 100, "tap 80 490 wait 0.5");
+            Assert.Equal(AssetLength("door_open.estcb"), CachedLength(door, "door_open.estcb"), 2);
+            DeviceRun drop = DeviceRun.StartInRoom(180, 100, "drag 340 600 200 600 wait 1");
+            Assert.Equal(AssetLength("thud.estcb"), CachedLength(drop, "thud.estcb"), 2);
+        }
+
+        // Room music whose file is missing plays the silence file through the stream player; the room still opens.
+        [Fact]
+        public void MissingRoomMusicPlaysSilence()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(182, 100, "wait 1 screen");
+            Assert.True(run.ExitCode == 0, run.Errors);
+            Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
+            Assert.Contains(S(39292) + "no_such_tune.ogg", Log(run));
+            Assert.Contains(S(39468), Log(run));
+            Assert.DoesNotContain("roomsound", run.Errors + run.Output);
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System.IO;
+using System.Linq;
+using Nb4W4rDicAHvwKk6dq7;
+using Xunit;
+
+namespace BriroVia.Tests
+{
+    // The app suite: launch extras, the setup activity, sibling apps and their flags (issue 23).
+    public class SuiteTests
+    {
+        private static string S(int id) => RedK47D6Q0EhlUjlpLq.ReadResourceString(id);
+
+        // A sibling of the suite: S(7086) plus "." and its suffix.
+        private static string Sibling(int suffixId) => S(7086) + "." + S(suffixId);
+
+        private static bool Shows(DeviceRun run, string image) => run.LastScreen.Any(line => line.Split(' ')[1] == image);
+
+        [Fact]
+        public void ARoomExtraOpensThatRoomAtLaunchAndWhenAnotherAppOpensTheRunningApp()
+        {
+            DeviceRun launched = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", null, "--extra", S(6628) + "=room/102/100");
+            Assert.Contains("ShearSprite room_kitchen.png 0 0 1024 768", launched.LastScreen);
+
+            DeviceRun opened = DeviceRun.Start("wait 2 tap 824 568 wait 2 pause wait 1 open " + S(6628) + "=room/101/101 wait 2 tap 824 568 wait 2 screen");
+            Assert.True(opened.ExitCode == 0, opened.Errors);
+            Assert.Contains("ShearSprite room_bedroom.png 0 0 1024 768", opened.LastScreen);
+        }
+
+        [Fact]
+        public void AnExtraOfAnotherKindLeavesTheStartRoom()
+        {
+            DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", null, "--extra", S(6628) + "=chain/102/100");
+            Assert.Contains("ShearSprite room_hall.png 0 0 1024 768", run.LastScreen);
+        }
+
+        [Fact]
+        public void StartingTheSetupActivityAnswersOkWithItsDataAndFinishes()
+        {
+            string finished = "FINISH com.brirovia.stores.SetupProviderActivity result=Ok Intent { act= dat=" + S(34906) + " }";
+            DeviceRun chained = DeviceRun.Start("wait 1", null, "--activity", "App.Setup.SetupActivity", "--extra", S(6628) + "=" + S(7394) + S(7408));
+            Assert.True(chained.ExitCode == 0, chained.Errors);
+            Assert.Contains(finished, chained.Errors);
+            Assert.True(File.Exists(Path.Combine(chained.DataDir, "files", "packages", S(7156), ".nomedia")));
+
+            // Started with no extra at all, it answers the same.
+            DeviceRun bare = DeviceRun.Start("wait 1", null, "--activity", "App.Setup.SetupActivity");
+            Assert.True(bare.ExitCode == 0, bare.Errors);
+            Assert.Contains(finished, bare.Errors);
+        }
+
+        [Fact]
+        public void AnInstalledSchoolAppAddsItsTrayPages()
+        {
+            const string secondPage = "wait 2 tap 824 568 wait 2 tap 992 42 wait 1 tap 992 42 wait 1 screen";
+            DeviceRun alone = DeviceRun.Start(secondPage);
+            Assert.True(Shows(alone, S(37930) + S(11892)), alone.Output);
+            Assert.True(Shows(alone, "daddy.png"), alone.Output);
+
+            DeviceRun withSchool = DeviceRun.Start(secondPage, null, "--install", Sibling(35842) + ",1,1.0.0.15980");
+            Assert.True(Shows(withSchool, S(37914) + S(11892)), withSchool.Output);
+            Assert.True(Shows(withSchool, "mommy.png"), withSchool.Output);
+            Assert.False(Shows(withSchool, "daddy.png"), withSchool.Output);
+        }
+
+        [Fact]
+        public void TheInfoButtonShowsUnlessTheInstalledSiblingsAreCurrent()
+        {
+            string fourth = Sibling(35878) + ",1,1.0";
+            DeviceRun none = DeviceRun.Start("wait 2 screen");
+            Assert.True(Shows(none, S(9164)), none.Output);
+
+            DeviceRun current = DeviceRun.Start("wait 2 screen", null, "--install", fourth, "--install", Sibling(35842) + ",1,1.0.0.15980");
+            Assert.False(Shows(current, S(9164)), current.Output);
+
+            DeviceRun outdated = DeviceRun.Start("wait 2 screen", null, "--install", fourth, "--install", Sibling(35842) + ",1,1.0.0.15979");
+            Assert.True(Shows(outdated, S(9164)), outdated.Output);
+        }
+
+        [Fact]
+        public void ComingBackWakesAnInstalledSiblingThenShowsTheRoomAgain()
+        {
+            string school = Sibling(35842);
+            DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 pause wait 1 resume wait 2 tap 824 568 wait 2 screen", null,
+                "--install", school + ",1,1.0.0.15980," + school + S(7540));
+            Assert.True(run.ExitCode == 0, run.Errors);
+            Assert.Contains("START (another app: nothing runs here) Intent { act=" + school + S(7540) + " (has extras) }", run.Errors);
+            string log = File.ReadAllText(Path.Combine(run.DataDir, "cache", S(4792)));
+            Assert.Contains("[INF] 42", log);
+            Assert.Contains("ShearSprite room_hall.png 0 0 1024 768", run.LastScreen);
+        }
+    }
+}
