@@ -7,7 +7,8 @@ namespace Actions
     /// <summary>
     /// One interaction of an object: an item of its "interactions" list in the house data. The
     /// interaction method is Interactions.Name(partner, owner) (Name_test for a surface rule,
-    /// Name(owner, contact, impulse) for a collision). Keys of the item:
+    /// Name(owner, contact, impulse) for a collision; Name_stop(moved view), if there is one, runs
+    /// when the moved view leaves its partner or is dropped). Keys of the item:
     /// name; type / object: the partner's type / name it needs (none: any partner);
     /// receives: the owner is the object the partner is dropped on or moved over (otherwise the
     /// owner is the one moved); moving: fires while the moved object is still moving;

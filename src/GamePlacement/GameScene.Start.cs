@@ -203,11 +203,19 @@ namespace GamePlacement
 				return;
 			}
 
+			float dragScale = view.GetBaseScaleX ();
 			view.DoInteractions (false);
 			foreach (ObjectView subView in view.GetSubViewsForInteractions ()) {
 				subView.DoInteractions (false);
 			}
-			if (o.Destroyed || view.RoomView == null) {
+			if (o.IsHeld) {
+				// taken by a holder: it stays where the holder laid it out, at its own size unless the holder set one
+				if (view.GetBaseScaleX () == dragScale) {
+					view.SetUniformBaseScale ((float)o.NumberValue (ResourceStrings.ReadResourceString (8220)));
+				}
+				o.StopMoving ();
+			}
+			if (o.Destroyed || view.RoomView == null || o.IsHeld) {
 				HudLayer.RequestRedraw ();
 				return;
 			}
@@ -215,9 +223,7 @@ namespace GamePlacement
 			drop.View = view;
 			drop.Data = o;
 			ViewSprite.RunAnimationCore (0.1, 0d, Easing.EaseType.Quadratic, drop.AnimateValue, null);
-			if (!o.IsHeld) {
-				view.PutDown ();
-			}
+			view.PutDown ();
 			if (o.Moving) {
 				o.StopMoving ();
 			}

@@ -122,7 +122,7 @@ namespace BriroVia
                 var location1 = touch.GetLocationInView(targetObject);
                 var location2 = touch.GetPreviousLocationInView(targetObject);
 
-                RenderCanvas ld = targetObject.Object.ObjectValue("linedata") as RenderCanvas;
+                RenderCanvas ld = targetObject.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)) as RenderCanvas;
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
 
                 targetObject.GetSubviews()[0].Presenter.Sprite.Texture = ld.CaptureTexture();
@@ -132,7 +132,7 @@ namespace BriroVia
                 var location1 = touch.GetLocationInView(targetObject);
                 var location2 = touch.GetPreviousLocationInView(targetObject);
 
-                RenderCanvas ld = (RenderCanvas)targetObject.Object.ObjectValue("linedata");
+                RenderCanvas ld = (RenderCanvas)targetObject.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14312));
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
 
                 targetObject.GetSubviews()[0].Presenter.Sprite.Texture = ld.CaptureTexture();

@@ -191,16 +191,30 @@ namespace Device
         public void Drag(float x1, float y1, float x2, float y2)
         {
             const int steps = 10;
-            Guard(() => DeviceHost.TouchBegan(x1, y1));
-            Frame();
+            Down(x1, y1);
             for (int i = 1; i <= steps; i++)
             {
-                float x = x1 + (x2 - x1) * i / steps;
-                float y = y1 + (y2 - y1) * i / steps;
-                Guard(() => DeviceHost.TouchMoved(x, y));
-                Frame();
+                Move(x1 + (x2 - x1) * i / steps, y1 + (y2 - y1) * i / steps);
             }
-            Guard(() => DeviceHost.TouchEnded(x2, y2));
+            Up(x2, y2);
+        }
+
+        // A finger put down, moved and lifted in separate steps, so it can stay on an object while other steps run.
+        public void Down(float x, float y)
+        {
+            Guard(() => DeviceHost.TouchBegan(x, y));
+            Frame();
+        }
+
+        public void Move(float x, float y)
+        {
+            Guard(() => DeviceHost.TouchMoved(x, y));
+            Frame();
+        }
+
+        public void Up(float x, float y)
+        {
+            Guard(() => DeviceHost.TouchEnded(x, y));
             Frame();
         }
 
@@ -267,6 +281,15 @@ namespace Device
                         break;
                     case "drag":
                         Drag(Number(queue, step), Number(queue, step), Number(queue, step), Number(queue, step));
+                        break;
+                    case "down":
+                        Down(Number(queue, step), Number(queue, step));
+                        break;
+                    case "move":
+                        Move(Number(queue, step), Number(queue, step));
+                        break;
+                    case "up":
+                        Up(Number(queue, step), Number(queue, step));
                         break;
                     case "back":
                         Back();

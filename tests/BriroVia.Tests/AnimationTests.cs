@@ -41,8 +41,9 @@ namespace BriroVia.Tests
         [Fact]
         public void TheDogWalksAboutOnItsOwn()
         {
-            // Its animator wakes it, then after some seconds of (real) time sends it walking.
-            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen wait 1500 screen wait 1500 screen");
+            // Its animator wakes it, then within some seconds of wall-clock time (its timers read the
+            // clock) sends it walking, or eating first and then walking.
+            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen pace 8 screen pace 8 screen");
             List<int> xs = Screens(run).Select(screen => (Box(screen, "an_dog.png") ?? Box(screen, "an_dog_walk.png"))[0]).ToList();
             Assert.True(xs.Distinct().Count() > 1, string.Join(",", xs));
         }
@@ -67,13 +68,17 @@ namespace BriroVia.Tests
         }
 
         [Fact]
-        public void TappingTheToasterLowersTheBreadAndTurnsItOn()
+        public void TheToasterToastsTheBreadItIsTappedOnAndPopsItUp()
         {
-            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 360 610 wait 0.5 screen");
+            // The tap lowers the bread and starts it; its animator pops the toast up after 5 s of clock time.
+            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 360 610 wait 0.5 screen pace 6 screen");
             List<List<string>> screens = Screens(run);
             Assert.NotNull(Box(screens[0], "an_toaster.png"));
             Assert.NotNull(Box(screens[1], "an_toaster_on.png"));
             Assert.Equal(Box(screens[0], "an_bread.png")[1] + 13, Box(screens[1], "an_bread.png")[1]);
+            Assert.NotNull(Box(screens[2], "an_toaster.png"));
+            Assert.Null(Box(screens[2], "an_bread.png"));
+            Assert.Equal(2, Count(screens[2], "an_toast.png"));
         }
 
         // Shops and food court (issue 17).

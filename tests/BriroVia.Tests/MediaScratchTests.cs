@@ -44,6 +44,7 @@ namespace BriroVia.Tests
         {
             if (n == null) return;
             string extra = n is BriroVia.ObjectView ov ? " obj=" + ov.Object?.Name + " hidden=" + ov.GetIsHidden() + " pos=" + ov.GetLogicalPosition() + " op=" + ov.GetNormalizedOpacity() + " anim=" + ov.Object?.animation_name + " subs=" + ov.GetSubviews().Count : "";
+            if (n is Effects2.ViewSprite vs0 && !(n is BriroVia.ObjectView)) output.WriteLine(new string(' ', depth) + "VS " + n.GetType().Name + " vis=" + n.Visible + " hidden=" + vs0.GetIsHidden() + " sz=" + n.ContentSize + " scale=" + n.ScaleX + "," + n.ScaleY + " pres=" + vs0.Presenter?.Sprite?.ContentSize + " tex=" + vs0.Presenter?.Sprite?.Texture?.PixelsWide + " sprVis=" + vs0.Presenter?.Sprite?.Visible + " sprParent=" + vs0.Presenter?.Sprite?.Parent?.GetType().Name + " op=" + vs0.Presenter?.Sprite?.Opacity);
             if (n is BriroVia.ObjectView || depth < 2) output.WriteLine(new string(' ', depth) + n.GetType().Name + " vis=" + n.Visible + extra);
             if (n.Children != null) foreach (var c in n.Children) Walk(c, depth + 1, output);
         }

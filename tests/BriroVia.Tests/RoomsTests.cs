@@ -65,6 +65,12 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite right_ar.png 452 709 80 80", Screens(upstairs)[0]);
             Assert.DoesNotContain(Screens(upstairs)[0], l => l.Contains("left_ar.png"));
             Assert.Contains(Room("room_lobby.png"), upstairs.LastScreen);
+
+            // The balcony's flag (isVisible) closes the way left though the bedroom is there.
+            DeviceRun balcony = DeviceRun.StartInRoom(102, 101, "screen");
+            Assert.Contains(Room("room_balcony.png"), balcony.LastScreen);
+            Assert.False(Shows(balcony, LeftArrow), balcony.Output);
+            Assert.Contains(balcony.LastScreen, l => l.Contains(DownArrow));
         }
 
         [Fact]

@@ -9,7 +9,7 @@ namespace BriroVia.Tests
     // Sound effects and music (issue 20): the music rooms at grid (180,100) and (181,100) of the house data.
     public class SoundTests
     {
-        private const string Room = "tap 340 600 wait 1";
+        private const string Room = "tap 340 600 wait 1 pace 0.3";
 
         // Length in seconds of a decoded sound cache (CacheDir/<name>.ocby: gzip of rate, byte length, channels, 16-bit PCM).
         private static double CachedLength(DeviceRun run, string name)
@@ -55,24 +55,24 @@ namespace BriroVia.Tests
             Assert.Contains(S(41762) + "bell.estcb", Log(run));
         }
 
-        // The alarm shakes when tapped unless its sound is still playing: it plays for the sound file's length (1 s).
+        // The alarm shakes when tapped unless its sound is still playing: it plays for the sound file's length (2.5 s).
         [Fact]
         public void AnObjectsSoundPlaysForTheFilesLength()
         {
             const string Shaking = "ShearSprite alarm.png 113 573 75 75";
             const string Still = "ShearSprite alarm.png 120 580 60 60";
-            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 150 610 wait 0.5 screen wait 5 tap 150 610 wait 0.5 screen pace 1.2 tap 150 610 wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 150 610 wait 0.5 screen wait 5 tap 150 610 wait 0.5 screen pace 2.7 tap 150 610 wait 0.5 screen");
             string[] screens = run.Output.Split("--- screen");
             Assert.Contains(Shaking, screens[1]);
             Assert.Contains(Still, screens[2]);
             Assert.Contains(Shaking, screens[3]);
-            Assert.Equal(1.0, AssetLength("alarm.estcb"), 2);
+            Assert.Equal(2.5, AssetLength("alarm.estcb"), 2);
         }
 
         [Fact]
         public void MovingToAnotherRoomSwitchesTheBackgroundMusic()
         {
-            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 940 490 wait 3 screen");
+            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 940 490 wait 3 pace 0.5 screen");
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
             string log = Log(run);
             int first = log.IndexOf(S(41762) + "music_a.estcb", StringComparison.Ordinal);
@@ -88,15 +88,28 @@ namespace BriroVia.Tests
         [Fact]
         public void DoorsAndDropsPlayTheirSounds()
         {
-            DeviceRun door = DeviceRun.StartInRoom(181, 100, "tap 80 490 wait 0.5");
+            DeviceRun door = DeviceRun.StartInRoom(181, 100, "tap 80 490 wait 0.5 pace 0.3");
             Assert.Equal(AssetLength("door_open.estcb"), CachedLength(door, "door_open.estcb"), 2);
-            DeviceRun drop = DeviceRun.StartInRoom(180, 100, "drag 340 600 200 600 wait 1");
+            DeviceRun drop = DeviceRun.StartInRoom(180, 100, "drag 340 600 200 600 wait 1 pace 0.3");
             Assert.Equal(AssetLength("thud.estcb"), CachedLength(drop, "thud.estcb"), 2);
         }
 
-        // Room music whose file is missing plays the silence file through the stream player; the room still opens.
+        // Room music of 100 kB or more streams through the gapless MediaPlayer chain instead of being decoded.
         [Fact]
-        public void MissingRoomMusicPlaysSilence()
+        public void LongRoomMusicStreamsThroughTheGaplessPlayer()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(187, 100, "wait 1 pace 0.3");
+            Assert.True(run.ExitCode == 0, run.Errors);
+            string log = Log(run);
+            Assert.Contains(S(39292) + "music_long.ogg", log);
+            Assert.DoesNotContain(S(39468), log);
+            Assert.DoesNotContain("Handled error", run.Errors + run.Output);
+            Assert.False(File.Exists(Path.Combine(run.DataDir, "cache", "music_long.estcb.ocby")));
+        }
+
+        // Room music whose file is missing falls back to the silence file of the stream player; the room still opens.
+        [Fact]
+        public void MissingRoomMusicFallsBackToSilence()
         {
             DeviceRun run = DeviceRun.StartInRoom(182, 100, "wait 1 screen");
             Assert.True(run.ExitCode == 0, run.Errors);

@@ -49,7 +49,6 @@ namespace BriroVia
 
             CGRect move = food.FindParentView().ComputeConvertedRect(food.GetFrameRect(), person);
             //return when it doesnt even intersect
-            System.Console.Error.WriteLine("DBGIA eat move " + move.origin.X + "," + move.origin.Y + " " + move.size.Width + "x" + move.size.Height + " mouth " + mouthCheckRect.origin.X + "," + mouthCheckRect.origin.Y);
             if (!CGRect.IntersectsRect(move, mouthCheckRect))
                 return false;
 

@@ -247,7 +247,7 @@ namespace BriroVia
 
 		public string CurrentImageFile()
 		{
-			string file = StringValue("image_file");
+			string file = StringValue("image_file") ?? StringValue(StringResources.ReadResourceString(5206));
 			var images = values["dic_images"] as Storage.PropertyBag;
 			if (images == null) return file;
 

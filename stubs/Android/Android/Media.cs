@@ -522,6 +522,36 @@ namespace Android.Media
             RecordingState = RecordState.Recording;
         }
 
+        // Silence: the samples asked for, all zero (-3, ERROR_INVALID_OPERATION, when not recording).
+        public int Read(short[] audioData, int offsetInShorts, int sizeInShorts)
+        {
+            if (RecordingState != RecordState.Recording)
+            {
+                return -3;
+            }
+            Array.Clear(audioData, offsetInShorts, sizeInShorts);
+            return sizeInShorts;
+        }
+
+        public int Read(byte[] audioData, int offsetInBytes, int sizeInBytes)
+        {
+            if (RecordingState != RecordState.Recording)
+            {
+                return -3;
+            }
+            Array.Clear(audioData, offsetInBytes, sizeInBytes);
+            return sizeInBytes;
+        }
+
+        public void Stop()
+        {
+            if (State != State.Initialized)
+            {
+                throw new Java.Lang.IllegalStateException("stop() called on an uninitialized AudioRecord.");
+            }
+            RecordingState = RecordState.Stopped;
+        }
+
         public void Release()
         {
             RecordingState = RecordState.Stopped;

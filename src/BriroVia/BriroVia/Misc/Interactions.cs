@@ -249,7 +249,7 @@ namespace BriroVia
                 target.Object.NumberValue(StringResources.ReadResourceString(14326), 10);
             }
 
-            RenderCanvas holding_view = (RenderCanvas)boardView.Object.ObjectValue("view");
+            RenderCanvas holding_view = (RenderCanvas)boardView.Object.ObjectValue(StringResources.ReadResourceString(14312));
 
             bool flag = eraser.Object.Name.IsEqualToString("blackboard_rag");
 

@@ -50,7 +50,7 @@ namespace BriroVia
 			MyExtensions.SetValueForKey(item, Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
 			DHObject value = new DHObject(item, spatula.Object.Room);
 			value.State = RedK47D6Q0EhlUjlpLq.ReadResourceString(22060);
-			spatula.Object.Room.UpdateStackedSurface(value);
+			spatula.Object.Room.AddObject(value);
 			value.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766), subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766)));
 			ObjectView itemView = new ObjectView(value);
 			spatula.RoomView.AddObjectView(itemView);

@@ -16,7 +16,6 @@ namespace BriroVia
 			bottle.SetRotationAngle(-110f);
 			if (fries.Object.State.Contains("_ketchup")) return true;
 			var p = fries.ConvertPointFrom(new CCPoint(0, 0), bottle);
-			System.Console.Error.WriteLine("DBGIA ketchup p " + p);
 			if (p.X <= 5) return true;
 			if (p.Y < 25)
 			{

@@ -54,7 +54,7 @@ namespace BriroVia
             list.Add(parameters_2);
             parameters.SetObjectForKey(list, RedK47D6Q0EhlUjlpLq.ReadResourceString(30740));
             DHObject scoop_dho = new DHObject(parameters, Object.Object.Room);
-            Object.Object.Room.UpdateStackedSurface(scoop_dho);
+            Object.Object.Room.AddObject(scoop_dho);
             scoop_dho.StringValue(flavorKey, flavor);
             ObjectView scoop = new ObjectView(scoop_dho);
             Object.RoomView.AddObjectView(scoop);
@@ -135,7 +135,6 @@ namespace BriroVia
                 return false;
             }
             ObjectView lastscoop = scoop.GetSubviews()[0] as ObjectView;
-            System.Console.Error.WriteLine("DBGIA fill cone " + cone.FindParentView().ComputeConvertedPoint(cone.GetLogicalPosition(), cone.RoomView) + " ball " + lastscoop.FindParentView().ComputeConvertedPoint(lastscoop.GetLogicalPosition(), cone.RoomView) + " inter " + lastscoop.IntersectsWith(topper) + " state '" + cone.Object.State + "' te " + cone.GetTouchEnabled() + " n " + scoop.GetSubviews().Count);
             if ((cone.FindParentView().ComputeConvertedPoint(cone.GetLogicalPosition(), cone.RoomView).Y < lastscoop.FindParentView().ComputeConvertedPoint(lastscoop.GetLogicalPosition(), cone.RoomView).Y))
             {
                 return false;

@@ -51,7 +51,6 @@ namespace BriroVia {
 				interacteewWithView = interacteeView;
 				interacterWithView = oView;
 				var interactedViewObjects = interacteewWithView.Object.InteractsWithWhileMoving(interacterWithView.Object, moving);
-				System.Console.Error.WriteLine("DBGIA cand " + interactee.Name + " n=" + interactedViewObjects.Count + " moving=" + moving + " me=" + oView.Object.Name);
 				bool skip = false;
 				if (moving && interactedViewObjects.Count == 0) {
 					skip = true;
@@ -70,7 +69,6 @@ namespace BriroVia {
                 if (interacteeView.FindParentView() != myRoomView) {
                     interactee1Rect = interacteeView.FindParentView().ComputeConvertedRect(interacteeView.GetFrameRect(), myRoomView);
                 }
-				System.Console.Error.WriteLine("DBGIA rects " + interactee1Rect.origin.X + "," + interactee1Rect.origin.Y + " " + interactee1Rect.size.Width + "x" + interactee1Rect.size.Height + " / " + rect.origin.X + "," + rect.origin.Y + " " + rect.size.Width + "x" + rect.size.Height + " open=" + interacteeView.Object.Open + " ps=" + interacteeView.Object.Position_state + " inter=" + interacteewWithView.IntersectsWith(interacterWithView));
 				if (!CGRect.IntersectsRect(interactee1Rect, rect)) {
 					continue;
 				}
@@ -270,7 +268,6 @@ namespace BriroVia {
                         );
                         var center2 = interacterWithView.ComputeConvertedPoint(humanPoint, interacteewWithView);
 						var dist = Math.Pow(gardenerPoint.X - center2.X, 2) + Math.Pow(gardenerPoint.Y - center2.Y, 2);
-						System.Console.Error.WriteLine("DBGIA pick " + gardenerPoint + " " + center2 + " moving=" + moving);
 						var termPosiOldState = interacterWithView.Object.Position_state.Copy();
 						var edible = (int)interacteewWithView.Object.NumberValue("Edible");
 						if (edible == 0) {
@@ -340,7 +337,6 @@ namespace BriroVia {
                         interacteewWithView.Object.Position_state = oldPosiState;
                         interacteewWithView.UpdateImage();
                     }
-					System.Console.Error.WriteLine("DBGIA " + interaction2.GetName() + " overlaps=" + overlaps + " a=" + interacteewWithView.Object.Name + " b=" + interacterWithView.Object.Name + " moving=" + moving);
 					if (overlaps) {
 						Func<ObjectView, ObjectView, bool> m = null;
 						if (interaction2.GetName() != null) {
@@ -351,9 +347,7 @@ namespace BriroVia {
 								Interactions.DelegateCache[interaction2.GetName()] = m;
 							}
 						}
-						System.Console.Error.WriteLine("DBGIA m=" + (m != null) + " speeds " + interacteewWithView.Object.MovingSpeed() + " " + interacterWithView.Object.MovingSpeed() + " vy " + interacteewWithView.Object.Vector_y + " " + interacterWithView.Object.Vector_y);
 						if (m != null && m(interacteewWithView, interacterWithView)) {
-						System.Console.Error.WriteLine("DBGIA returned true; parent=" + interacteewWithView.FindParentView() + " " + interacteewWithView.GetLogicalPosition() + " scale " + interacteewWithView.ScaleX);
 							if (firstHolder?.ObjectSyncVal != syncVal1) {
 								ObjectPager.Instance.SelectObject(firstHolder);
 							}
