@@ -70,7 +70,7 @@ namespace App.Sync
         private Android.Media.AudioRecord recorder;
 
         private static DeviceEnvironment Instance;
-        private static int[] SampleRates;
+        private static int[] SampleRates = new int[] { 8000, 11025, 22050, 44100 };
         internal static DeviceEnvironment CurrentContext;
 
         public static float GetOriginOffset()

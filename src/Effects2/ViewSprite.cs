@@ -1407,7 +1407,7 @@ namespace Effects2
                 }
 
                 ReflectionSprite.BlendFunc = new CCBlendFunc(1, 0);
-                ReflectionSprite.Position = new CCPoint(-contentBounds.size.Width * AnchorPoint.X, -contentBounds.size.Height * AnchorPoint.Y);
+                ReflectionSprite.Position = new CCPoint((0.5f - AnchorPoint.X) * contentBounds.size.Width, (0.5f - AnchorPoint.Y) * contentBounds.size.Height);
             }
 
             bool isClean = true;

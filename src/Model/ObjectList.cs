@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Attachments;
-using i0na6E9AVTIP0SmEyk;
 using Lbis1SdFoarcsgxxJj;
 
 namespace FFSfZwiZ2YPCeakbbT
@@ -11,7 +10,7 @@ namespace FFSfZwiZ2YPCeakbbT
     /// Ordered list of the plist model (NSMutableArray): holders, pending entries, trails.
     /// Values added are wrapped by ObjectItem.FromValue (null becomes the ObjectMarker).
     /// </summary>
-    public class ObjectList : ObjectItem, IEnumerable<ObjectItem>
+    public class ObjectList : ObjectCollection, IEnumerable<ObjectItem>
     {
         private readonly List<ObjectItem> items;
 
@@ -185,9 +184,7 @@ namespace FFSfZwiZ2YPCeakbbT
             xml.Append("<array>\n");
             foreach (ObjectItem item in items)
             {
-                int start = xml.Length;
-                item.ToXml(xml, level + 1);
-                if (xml.Length != start)
+                if (WriteElement(xml, xml.Length, item, level + 1, TextFormat.Xml))
                 {
                     xml.Append('\n');
                 }
@@ -196,22 +193,7 @@ namespace FFSfZwiZ2YPCeakbbT
             xml.Append("</array>");
         }
 
-        internal override void ToBinary(BinaryOutput w)
-        {
-            throw BinaryNotSupported();
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            WriteASCII(ascii, level, false);
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            WriteASCII(ascii, level, true);
-        }
-
-        private void WriteASCII(StringBuilder ascii, int level, bool gnuStep)
+        internal override void WriteASCII(StringBuilder ascii, int level, TextFormat format)
         {
             ascii.Append("(\n");
             int written = 0;
@@ -223,20 +205,7 @@ namespace FFSfZwiZ2YPCeakbbT
                     ascii.Append(",\n");
                 }
                 Indent(ascii, level + 1);
-                int valueStart = ascii.Length;
-                if (gnuStep)
-                {
-                    item.ToASCIIGnuStep(ascii, level + 1);
-                }
-                else
-                {
-                    item.ToASCII(ascii, level + 1);
-                }
-                if (ascii.Length == valueStart)
-                {
-                    ascii.Length = start;
-                }
-                else
+                if (WriteElement(ascii, start, item, level + 1, format))
                 {
                     written++;
                 }

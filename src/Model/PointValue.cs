@@ -1,7 +1,5 @@
 using System.Globalization;
-using System.Text;
 using CocosSharp;
-using i0na6E9AVTIP0SmEyk;
 using Keys2;
 using Lbis1SdFoarcsgxxJj;
 using qMiglTloP2Mgj3wnET;
@@ -10,7 +8,7 @@ using Slots;
 namespace BriroVia.Points
 {
     /// <summary>A CCPoint kept in a plist (NSValue of a CGPoint); written as the dict {x, y}.</summary>
-    public class PointValue : ObjectItem
+    public class PointValue : DictValue
     {
         private CCPoint point;
 
@@ -28,7 +26,7 @@ namespace BriroVia.Points
             return point;
         }
 
-        public PropertyBag Plist()
+        public override PropertyBag Plist()
         {
             PropertyBag plist = new PropertyBag(2);
             plist["x"] = ToDoubleObject(point.X);
@@ -71,26 +69,6 @@ namespace BriroVia.Points
         public override string ToString()
         {
             return "{" + point.X.ToString(CultureInfo.InvariantCulture) + ", " + point.Y.ToString(CultureInfo.InvariantCulture) + "}";
-        }
-
-        internal override void ToXml(StringBuilder xml, int level)
-        {
-            Plist().ToXml(xml, level);
-        }
-
-        internal override void ToBinary(BinaryOutput w)
-        {
-            Plist().ToBinary(w);
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            Plist().ToASCII(ascii, level);
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            Plist().ToASCIIGnuStep(ascii, level);
         }
     }
 }

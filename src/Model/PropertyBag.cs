@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Attachments;
-using i0na6E9AVTIP0SmEyk;
 using Lbis1SdFoarcsgxxJj;
 
 namespace qMiglTloP2Mgj3wnET
@@ -11,7 +10,7 @@ namespace qMiglTloP2Mgj3wnET
     /// String-keyed dictionary of the plist model (NSMutableDictionary): object state, save files,
     /// plist payloads. A missing key reads as the ObjectMarker; storing null or an ObjectMarker removes the key.
     /// </summary>
-    public class PropertyBag : ObjectItem, IEnumerable<KeyValuePair<string, ObjectItem>>
+    public class PropertyBag : ObjectCollection, IEnumerable<KeyValuePair<string, ObjectItem>>
     {
         private readonly Dictionary<string, ObjectItem> dict;
 
@@ -166,14 +165,7 @@ namespace qMiglTloP2Mgj3wnET
                 xml.Append("<key>");
                 AppendXmlText(xml, entry.Key);
                 xml.Append("</key>\n");
-                int valueStart = xml.Length;
-                entry.Value.ToXml(xml, level + 1);
-                if (xml.Length == valueStart)
-                {
-                    // a value that writes nothing (a game object, the marker) takes its key with it
-                    xml.Length = start;
-                }
-                else
+                if (WriteElement(xml, start, entry.Value, level + 1, TextFormat.Xml))
                 {
                     xml.Append('\n');
                 }
@@ -182,22 +174,7 @@ namespace qMiglTloP2Mgj3wnET
             xml.Append("</dict>");
         }
 
-        internal override void ToBinary(BinaryOutput w)
-        {
-            throw BinaryNotSupported();
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            WriteASCII(ascii, level, false);
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            WriteASCII(ascii, level, true);
-        }
-
-        private void WriteASCII(StringBuilder ascii, int level, bool gnuStep)
+        internal override void WriteASCII(StringBuilder ascii, int level, TextFormat format)
         {
             ascii.Append("{\n");
             foreach (KeyValuePair<string, ObjectItem> entry in dict)
@@ -206,20 +183,7 @@ namespace qMiglTloP2Mgj3wnET
                 Indent(ascii, level + 1);
                 AppendQuoted(ascii, entry.Key);
                 ascii.Append(" = ");
-                int valueStart = ascii.Length;
-                if (gnuStep)
-                {
-                    entry.Value.ToASCIIGnuStep(ascii, level + 1);
-                }
-                else
-                {
-                    entry.Value.ToASCII(ascii, level + 1);
-                }
-                if (ascii.Length == valueStart)
-                {
-                    ascii.Length = start;
-                }
-                else
+                if (WriteElement(ascii, start, entry.Value, level + 1, format))
                 {
                     ascii.Append(";\n");
                 }

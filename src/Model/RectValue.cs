@@ -1,14 +1,12 @@
 using System.Globalization;
-using System.Text;
 using BriroVia.Points;
-using i0na6E9AVTIP0SmEyk;
 using Lbis1SdFoarcsgxxJj;
 using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia.Wrappers
 {
     /// <summary>A CGRect kept in a plist (NSValue of a CGRect), e.g. an object's part rectangles; written as the dict {x, y, w, h}.</summary>
-    internal class RectValue : ObjectItem
+    internal class RectValue : DictValue
     {
         private CGRect rect;
 
@@ -26,7 +24,7 @@ namespace BriroVia.Wrappers
             return rect;
         }
 
-        public PropertyBag Plist()
+        public override PropertyBag Plist()
         {
             PropertyBag plist = new PropertyBag(4);
             plist["x"] = ToDoubleObject(rect.origin.X);
@@ -57,26 +55,6 @@ namespace BriroVia.Wrappers
         {
             return "{{" + rect.origin.X.ToString(CultureInfo.InvariantCulture) + ", " + rect.origin.Y.ToString(CultureInfo.InvariantCulture) + "}, {"
                 + rect.size.Width.ToString(CultureInfo.InvariantCulture) + ", " + rect.size.Height.ToString(CultureInfo.InvariantCulture) + "}}";
-        }
-
-        internal override void ToXml(StringBuilder xml, int level)
-        {
-            Plist().ToXml(xml, level);
-        }
-
-        internal override void ToBinary(BinaryOutput w)
-        {
-            Plist().ToBinary(w);
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            Plist().ToASCII(ascii, level);
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            Plist().ToASCIIGnuStep(ascii, level);
         }
     }
 }

@@ -137,6 +137,7 @@ namespace BriroVia
 			{
 				view.Object.NumberValue("Oscilloscope_refreshCounter", 3.0);
 				DeviceEnvironment oscilloscope = DeviceEnvironment.GetInstance();
+				oscilloscope.ListenMicrophone();
 				int num4 = 1;
 				RenderCanvas canvas = (RenderCanvas)(object)view.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312));
 				canvas.ClearCanvas();

@@ -148,6 +148,14 @@ namespace BriroVia.Tests
             }
         }
 
+        [Fact]
+        public void TheRopeInitHangsItsLinksFromTheHook()
+        {
+            // The street's rope: its init builds a chain of links between the hook and the ball.
+            DeviceRun run = DeviceRun.StartInRoom(165, 100, "wait 1 screen");
+            Assert.Equal(6, Count(run.LastScreen, "an_rope_link.png"));
+        }
+
         // Dispatch rules.
 
         [Fact]

@@ -1,5 +1,8 @@
+using System;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text.RegularExpressions;
 using Nb4W4rDicAHvwKk6dq7;
 using Xunit;
 
@@ -85,18 +88,63 @@ namespace BriroVia.Tests
             Assert.Contains(screens[2].Split('\n'), line => line.StartsWith("ShearSprite snack.png ") && int.Parse(line.Split(' ')[3]) >= 550);
         }
 
-        // Switched on, the TV decodes its video frame after frame (24 a second) to the end and starts it again;
-        // switched off it stays on its first frame.
+        // The play state file the game saves (gzip XML plist); saves come at least 15 s apart.
+        private static string SavedState(DeviceRun run)
+        {
+            string path = Path.Combine(run.DataDir, "files" + S(6954), S(38856));
+            using (var gzip = new GZipStream(File.OpenRead(path), CompressionMode.Decompress))
+            using (var reader = new StreamReader(gzip))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        // The line of the first sprite drawn from pixels (a canvas, a TV frame) in each screen the run printed.
+        private static string[] PixelSprites(DeviceRun run, string at)
+        {
+            return run.Output.Split("--- screen").Skip(1).Select(screen => screen.Split('\n').First(line => line.StartsWith("CCSprite #") && line.EndsWith(at))).ToArray();
+        }
+
+        // A chalk stroke dragged across the blackboard is drawn on its canvas (800x500 pixels: twice the board, shown over
+        // it), whose pixels go into the play state with the board at the next save.
+        [Fact]
+        public void AChalkDragOnTheBlackboardIsKeptWithThePlayState()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(185, 100, "screen drag 300 450 450 500 wait 1 screen pace 15.2 pause wait 1 pace 0.5");
+            string[] board = PixelSprites(run, " 200 390 400 250");
+            Assert.Equal("CCSprite #0 200 390 400 250", board[0]);
+            Assert.NotEqual(board[0], board[1]);
+            Match saved = Regex.Match(SavedState(run), "<key>" + S(14312) + "</key>\\s*<dict>(.*?)</dict>", RegexOptions.Singleline);
+            Match pixels = Regex.Match(saved.Groups[1].Value, "<key>" + S(40834) + "</key>\\s*<data>([^<]*)</data>");
+            Assert.True(pixels.Success, SavedState(run));
+            byte[] data = Convert.FromBase64String(Regex.Replace(pixels.Groups[1].Value, "\\s", ""));
+            Assert.Equal(800 * 500 * 4, data.Length);
+            Assert.Contains(data, b => b != 0);
+        }
+
+        // Switched off, the TV shows nothing of its video; switched on, it shows its frames in turn (24 a second) to the
+        // end and starts it again.
         [Fact]
         public void TheTvShowsTheFramesOfItsVideoInTurnWhenOn()
         {
-            DeviceRun on = DeviceRun.StartInRoom(184, 100, "tap 480 440 wait 0.1 pace 0.5");
-            Assert.True(on.ExitCode == 0, on.Errors);
-            Assert.Contains(S(13096), Log(on));
-            Assert.True(Count(Log(on), S(12956)) >= 2, Log(on));
-            DeviceRun off = DeviceRun.StartInRoom(184, 100, "pace 0.5");
-            Assert.Equal(1, Count(Log(off), S(12956)));
-            Assert.DoesNotContain(S(13096), Log(off));
+            DeviceRun run = DeviceRun.StartInRoom(184, 100, "pace 0.2 screen tap 480 440 wait 0.1 pace 0.2 screen pace 0.1 screen pace 0.3");
+            string[] tv = PixelSprites(run, " 400 380 160 120");
+            Assert.Equal("CCSprite #0 400 380 160 120", tv[0]);
+            Assert.NotEqual(tv[0], tv[1]);
+            Assert.NotEqual(tv[1], tv[2]);
+            Assert.Contains(S(13096), Log(run));
+        }
+
+        // The oscilloscope traces what the microphone hears: silence here, so the same flat line at each refresh
+        // (without the microphone it draws random noise).
+        [Fact]
+        public void TheOscilloscopeTracesTheMicrophone()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(185, 100, "screen wait 0.5 screen");
+            string[] trace = PixelSprites(run, " 69 57");
+            Assert.DoesNotContain("#0 ", trace[0]);
+            Assert.Equal(trace[0], trace[1]);
+            Assert.Contains("Passed params: 8000", Log(run));
         }
     }
 }

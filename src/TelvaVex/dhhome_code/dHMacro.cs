@@ -206,6 +206,7 @@ namespace BriroVia
 		public static void Record_announcement(ObjectView mic)
 		{
 			DeviceEnvironment audioRecorder = DeviceEnvironment.GetInstance();
+			audioRecorder.ListenMicrophone();
 			if (audioRecorder.IsReady)
 			{
 				return;

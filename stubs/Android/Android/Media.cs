@@ -495,7 +495,13 @@ namespace Android.Media
             int min = GetMinBufferSize(sampleRateInHz, channelConfig, audioFormat);
             State = min > 0 && bufferSizeInBytes >= min ? State.Initialized : State.Uninitialized;
             RecordingState = RecordState.Stopped;
+            SampleRate = sampleRateInHz;
+            ChannelCount = channelConfig == ChannelIn.Stereo ? 2 : 1;
         }
+
+        public int SampleRate { get; private set; }
+
+        public int ChannelCount { get; private set; }
 
         public State State { get; private set; }
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace CocosSharp
 {
-    public class CCDrawNode : CCNode
+    public partial class CCDrawNode : CCNode
     {
         private readonly List<Primitive> primitives = new List<Primitive>();
 

@@ -35,6 +35,17 @@ namespace CocosSharp
 
         internal int DrawCount { get; private set; }
 
+        // Set by a render texture: draws a visited sprite or draw node into its pixels.
+        internal System.Action<CCNode, CCAffineTransform> Painter;
+
+        internal static void Paint(CCNode node, CCAffineTransform worldTransform)
+        {
+            if (current != null && current.Painter != null)
+            {
+                current.Painter(node, worldTransform);
+            }
+        }
+
         internal static void Record(CCSprite sprite, CCAffineTransform worldTransform)
         {
             CCDrawTarget target = current;

@@ -1,7 +1,7 @@
-// Stand-in for CocosSharp 1.6 (modified): an off-screen target whose texture keeps its pixels in memory (cleared by BeginWithClear, set by the program); visits between Begin and End draw nothing on screen.
+// Stand-in for CocosSharp 1.6 (modified): an off-screen target whose texture keeps its pixels in memory (cleared by BeginWithClear, set by the program); visits between Begin and End draw into its pixels (CCRenderTexture.Raster.cs), not on screen.
 namespace CocosSharp
 {
-    public class CCRenderTexture
+    public partial class CCRenderTexture
     {
         private readonly CCDrawTarget target = new CCDrawTarget(false);
 
@@ -10,6 +10,8 @@ namespace CocosSharp
             Texture = new CCTexture2D((int)textureSizeInPixels.Width, (int)textureSizeInPixels.Height);
             Sprite = new CCSprite(Texture);
             Sprite.ContentSize = contentSize;
+            this.contentSize = contentSize;
+            target.Painter = Paint;
         }
 
         public CCSprite Sprite { get; private set; }
@@ -18,17 +20,20 @@ namespace CocosSharp
 
         public void Begin()
         {
+            Open();
             target.Begin(false);
         }
 
         public void BeginWithClear(byte r, byte g, byte b, byte a, float depth = 1f, int stencil = 0)
         {
             Texture.Fill(r, g, b, a);
+            Open();
             target.Begin(true);
         }
 
         public void End()
         {
+            Close();
             target.End();
         }
 

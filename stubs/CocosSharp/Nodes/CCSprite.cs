@@ -220,6 +220,7 @@ namespace CocosSharp
             }
 
             CCDrawTarget.Record(this, worldTransform);
+            CCDrawTarget.Paint(this, worldTransform);
         }
 
         private void InitWithTexture(CCTexture2D initialTexture, CCRect? texRectInPixels, bool isRotated)

@@ -123,8 +123,8 @@ namespace CocosSharp
             }
         }
 
-        // One line per sprite drawn on screen by the last frame (transparent ones left out), in draw order:
-        // "<class> <texture name or -> <x> <y> <w> <h>", the world bounding box in window pixels, origin top-left.
+        // One line per sprite drawn on screen by the last frame (transparent and textureless ones left out), in draw order:
+        // "<class> <texture name, #pixel hash (made from pixels) or -> <x> <y> <w> <h>", the world bounding box in window pixels, origin top-left.
         public static IReadOnlyList<string> VisibleSprites()
         {
             List<string> lines = new List<string>();
@@ -140,7 +140,7 @@ namespace CocosSharp
             float toPixelsY = design.Height > 0f ? window.WindowSizeInPixels.Height / design.Height : 1f;
             foreach (CCDrawRecord record in screen.Draws)
             {
-                if (record.Opacity == 0)
+                if (record.Opacity == 0 || record.Sprite.Texture == null)
                 {
                     continue;
                 }
@@ -152,7 +152,7 @@ namespace CocosSharp
                 int top = (int)Math.Round(window.WindowSizeInPixels.Height - (box.Origin.Y + box.Size.Height) * toPixelsY);
                 int width = (int)Math.Round(box.Size.Width * toPixelsX);
                 int height = (int)Math.Round(box.Size.Height * toPixelsY);
-                string name = sprite.Texture != null && !string.IsNullOrEmpty(sprite.Texture.Name) ? sprite.Texture.Name.Replace(' ', '_') : "-";
+                string name = sprite.Texture != null && !string.IsNullOrEmpty(sprite.Texture.Name) ? sprite.Texture.Name.Replace(' ', '_') : (sprite.Texture != null && sprite.Texture.MadeFromPixels ? PixelHash(sprite.Texture) : "-");
                 StringBuilder line = new StringBuilder();
                 line.Append(sprite.GetType().Name).Append(' ').Append(name).Append(' ');
                 line.Append(left.ToString(CultureInfo.InvariantCulture)).Append(' ');
@@ -163,6 +163,27 @@ namespace CocosSharp
             }
 
             return lines;
+        }
+
+        // A texture made from pixels: "#" and the FNV-1a hash of its pixels in 8 hex digits, "#0" when all transparent.
+        private static string PixelHash(CCTexture2D texture)
+        {
+            if (texture == null || texture.XNATexture == null)
+            {
+                return "#0";
+            }
+
+            byte[] pixels = new byte[texture.PixelsWide * texture.PixelsHigh * 4];
+            texture.XNATexture.GetData(pixels);
+            uint hash = 2166136261;
+            bool seen = false;
+            for (int i = 0; i < pixels.Length; i++)
+            {
+                hash = (hash ^ pixels[i]) * 16777619;
+                seen |= i % 4 == 3 && pixels[i] != 0;
+            }
+
+            return seen ? "#" + hash.ToString("x8", CultureInfo.InvariantCulture) : "#0";
         }
 
         private static CCWindow CurrentWindow()

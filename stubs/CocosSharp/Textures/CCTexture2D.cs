@@ -56,6 +56,7 @@ namespace CocosSharp
         {
             IsAntialiased = true;
             xnaTexture = texture;
+            MadeFromPixels = true;
             if (texture != null)
             {
                 PixelsWide = texture.Width;
@@ -102,6 +103,7 @@ namespace CocosSharp
             IsAntialiased = true;
             PixelsWide = Math.Max(0, width);
             PixelsHigh = Math.Max(0, height);
+            MadeFromPixels = true;
             xnaTexture = new Texture2D(CCApplication.XnaDeviceManager.GraphicsDevice, PixelsWide, PixelsHigh, false, SurfaceFormat.Color);
         }
 
@@ -112,6 +114,9 @@ namespace CocosSharp
         public int PixelsHigh { get; private set; }
 
         internal string Name { get; private set; }
+
+        // Made from pixels (a Texture2D or a render target) rather than from an image file or image data.
+        internal bool MadeFromPixels { get; private set; }
 
         internal bool HasImage
         {

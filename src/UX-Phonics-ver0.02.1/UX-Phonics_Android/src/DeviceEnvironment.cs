@@ -303,4 +303,39 @@ internal partial class DeviceEnvironment
 		}
 		return null;
 	}
+
+	// The microphone the oscilloscope and the mic listen to: started by the first call (once), then each call reads a tenth of a
+	// second from it: the samples (-1..1) into SampleBuffer (ViewportWidth frames of ViewportHeight channels), their peak into Volume.
+	public void ListenMicrophone()
+	{
+		if (recorder == null && !isActive)
+		{
+			isActive = true;
+			recorder = CreateAudioRecord();
+		}
+		if (recorder == null)
+		{
+			return;
+		}
+		short[] samples = new short[recorder.SampleRate / 10 * recorder.ChannelCount];
+		int count = recorder.Read(samples, 0, samples.Length);
+		if (count <= 0)
+		{
+			return;
+		}
+		float[] buffer = new float[count];
+		float peak = 0f;
+		for (int i = 0; i < count; i++)
+		{
+			buffer[i] = samples[i] / 32768f;
+			peak = Math.Max(peak, Math.Abs(buffer[i]));
+		}
+		PlaybackRate = recorder.SampleRate;
+		Channel = recorder.ChannelCount;
+		ViewportHeight = Channel;
+		ViewportWidth = count / Channel;
+		FrameCount += ViewportWidth;
+		Volume = peak;
+		SampleBuffer = buffer;
+	}
 }

@@ -131,6 +131,70 @@ namespace Box2D.Dynamics.Joints
         {
             return new Rot(body.AngleValue).Apply(localAnchor - body.LocalCenter);
         }
+
+        // The point-to-point constraint the revolute and weld joints share: pins the anchor at rA on A to the one at rB on B.
+        // Solves the point's mass matrix K x = rhs.
+        internal static Vec2 SolvePoint(b2Body a, b2Body b, Vec2 rA, Vec2 rB, Vec2 rhs)
+        {
+            float mA = a.InvMass;
+            float mB = b.InvMass;
+            float iA = a.InvInertia;
+            float iB = b.InvInertia;
+            float k11 = mA + mB + rA.Y * rA.Y * iA + rB.Y * rB.Y * iB;
+            float k12 = -rA.Y * rA.X * iA - rB.Y * rB.X * iB;
+            float k22 = mA + mB + rA.X * rA.X * iA + rB.X * rB.X * iB;
+            return Solve22(k11, k12, k22, rhs);
+        }
+
+        // Warm start: applies the linear impulse P at the anchors and an angular impulse to both bodies.
+        internal static void ApplyImpulse(b2Body a, b2Body b, Vec2 rA, Vec2 rB, Vec2 P, float angular)
+        {
+            a.LinearVelocity = a.LinearVelocity - a.InvMass * P;
+            a.AngularVelocity -= a.InvInertia * (Vec2.Cross(rA, P) + angular);
+            b.LinearVelocity = b.LinearVelocity + b.InvMass * P;
+            b.AngularVelocity += b.InvInertia * (Vec2.Cross(rB, P) + angular);
+        }
+
+        // Turns A one way and B the other by an angular impulse (velocity step).
+        internal static void ApplyAngularImpulse(b2Body a, b2Body b, float impulse)
+        {
+            a.AngularVelocity -= a.InvInertia * impulse;
+            b.AngularVelocity += b.InvInertia * impulse;
+        }
+
+        // Turns A one way and B the other by an angular correction (position step).
+        internal static void ApplyAngleCorrection(b2Body a, b2Body b, float impulse)
+        {
+            a.AngleValue -= a.InvInertia * impulse;
+            b.AngleValue += b.InvInertia * impulse;
+        }
+
+        // Velocity step of the point constraint; returns the impulse applied.
+        internal static Vec2 SolvePointVelocity(b2Body a, b2Body b, Vec2 rA, Vec2 rB)
+        {
+            Vec2 cdot = b.LinearVelocity + Vec2.Cross(b.AngularVelocity, rB) - a.LinearVelocity - Vec2.Cross(a.AngularVelocity, rA);
+            Vec2 P = SolvePoint(a, b, rA, rB, -cdot);
+            a.LinearVelocity = a.LinearVelocity - a.InvMass * P;
+            a.AngularVelocity -= a.InvInertia * Vec2.Cross(rA, P);
+            b.LinearVelocity = b.LinearVelocity + b.InvMass * P;
+            b.AngularVelocity += b.InvInertia * Vec2.Cross(rB, P);
+            return P;
+        }
+
+        // Position step of the point constraint: moves the bodies so the anchors meet. True when the anchors were
+        // within LinearSlop and the joint's angular error is within AngularSlop (the joint is solved).
+        internal static bool SolvePointPosition(b2Body a, b2Body b, Vec2 localAnchorA, Vec2 localAnchorB, float angularError)
+        {
+            Vec2 ra = Rotate(a, localAnchorA);
+            Vec2 rb = Rotate(b, localAnchorB);
+            Vec2 error = b.Center + rb - a.Center - ra;
+            Vec2 P = -SolvePoint(a, b, ra, rb, error);
+            a.Center = a.Center - a.InvMass * P;
+            a.AngleValue -= a.InvInertia * Vec2.Cross(ra, P);
+            b.Center = b.Center + b.InvMass * P;
+            b.AngleValue += b.InvInertia * Vec2.Cross(rb, P);
+            return error.Length <= B2Settings.LinearSlop && angularError <= B2Settings.AngularSlop;
+        }
     }
 
     public class b2MouseJointDef : b2JointDef
@@ -368,20 +432,13 @@ namespace Box2D.Dynamics.Joints
             linearImpulse = dtRatio * linearImpulse;
             limitImpulse *= dtRatio;
             motorImpulse *= dtRatio;
-            Vec2 P = linearImpulse;
-            float angular = motorImpulse + limitImpulse;
-            a.LinearVelocity = a.LinearVelocity - a.InvMass * P;
-            a.AngularVelocity -= iA * (Vec2.Cross(rA, P) + angular);
-            b.LinearVelocity = b.LinearVelocity + b.InvMass * P;
-            b.AngularVelocity += iB * (Vec2.Cross(rB, P) + angular);
+            ApplyImpulse(a, b, rA, rB, linearImpulse, motorImpulse + limitImpulse);
         }
 
         internal override void SolveVelocityConstraints(float dt)
         {
             b2Body a = BodyA;
             b2Body b = BodyB;
-            float mA = a.InvMass;
-            float mB = b.InvMass;
             float iA = a.InvInertia;
             float iB = b.InvInertia;
             if (enableMotor && limitState != LimitState.Equal && iA + iB > 0f)
@@ -392,8 +449,7 @@ namespace Box2D.Dynamics.Joints
                 float max = dt * maxMotorTorque;
                 motorImpulse = Math.Max(-max, Math.Min(old + lambda, max));
                 lambda = motorImpulse - old;
-                a.AngularVelocity -= iA * lambda;
-                b.AngularVelocity += iB * lambda;
+                ApplyAngularImpulse(a, b, lambda);
             }
 
             if (limitState != LimitState.Inactive && iA + iB > 0f)
@@ -415,28 +471,16 @@ namespace Box2D.Dynamics.Joints
                 }
 
                 lambda = limitImpulse - old;
-                a.AngularVelocity -= iA * lambda;
-                b.AngularVelocity += iB * lambda;
+                ApplyAngularImpulse(a, b, lambda);
             }
 
-            Vec2 pointCdot = b.LinearVelocity + Vec2.Cross(b.AngularVelocity, rB) - a.LinearVelocity - Vec2.Cross(a.AngularVelocity, rA);
-            float k11 = mA + mB + rA.Y * rA.Y * iA + rB.Y * rB.Y * iB;
-            float k12 = -rA.Y * rA.X * iA - rB.Y * rB.X * iB;
-            float k22 = mA + mB + rA.X * rA.X * iA + rB.X * rB.X * iB;
-            Vec2 P = Solve22(k11, k12, k22, -pointCdot);
-            linearImpulse = linearImpulse + P;
-            a.LinearVelocity = a.LinearVelocity - mA * P;
-            a.AngularVelocity -= iA * Vec2.Cross(rA, P);
-            b.LinearVelocity = b.LinearVelocity + mB * P;
-            b.AngularVelocity += iB * Vec2.Cross(rB, P);
+            linearImpulse = linearImpulse + SolvePointVelocity(a, b, rA, rB);
         }
 
         internal override bool SolvePositionConstraints()
         {
             b2Body a = BodyA;
             b2Body b = BodyB;
-            float mA = a.InvMass;
-            float mB = b.InvMass;
             float iA = a.InvInertia;
             float iB = b.InvInertia;
             float angularError = 0f;
@@ -464,23 +508,10 @@ namespace Box2D.Dynamics.Joints
                 }
 
                 float impulse = -motorMass * C;
-                a.AngleValue -= iA * impulse;
-                b.AngleValue += iB * impulse;
+                ApplyAngleCorrection(a, b, impulse);
             }
 
-            Vec2 ra = Rotate(a, localAnchorA);
-            Vec2 rb = Rotate(b, localAnchorB);
-            Vec2 error = b.Center + rb - a.Center - ra;
-            float positionError = error.Length;
-            float k11 = mA + mB + iA * ra.Y * ra.Y + iB * rb.Y * rb.Y;
-            float k12 = -iA * ra.X * ra.Y - iB * rb.X * rb.Y;
-            float k22 = mA + mB + iA * ra.X * ra.X + iB * rb.X * rb.X;
-            Vec2 P = -Solve22(k11, k12, k22, error);
-            a.Center = a.Center - mA * P;
-            a.AngleValue -= iA * Vec2.Cross(ra, P);
-            b.Center = b.Center + mB * P;
-            b.AngleValue += iB * Vec2.Cross(rb, P);
-            return positionError <= B2Settings.LinearSlop && angularError <= B2Settings.AngularSlop;
+            return SolvePointPosition(a, b, localAnchorA, localAnchorB, angularError);
         }
     }
 
@@ -521,19 +552,13 @@ namespace Box2D.Dynamics.Joints
             rB = Rotate(b, localAnchorB);
             linearImpulse = dtRatio * linearImpulse;
             angularImpulse *= dtRatio;
-            Vec2 P = linearImpulse;
-            a.LinearVelocity = a.LinearVelocity - a.InvMass * P;
-            a.AngularVelocity -= a.InvInertia * (Vec2.Cross(rA, P) + angularImpulse);
-            b.LinearVelocity = b.LinearVelocity + b.InvMass * P;
-            b.AngularVelocity += b.InvInertia * (Vec2.Cross(rB, P) + angularImpulse);
+            ApplyImpulse(a, b, rA, rB, linearImpulse, angularImpulse);
         }
 
         internal override void SolveVelocityConstraints(float dt)
         {
             b2Body a = BodyA;
             b2Body b = BodyB;
-            float mA = a.InvMass;
-            float mB = b.InvMass;
             float iA = a.InvInertia;
             float iB = b.InvInertia;
             if (iA + iB > 0f)
@@ -541,28 +566,16 @@ namespace Box2D.Dynamics.Joints
                 float cdot2 = b.AngularVelocity - a.AngularVelocity;
                 float lambda = -cdot2 / (iA + iB);
                 angularImpulse += lambda;
-                a.AngularVelocity -= iA * lambda;
-                b.AngularVelocity += iB * lambda;
+                ApplyAngularImpulse(a, b, lambda);
             }
 
-            Vec2 cdot1 = b.LinearVelocity + Vec2.Cross(b.AngularVelocity, rB) - a.LinearVelocity - Vec2.Cross(a.AngularVelocity, rA);
-            float k11 = mA + mB + rA.Y * rA.Y * iA + rB.Y * rB.Y * iB;
-            float k12 = -rA.Y * rA.X * iA - rB.Y * rB.X * iB;
-            float k22 = mA + mB + rA.X * rA.X * iA + rB.X * rB.X * iB;
-            Vec2 P = Solve22(k11, k12, k22, -cdot1);
-            linearImpulse = linearImpulse + P;
-            a.LinearVelocity = a.LinearVelocity - mA * P;
-            a.AngularVelocity -= iA * Vec2.Cross(rA, P);
-            b.LinearVelocity = b.LinearVelocity + mB * P;
-            b.AngularVelocity += iB * Vec2.Cross(rB, P);
+            linearImpulse = linearImpulse + SolvePointVelocity(a, b, rA, rB);
         }
 
         internal override bool SolvePositionConstraints()
         {
             b2Body a = BodyA;
             b2Body b = BodyB;
-            float mA = a.InvMass;
-            float mB = b.InvMass;
             float iA = a.InvInertia;
             float iB = b.InvInertia;
             float angularError = 0f;
@@ -571,23 +584,10 @@ namespace Box2D.Dynamics.Joints
                 float C2 = b.AngleValue - a.AngleValue - referenceAngle;
                 angularError = Math.Abs(C2);
                 float impulse = -C2 / (iA + iB);
-                a.AngleValue -= iA * impulse;
-                b.AngleValue += iB * impulse;
+                ApplyAngleCorrection(a, b, impulse);
             }
 
-            Vec2 ra = Rotate(a, localAnchorA);
-            Vec2 rb = Rotate(b, localAnchorB);
-            Vec2 C1 = b.Center + rb - a.Center - ra;
-            float positionError = C1.Length;
-            float k11 = mA + mB + ra.Y * ra.Y * iA + rb.Y * rb.Y * iB;
-            float k12 = -ra.Y * ra.X * iA - rb.Y * rb.X * iB;
-            float k22 = mA + mB + ra.X * ra.X * iA + rb.X * rb.X * iB;
-            Vec2 P = -Solve22(k11, k12, k22, C1);
-            a.Center = a.Center - mA * P;
-            a.AngleValue -= iA * Vec2.Cross(ra, P);
-            b.Center = b.Center + mB * P;
-            b.AngleValue += iB * Vec2.Cross(rb, P);
-            return positionError <= B2Settings.LinearSlop && angularError <= B2Settings.AngularSlop;
+            return SolvePointPosition(a, b, localAnchorA, localAnchorB, angularError);
         }
     }
 }
