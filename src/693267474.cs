@@ -432,7 +432,7 @@ namespace Levels
 		public ShoHi3zfJgNkYT9S2h.SlotPosition ReadPosition(string key)
 		{
 			ShoHi3zfJgNkYT9S2h.SlotPosition result = default(ShoHi3zfJgNkYT9S2h.SlotPosition);
-			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)this.GetSource().ObjectForKey(key).xbnEbNGoO5();
+			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)this.GetSource().ObjectForKey(key).Unwrap();
 			if (info != null)
 			{
 				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5566)));
@@ -453,7 +453,7 @@ namespace Levels
 			{
 				if (!text.IsEqualToString(ReadResourceString(5108)))
 				{
-					info.SetObjectForKey(this.GetSource().ObjectForKey(text).xbnEbNGoO5(), text);
+					info.SetObjectForKey(this.GetSource().ObjectForKey(text).Unwrap(), text);
 				}
 			}
 			qMiglTloP2Mgj3wnET.PropertyBag info2 = new qMiglTloP2Mgj3wnET.PropertyBag();

@@ -145,7 +145,7 @@ namespace ExtensionMethods
 
         // A stored value as the program reads it back: strings, numbers, bools and dates as CLR values,
         // dictionaries, lists and game objects as themselves, null for no value.
-        public static object xbnEbNGoO5(this object o)
+        public static object Unwrap(this object o)
         {
             if (IsNothing(o))
             {

@@ -11,30 +11,13 @@ namespace BriroVia.Tests
     // rooms are in the house data at grid x 160-166, y 100.
     public class AnimationTests
     {
-        // Every screen the run printed: one list of "Class image x y w h" lines per `screen` step.
-        private static List<List<string>> Screens(DeviceRun run)
-        {
-            return run.Output.Split("--- screen").Skip(1)
-                .Select(b => b.Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToList()).ToList();
-        }
 
-        // The rectangle (x, y, w, h) of the first sprite drawing `image` on the screen, or null.
-        private static int[] Box(IEnumerable<string> screen, string image)
-        {
-            string line = screen.FirstOrDefault(l => l.Split(' ')[1] == image);
-            return line == null ? null : line.Split(' ').Skip(2).Select(int.Parse).ToArray();
-        }
 
         private static int Count(IEnumerable<string> screen, string image)
         {
             return screen.Count(l => l.Split(' ')[1] == image);
         }
 
-        private static string Log(DeviceRun run)
-        {
-            string log = Path.Combine(run.DataDir, "cache", "log.txt");
-            return File.Exists(log) ? File.ReadAllText(log) : "";
-        }
 
         // House (issue 16).
 
@@ -44,7 +27,7 @@ namespace BriroVia.Tests
             // Its animator wakes it, then within some seconds of wall-clock time (its timers read the
             // clock) sends it walking, or eating first and then walking.
             DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen pace 8 screen pace 8 screen");
-            List<int> xs = Screens(run).Select(screen => (Box(screen, "an_dog.png") ?? Box(screen, "an_dog_walk.png"))[0]).ToList();
+            List<int> xs = run.Screens.Select(screen => (DeviceRun.Box(screen, "an_dog.png") ?? DeviceRun.Box(screen, "an_dog_walk.png"))[0]).ToList();
             Assert.True(xs.Distinct().Count() > 1, string.Join(",", xs));
         }
 
@@ -52,7 +35,7 @@ namespace BriroVia.Tests
         public void TheShowerInitMakesTheWaterThatItsTapTurnsOnAndOff()
         {
             DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 740 280 wait 1 screen tap 740 280 wait 0.5 screen");
-            List<List<string>> screens = Screens(run);
+            var screens = run.Screens;
             Assert.Equal(0, Count(screens[0], "FADE32"));
             Assert.True(screens[1].Count(l => l.StartsWith("ParticleView ") && int.Parse(l.Split(' ')[2]) > 700) > 10, run.Output);
             Assert.Equal(0, Count(screens[2], "FADE32"));
@@ -62,9 +45,9 @@ namespace BriroVia.Tests
         public void TheLightSwitchTurnsTheLampOffAndOn()
         {
             DeviceRun run = DeviceRun.StartInRoom(160, 100, "tap 80 330 wait 0.5 screen tap 80 330 wait 0.5 screen");
-            List<List<string>> screens = Screens(run);
-            Assert.Null(Box(screens[0], "an_lamp_light.png"));
-            Assert.NotNull(Box(screens[1], "an_lamp_light.png"));
+            var screens = run.Screens;
+            Assert.Null(DeviceRun.Box(screens[0], "an_lamp_light.png"));
+            Assert.NotNull(DeviceRun.Box(screens[1], "an_lamp_light.png"));
         }
 
         [Fact]
@@ -72,12 +55,12 @@ namespace BriroVia.Tests
         {
             // The tap lowers the bread and starts it; its animator pops the toast up after 5 s of clock time.
             DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 360 610 wait 0.5 screen pace 6 screen");
-            List<List<string>> screens = Screens(run);
-            Assert.NotNull(Box(screens[0], "an_toaster.png"));
-            Assert.NotNull(Box(screens[1], "an_toaster_on.png"));
-            Assert.Equal(Box(screens[0], "an_bread.png")[1] + 13, Box(screens[1], "an_bread.png")[1]);
-            Assert.NotNull(Box(screens[2], "an_toaster.png"));
-            Assert.Null(Box(screens[2], "an_bread.png"));
+            var screens = run.Screens;
+            Assert.NotNull(DeviceRun.Box(screens[0], "an_toaster.png"));
+            Assert.NotNull(DeviceRun.Box(screens[1], "an_toaster_on.png"));
+            Assert.Equal(DeviceRun.Box(screens[0], "an_bread.png")[1] + 13, DeviceRun.Box(screens[1], "an_bread.png")[1]);
+            Assert.NotNull(DeviceRun.Box(screens[2], "an_toaster.png"));
+            Assert.Null(DeviceRun.Box(screens[2], "an_bread.png"));
             Assert.Equal(2, Count(screens[2], "an_toast.png"));
         }
 
@@ -87,8 +70,8 @@ namespace BriroVia.Tests
         public void TheConveyorBeltRunsFrameByFrame()
         {
             DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen wait 0.1 screen");
-            List<List<string>> screens = Screens(run);
-            Assert.NotEqual(Box(screens[0], "an_conveyer_stripes.png")[0], Box(screens[1], "an_conveyer_stripes.png")[0]);
+            var screens = run.Screens;
+            Assert.NotEqual(DeviceRun.Box(screens[0], "an_conveyer_stripes.png")[0], DeviceRun.Box(screens[1], "an_conveyer_stripes.png")[0]);
         }
 
         [Fact]
@@ -103,23 +86,23 @@ namespace BriroVia.Tests
         public void TheScalesSinkUnderTheirLoadAndTheTillDrawerOpensAndCloses()
         {
             DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen tap 800 470 wait 1.5 screen tap 800 470 wait 1.5 screen");
-            List<List<string>> screens = Screens(run);
-            Assert.Equal(467, Box(screens[0], "an_scales.png")[1]);
-            Assert.Equal(540, Box(screens[0], "an_till_drawer.png")[1]);
-            Assert.Equal(580, Box(screens[1], "an_till_drawer.png")[1]);
-            Assert.Equal(540, Box(screens[2], "an_till_drawer.png")[1]);
+            var screens = run.Screens;
+            Assert.Equal(467, DeviceRun.Box(screens[0], "an_scales.png")[1]);
+            Assert.Equal(540, DeviceRun.Box(screens[0], "an_till_drawer.png")[1]);
+            Assert.Equal(580, DeviceRun.Box(screens[1], "an_till_drawer.png")[1]);
+            Assert.Equal(540, DeviceRun.Box(screens[2], "an_till_drawer.png")[1]);
         }
 
         [Fact]
         public void ThePizzaOvenFireFlickersAndBakesThePizza()
         {
             DeviceRun run = DeviceRun.StartInRoom(162, 100, "screen wait 0.1 screen wait 10 screen");
-            List<List<string>> screens = Screens(run);
+            var screens = run.Screens;
             string fire0 = screens[0].Single(l => l.Contains(" an_fire")).Split(' ')[1];
             string fire1 = screens[1].Single(l => l.Contains(" an_fire")).Split(' ')[1];
             Assert.NotEqual(fire0, fire1);
-            Assert.NotNull(Box(screens[0], "an_pizza_dough.png"));
-            Assert.NotNull(Box(screens[2], "an_pizza_baked.png"));
+            Assert.NotNull(DeviceRun.Box(screens[0], "an_pizza_dough.png"));
+            Assert.NotNull(DeviceRun.Box(screens[2], "an_pizza_baked.png"));
         }
 
         // Hospital, school, street (issue 18).
@@ -128,11 +111,11 @@ namespace BriroVia.Tests
         public void TheSchoolBellSwingsWhenTapped()
         {
             DeviceRun run = DeviceRun.StartInRoom(164, 100, "screen tap 145 185 wait 0.3 screen wait 3 screen");
-            List<List<string>> screens = Screens(run);
-            Assert.Equal(new[] { 100, 140, 90, 90 }, Box(screens[0], "an_school_bell.png"));
-            Assert.NotEqual(90, Box(screens[1], "an_school_bell.png")[2]);
-            Assert.NotEqual(10, Box(screens[1], "an_bell_stick.png")[2]);
-            Assert.Equal(new[] { 100, 140, 90, 90 }, Box(screens[2], "an_school_bell.png"));
+            var screens = run.Screens;
+            Assert.Equal(new[] { 100, 140, 90, 90 }, DeviceRun.Box(screens[0], "an_school_bell.png"));
+            Assert.NotEqual(90, DeviceRun.Box(screens[1], "an_school_bell.png")[2]);
+            Assert.NotEqual(10, DeviceRun.Box(screens[1], "an_bell_stick.png")[2]);
+            Assert.Equal(new[] { 100, 140, 90, 90 }, DeviceRun.Box(screens[2], "an_school_bell.png"));
         }
 
         [Fact]
@@ -143,7 +126,7 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(164, 100, "screen");
             foreach (string hand in new[] { "an_hour_hand.png", "an_minute_hand.png", "an_second_hand.png" })
             {
-                int[] box = Box(run.LastScreen, hand);
+                int[] box = DeviceRun.Box(run.LastScreen, hand);
                 Assert.True(box[0] <= 510 && 510 <= box[0] + box[2] && box[1] <= 150 && 150 <= box[1] + box[3], hand + " " + string.Join(",", box));
             }
         }
@@ -165,8 +148,8 @@ namespace BriroVia.Tests
             // a value (Animations.CreateSmokePuff): none runs, the animators are dropped with a log line.
             DeviceRun run = DeviceRun.StartInRoom(166, 100, "tap 150 450 wait 0.5 screen");
             Assert.True(run.ExitCode == 0, run.Errors);
-            Assert.NotNull(Box(run.LastScreen, "an_box.png"));
-            string log = Log(run);
+            Assert.NotNull(DeviceRun.Box(run.LastScreen, "an_box.png"));
+            string log = run.Log;
             Assert.Contains("GameClock: no animator no_such_animator for unknown_names", log);
             Assert.Contains("GameClock: no animator createSmokePuff for not_an_animation", log);
         }
@@ -175,8 +158,8 @@ namespace BriroVia.Tests
         public void AFailingAnimatorIsReportedOnceAndStoppedWhileTheOthersGoOn()
         {
             DeviceRun run = DeviceRun.StartInRoom(166, 100, "screen wait 0.1 screen");
-            List<List<string>> screens = Screens(run);
-            Assert.Single(Log(run).Split('\n'), l => l.Contains("Handled error") && l.Contains("{Animator=sm_conveyer}"));
+            var screens = run.Screens;
+            Assert.Single(run.Log.Split('\n'), l => l.Contains("Handled error") && l.Contains("{Animator=sm_conveyer}"));
             string fire0 = screens[0].Single(l => l.Contains(" an_fire")).Split(' ')[1];
             string fire1 = screens[1].Single(l => l.Contains(" an_fire")).Split(' ')[1];
             Assert.NotEqual(fire0, fire1);

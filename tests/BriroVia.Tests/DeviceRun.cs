@@ -27,14 +27,34 @@ namespace BriroVia.Tests
 
         public string Errors { get; }
 
-        // The sprites the last `screen` step printed: "Class image x y w h" lines.
-        public IReadOnlyList<string> LastScreen
+        // Every `screen` of the run, in order: each a list of "Class image x y w h" lines.
+        public IReadOnlyList<IReadOnlyList<string>> Screens
         {
             get
             {
-                string[] blocks = Output.Split("--- screen", StringSplitOptions.None);
-                return blocks[blocks.Length - 1].Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToList();
+                return Output.Split("--- screen").Skip(1)
+                    .Select(b => (IReadOnlyList<string>)b.Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToList()).ToList();
             }
+        }
+
+        // The sprites the last `screen` step printed.
+        public IReadOnlyList<string> LastScreen => Screens.LastOrDefault() ?? new List<string>();
+
+        // The game's log (cache/log.txt), empty when none was written.
+        public string Log
+        {
+            get
+            {
+                string path = Path.Combine(DataDir, "cache", "log.txt");
+                return File.Exists(path) ? File.ReadAllText(path) : "";
+            }
+        }
+
+        // The rectangle (x, y, w, h) of the first sprite drawing `image` on `screen`, or null.
+        public static int[] Box(IEnumerable<string> screen, string image)
+        {
+            string line = screen.FirstOrDefault(l => l.Split(' ')[1] == image);
+            return line == null ? null : line.Split(' ').Skip(2).Select(int.Parse).ToArray();
         }
 
         public static string NewDataDir()

@@ -15,12 +15,6 @@ namespace BriroVia.Tests
         private const string OpenPicker = "tap 230 37 wait 1 ";
         private const string TapFaucet = "tap 800 200 ";
 
-        // Every `screen` block of the run, in order: lines "Class image x y w h".
-        private static List<string[]> Screens(DeviceRun run)
-        {
-            return run.Output.Split("--- screen").Skip(1)
-                .Select(b => b.Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToArray()).ToList();
-        }
 
         private static IEnumerable<int[]> Sprites(IEnumerable<string> screen, string cls)
         {
@@ -36,7 +30,7 @@ namespace BriroVia.Tests
         public void ChoosingRainMakesRainFallAtTheWindow()
         {
             DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + OpenPicker + "tap 305 37 wait 3 screen");
-            List<string[]> screens = Screens(run);
+            var screens = run.Screens;
             Assert.Empty(Sprites(screens[0], "SlideView"));
             Assert.Contains(Sprites(screens[1], "SlideView"), r => Overlaps(r, 100, 120, 260, 220));
         }
@@ -45,7 +39,7 @@ namespace BriroVia.Tests
         public void ChoosingNightDarkensTheRoom()
         {
             DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + OpenPicker + "tap 230 105 wait 2 screen");
-            List<string[]> screens = Screens(run);
+            var screens = run.Screens;
             Assert.DoesNotContain(screens[0], l => l.Contains(" fx_night_shade.png "));
             Assert.Contains("ShearSprite fx_night_shade.png 0 0 1024 768", screens[1]);
         }
@@ -54,7 +48,7 @@ namespace BriroVia.Tests
         public void TurningTheShowerOnEmitsWater()
         {
             DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + TapFaucet + "wait 1 screen");
-            List<string[]> screens = Screens(run);
+            var screens = run.Screens;
             Assert.Empty(Sprites(screens[0], "ParticleView"));
             // The faucet's splash emitter spans 350 x 380 px around it (760, 160, 80 x 80).
             Assert.True(Sprites(screens[1], "ParticleView").Count(r => Overlaps(r, 560, 0, 464, 640)) >= 20, string.Join("\n", screens[1]));
@@ -81,7 +75,7 @@ namespace BriroVia.Tests
             // After the rainy night the night row is on top with the chosen icon first: [night_rain, night,
             // night_snow] above [day_rain, day, day_snow].
             DeviceRun run = DeviceRun.StartInRoom(170, 100, OpenPicker + "tap 305 105 wait 3 screen " + OpenPicker + "tap 305 105 wait 3 screen");
-            List<string[]> screens = Screens(run);
+            var screens = run.Screens;
             Assert.NotEmpty(Sprites(screens[0], "SlideView"));
             Assert.Contains(screens[0], l => l.Contains(" fx_night_shade.png "));
             Assert.Empty(Sprites(screens[1], "SlideView"));

@@ -11,23 +11,11 @@ namespace BriroVia.Tests
     // (a person with its centre on the finger); a drag moves it in 10 frames.
     public class InteractionTests
     {
-        // Every screen the run printed: one list of "Class image x y w h" lines per `screen` step.
-        private static List<List<string>> Screens(DeviceRun run)
-        {
-            return run.Output.Split("--- screen").Skip(1)
-                .Select(b => b.Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToList()).ToList();
-        }
 
-        // The rectangle (x, y, w, h) of the sprite drawing `image` on the screen, or null.
-        private static int[] Box(IEnumerable<string> screen, string image)
-        {
-            string line = screen.FirstOrDefault(l => l.Split(' ')[1] == image);
-            return line == null ? null : line.Split(' ').Skip(2).Select(int.Parse).ToArray();
-        }
 
         private static int[] Box(DeviceRun run, string image)
         {
-            return Box(run.LastScreen, image);
+            return DeviceRun.Box(run.LastScreen, image);
         }
 
         private static int[] Centre(DeviceRun run, string image)
@@ -70,7 +58,7 @@ namespace BriroVia.Tests
         public void TheScoopLowersItsIceCreamOntoTheCone()
         {
             DeviceRun run = DeviceRun.StartInRoom(141, 100, "screen drag 320 530 320 540 wait 1 screen");
-            Assert.NotNull(Box(Screens(run)[0], "ia_ic_ball.png"));
+            Assert.NotNull(DeviceRun.Box(run.Screens[0], "ia_ic_ball.png"));
             Assert.Null(Box(run, "ia_ic_ball.png"));
             Assert.Equal(320, Centre(run, "ia_ic_ball_filled.png")[0]);
         }
@@ -184,10 +172,10 @@ namespace BriroVia.Tests
                 hand += " move 150 " + y;
             }
             DeviceRun run = DeviceRun.StartInRoom(145, 100, hand + " screen wait 1.5 screen up 150 626 wait 0.5 screen");
-            List<List<string>> screens = Screens(run);
-            Assert.NotNull(Box(screens[0], "ia_syringe.png"));
-            Assert.NotNull(Box(screens[1], "ia_syringe_used.png"));
-            Assert.NotNull(Box(screens[2], "ia_syringe_used.png"));
+            var screens = run.Screens;
+            Assert.NotNull(DeviceRun.Box(screens[0], "ia_syringe.png"));
+            Assert.NotNull(DeviceRun.Box(screens[1], "ia_syringe_used.png"));
+            Assert.NotNull(DeviceRun.Box(screens[2], "ia_syringe_used.png"));
         }
 
         // School (issue 15).
@@ -197,10 +185,10 @@ namespace BriroVia.Tests
         {
             DeviceRun run = DeviceRun.StartInRoom(146, 100,
                 "down 175 625 move 250 550 move 330 450 move 400 400 move 420 400 wait 0.3 screen move 420 560 move 420 600 wait 0.3 screen up 420 600");
-            List<List<string>> screens = Screens(run);
-            Assert.NotNull(Box(screens[0], "ia_eraser_box.png"));
-            Assert.NotNull(Box(screens[1], "ia_eraser.png"));
-            Assert.Null(Box(screens[1], "ia_eraser_box.png"));
+            var screens = run.Screens;
+            Assert.NotNull(DeviceRun.Box(screens[0], "ia_eraser_box.png"));
+            Assert.NotNull(DeviceRun.Box(screens[1], "ia_eraser.png"));
+            Assert.Null(DeviceRun.Box(screens[1], "ia_eraser_box.png"));
         }
 
         // Playground (issue 15).

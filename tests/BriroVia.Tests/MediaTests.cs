@@ -11,11 +11,6 @@ namespace BriroVia.Tests
     // The photocopier, the TV, play money and drawing (issue 24): rooms at grid (183..186, 100) of the house data.
     public class MediaTests
     {
-        private static string Log(DeviceRun run)
-        {
-            string path = Path.Combine(run.DataDir, "cache", "log.txt");
-            return File.Exists(path) ? File.ReadAllText(path) : "";
-        }
 
         private static int Count(string text, string part)
         {
@@ -54,7 +49,7 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(186, 100, "drag 230 615 580 520 wait 3 pace 0.3 screen");
             Assert.DoesNotContain(run.LastScreen, line => line.StartsWith("ShearSprite money.png 5"));
             Assert.Equal(1, run.LastScreen.Count(line => line.StartsWith("ShearSprite money.png ")));
-            Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", S(21856) + ".estcb.ocby")), Log(run));
+            Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", S(21856) + ".estcb.ocby")), run.Log);
         }
 
         // A coin dropped gently on the gumball machine is taken and a gumball rolls out onto the floor.
@@ -132,7 +127,7 @@ namespace BriroVia.Tests
             Assert.Equal("CCSprite #0 400 380 160 120", tv[0]);
             Assert.NotEqual(tv[0], tv[1]);
             Assert.NotEqual(tv[1], tv[2]);
-            Assert.Contains(S(13096), Log(run));
+            Assert.Contains(S(13096), run.Log);
         }
 
         // The oscilloscope traces what the microphone hears: silence here, so the same flat line at each refresh
@@ -144,7 +139,7 @@ namespace BriroVia.Tests
             string[] trace = PixelSprites(run, " 69 57");
             Assert.DoesNotContain("#0 ", trace[0]);
             Assert.Equal(trace[0], trace[1]);
-            Assert.Contains("Passed params: 8000", Log(run));
+            Assert.Contains("Passed params: 8000", run.Log);
         }
     }
 }

@@ -30,16 +30,7 @@ namespace BriroVia.Tests
             return run.LastScreen.Any(l => l.StartsWith("ShearSprite " + image + " ") && l.EndsWith(" 110 300"));
         }
 
-        // Every `screen` of the run, in order: each a list of "Class image x y w h" lines.
-        private static string[][] Screens(DeviceRun run)
-        {
-            return run.Output.Split("--- screen").Skip(1).Select(b => b.Split('\n').Select(l => l.Trim()).Where(l => l.Split(' ').Length == 6).ToArray()).ToArray();
-        }
 
-        private static string Log(DeviceRun run)
-        {
-            return File.ReadAllText(Path.Combine(run.DataDir, "cache", "log.txt"));
-        }
 
         [Fact]
         public void TheArrowsGoToTheNeighbouringRoomsAndShowOnlyWhereOneIs()
@@ -62,8 +53,8 @@ namespace BriroVia.Tests
             Assert.DoesNotContain(lobby.LastScreen, l => l.Contains(DownArrow));
 
             DeviceRun upstairs = DeviceRun.StartInRoom(105, 101, "screen tap 492 745 wait 2 screen");
-            Assert.Contains("ShearSprite right_ar.png 452 709 80 80", Screens(upstairs)[0]);
-            Assert.DoesNotContain(Screens(upstairs)[0], l => l.Contains("left_ar.png"));
+            Assert.Contains("ShearSprite right_ar.png 452 709 80 80", upstairs.Screens[0]);
+            Assert.DoesNotContain(upstairs.Screens[0], l => l.Contains("left_ar.png"));
             Assert.Contains(Room("room_lobby.png"), upstairs.LastScreen);
 
             // The balcony's flag (isVisible) closes the way left though the bedroom is there.
@@ -80,7 +71,7 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite room_living.png -512 0 2048 768", run.LastScreen);
 
             DeviceRun further = DeviceRun.StartInRoom(103, 100, "tap 990 300 wait 2 tap 990 300 wait 2 screen tap 990 300 wait 2 screen tap 10 300 wait 2 screen");
-            string[][] screens = Screens(further);
+            var screens = further.Screens;
             Assert.Contains("ShearSprite room_living.png -1024 0 2048 768", screens[0]);
             Assert.Contains(Room("room_lobby.png"), screens[1]);
             Assert.Contains("ShearSprite room_living.png -1024 0 2048 768", screens[2]);
@@ -127,7 +118,7 @@ namespace BriroVia.Tests
         {
             DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 tap 10 300 wait 2 screen");
             Assert.DoesNotContain(run.LastScreen, l => l.Contains("room_school.png") || l.Contains("room_hall.png"));
-            Assert.Contains("Launching com.brirovia.school with room/100/100/0", Log(run));
+            Assert.Contains("Launching com.brirovia.school with room/100/100/0", run.Log);
             Assert.True(Shows(run, RightArrow), run.Output);
 
             DeviceRun after = DeviceRun.Start("wait 2 tap 824 568 wait 2 tap 10 300 wait 2 tap 990 300 wait 2 screen");
@@ -138,7 +129,7 @@ namespace BriroVia.Tests
         public void TheTrayHoldsTheFamilyAndItsTabTurnsThePage()
         {
             DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen tap 990 40 wait 1 screen");
-            string[] first = Screens(run)[0];
+            var first = run.Screens[0];
             Assert.Contains("ShearSprite mommy.png 869 10 55 150", first);
             Assert.Contains("ShearSprite daddy.png 809 10 60 160", first);
             Assert.Contains("ShearSprite baby.png 679 10 40 60", first);
@@ -150,7 +141,7 @@ namespace BriroVia.Tests
         public void ACharacterDraggedOutLandsInTheRoomAndDraggedBackReturnsToTheTray()
         {
             DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 drag 895 80 300 500 wait 1 screen drag 300 450 800 40 wait 2 screen drag 895 80 600 500 wait 1 screen");
-            string[][] screens = Screens(run);
+            var screens = run.Screens;
             Assert.Contains("ShearSprite mommy.png 246 355 110 300", screens[0]);
             Assert.DoesNotContain("ShearSprite mommy.png 869 10 55 150", screens[0]);
             Assert.DoesNotContain(screens[1], l => l.StartsWith("ShearSprite mommy.png ") && l.EndsWith(" 110 300"));

@@ -15,7 +15,7 @@ namespace BriroVia.Tests
         private static double CachedLength(DeviceRun run, string name)
         {
             string path = Path.Combine(run.DataDir, "cache", name + ".ocby");
-            Assert.True(File.Exists(path), name + " was not decoded into the cache:\n" + Log(run));
+            Assert.True(File.Exists(path), name + " was not decoded into the cache:\n" + run.Log);
             using (BinaryReader reader = new BinaryReader(new GZipStream(File.OpenRead(path), CompressionMode.Decompress)))
             {
                 int rate = reader.ReadInt32();
@@ -35,11 +35,6 @@ namespace BriroVia.Tests
             }
         }
 
-        private static string Log(DeviceRun run)
-        {
-            string path = Path.Combine(run.DataDir, "cache", "log.txt");
-            return File.Exists(path) ? File.ReadAllText(path) : "";
-        }
 
         private static string S(int id)
         {
@@ -52,7 +47,7 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(180, 100, Room);
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Equal(AssetLength("bell.estcb"), CachedLength(run, "bell.estcb"), 2);
-            Assert.Contains(S(41762) + "bell.estcb", Log(run));
+            Assert.Contains(S(41762) + "bell.estcb", run.Log);
         }
 
         // The alarm shakes when tapped unless its sound is still playing: it plays for the sound file's length (2.5 s).
@@ -74,7 +69,7 @@ namespace BriroVia.Tests
         {
             DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 940 490 wait 3 pace 0.5 screen");
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
-            string log = Log(run);
+            string log = run.Log;
             int first = log.IndexOf(S(41762) + "music_a.estcb", StringComparison.Ordinal);
             int second = log.IndexOf(S(41762) + "music_b.estcb", StringComparison.Ordinal);
             int firstEnded = log.IndexOf(S(41972) + "music_a.estcb", StringComparison.Ordinal);
@@ -100,7 +95,7 @@ namespace BriroVia.Tests
         {
             DeviceRun run = DeviceRun.StartInRoom(187, 100, "wait 1 pace 0.3");
             Assert.True(run.ExitCode == 0, run.Errors);
-            string log = Log(run);
+            string log = run.Log;
             Assert.Contains(S(39292) + "music_long.ogg", log);
             Assert.DoesNotContain(S(39468), log);
             Assert.DoesNotContain("Handled error", run.Errors + run.Output);
@@ -114,8 +109,8 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(182, 100, "wait 1 screen");
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
-            Assert.Contains(S(39292) + "no_such_tune.ogg", Log(run));
-            Assert.Contains(S(39468), Log(run));
+            Assert.Contains(S(39292) + "no_such_tune.ogg", run.Log);
+            Assert.Contains(S(39468), run.Log);
             Assert.DoesNotContain("roomsound", run.Errors + run.Output);
         }
     }

@@ -229,7 +229,7 @@ namespace BriroVia
         public static void Dotoaster(ObjectView toaster)
         {
             var reposition = new Reposition();
-            var lastChange = toaster.Object.ObjectValue("lastChange").xbnEbNGoO5() as DateTime?;
+            var lastChange = toaster.Object.ObjectValue("lastChange").Unwrap() as DateTime?;
             if (lastChange.HasValue)
             {
                 Poptoaster(toaster);
@@ -265,7 +265,7 @@ namespace BriroVia
 
         public static void Toaster(ObjectView toaster)
         {
-            var lastChange = toaster.Object.ObjectValue("lastChange").xbnEbNGoO5() as DateTime?;
+            var lastChange = toaster.Object.ObjectValue("lastChange").Unwrap() as DateTime?;
             if (!lastChange.HasValue)
                 return;
 

@@ -44,7 +44,7 @@ namespace BriroVia
             if (footprint.Object.Bool (Strings.ReadResourceString (13366)))
                 ((CCNode)footprint).ScaleX = -1f;
 
-            DateTime? last_created_paw = footprint.Object.ObjectValue (Strings.ReadResourceString (21258)).xbnEbNGoO5 () as DateTime?;
+            DateTime? last_created_paw = footprint.Object.ObjectValue (Strings.ReadResourceString (21258)).Unwrap () as DateTime?;
 
             DateTime now = DateTime.UtcNow;
 

@@ -34,7 +34,7 @@ namespace BriroVia
             }
 
             var now = DateTime.UtcNow;
-            var timer = subject.Object.ObjectValue(Property.PreviousInteraction).xbnEbNGoO5() as DateTime?;
+            var timer = subject.Object.ObjectValue(Property.PreviousInteraction).Unwrap() as DateTime?;
 
             if (timer == null || now.Subtract(timer.Value).TotalMilliseconds > 2000)
             {
