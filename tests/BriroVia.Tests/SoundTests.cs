@@ -68,6 +68,7 @@ namespace BriroVia.Tests
         public void MovingToAnotherRoomSwitchesTheBackgroundMusic()
         {
             DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 940 490 wait 3 pace 0.5 screen");
+            Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
             string log = run.Log;
             int first = log.IndexOf(S(41762) + "music_a.estcb", StringComparison.Ordinal);
