@@ -101,12 +101,11 @@ namespace AudioPlayback4
         {
             bool removed;
             fileName = Path.GetFileNameWithoutExtension(fileName) + ".estcb";
-            while (filesInProgress.ContainsKey(fileName))
+            while (!filesInProgress.TryAdd(fileName, true))
             {
                 AppHelper.InitLogging(fileName + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(42046));
                 Thread.Sleep(10);
             }
-            filesInProgress.TryAdd(fileName, true);
 
             string cacheDir = new ContextWrapper((Context)DeviceEnvironment.CurrentActivity).CacheDir.AbsolutePath;
             string cachePath = Path.Combine(cacheDir, fileName);
