@@ -63,6 +63,15 @@ namespace BriroVia.Tests
         }
 
         [Fact]
+        public void AnInstalledMallAppAddsTheGrandparentsPage()
+        {
+            string sixthPage = "wait 2 tap 824 568 wait 2" + string.Concat(Enumerable.Repeat(" tap 992 42 wait 1", 5)) + " screen";
+            Assert.False(Shows(DeviceRun.Start(sixthPage), "grandma.png"));
+            DeviceRun withMall = DeviceRun.Start(sixthPage, null, "--install", Sibling(35878) + ",1,1.0.0.15980");
+            Assert.True(Shows(withMall, "grandma.png"), withMall.Output);
+        }
+
+        [Fact]
         public void TheInfoButtonShowsUnlessTheInstalledSiblingsAreCurrent()
         {
             string fourth = Sibling(35878) + ",1,1.0";
