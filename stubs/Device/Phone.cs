@@ -5,6 +5,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using System.Text;
 using System.Threading;
 using Android;
 using Android.App;
@@ -120,6 +121,33 @@ namespace Device
         public void PutContent(string uri, byte[] data)
         {
             DeviceSettings.PutContent(uri, data);
+        }
+
+        // What the microphone hears: the samples of a 16-bit PCM WAV file, at its rate and channels.
+        public void HearWav(byte[] wav)
+        {
+            int rate = 0;
+            int channels = 0;
+            int at = 12;
+            while (at + 8 <= wav.Length && Encoding.ASCII.GetString(wav, 0, 4) == "RIFF")
+            {
+                string chunk = Encoding.ASCII.GetString(wav, at, 4);
+                int size = (int)Math.Min(BitConverter.ToUInt32(wav, at + 4), wav.Length - at - 8);
+                if (chunk == "fmt " && size >= 16 && BitConverter.ToInt16(wav, at + 8) == 1 && BitConverter.ToInt16(wav, at + 22) == 16)
+                {
+                    channels = BitConverter.ToInt16(wav, at + 10);
+                    rate = BitConverter.ToInt32(wav, at + 12);
+                }
+                else if (chunk == "data" && rate > 0)
+                {
+                    var samples = new short[size / 2];
+                    Buffer.BlockCopy(wav, at + 8, samples, 0, samples.Length * 2);
+                    DeviceSettings.Microphone = (samples, rate, channels);
+                    return;
+                }
+                at += 8 + size + (size & 1);
+            }
+            throw new ArgumentException("not a 16-bit PCM WAV file");
         }
 
         public void Frame()

@@ -1,21 +1,24 @@
 // Stand-in for the phone: a console program that starts the app as Android would and takes steps from its arguments.
 using System;
 using System.Collections.Generic;
+using System.IO;
 
 namespace Device
 {
     public static class Program
     {
-        // Device [--activity Full.Type.Name] [--data DIR] [--assets DIR] [--fast] [--extra KEY=VALUE]... [--install NAME,CODE,VERSION[,ACTION...]]... [--wifi on] steps...
+        // Device [--activity Full.Type.Name] [--data DIR] [--assets DIR] [--fast] [--extra KEY=VALUE]... [--install NAME,CODE,VERSION[,ACTION...]]... [--wifi on] [--mic WAV] [--content URI=FILE]... steps...
         public static int Main(string[] args)
         {
             string activity = null;
             string data = null;
             string assets = null;
+            string mic = null;
             bool fast = false;
             bool wifi = false;
             var extras = new List<string>();
             var installs = new List<string>();
+            var contents = new List<string>();
             var steps = new List<string>();
             for (int i = 0; i < args.Length; i++)
             {
@@ -36,6 +39,12 @@ namespace Device
                     case "--install":
                         installs.Add(Value(args, ref i));
                         break;
+                    case "--mic":
+                        mic = Value(args, ref i);
+                        break;
+                    case "--content":
+                        contents.Add(Value(args, ref i));
+                        break;
                     case "--wifi":
                         wifi = Value(args, ref i) == "on";
                         break;
@@ -55,6 +64,15 @@ namespace Device
                 {
                     string[] p = install.Split(',');
                     phone.InstallPackage(p[0], int.Parse(p[1]), p[2], p[3..]);
+                }
+                foreach (string content in contents)
+                {
+                    int split = content.LastIndexOf('=');
+                    phone.PutContent(content.Substring(0, split), File.ReadAllBytes(content.Substring(split + 1)));
+                }
+                if (mic != null)
+                {
+                    phone.HearWav(File.ReadAllBytes(mic));
                 }
                 foreach (string extra in extras)
                 {

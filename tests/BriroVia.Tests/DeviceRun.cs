@@ -2,7 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Text;
 
 namespace BriroVia.Tests
 {
@@ -64,9 +66,34 @@ namespace BriroVia.Tests
             return dir;
         }
 
+        // A file another app of the suite shares in its folder (`package`) of the shared storage, as the app opens it.
+        public static string SharedFile(string package, string name)
+        {
+            return "content://com.android.externalstorage.documents/document/primary%3AAndroid%2Fdata%2Fcom.daldetec.Brirovia%2Ffiles%2F" + package + "/" + name;
+        }
+
+        // The phone's --content value that publishes `data` under `uri`.
+        public static string Content(string uri, byte[] data)
+        {
+            string path = Path.Combine(NewDataDir(), "content");
+            File.WriteAllBytes(path, data);
+            return uri + "=" + path;
+        }
+
+        // A gzip file of `text` (the suite's shared play states and family files).
+        public static byte[] Gzip(string text)
+        {
+            var data = new MemoryStream();
+            using (var gzip = new GZipStream(data, CompressionMode.Compress))
+            {
+                gzip.Write(Encoding.UTF8.GetBytes(text));
+            }
+            return data.ToArray();
+        }
+
         // Starts the app with the room at grid (x, y) as the one to open (the preferences the game keeps
         // for the last room shown), taps play, then takes `steps`.
-        public static DeviceRun StartInRoom(int x, int y, string steps, string dataDir = null)
+        public static DeviceRun StartInRoom(int x, int y, string steps, string dataDir = null, params string[] options)
         {
             dataDir = dataDir ?? NewDataDir();
             string prefs = Path.Combine(dataDir, "shared_prefs");
@@ -74,7 +101,7 @@ namespace BriroVia.Tests
             File.WriteAllText(Path.Combine(prefs, "settings.xml"), "<?xml version='1.0' encoding='utf-8' standalone='yes' ?>\n<map>\n"
                 + "    <int name=\"level_no\" value=\"" + x + "\" />\n    <int name=\"storey\" value=\"" + y + "\" />\n"
                 + "    <int name=\"page_index\" value=\"0\" />\n</map>\n");
-            return Start("wait 2 tap 824 568 wait 2 " + steps, dataDir);
+            return Start("wait 2 tap 824 568 wait 2 " + steps, dataDir, options);
         }
 
         // Starts the app with `steps` ("wait 2 tap 512 600 screen ...").

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
 using Nb4W4rDicAHvwKk6dq7;
 using Xunit;
@@ -130,8 +131,36 @@ namespace BriroVia.Tests
             Assert.Contains(S(13096), run.Log);
         }
 
+        // Ten seconds of a 16-bit PCM WAV file: a sine of `hz` on each channel.
+        private static string Wav(int rate, int channels, int hz)
+        {
+            string path = Path.Combine(DeviceRun.NewDataDir(), "mic.wav");
+            int count = rate * 10 * channels;
+            using (var writer = new BinaryWriter(File.Create(path)))
+            {
+                writer.Write(Encoding.ASCII.GetBytes("RIFF"));
+                writer.Write(36 + count * 2);
+                writer.Write(Encoding.ASCII.GetBytes("WAVEfmt "));
+                writer.Write(16);
+                writer.Write((short)1);
+                writer.Write((short)channels);
+                writer.Write(rate);
+                writer.Write(rate * channels * 2);
+                writer.Write((short)(channels * 2));
+                writer.Write((short)16);
+                writer.Write(Encoding.ASCII.GetBytes("data"));
+                writer.Write(count * 2);
+                for (int i = 0; i < count; i++)
+                {
+                    writer.Write((short)(8000 * Math.Sin(2 * Math.PI * hz * (i / channels) / rate)));
+                }
+            }
+            return path;
+        }
+
         // The oscilloscope traces what the microphone hears: silence here, so the same flat line at each refresh
-        // (without the microphone it draws random noise).
+        // (without the microphone it draws random noise); the sound of the phone's --mic, a trace of its own, the
+        // recorder taking the file's rate and channels.
         [Fact]
         public void TheOscilloscopeTracesTheMicrophone()
         {
@@ -140,6 +169,12 @@ namespace BriroVia.Tests
             Assert.DoesNotContain("#0 ", trace[0]);
             Assert.Equal(trace[0], trace[1]);
             Assert.Contains("Passed params: 8000", run.Log);
+
+            DeviceRun tone = DeviceRun.StartInRoom(185, 100, "screen", null, "--mic", Wav(8000, 1, 440));
+            DeviceRun stereo = DeviceRun.StartInRoom(185, 100, "screen", null, "--mic", Wav(11025, 2, 150));
+            Assert.Contains("Passed params: 11025 ; Pcm16bit ; Stereo", stereo.Log);
+            Assert.DoesNotContain("Passed params: 22050", stereo.Log);
+            Assert.Equal(3, new[] { trace[0], PixelSprites(tone, " 69 57")[0], PixelSprites(stereo, " 69 57")[0] }.Distinct().Count());
         }
     }
 }

@@ -1,4 +1,7 @@
 using System.IO;
+using System.Linq;
+using System.Text;
+using Nb4W4rDicAHvwKk6dq7;
 using Xunit;
 
 namespace BriroVia.Tests
@@ -39,6 +42,32 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", data);
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Contains("ShearSprite cup.png 480 438 40 50", run.LastScreen);
+        }
+
+        // The apps of the suite share their play states, each with its date (/.version_and_date); the newest is restored: here
+        // the school app's (cup moved right) over this app's own (cup moved left), a day older.
+        [Fact]
+        public void ASharedStateNewerThanTheAppsOwnIsRestored()
+        {
+            DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", null,
+                Shares(S(7156), "2024-05-01 10:00:00", 100).Concat(Shares(S(7114), "2024-05-02 10:00:00", 700)).ToArray());
+            Assert.True(run.ExitCode == 0, run.Errors);
+            Assert.Contains("ShearSprite cup.png 680 590 40 50", run.LastScreen);
+        }
+
+        private static string S(int id) => RedK47D6Q0EhlUjlpLq.ReadResourceString(id);
+
+        // The phone's options that publish an app's shared date and play state: the hall's cup (id 46, room 2) centred at (x, 615).
+        private static string[] Shares(string package, string date, int x)
+        {
+            string state = "<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict><key>" + S(13934) + "</key><array><dict><key>" + S(5226)
+                + "</key><integer>46</integer><key>" + S(40136) + "</key><integer>2</integer><key>" + S(40192) + "</key><real>" + x + "</real><key>"
+                + S(40200) + "</key><real>615</real></dict></array></dict></plist>";
+            return new[]
+            {
+                "--content", DeviceRun.Content(DeviceRun.SharedFile(package, ".version_and_date"), Encoding.ASCII.GetBytes(date + "\n15980\n")),
+                "--content", DeviceRun.Content(S(35452) + package + S(36868) + "15980" + S(36904), DeviceRun.Gzip(state))
+            };
         }
     }
 }

@@ -76,17 +76,48 @@ namespace BriroVia.Tests
             Assert.True(Shows(outdated, S(9164)), outdated.Output);
         }
 
+        // Coming back wakes an installed sibling that has not published its marker (/.nomedia); one that has is left alone.
         [Fact]
-        public void ComingBackWakesAnInstalledSiblingThenShowsTheRoomAgain()
+        public void ComingBackWakesAnInstalledSiblingWithoutItsMarkerThenShowsTheRoomAgain()
         {
             string school = Sibling(35842);
+            string hospital = Sibling(35858);
             DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 pause wait 1 resume wait 2 tap 824 568 wait 2 screen", null,
-                "--install", school + ",1,1.0.0.15980," + school + S(7540));
+                "--install", school + ",1,1.0.0.15980," + school + S(7540), "--install", hospital + ",1,1.0.0.15980," + hospital + S(7540),
+                "--content", DeviceRun.Content(DeviceRun.SharedFile(school, ".nomedia"), new byte[0]));
             Assert.True(run.ExitCode == 0, run.Errors);
-            Assert.Contains("START (another app: nothing runs here) Intent { act=" + school + S(7540) + " (has extras) }", run.Errors);
+            Assert.Contains("START (another app: nothing runs here) Intent { act=" + hospital + S(7540) + " (has extras) }", run.Errors);
+            Assert.DoesNotContain(school + S(7540), run.Errors);
             string log = File.ReadAllText(Path.Combine(run.DataDir, "cache", S(4792)));
             Assert.Contains("[INF] 42", log);
             Assert.Contains("ShearSprite room_hall.png 0 0 1024 768", run.LastScreen);
+        }
+
+        // The creator app's family file (<folder>.store, a gzip plist of five uids) chooses the family on the tray's first page;
+        // a file of another shape leaves the default family.
+        [Fact]
+        public void TheTrayShowsTheFamilyOfTheCreatorAppsFile()
+        {
+            string[] family = { S(24682), "mommy2", S(24668), "daddy3", S(13434), "ia_girl31", S(13424), "ia_boy33", S(16120), "ia_baby32" };
+            DeviceRun chosen = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", null, "--content", FamilyFile(family));
+            Assert.True(Shows(chosen, "ia_girl.png") && Shows(chosen, "ia_boy.png") && Shows(chosen, "ia_baby.png"), chosen.Output);
+            Assert.False(Shows(chosen, "girl.png"), chosen.Output);
+
+            DeviceRun four = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", null, "--content", FamilyFile(family[..8]));
+            Assert.True(Shows(four, "girl.png") && Shows(four, "boy.png") && Shows(four, "baby.png"), four.Output);
+            Assert.False(Shows(four, "ia_girl.png"), four.Output);
+        }
+
+        // The --content value of a family file (keys and uids in turn) where the creator app shares it when no app shares a state.
+        private static string FamilyFile(string[] keysAndUids)
+        {
+            string entries = "";
+            for (int i = 0; i < keysAndUids.Length; i += 2)
+            {
+                entries += "<key>" + keysAndUids[i] + "</key><string>" + keysAndUids[i + 1] + "</string>";
+            }
+            return DeviceRun.Content("content://com.belmeto.briroviacreator.androidfileprovider/external_files/.store",
+                DeviceRun.Gzip("<?xml version=\"1.0\" encoding=\"UTF-8\"?><plist version=\"1.0\"><dict>" + entries + "</dict></plist>"));
         }
     }
 }

@@ -40,6 +40,9 @@ namespace Android
 
         public static bool WifiEnabled { get; set; }
 
+        // What the microphone hears (the phone's --mic): 16-bit samples, channels interleaved, at their rate; no samples, silence.
+        public static (short[] Samples, int Rate, int Channels) Microphone { get; set; }
+
         public static HashSet<string> SystemFeatures { get; } = new HashSet<string>
         {
             "android.hardware.touchscreen",
@@ -77,10 +80,11 @@ namespace Android
             }
         }
 
-        // Forgets other apps, published content and the manifest read so far (a fresh phone for a new test).
+        // Forgets other apps, published content, the microphone's sound and the manifest read so far (a fresh phone for a new test).
         public static void Reset()
         {
             PackageManager.Reset();
+            Microphone = default;
             lock (content)
             {
                 content.Clear();

@@ -487,16 +487,23 @@ namespace Android.Media
         }
     }
 
-    // No microphone: a recorder initializes and records silence.
+    // The microphone hears what DeviceSettings.Microphone holds (the phone's --mic), from its start, then silence: a recorder
+    // initializes only at that sound's rate and channels, 16-bit. With nothing there it takes any rate the hardware offers and hears silence.
     public class AudioRecord : Java.Lang.Object
     {
+        private readonly short[] heard;
+        private int position;
+
         public AudioRecord(AudioSource audioSource, int sampleRateInHz, ChannelIn channelConfig, Encoding audioFormat, int bufferSizeInBytes)
         {
             int min = GetMinBufferSize(sampleRateInHz, channelConfig, audioFormat);
-            State = min > 0 && bufferSizeInBytes >= min ? State.Initialized : State.Uninitialized;
-            RecordingState = RecordState.Stopped;
             SampleRate = sampleRateInHz;
             ChannelCount = channelConfig == ChannelIn.Stereo ? 2 : 1;
+            (short[] samples, int rate, int channels) = DeviceSettings.Microphone;
+            bool takes = samples == null || (rate == SampleRate && channels == ChannelCount && audioFormat == Encoding.Pcm16bit);
+            State = min > 0 && bufferSizeInBytes >= min && takes ? State.Initialized : State.Uninitialized;
+            RecordingState = RecordState.Stopped;
+            heard = samples ?? new short[0];
         }
 
         public int SampleRate { get; private set; }
@@ -528,25 +535,18 @@ namespace Android.Media
             RecordingState = RecordState.Recording;
         }
 
-        // Silence: the samples asked for, all zero (-3, ERROR_INVALID_OPERATION, when not recording).
+        // The next samples of what the microphone hears, silence past its end (-3, ERROR_INVALID_OPERATION, when not recording).
         public int Read(short[] audioData, int offsetInShorts, int sizeInShorts)
         {
             if (RecordingState != RecordState.Recording)
             {
                 return -3;
             }
-            Array.Clear(audioData, offsetInShorts, sizeInShorts);
+            int count = Math.Min(sizeInShorts, heard.Length - position);
+            Array.Copy(heard, position, audioData, offsetInShorts, count);
+            Array.Clear(audioData, offsetInShorts + count, sizeInShorts - count);
+            position += count;
             return sizeInShorts;
-        }
-
-        public int Read(byte[] audioData, int offsetInBytes, int sizeInBytes)
-        {
-            if (RecordingState != RecordState.Recording)
-            {
-                return -3;
-            }
-            Array.Clear(audioData, offsetInBytes, sizeInBytes);
-            return sizeInBytes;
         }
 
         public void Stop()
