@@ -132,6 +132,17 @@ namespace BriroVia.Tests
         }
 
         [Fact]
+        public void WithTheHospitalAppTheAmbulanceShowsAndItsAnimatorRuns()
+        {
+            // Its init seats the parts it holds in the car; its animator hides the marker of an empty car.
+            DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", null, "--extra", "launchData=room/163/100", "--install", "com.brirovia.hospital,1,1.0.0.15980");
+            Assert.NotNull(DeviceRun.Box(run.LastScreen, "an_ambulance.png"));
+            Assert.Equal(2, Count(run.LastScreen, "an_ambulance_wheel.png"));
+            Assert.Null(DeviceRun.Box(run.LastScreen, "an_ambulance_marker.png"));
+            Assert.DoesNotContain("Handled error", run.Log);
+        }
+
+        [Fact]
         public void TheRopeInitHangsItsLinksFromTheHook()
         {
             // The street's rope: its init builds a chain of links between the hook and the ball.

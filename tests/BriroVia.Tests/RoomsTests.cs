@@ -138,6 +138,15 @@ namespace BriroVia.Tests
         }
 
         [Fact]
+        public void TheDogOfThePetsPageStaysInTheRoomWhenLetGo()
+        {
+            string pets = string.Concat(Enumerable.Repeat("tap 990 40 wait 0.5 ", 7));
+            DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 " + pets + "screen drag 870 50 300 500 wait 2 screen");
+            Assert.Contains("ShearSprite pets.png 960 10 64 64", run.Screens[0]);
+            Assert.Contains("ShearSprite dog.png 240 550 120 90", run.LastScreen);
+        }
+
+        [Fact]
         public void ACharacterDraggedOutLandsInTheRoomAndDraggedBackReturnsToTheTray()
         {
             DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 drag 895 80 300 500 wait 1 screen drag 300 450 800 40 wait 2 screen drag 895 80 600 500 wait 1 screen");
