@@ -8,7 +8,7 @@ namespace BriroVia.Tests
     // Object animations (issues 16-18): an object's data names an init animation ("animation", run when
     // its view is made), a per-frame animator ("animator_method", run by the GameClock every frame) and
     // a touch handler ("drag_handler_id", run on a tap), each an Animations method found by name. The
-    // rooms are in the house data at grid x 160-166, y 100.
+    // rooms are in the house data at grid x 118-123, y 100.
     public class AnimationTests
     {
 
@@ -26,7 +26,7 @@ namespace BriroVia.Tests
         {
             // Its animator wakes it, then within some seconds of wall-clock time (its timers read the
             // clock) sends it walking, or eating first and then walking.
-            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen pace 8 screen pace 8 screen");
+            DeviceRun run = DeviceRun.StartInRoom(118, 100, "screen pace 8 screen pace 8 screen");
             List<int> xs = run.Screens.Select(screen => (DeviceRun.Box(screen, "an_dog.png") ?? DeviceRun.Box(screen, "an_dog_walk.png"))[0]).ToList();
             Assert.True(xs.Distinct().Count() > 1, string.Join(",", xs));
         }
@@ -34,7 +34,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheShowerInitMakesTheWaterThatItsTapTurnsOnAndOff()
         {
-            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 740 280 wait 1 screen tap 740 280 wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(118, 100, "screen tap 740 280 wait 1 screen tap 740 280 wait 0.5 screen");
             var screens = run.Screens;
             Assert.Equal(0, Count(screens[0], "FADE32"));
             Assert.True(screens[1].Count(l => l.StartsWith("ParticleView ") && int.Parse(l.Split(' ')[2]) > 700) > 10, run.Output);
@@ -44,7 +44,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheLightSwitchTurnsTheLampOffAndOn()
         {
-            DeviceRun run = DeviceRun.StartInRoom(160, 100, "tap 80 330 wait 0.5 screen tap 80 330 wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(118, 100, "tap 80 330 wait 0.5 screen tap 80 330 wait 0.5 screen");
             var screens = run.Screens;
             Assert.Null(DeviceRun.Box(screens[0], "an_lamp_light.png"));
             Assert.NotNull(DeviceRun.Box(screens[1], "an_lamp_light.png"));
@@ -54,7 +54,7 @@ namespace BriroVia.Tests
         public void TheToasterToastsTheBreadItIsTappedOnAndPopsItUp()
         {
             // The tap lowers the bread and starts it; its animator pops the toast up after 5 s of clock time.
-            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 360 610 wait 0.5 screen pace 6 screen");
+            DeviceRun run = DeviceRun.StartInRoom(118, 100, "screen tap 360 610 wait 0.5 screen pace 6 screen");
             var screens = run.Screens;
             Assert.NotNull(DeviceRun.Box(screens[0], "an_toaster.png"));
             Assert.NotNull(DeviceRun.Box(screens[1], "an_toaster_on.png"));
@@ -69,7 +69,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheConveyorBeltRunsFrameByFrame()
         {
-            DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen wait 0.1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(119, 100, "screen wait 0.1 screen");
             var screens = run.Screens;
             Assert.NotEqual(DeviceRun.Box(screens[0], "an_conveyer_stripes.png")[0], DeviceRun.Box(screens[1], "an_conveyer_stripes.png")[0]);
         }
@@ -78,14 +78,14 @@ namespace BriroVia.Tests
         public void TheCupStackInitFillsTheDispenserWithCups()
         {
             // Ten cups on the dispenser, the one from the data hidden under the copies.
-            DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen");
+            DeviceRun run = DeviceRun.StartInRoom(119, 100, "screen");
             Assert.Equal(9, Count(run.LastScreen, "an_ic_cup.png"));
         }
 
         [Fact]
         public void TheScalesSinkUnderTheirLoadAndTheTillDrawerOpensAndCloses()
         {
-            DeviceRun run = DeviceRun.StartInRoom(161, 100, "screen tap 800 470 wait 1.5 screen tap 800 470 wait 1.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(119, 100, "screen tap 800 470 wait 1.5 screen tap 800 470 wait 1.5 screen");
             var screens = run.Screens;
             Assert.Equal(467, DeviceRun.Box(screens[0], "an_scales.png")[1]);
             Assert.Equal(540, DeviceRun.Box(screens[0], "an_till_drawer.png")[1]);
@@ -96,7 +96,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ThePizzaOvenFireFlickersAndBakesThePizza()
         {
-            DeviceRun run = DeviceRun.StartInRoom(162, 100, "screen wait 0.1 screen wait 10 screen");
+            DeviceRun run = DeviceRun.StartInRoom(120, 100, "screen wait 0.1 screen wait 10 screen");
             var screens = run.Screens;
             string fire0 = screens[0].Single(l => l.Contains(" an_fire")).Split(' ')[1];
             string fire1 = screens[1].Single(l => l.Contains(" an_fire")).Split(' ')[1];
@@ -110,7 +110,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheSchoolBellSwingsWhenTapped()
         {
-            DeviceRun run = DeviceRun.StartInRoom(164, 100, "screen tap 145 185 wait 0.3 screen wait 3 screen");
+            DeviceRun run = DeviceRun.StartInRoom(122, 100, "screen tap 145 185 wait 0.3 screen wait 3 screen");
             var screens = run.Screens;
             Assert.Equal(new[] { 100, 140, 90, 90 }, DeviceRun.Box(screens[0], "an_school_bell.png"));
             Assert.NotEqual(90, DeviceRun.Box(screens[1], "an_school_bell.png")[2]);
@@ -123,7 +123,7 @@ namespace BriroVia.Tests
         {
             // The hands start in a corner of the room; the clock's init takes them in and their
             // animators turn them about the clock's centre (510, 150).
-            DeviceRun run = DeviceRun.StartInRoom(164, 100, "screen");
+            DeviceRun run = DeviceRun.StartInRoom(122, 100, "screen");
             foreach (string hand in new[] { "an_hour_hand.png", "an_minute_hand.png", "an_second_hand.png" })
             {
                 int[] box = DeviceRun.Box(run.LastScreen, hand);
@@ -135,7 +135,7 @@ namespace BriroVia.Tests
         public void WithTheHospitalAppTheAmbulanceShowsAndItsAnimatorRuns()
         {
             // Its init seats the parts it holds in the car; its animator hides the marker of an empty car.
-            DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen", null, "--extra", "launchData=room/163/100", "--install", "com.brirovia.hospital,1,1.0.0.15980");
+            DeviceRun run = DeviceRun.StartInRoom(121, 100, "screen", null, "--install", "com.brirovia.hospital,1,1.0.0.15980");
             Assert.NotNull(DeviceRun.Box(run.LastScreen, "an_ambulance.png"));
             Assert.Equal(2, Count(run.LastScreen, "an_ambulance_wheel.png"));
             Assert.Null(DeviceRun.Box(run.LastScreen, "an_ambulance_marker.png"));
@@ -146,20 +146,23 @@ namespace BriroVia.Tests
         public void TheRopeInitHangsItsLinksFromTheHook()
         {
             // The street's rope: its init builds a chain of links between the hook and the ball.
-            DeviceRun run = DeviceRun.StartInRoom(165, 100, "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(123, 100, "wait 1 screen");
             Assert.Equal(6, Count(run.LastScreen, "an_rope_link.png"));
         }
 
-        // Dispatch rules.
+        // Dispatch rules, in a room of the test's own copy of the assets.
 
         [Fact]
         public void NamesThatAreNoAnimationAreSkippedAndLogged()
         {
             // An unknown init, animator and touch handler, and an animator naming a method that returns
             // a value (Animations.CreateSmokePuff): none runs, the animators are dropped with a log line.
-            DeviceRun run = DeviceRun.StartInRoom(166, 100, "tap 150 450 wait 0.5 screen");
+            string[] assets = DeviceRun.AssetsWithRoom("an_room_house.png",
+                DeviceRun.Thing(4037, "unknown_names", "an_bread.png", 100, 400, 100, 100, "animation", "no_such_init", "animator_method", "no_such_animator", "drag_handler_id", "no_such_handler")
+                + DeviceRun.Thing(4038, "not_an_animation", "an_toast.png", 300, 400, 100, 100, "animator_method", "createSmokePuff"));
+            DeviceRun run = DeviceRun.StartInRoom(166, 100, "tap 150 450 wait 0.5 screen", null, assets);
             Assert.True(run.ExitCode == 0, run.Errors);
-            Assert.NotNull(DeviceRun.Box(run.LastScreen, "an_box.png"));
+            Assert.NotNull(DeviceRun.Box(run.LastScreen, "an_bread.png"));
             string log = run.Log;
             Assert.Contains("GameClock: no animator no_such_animator for unknown_names", log);
             Assert.Contains("GameClock: no animator createSmokePuff for not_an_animation", log);
@@ -168,7 +171,11 @@ namespace BriroVia.Tests
         [Fact]
         public void AFailingAnimatorIsReportedOnceAndStoppedWhileTheOthersGoOn()
         {
-            DeviceRun run = DeviceRun.StartInRoom(166, 100, "screen wait 0.1 screen");
+            string fires = "<dict><key>0</key><string>an_fire0.png</string><key>1</key><string>an_fire1.png</string><key>2</key><string>an_fire2.png</string><key>3</key><string>an_fire3.png</string></dict>";
+            string[] assets = DeviceRun.AssetsWithRoom("an_room_house.png",
+                DeviceRun.Thing(4039, "failing_animator", "an_bread.png", 500, 400, 100, 100, "animator_method", "sm_conveyer")
+                + DeviceRun.Thing(4040, "rules_fire", "an_fire.png", 700, 400, 180, 40, "animator_method", "pizzafire", "dic_images", fires));
+            DeviceRun run = DeviceRun.StartInRoom(166, 100, "screen wait 0.1 screen", null, assets);
             var screens = run.Screens;
             Assert.Single(run.Log.Split('\n'), l => l.Contains("Handled error") && l.Contains("{Animator=sm_conveyer}"));
             string fire0 = screens[0].Single(l => l.Contains(" an_fire")).Split(' ')[1];

@@ -6,7 +6,7 @@ using Xunit;
 namespace BriroVia.Tests
 {
     // Custom drags (issue 13): CustomDrags.DoDrag runs, for the whole drag, the handler an object's data
-    // names under "drag", found by name. The playroom at grid (130,100) holds a trolley, a drawer
+    // names under "drag", found by name. The playroom at grid (106,100) holds a trolley, a drawer
     // (po_drawer), blinds whose bottom slat drags them (blinds) and a girl riding a seesaw (seesaw).
     public class CustomDragTests
     {
@@ -31,7 +31,7 @@ namespace BriroVia.Tests
         [Fact]
         public void DraggingTheDrawerRunsTheHandlerItsDataNames()
         {
-            DeviceRun run = DeviceRun.StartInRoom(130, 100, "drag 360 610 360 700 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(106, 100, "drag 360 610 360 700 wait 1 screen");
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Contains("ShearSprite drawer.png 282 598 120 60", run.LastScreen);
         }
@@ -51,7 +51,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheDrawerStaysBetweenShutAndOpenAndATapTogglesIt()
         {
-            DeviceRun run = DeviceRun.StartInRoom(130, 100,
+            DeviceRun run = DeviceRun.StartInRoom(106, 100,
                 "drag 360 610 360 500 wait 1 screen tap 360 610 wait 1 screen tap 340 625 wait 1 screen");
             List<List<int[]>> drawer = Sprites(run, "drawer.png");
             Assert.Equal(new[] { 300, 580 }, Only(drawer[0]).Take(2));
@@ -64,7 +64,7 @@ namespace BriroVia.Tests
         [Fact]
         public void PullingTheBottomSlatLetsTheBlindsDown()
         {
-            DeviceRun run = DeviceRun.StartInRoom(130, 100, "screen drag 880 238 880 400 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(106, 100, "screen drag 880 238 880 400 wait 1 screen");
             List<List<int[]>> slats = Sprites(run, "slat.png");
             Assert.Equal(12, slats[0].Count);
             Assert.True(slats[0].Max(s => s[1]) < 240, run.Output);
@@ -79,7 +79,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheBlindsStopAtTheEndsOfTheirFrame()
         {
-            DeviceRun run = DeviceRun.StartInRoom(130, 100, "drag 880 238 880 100 wait 1 screen drag 880 238 880 760 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(106, 100, "drag 880 238 880 100 wait 1 screen drag 880 238 880 760 wait 1 screen");
             List<List<int[]>> slats = Sprites(run, "slat.png");
             Assert.True(slats[0].Max(s => s[1]) < 240, run.Output);
             int[] bottom = slats[1].OrderBy(s => s[1]).Last();
@@ -94,13 +94,13 @@ namespace BriroVia.Tests
             Func<int[], double> midX = r => r[0] + r[2] / 2.0;
             Func<int[], double> midY = r => r[1] + r[3] / 2.0;
 
-            DeviceRun near = DeviceRun.StartInRoom(130, 100, "drag 460 650 540 650 wait 1 screen");
+            DeviceRun near = DeviceRun.StartInRoom(106, 100, "drag 460 650 540 650 wait 1 screen");
             int[] rider = Only(Sprites(near, "girl.png")[0].Where(r => r[1] > 200).ToList());
             int[] seat = Only(Sprites(near, "seesaw_seat.png")[0]);
             Assert.InRange(midX(rider) - midX(seat), -30, 30);
             Assert.InRange(midY(seat) - midY(rider), 0, 60);
 
-            DeviceRun far = DeviceRun.StartInRoom(130, 100, "drag 460 650 660 300 wait 1 screen");
+            DeviceRun far = DeviceRun.StartInRoom(106, 100, "drag 460 650 660 300 wait 1 screen");
             rider = Only(Sprites(far, "girl.png")[0].Where(r => r[1] > 200).ToList());
             seat = Only(Sprites(far, "seesaw_seat.png")[0]);
             Assert.InRange(midX(rider), 640, 680);

@@ -66,7 +66,7 @@ namespace BriroVia.Tests
 
         // Starts the app with the room at grid (x, y) as the one to open (the preferences the game keeps
         // for the last room shown), taps play, then takes `steps`.
-        public static DeviceRun StartInRoom(int x, int y, string steps, string dataDir = null)
+        public static DeviceRun StartInRoom(int x, int y, string steps, string dataDir = null, params string[] options)
         {
             dataDir = dataDir ?? NewDataDir();
             string prefs = Path.Combine(dataDir, "shared_prefs");
@@ -74,7 +74,45 @@ namespace BriroVia.Tests
             File.WriteAllText(Path.Combine(prefs, "settings.xml"), "<?xml version='1.0' encoding='utf-8' standalone='yes' ?>\n<map>\n"
                 + "    <int name=\"level_no\" value=\"" + x + "\" />\n    <int name=\"storey\" value=\"" + y + "\" />\n"
                 + "    <int name=\"page_index\" value=\"0\" />\n</map>\n");
-            return Start("wait 2 tap 824 568 wait 2 " + steps, dataDir);
+            return Start("wait 2 tap 824 568 wait 2 " + steps, dataDir, options);
+        }
+
+        // The phone's options for a copy of the app's assets whose house has one more room, at grid (166, 100),
+        // drawn with `image` and holding `objects` (object dicts of the plist): the shipped house holds
+        // nothing made only for a test.
+        public static string[] AssetsWithRoom(string image, string objects)
+        {
+            string source = Path.Combine(AppContext.BaseDirectory, "Assets");
+            string dir = Path.Combine(Path.GetTempPath(), "briro-assets-" + Guid.NewGuid().ToString("N"));
+            foreach (string file in Directory.GetFiles(source, "*", SearchOption.AllDirectories))
+            {
+                string target = Path.Combine(dir, Path.GetRelativePath(source, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(target));
+                File.Copy(file, target);
+            }
+            string house = Path.Combine(dir, "house.plist");
+            string xml = File.ReadAllText(house);
+            int end = xml.LastIndexOf("</array>");
+            File.WriteAllText(house, xml.Substring(0, end) + "<dict><key>id</key><integer>56</integer><key>floor_index</key><integer>166</integer>"
+                + "<key>room_in_floor</key><integer>100</integer><key>image</key><string>" + image + "</string><key>tag</key><string>StoresAppEnabled</string>"
+                + "<key>w</key><integer>1024</integer><key>contentHeight</key><integer>768</integer><key>z</key><integer>56</integer><key>extra_rects</key>"
+                + "<array><dict><key>x</key><integer>0</integer><key>y</key><integer>640</integer><key>w</key><integer>1024</integer><key>h</key><integer>128</integer></dict></array>"
+                + "<key>objects</key><array>" + objects + "</array></dict>" + xml.Substring(end));
+            return new[] { "--assets", dir };
+        }
+
+        // An object dict of the plist: `name` (also its type) drawn with `image` in a w x h box at (x, y), with `keys`
+        // (a key and its value in turn: a string, or plist XML when it starts with "<").
+        public static string Thing(int id, string name, string image, int x, int y, int w, int h, params string[] keys)
+        {
+            string xml = "<dict><key>id</key><integer>" + id + "</integer><key>name</key><string>" + name + "</string><key>type</key><string>" + name + "</string>"
+                + "<key>image</key><string>" + image + "</string><key>image_file</key><string>" + image + "</string><key>x</key><integer>" + x + "</integer>"
+                + "<key>y</key><integer>" + y + "</integer><key>w</key><integer>" + w + "</integer><key>h</key><integer>" + h + "</integer>";
+            for (int i = 0; i < keys.Length; i += 2)
+            {
+                xml += "<key>" + keys[i] + "</key>" + (keys[i + 1].StartsWith("<") ? keys[i + 1] : "<string>" + keys[i + 1] + "</string>");
+            }
+            return xml + "</dict>";
         }
 
         // Starts the app with `steps` ("wait 2 tap 512 600 screen ...").

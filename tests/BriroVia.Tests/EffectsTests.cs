@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Particle effects and the weather / time-of-day picker (issue 19), in the bathroom at grid (170, 100):
+    // Particle effects and the weather / time-of-day picker (issue 19), in the bathroom at grid (107, 100):
     // a window with the rain layer outside it (rain_init / rain), a shower (faucet + bath, showerinit2 /
     // showerinit, tap handler shower) and the night shade (daynight) that a lamp's flourescent animator
     // darkens. The picker's icons sit in two rows of three from (198, 8), 75 px apart; the chosen one
@@ -29,7 +29,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ChoosingRainMakesRainFallAtTheWindow()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + OpenPicker + "tap 305 37 wait 3 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, "screen " + OpenPicker + "tap 305 37 wait 3 screen");
             var screens = run.Screens;
             Assert.Empty(Sprites(screens[0], "SlideView"));
             Assert.Contains(Sprites(screens[1], "SlideView"), r => Overlaps(r, 100, 120, 260, 220));
@@ -38,7 +38,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ChoosingNightDarkensTheRoom()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + OpenPicker + "tap 230 105 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, "screen " + OpenPicker + "tap 230 105 wait 2 screen");
             var screens = run.Screens;
             Assert.DoesNotContain(screens[0], l => l.Contains(" fx_night_shade.png "));
             Assert.Contains("ShearSprite fx_night_shade.png 0 0 1024 768", screens[1]);
@@ -47,7 +47,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TurningTheShowerOnEmitsWater()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + TapFaucet + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, "screen " + TapFaucet + "wait 1 screen");
             var screens = run.Screens;
             Assert.Empty(Sprites(screens[0], "ParticleView"));
             // The faucet's splash emitter spans 350 x 380 px around it (760, 160, 80 x 80).
@@ -57,14 +57,14 @@ namespace BriroVia.Tests
         [Fact]
         public void TurningTheShowerOffStopsTheWater()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, TapFaucet + "wait 1 " + TapFaucet + "wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, TapFaucet + "wait 1 " + TapFaucet + "wait 2 screen");
             Assert.Empty(Sprites(run.LastScreen, "ParticleView"));
         }
 
         [Fact]
         public void ChoosingSnowBlowsSnowAndNoRain()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, OpenPicker + "tap 380 37 wait 3 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, OpenPicker + "tap 380 37 wait 3 screen");
             Assert.NotEmpty(Sprites(run.LastScreen, "WindView"));
             Assert.Empty(Sprites(run.LastScreen, "SlideView"));
         }
@@ -74,7 +74,7 @@ namespace BriroVia.Tests
         {
             // After the rainy night the night row is on top with the chosen icon first: [night_rain, night,
             // night_snow] above [day_rain, day, day_snow].
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, OpenPicker + "tap 305 105 wait 3 screen " + OpenPicker + "tap 305 105 wait 3 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, OpenPicker + "tap 305 105 wait 3 screen " + OpenPicker + "tap 305 105 wait 3 screen");
             var screens = run.Screens;
             Assert.NotEmpty(Sprites(screens[0], "SlideView"));
             Assert.Contains(screens[0], l => l.Contains(" fx_night_shade.png "));
@@ -85,9 +85,9 @@ namespace BriroVia.Tests
         [Fact]
         public void ThePickerIsHiddenInARoomWhoseDataSaysSo()
         {
-            // The cellar at (172, 100) carries the room flag S(5394).
-            Assert.DoesNotContain(DeviceRun.StartInRoom(172, 100, "screen").LastScreen, l => l.Contains(" weather_"));
-            Assert.Contains(DeviceRun.StartInRoom(170, 100, "screen").LastScreen, l => l.Contains(" weather_day.png "));
+            // The cellar at (109, 100) carries the room flag S(5394).
+            Assert.DoesNotContain(DeviceRun.StartInRoom(109, 100, "screen").LastScreen, l => l.Contains(" weather_"));
+            Assert.Contains(DeviceRun.StartInRoom(107, 100, "screen").LastScreen, l => l.Contains(" weather_day.png "));
         }
     }
 }

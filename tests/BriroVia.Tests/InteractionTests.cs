@@ -6,7 +6,7 @@ namespace BriroVia.Tests
 {
     // Object-on-object interactions (issues 14 and 15): an object's data lists its interactions, each an
     // Interactions method found by name and run while a thing is dragged over its partner or dropped on it.
-    // The rooms are in the house data at grid x 140-147, y 100: shop, food court, bedroom, living room,
+    // The rooms are in the house data at grid x 110-117, y 100: shop, food court, bedroom, living room,
     // garden, hospital, school, playground. A dragged thing rides with its bottom 45 px above the finger
     // (a person with its centre on the finger); a drag moves it in 10 frames.
     public class InteractionTests
@@ -30,7 +30,7 @@ namespace BriroVia.Tests
         [Fact]
         public void MoneyDroppedOnTheTillIsPaidAndGoesIntoIt()
         {
-            DeviceRun run = DeviceRun.StartInRoom(140, 100, "drag 550 625 700 560 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(110, 100, "drag 550 625 700 560 wait 2 screen");
             Assert.Null(Box(run, "ia_money.png"));
             Assert.NotNull(Box(run, "ia_till.png"));
         }
@@ -39,14 +39,14 @@ namespace BriroVia.Tests
         public void MoneyThrownOntoTheTillIsNotPaid()
         {
             // Dropped still moving fast (more than about 22 px a frame) a thing does not interact.
-            DeviceRun run = DeviceRun.StartInRoom(140, 100, "drag 550 625 800 560 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(110, 100, "drag 550 625 800 560 wait 2 screen");
             Assert.NotNull(Box(run, "ia_money.png"));
         }
 
         [Fact]
         public void TheShoppingBagTakesTheNotebookDroppedIntoIt()
         {
-            DeviceRun run = DeviceRun.StartInRoom(140, 100, "drag 270 615 440 620 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(110, 100, "drag 270 615 440 620 wait 1 screen");
             int[] box = Box(run, "ia_notebook.png");
             Assert.Equal(new[] { 32, 40 }, box.Skip(2));
             Assert.InRange(box[1] + box[3], 520, 580);
@@ -57,7 +57,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheScoopLowersItsIceCreamOntoTheCone()
         {
-            DeviceRun run = DeviceRun.StartInRoom(141, 100, "screen drag 320 530 320 540 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(111, 100, "screen drag 320 530 320 540 wait 1 screen");
             Assert.NotNull(DeviceRun.Box(run.Screens[0], "ia_ic_ball.png"));
             Assert.Null(Box(run, "ia_ic_ball.png"));
             Assert.Equal(320, Centre(run, "ia_ic_ball_filled.png")[0]);
@@ -66,7 +66,7 @@ namespace BriroVia.Tests
         [Fact]
         public void KetchupTippedOverTheFriesPutsKetchupOnThem()
         {
-            DeviceRun run = DeviceRun.StartInRoom(141, 100, "drag 535 600 690 560 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(111, 100, "drag 535 600 690 560 wait 1 screen");
             Assert.NotNull(Box(run, "ia_fries_ketchup.png"));
             Assert.Null(Box(run, "ia_fries.png"));
         }
@@ -74,7 +74,7 @@ namespace BriroVia.Tests
         [Fact]
         public void FoodHeldStillAtAMouthIsBitten()
         {
-            DeviceRun run = DeviceRun.StartInRoom(141, 100, "drag 700 555 710 555 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(111, 100, "drag 700 555 710 555 wait 1 screen");
             Assert.NotNull(Box(run, "ia_sandwich_eaten1.png"));
             Assert.Null(Box(run, "ia_sandwich.png"));
         }
@@ -83,10 +83,10 @@ namespace BriroVia.Tests
         public void TheConeStandsRuleTakesConesOnlyAndOthersFallPast()
         {
             // The stand's placement rule Ic_scoop_rest, with Ic_scoop_rest_test choosing what may rest on it.
-            DeviceRun cone = DeviceRun.StartInRoom(141, 100, "drag 320 600 450 500 wait 1 screen");
+            DeviceRun cone = DeviceRun.StartInRoom(111, 100, "drag 320 600 450 500 wait 1 screen");
             int[] box = Box(cone, "ia_ic_cone.png");
             Assert.Equal(508, box[1] + box[3]);
-            DeviceRun bottle = DeviceRun.StartInRoom(141, 100, "drag 535 600 450 500 wait 1 screen");
+            DeviceRun bottle = DeviceRun.StartInRoom(111, 100, "drag 535 600 450 500 wait 1 screen");
             box = Box(bottle, "ia_ketchup.png");
             Assert.InRange(box[0], 400, 470);
             Assert.Equal(640, box[1] + box[3]);
@@ -97,7 +97,7 @@ namespace BriroVia.Tests
         [Fact]
         public void APersonLaidOnTheBedSleeps()
         {
-            DeviceRun run = DeviceRun.StartInRoom(142, 100, "drag 465 530 680 540 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(112, 100, "drag 465 530 680 540 wait 1 screen");
             Assert.NotNull(Box(run, "ia_girl_sleep.png"));
             Assert.Null(Box(run, "ia_girl.png"));
         }
@@ -105,7 +105,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ABabySeatDroppedOnTheBabyItFitsIsPutOn()
         {
-            DeviceRun run = DeviceRun.StartInRoom(142, 100, "drag 290 600 140 640 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(112, 100, "drag 290 600 140 640 wait 1 screen");
             Assert.Null(Box(run, "ia_baby_seat.png"));
             Assert.NotNull(Box(run, "ia_baby.png"));
         }
@@ -114,14 +114,14 @@ namespace BriroVia.Tests
         public void AHatDroppedOnAHeadIsWorn()
         {
             // The boy's head (eyeX, eyeY) is at (505, 450) in the room.
-            DeviceRun run = DeviceRun.StartInRoom(143, 100, "drag 355 625 505 530 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(113, 100, "drag 355 625 505 530 wait 1 screen");
             Assert.Equal(new[] { 505, 450 }, Centre(run, "ia_cap.png"));
         }
 
         [Fact]
         public void GlassesDroppedOnAFaceAreWorn()
         {
-            DeviceRun run = DeviceRun.StartInRoom(143, 100, "drag 410 632 503 540 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(113, 100, "drag 410 632 503 540 wait 1 screen");
             int[] at = Centre(run, "ia_glasses.png");
             Assert.InRange(at[0], 495, 515);
             Assert.InRange(at[1], 480, 500);
@@ -131,16 +131,16 @@ namespace BriroVia.Tests
         public void ThingsDroppedOnAHandAreHeldInTheLeftOrRightHand()
         {
             // The hands (leftX, leftY) and (rightX, rightY) are at (470, 530) and (540, 530) in the room.
-            DeviceRun left = DeviceRun.StartInRoom(143, 100, "drag 665 620 470 595 wait 1 screen");
+            DeviceRun left = DeviceRun.StartInRoom(113, 100, "drag 665 620 470 595 wait 1 screen");
             Assert.Equal(new[] { 470, 530 }, Centre(left, "ia_mug.png"));
-            DeviceRun right = DeviceRun.StartInRoom(143, 100, "drag 720 620 540 595 wait 1 screen");
+            DeviceRun right = DeviceRun.StartInRoom(113, 100, "drag 720 620 540 595 wait 1 screen");
             Assert.Equal(new[] { 540, 530 }, Centre(right, "ia_ball.png"));
         }
 
         [Fact]
         public void APersonWhoseHandReachesTheFruitPicksIt()
         {
-            DeviceRun run = DeviceRun.StartInRoom(144, 100, "drag 445 530 610 430 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(114, 100, "drag 445 530 610 430 wait 1 screen");
             Assert.NotNull(Box(run, "ia_boy_pick.png"));
         }
 
@@ -148,7 +148,7 @@ namespace BriroVia.Tests
         public void APersonCarriedPastTheFruitStopsReachingForIt()
         {
             // On the way the hand passes the fruit (the reaching pose); Pick_stop ends it when it leaves.
-            DeviceRun run = DeviceRun.StartInRoom(144, 100, "drag 445 530 775 330 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(114, 100, "drag 445 530 775 330 wait 1 screen");
             Assert.NotNull(Box(run, "ia_boy.png"));
             Assert.Null(Box(run, "ia_boy_reach.png"));
         }
@@ -158,7 +158,7 @@ namespace BriroVia.Tests
         [Fact]
         public void APatientPutOnTheXrayBedLiesDown()
         {
-            DeviceRun run = DeviceRun.StartInRoom(145, 100, "drag 465 530 640 540 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(115, 100, "drag 465 530 640 540 wait 1 screen");
             Assert.NotNull(Box(run, "ia_girl_lie.png"));
         }
 
@@ -171,7 +171,7 @@ namespace BriroVia.Tests
             {
                 hand += " move 150 " + y;
             }
-            DeviceRun run = DeviceRun.StartInRoom(145, 100, hand + " screen wait 1.5 screen up 150 626 wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(115, 100, hand + " screen wait 1.5 screen up 150 626 wait 0.5 screen");
             var screens = run.Screens;
             Assert.NotNull(DeviceRun.Box(screens[0], "ia_syringe.png"));
             Assert.NotNull(DeviceRun.Box(screens[1], "ia_syringe_used.png"));
@@ -183,7 +183,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheEraserRubsOnTheBlackboardAndStopsWhenTakenOff()
         {
-            DeviceRun run = DeviceRun.StartInRoom(146, 100,
+            DeviceRun run = DeviceRun.StartInRoom(116, 100,
                 "down 175 625 move 250 550 move 330 450 move 400 400 move 420 400 wait 0.3 screen move 420 560 move 420 600 wait 0.3 screen up 420 600");
             var screens = run.Screens;
             Assert.NotNull(DeviceRun.Box(screens[0], "ia_eraser_box.png"));
@@ -196,7 +196,7 @@ namespace BriroVia.Tests
         [Fact]
         public void AChildPutOnTheRockingHorseRidesIt()
         {
-            DeviceRun run = DeviceRun.StartInRoom(147, 100, "drag 425 530 630 530 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(117, 100, "drag 425 530 630 530 wait 1 screen");
             int[] at = Centre(run, "ia_girl_ride.png");
             Assert.Equal(new[] { 640, 520 }, at);
         }

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // The photocopier, the TV, play money and drawing (issue 24): rooms at grid (183..186, 100) of the house data.
+    // The photocopier, the TV, play money and drawing (issue 24): rooms at grid (127..130, 100) of the house data.
     public class MediaTests
     {
 
@@ -26,7 +26,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ANoteInThePhotocopierComesOutTwice()
         {
-            DeviceRun run = DeviceRun.StartInRoom(183, 100, "screen tap 500 540 wait 4 tap 500 540 wait 1 screen pace 2.2 tap 500 540 wait 4 screen");
+            DeviceRun run = DeviceRun.StartInRoom(127, 100, "screen tap 500 540 wait 4 tap 500 540 wait 1 screen pace 2.2 tap 500 540 wait 4 screen");
             string[] screens = run.Output.Split("--- screen");
             Assert.DoesNotContain("note.png", screens[1]);
             Assert.Equal(1, Count(screens[2], "ShearSprite note.png "));
@@ -36,7 +36,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ThePrinterPrintsACopyOfItsPage()
         {
-            DeviceRun run = DeviceRun.StartInRoom(183, 100, "screen tap 885 590 wait 7 screen");
+            DeviceRun run = DeviceRun.StartInRoom(127, 100, "screen tap 885 590 wait 7 screen");
             string[] screens = run.Output.Split("--- screen");
             Assert.Equal(1, Count(screens[1], "ShearSprite page.png "));
             Assert.Equal(2, Count(screens[2], "ShearSprite page.png "));
@@ -46,7 +46,7 @@ namespace BriroVia.Tests
         [Fact]
         public void MoneyPaidAtTheTillIsTaken()
         {
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, "drag 230 615 580 520 wait 3 pace 0.3 screen");
+            DeviceRun run = DeviceRun.StartInRoom(130, 100, "drag 230 615 580 520 wait 3 pace 0.3 screen");
             Assert.DoesNotContain(run.LastScreen, line => line.StartsWith("ShearSprite money.png 5"));
             Assert.Equal(1, run.LastScreen.Count(line => line.StartsWith("ShearSprite money.png ")));
             Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", S(21856) + ".estcb.ocby")), run.Log);
@@ -56,7 +56,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ACoinInTheGumballMachineBuysAGumball()
         {
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, "drag 190 610 120 540 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(130, 100, "drag 190 610 120 540 wait 2 screen");
             Assert.DoesNotContain(run.LastScreen, line => line.StartsWith("ShearSprite coin.png "));
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite gumball.png 3"));
         }
@@ -66,7 +66,7 @@ namespace BriroVia.Tests
         public void TheAtmPaysOutAfterThePin()
         {
             string taps = string.Concat(Enumerable.Repeat("tap 850 400 wait 0.3 ", 5));
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, taps + "screen tap 850 400 wait 4 screen");
+            DeviceRun run = DeviceRun.StartInRoom(130, 100, taps + "screen tap 850 400 wait 4 screen");
             string[] screens = run.Output.Split("--- screen");
             Assert.Equal(2, Count(screens[1], "ShearSprite money.png "));
             Assert.Equal(3, Count(screens[2], "ShearSprite money.png "));
@@ -76,7 +76,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheVendingMachineDropsAProductIntoItsTray()
         {
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, "screen tap 360 340 wait 4 screen");
+            DeviceRun run = DeviceRun.StartInRoom(130, 100, "screen tap 360 340 wait 4 screen");
             string[] screens = run.Output.Split("--- screen");
             Assert.Equal(1, Count(screens[1], "ShearSprite snack.png "));
             Assert.Equal(2, Count(screens[2], "ShearSprite snack.png "));
@@ -105,7 +105,7 @@ namespace BriroVia.Tests
         [Fact]
         public void AChalkDragOnTheBlackboardIsKeptWithThePlayState()
         {
-            DeviceRun run = DeviceRun.StartInRoom(185, 100, "screen drag 300 450 450 500 wait 1 screen pace 15.2 pause wait 1 pace 0.5");
+            DeviceRun run = DeviceRun.StartInRoom(129, 100, "screen drag 300 450 450 500 wait 1 screen pace 15.2 pause wait 1 pace 0.5");
             string[] board = PixelSprites(run, " 200 390 400 250");
             Assert.Equal("CCSprite #0 200 390 400 250", board[0]);
             Assert.NotEqual(board[0], board[1]);
@@ -122,7 +122,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheTvShowsTheFramesOfItsVideoInTurnWhenOn()
         {
-            DeviceRun run = DeviceRun.StartInRoom(184, 100, "pace 0.2 screen tap 480 440 wait 0.1 pace 0.2 screen pace 0.1 screen pace 0.3");
+            DeviceRun run = DeviceRun.StartInRoom(128, 100, "pace 0.2 screen tap 480 440 wait 0.1 pace 0.2 screen pace 0.1 screen pace 0.3");
             string[] tv = PixelSprites(run, " 400 380 160 120");
             Assert.Equal("CCSprite #0 400 380 160 120", tv[0]);
             Assert.NotEqual(tv[0], tv[1]);
@@ -135,7 +135,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheOscilloscopeTracesTheMicrophone()
         {
-            DeviceRun run = DeviceRun.StartInRoom(185, 100, "screen wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(129, 100, "screen wait 0.5 screen");
             string[] trace = PixelSprites(run, " 69 57");
             Assert.DoesNotContain("#0 ", trace[0]);
             Assert.Equal(trace[0], trace[1]);

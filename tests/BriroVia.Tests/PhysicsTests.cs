@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Physics (issue 21), in the lab at grid (171, 100): a ball (ignores_floor, circle, drag physics) resting
+    // Physics (issue 21), in the lab at grid (108, 100): a ball (ignores_floor, circle, drag physics) resting
     // on the room's bottom edge with its centre at (200, 743) (the circle's radius is w / 1.6 / 2 = 25 px),
     // and a Newton's cradle (newtons_cradle_init) whose five balls hang from (563..636, 310) with their
     // centres on y = 400.
@@ -27,7 +27,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ABallDroppedInMidAirFallsBouncesAndRestsOnTheFloor()
         {
-            DeviceRun run = DeviceRun.StartInRoom(171, 100, "drag 200 743 200 300 screen " + Frames(30, 0.1) + "wait 3 screen wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(108, 100, "drag 200 743 200 300 screen " + Frames(30, 0.1) + "wait 3 screen wait 0.5 screen");
             float[] y = Centres(run, "fx_ball.png").Select(c => c[0].Y).ToArray();
             Assert.True(y[0] < 400, "lifted: " + string.Join(" ", y));
             int landed = Array.FindIndex(y, v => v > 730);
@@ -40,7 +40,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ADraggedBallFollowsTheFinger()
         {
-            DeviceRun run = DeviceRun.StartInRoom(171, 100, "drag 200 743 600 450 screen");
+            DeviceRun run = DeviceRun.StartInRoom(108, 100, "drag 200 743 600 450 screen");
             (float X, float Y) ball = Centres(run, "fx_ball.png").Last()[0];
             Assert.True(Math.Abs(ball.X - 600) < 60 && Math.Abs(ball.Y - 450) < 60, run.Output);
         }
@@ -48,7 +48,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheRoomsWallsKeepAFlungBallInside()
         {
-            DeviceRun run = DeviceRun.StartInRoom(171, 100, "drag 200 743 900 200 " + Frames(30, 0.1));
+            DeviceRun run = DeviceRun.StartInRoom(108, 100, "drag 200 743 900 200 " + Frames(30, 0.1));
             List<(float X, float Y)[]> frames = Centres(run, "fx_ball.png");
             Assert.Contains(frames, f => f[0].X > 900);
             foreach ((float X, float Y)[] frame in frames)
@@ -61,7 +61,7 @@ namespace BriroVia.Tests
         [Fact]
         public void PullingTheFirstCradleBallKnocksOutTheLastOneOnly()
         {
-            DeviceRun run = DeviceRun.StartInRoom(171, 100, "screen drag 563 400 490 370 " + Frames(12, 0.1));
+            DeviceRun run = DeviceRun.StartInRoom(108, 100, "screen drag 563 400 490 370 " + Frames(12, 0.1));
             List<(float X, float Y)[]> frames = Centres(run, "fx_cradle_ball.png");
             Assert.Equal(new[] { 563f, 581f, 600f, 618f, 636f }, frames[0].Select(c => c.X).OrderBy(x => x));
             Assert.All(frames[0], c => Assert.Equal(400f, c.Y));

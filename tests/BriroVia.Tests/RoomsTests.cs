@@ -7,7 +7,9 @@ namespace BriroVia.Tests
     // Moving between rooms: the arrows, wide rooms, doors, the lift, rooms of other apps and the
     // character tray (issue 11). House: hall (101,100), kitchen (102,100), bedroom (101,101), living
     // room (103,100) two screens wide, lift lobby (105,100) and upstairs (105,101), school (100,100)
-    // of another app, storage (1000,1000) behind the tray.
+    // of another app, storage (1000,1000) behind the tray; the street of rooms goes on right of the
+    // lobby from (106,100) to the concert hall (131,100). The arrows lead left, right and down; the
+    // stairs, doors and the lift lead up.
     public class RoomsTests
     {
         private const string RightArrow = "ShearSprite scrolldown.png 954 260 79 80";
@@ -46,11 +48,11 @@ namespace BriroVia.Tests
         [Fact]
         public void AnArrowShowsOnlyWhereARoomIsAndNoneLeadsUp()
         {
-            DeviceRun lobby = DeviceRun.StartInRoom(105, 100, "screen");
-            Assert.Contains(Room("room_lobby.png"), lobby.LastScreen);
-            Assert.False(Shows(lobby, RightArrow), lobby.Output);
-            Assert.True(Shows(lobby, LeftArrow), lobby.Output);
-            Assert.DoesNotContain(lobby.LastScreen, l => l.Contains(DownArrow));
+            DeviceRun end = DeviceRun.StartInRoom(131, 100, "screen");
+            Assert.Contains(Room("room_music.png"), end.LastScreen);
+            Assert.False(Shows(end, RightArrow), end.Output);
+            Assert.True(Shows(end, LeftArrow), end.Output);
+            Assert.DoesNotContain(end.LastScreen, l => l.Contains(DownArrow));
 
             DeviceRun upstairs = DeviceRun.StartInRoom(105, 101, "screen tap 492 745 wait 2 screen");
             Assert.Contains("ShearSprite right_ar.png 452 709 80 80", upstairs.Screens[0]);
@@ -62,6 +64,29 @@ namespace BriroVia.Tests
             Assert.Contains(Room("room_balcony.png"), balcony.LastScreen);
             Assert.False(Shows(balcony, LeftArrow), balcony.Output);
             Assert.Contains(balcony.LastScreen, l => l.Contains(DownArrow));
+        }
+
+        [Fact]
+        public void EveryRoomIsReachedFromTheHallByTaps()
+        {
+            string[] street = { "room_kitchen", "room_living", "room_living", "room_living", "room_lobby", "room_playroom",
+                "fx_room_bathroom", "fx_room_lab", "fx_room_cellar", "ia_room_shop", "ia_room_foodcourt", "ia_room_house",
+                "ia_room_living", "ia_room_garden", "ia_room_hospital", "ia_room_school", "ia_room_street", "an_room_house",
+                "an_room_shop", "an_room_foodcourt", "an_room_hospital", "an_room_school", "an_room_street", "room_music",
+                "room_music", "room_music", "room_office", "room_office", "room_office", "room_shop", "room_music" };
+            DeviceRun right = DeviceRun.Start("wait 2 tap 824 568 wait 2 " + string.Concat(Enumerable.Repeat("tap 990 300 wait 2 screen ", street.Length)));
+            Assert.Equal(street.Length, right.Screens.Count);
+            for (int i = 0; i < street.Length; i++)
+            {
+                Assert.True(right.Screens[i][0].StartsWith("ShearSprite " + street[i] + ".png "), i + ": " + right.Screens[i][0]);
+            }
+
+            // Up the stairs and right to the balcony; down to the kitchen, right to the lobby and up in the lift.
+            DeviceRun up = DeviceRun.Start("wait 2 tap 824 568 wait 2 tap 120 490 wait 2 screen tap 990 300 wait 2 screen tap 492 745 wait 2 "
+                + "tap 990 300 wait 2 tap 990 300 wait 2 tap 990 300 wait 2 tap 990 300 wait 2 drag 895 80 500 500 wait 1 tap 595 440 wait 6 screen");
+            Assert.Contains(Room("room_bedroom.png"), up.Screens[0]);
+            Assert.Contains(Room("room_balcony.png"), up.Screens[1]);
+            Assert.Contains(Room("room_upstairs.png"), up.Screens[2]);
         }
 
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Sound effects and music (issue 20): the music rooms at grid (180,100) and (181,100) of the house data.
+    // Sound effects and music (issue 20): the music rooms at grid (124,100) and (125,100) of the house data.
     public class SoundTests
     {
         private const string Room = "tap 340 600 wait 1 pace 0.3";
@@ -44,7 +44,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TappingAnObjectWithASoundDecodesAndPlaysIt()
         {
-            DeviceRun run = DeviceRun.StartInRoom(180, 100, Room);
+            DeviceRun run = DeviceRun.StartInRoom(124, 100, Room);
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Equal(AssetLength("bell.estcb"), CachedLength(run, "bell.estcb"), 2);
             Assert.Contains(S(41762) + "bell.estcb", run.Log);
@@ -56,7 +56,7 @@ namespace BriroVia.Tests
         {
             const string Shaking = "ShearSprite alarm.png 113 573 75 75";
             const string Still = "ShearSprite alarm.png 120 580 60 60";
-            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 150 610 wait 0.5 screen wait 5 tap 150 610 wait 0.5 screen pace 2.7 tap 150 610 wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(124, 100, "tap 150 610 wait 0.5 screen wait 5 tap 150 610 wait 0.5 screen pace 2.7 tap 150 610 wait 0.5 screen");
             string[] screens = run.Output.Split("--- screen");
             Assert.Contains(Shaking, screens[1]);
             Assert.Contains(Still, screens[2]);
@@ -67,7 +67,7 @@ namespace BriroVia.Tests
         [Fact]
         public void MovingToAnotherRoomSwitchesTheBackgroundMusic()
         {
-            DeviceRun run = DeviceRun.StartInRoom(180, 100, "tap 940 490 wait 3 pace 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(124, 100, "tap 940 490 wait 3 pace 0.5 screen");
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
             string log = run.Log;
@@ -84,9 +84,9 @@ namespace BriroVia.Tests
         [Fact]
         public void DoorsAndDropsPlayTheirSounds()
         {
-            DeviceRun door = DeviceRun.StartInRoom(181, 100, "tap 80 490 wait 0.5 pace 0.3");
+            DeviceRun door = DeviceRun.StartInRoom(125, 100, "tap 80 490 wait 0.5 pace 0.3");
             Assert.Equal(AssetLength("door_open.estcb"), CachedLength(door, "door_open.estcb"), 2);
-            DeviceRun drop = DeviceRun.StartInRoom(180, 100, "drag 340 600 200 600 wait 1 pace 0.3");
+            DeviceRun drop = DeviceRun.StartInRoom(124, 100, "drag 340 600 200 600 wait 1 pace 0.3");
             Assert.Equal(AssetLength("thud.estcb"), CachedLength(drop, "thud.estcb"), 2);
         }
 
@@ -94,7 +94,7 @@ namespace BriroVia.Tests
         [Fact]
         public void LongRoomMusicStreamsThroughTheGaplessPlayer()
         {
-            DeviceRun run = DeviceRun.StartInRoom(187, 100, "wait 1 pace 0.3");
+            DeviceRun run = DeviceRun.StartInRoom(131, 100, "wait 1 pace 0.3");
             Assert.True(run.ExitCode == 0, run.Errors);
             string log = run.Log;
             Assert.Contains(S(39292) + "music_long.ogg", log);
@@ -107,7 +107,9 @@ namespace BriroVia.Tests
         [Fact]
         public void MissingRoomMusicFallsBackToSilence()
         {
-            DeviceRun run = DeviceRun.StartInRoom(182, 100, "wait 1 screen");
+            string[] assets = DeviceRun.AssetsWithRoom("room_music.png",
+                DeviceRun.Thing(7020, "speaker", "speaker.png", 600, 440, 100, 200, "animation", "roomsound", "bg_sprite", "no_such_tune"));
+            DeviceRun run = DeviceRun.StartInRoom(166, 100, "wait 1 screen", null, assets);
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
             Assert.Contains(S(39292) + "no_such_tune.ogg", run.Log);
