@@ -247,7 +247,7 @@ namespace Timing
                 RemoveAnimator(entry);
                 return;
             }
-            if (view.RoomView == null || view.AnimationsDisabled)
+            if (view.RoomView == null || view.AnimationsDisabled || !view.RoomView.IsSuspended)
             {
                 return;
             }
