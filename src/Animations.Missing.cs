@@ -10,12 +10,10 @@ namespace BriroVia
     // their closure classes and the Dog animator they feed.
     partial class Animations
     {
-        /// <summary>
-        /// A noise (alarm, school bell, siren, washing machine, juicer, toaster) or a shower bothers the dog:
-        /// the dog itself when it is the one passed, otherwise every dog in the room. A sleeping dog wakes
-        /// and the dog becomes likely to bark for a while: Dog counts __DOGSOUNDTIMEOUT down and turns it
-        /// into bark chance, and sleeps while its "age" timer lies between 11 and 86.
-        /// </summary>
+        // A noise (alarm, school bell, siren, washing machine, juicer, toaster) or a shower bothers the dog:
+        // the dog itself when it is the one passed, otherwise every dog in the room. A sleeping dog wakes
+        // and the dog becomes likely to bark for a while: Dog counts __DOGSOUNDTIMEOUT down and turns it
+        // into bark chance, and sleeps while its "age" timer lies between 11 and 86.
         public static void Bother_dog(ObjectView source)
         {
             if (source == null || source.RoomView == null)
@@ -48,10 +46,8 @@ namespace BriroVia
             dog.Object.ValueValue("__DOGSOUNDTIMEOUT", 100d);
         }
 
-        /// <summary>
-        /// The food nearest to the eater in its room: an object filled with the given contents
-        /// (a bowl whose contents_flavor is dogfood) or of that type, not emptied and not being dragged.
-        /// </summary>
+        // The food nearest to the eater in its room: an object filled with the given contents
+        // (a bowl whose contents_flavor is dogfood) or of that type, not emptied and not being dragged.
         public static ObjectView FindFoodFor(string food, ObjectView eater)
         {
             if (eater.RoomView == null)
@@ -80,11 +76,9 @@ namespace BriroVia
             return nearest;
         }
 
-        /// <summary>
-        /// Money put in the gumball machine: the next gumball inside it (state "Falling", hidden by
-        /// Holders.Gumball) rolls into the chute and can be taken; one left there before is pushed out
-        /// onto the floor (GumballState).
-        /// </summary>
+        // Money put in the gumball machine: the next gumball inside it (state "Falling", hidden by
+        // Holders.Gumball) rolls into the chute and can be taken; one left there before is pushed out
+        // onto the floor (GumballState).
         public static void Ps_gumball_dispense(ObjectView machine)
         {
             GumballState state = new GumballState();
@@ -114,11 +108,9 @@ namespace BriroVia
             ViewSprite.RunAnimationCore(0.5, 0.0, Easing.EaseType.CurveEaseIn, new Action(state.ShowItem), new Action<bool>(state.UpdateItemPosition));
         }
 
-        /// <summary>
-        /// The ride-on van: one rocking step of the ride (RideVanState). The first step lowers the van onto
-        /// its springs (van_arrived) and starts its tune; RideVanState.OnVanArrived calls the next step
-        /// while the tune plays and settles the van when it ends.
-        /// </summary>
+        // The ride-on van: one rocking step of the ride (RideVanState). The first step lowers the van onto
+        // its springs (van_arrived) and starts its tune; RideVanState.OnVanArrived calls the next step
+        // while the tune plays and settles the van when it ends.
         public static void Ps_ride_van_anim(ObjectView van)
         {
             RideVanState state = new RideVanState();

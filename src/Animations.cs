@@ -68,14 +68,6 @@ namespace BriroVia
             {
                 dog.Object.Position_state = "";
             }
-            if (dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26346)) || dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26376)))
-            {
-                dog.Object.Position_state = Localization.ReadResourceString(13446);
-            }
-            if (dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26412)) || dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26444)))
-            {
-                dog.Object.Position_state = Localization.ReadResourceString(13394);
-            }
             //animation restoring
             if (dog.Object.Position_state.Contains(Localization.ReadResourceString(26056)))
             {

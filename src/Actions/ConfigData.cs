@@ -4,18 +4,16 @@ using qMiglTloP2Mgj3wnET;
 
 namespace Actions
 {
-    /// <summary>
-    /// One interaction of an object: an item of its "interactions" list in the house data. The
-    /// interaction method is Interactions.Name(partner, owner) (Name_test for a surface rule,
-    /// Name(owner, contact, impulse) for a collision; Name_stop(moved view), if there is one, runs
-    /// when the moved view leaves its partner or is dropped). Keys of the item:
-    /// name; type / object: the partner's type / name it needs (none: any partner);
-    /// receives: the owner is the object the partner is dropped on or moved over (otherwise the
-    /// owner is the one moved); moving: fires while the moved object is still moving;
-    /// surface: a placement rule of a surface; continuous: checked every frame (GameClock);
-    /// collision: fired by physics contacts; repeat: called again every frame while the two stay
-    /// together; position_state / position_state2: images of the receiver used for the overlap test.
-    /// </summary>
+    // One interaction of an object: an item of its "interactions" list in the house data. The
+    // interaction method is Interactions.Name(partner, owner) (Name_test for a surface rule,
+    // Name(owner, contact, impulse) for a collision; Name_stop(moved view), if there is one, runs
+    // when the moved view leaves its partner or is dropped). Keys of the item:
+    // name; type / object: the partner's type / name it needs (none: any partner);
+    // receives: the owner is the object the partner is dropped on or moved over (otherwise the
+    // owner is the one moved); moving: fires while the moved object is still moving;
+    // surface: a placement rule of a surface; continuous: checked every frame (GameClock);
+    // collision: fired by physics contacts; repeat: called again every frame while the two stay
+    // together; position_state / position_state2: images of the receiver used for the overlap test.
     internal class ConfigData
     {
         private const string NameKey = "name";
@@ -57,7 +55,7 @@ namespace Actions
             secondPositionState = ReadString(values, SecondPositionStateKey);
         }
 
-        /// <summary>A built-in interaction known by its name only ("FitToSeat", "Pick").</summary>
+        // A built-in interaction known by its name only ("FitToSeat", "Pick").
         public static ConfigData CreateFromString(string name)
         {
             PropertyBag values = new PropertyBag();
@@ -70,61 +68,61 @@ namespace Actions
             return name;
         }
 
-        /// <summary>The type the partner must have, or null.</summary>
+        // The type the partner must have, or null.
         public string GetLabel()
         {
             return partnerType;
         }
 
-        /// <summary>The name the partner must have, or null.</summary>
+        // The name the partner must have, or null.
         public string GetTag()
         {
             return partnerName;
         }
 
-        /// <summary>The owner receives the moved partner (the two swap places in the call).</summary>
+        // The owner receives the moved partner (the two swap places in the call).
         public bool GetIsVisible()
         {
             return receives;
         }
 
-        /// <summary>Fires while the moved object is moving (hover) rather than when it is dropped.</summary>
+        // Fires while the moved object is moving (hover) rather than when it is dropped.
         public bool GetIsLocked()
         {
             return whileMoving;
         }
 
-        /// <summary>A placement rule of a surface (Name_test), not an interaction.</summary>
+        // A placement rule of a surface (Name_test), not an interaction.
         public bool GetIsEnabled()
         {
             return surfaceRule;
         }
 
-        /// <summary>Checked every frame against the objects the owner overlaps.</summary>
+        // Checked every frame against the objects the owner overlaps.
         public bool GetIsHidden()
         {
             return continuous;
         }
 
-        /// <summary>Fired by a physics contact.</summary>
+        // Fired by a physics contact.
         public bool GetIsDirty()
         {
             return collision;
         }
 
-        /// <summary>Called again every frame while the two stay together.</summary>
+        // Called again every frame while the two stay together.
         public bool GetIsSelected()
         {
             return repeats;
         }
 
-        /// <summary>Position state the receiver takes for the overlap test, or null.</summary>
+        // Position state the receiver takes for the overlap test, or null.
         public string GetDescription()
         {
             return positionState;
         }
 
-        /// <summary>Second position state the receiver must overlap in too, or null.</summary>
+        // Second position state the receiver must overlap in too, or null.
         public string GetCaption()
         {
             return secondPositionState;

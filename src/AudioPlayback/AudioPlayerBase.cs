@@ -4,12 +4,10 @@ using AudioPlayback4;
 
 namespace QnIJHXHyM8V8VdFR2IR
 {
-    /// <summary>
-    /// A sound effect player as AudioPlayback.AudioPlayer uses it: AudioPlayback4.SoundPlayer (XNA
-    /// sound effects, API 26 and later) or AudioPlayback3.SoundEffect2 (SoundPool). The two declare
-    /// their members without override (they hide, not override, these), so each member here hands
-    /// the call to the member of the player this is. Rate is SoundPlayer's pitch value.
-    /// </summary>
+    // A sound effect player as AudioPlayback.AudioPlayer uses it: AudioPlayback4.SoundPlayer (XNA
+    // sound effects, API 26 and later) or AudioPlayback3.SoundEffect2 (SoundPool). The two declare
+    // their members without override (they hide, not override, these), so each member here hands
+    // the call to the member of the player this is. Rate is SoundPlayer's pitch value.
     internal abstract class AudioPlayerBase : IDisposable
     {
         public float Volume
@@ -75,7 +73,7 @@ namespace QnIJHXHyM8V8VdFR2IR
             }
         }
 
-        /// <summary>Length of the sound in milliseconds (SoundPlayer gives seconds, SoundEffect2 milliseconds).</summary>
+        // Length of the sound in milliseconds (SoundPlayer gives seconds, SoundEffect2 milliseconds).
         public float Duration
         {
             get

@@ -850,11 +850,9 @@ namespace SplashScreens
 			this.bannerNode.SetLogicalPosition(new CocosSharp.CCPoint(-this.bannerNode.GetFrameRect().size.Width / 2f, this.bannerNode.GetLogicalPosition().Y));
 		}
 
-		/// <summary>
-		/// The house picture of the title (overlayNode): the picture of the room the house shows, small
-		/// and tilted where the house (MainLayer) waits on the title. Play cross-fades it into the house
-		/// itself (AnimatePanelIn); back to the title, it comes back (AnimatePanelOut).
-		/// </summary>
+		// The house picture of the title (overlayNode): the picture of the room the house shows, small
+		// and tilted where the house (MainLayer) waits on the title. Play cross-fades it into the house
+		// itself (AnimatePanelIn); back to the title, it comes back (AnimatePanelOut).
 		public void ShowHousePicture(Levels.Room2 room)
 		{
 			if (room == null || room.GetTitle() == null)

@@ -8,7 +8,7 @@ namespace App.Sync
     {
         private static SyncSession syncSession;
 
-        /// <summary>The shared-play session, made on first use (StartAsyncSync starts it at launch).</summary>
+        // The shared-play session, made on first use (StartAsyncSync starts it at launch).
         public static SyncSession GetSyncSession()
         {
             if (syncSession == null)
@@ -18,10 +18,8 @@ namespace App.Sync
             return syncSession;
         }
 
-        /// <summary>
-        /// The state machine of the async StartAsyncSync (its body, as the compiler lays it out):
-        /// it starts the shared-play session once the app has finished launching.
-        /// </summary>
+        // The state machine of the async StartAsyncSync (its body, as the compiler lays it out):
+        // it starts the shared-play session once the app has finished launching.
         private struct SyncStateMachine : IAsyncStateMachine
         {
             public int state;

@@ -1,9 +1,9 @@
 namespace BriroVia
 {
-    /// <summary>Hold slots used in TelvaVex/Interactions.cs.</summary>
+    // Hold slots used in TelvaVex/Interactions.cs.
     internal static class ItemsGrouping
     {
-        /// <summary>Hold slot of a microwave (one item at a time).</summary>
+        // Hold slot of a microwave (one item at a time).
         public const string In1_items = "In1_items";
     }
 }

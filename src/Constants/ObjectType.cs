@@ -1,9 +1,9 @@
 namespace BriroVia
 {
-    /// <summary>Object types compared in TelvaVex/Interactions.cs.</summary>
+    // Object types compared in TelvaVex/Interactions.cs.
     internal static class ObjectType
     {
-        /// <summary>Fruit type: S(29642), as in Canteen_place_in_basket_test.</summary>
+        // Fruit type: S(29642), as in Canteen_place_in_basket_test.
         public const string Fruit = "Fruit";
     }
 }

@@ -1,13 +1,11 @@
 namespace BriroVia
 {
-    /// <summary>
-    /// Position_state values (TelvaVex/Project/BriroVia/Animations.cs: Positions.HOLD).
-    /// A class in namespace BriroVia: callers in BriroVia find it before any top-level namespace
-    /// named Positions, so it works whether or not that namespace exists.
-    /// </summary>
+    // Position_state values (TelvaVex/Project/BriroVia/Animations.cs: Positions.HOLD).
+    // A class in namespace BriroVia: callers in BriroVia find it before any top-level namespace
+    // named Positions, so it works whether or not that namespace exists.
     internal static class Positions
     {
-        /// <summary>Position_state of copies filled into a basket: "held", as the literal in the same refill code of HOME/Droid/Assets/Animations.cs and S(5902).</summary>
+        // Position_state of copies filled into a basket: "held", as the literal in the same refill code of HOME/Droid/Assets/Animations.cs and S(5902).
         public const string HOLD = "held";
     }
 }

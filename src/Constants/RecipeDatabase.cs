@@ -1,10 +1,8 @@
 namespace DH
 {
-    /// <summary>
-    /// Names, types, hold slots and states of the canteen animations in BriroVia.cs
-    /// (referenced there as DH.RecipeDatabase.X). Values are the member names, as the
-    /// upper-case literals beside them in the same file ("TABLE", "FORK", "BASKET", "SINKPLACE").
-    /// </summary>
+    // Names, types, hold slots and states of the canteen animations in BriroVia.cs
+    // (referenced there as DH.RecipeDatabase.X). Values are the member names, as the
+    // upper-case literals beside them in the same file ("TABLE", "FORK", "BASKET", "SINKPLACE").
     internal static class RecipeDatabase
     {
         public const string BASKET = "BASKET";

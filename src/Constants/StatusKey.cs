@@ -1,30 +1,28 @@
 namespace BriroVia
 {
-    /// <summary>
-    /// Keys of the interactions in TelvaVex/Interactions.cs (spray, closet, toy box, straw, till).
-    /// Values are the member names, except where the same key is read through the string table elsewhere (noted).
-    /// </summary>
+    // Keys of the interactions in TelvaVex/Interactions.cs (spray, closet, toy box, straw, till).
+    // Values are the member names, except where the same key is read through the string table elsewhere (noted).
     internal static class StatusKey
     {
-        /// <summary>Number: spray countdown.</summary>
+        // Number: spray countdown.
         public const string Value = "Value";
 
-        /// <summary>Bool: the spray is between two puffs.</summary>
+        // Bool: the spray is between two puffs.
         public const string First_grab = "First_grab";
 
-        /// <summary>String key cleared on the smoke puff: its behaviour, S(11436), as in Spraycleaner.</summary>
+        // String key cleared on the smoke puff: its behaviour, S(11436), as in Spraycleaner.
         public const string Text = "animator";
 
-        /// <summary>Bool: the object may not go into a closet.</summary>
+        // Bool: the object may not go into a closet.
         public const string Held = "Held";
 
-        /// <summary>Hold slot of a toy box.</summary>
+        // Hold slot of a toy box.
         public const string Objects_in = "Objects_in";
 
-        /// <summary>Bool set on a straw put into a cup.</summary>
+        // Bool set on a straw put into a cup.
         public const string Drinkable = "Drinkable";
 
-        /// <summary>Bool on a till: the money flies to the anchor first.</summary>
+        // Bool on a till: the money flies to the anchor first.
         public const string Grabable = "Grabable";
     }
 }

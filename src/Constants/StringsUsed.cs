@@ -1,10 +1,8 @@
 namespace ValuesHere
 {
-    /// <summary>
-    /// Keys and values of the noodle/chopsticks interactions in BriroViaS/Interactions/Intx/Food.cs
-    /// (imported there with "using static ValuesHere.StringsUsed"). Stick_noodles builds a food object the
-    /// same way as Scoop_food/Fork_food/Ice_cream, so its keys and values carry the same strings as theirs.
-    /// </summary>
+    // Keys and values of the noodle/chopsticks interactions in BriroViaS/Interactions/Intx/Food.cs
+    // (imported there with "using static ValuesHere.StringsUsed"). Stick_noodles builds a food object the
+    // same way as Scoop_food/Fork_food/Ice_cream, so its keys and values carry the same strings as theirs.
     internal static class StringsUsed
     {
         // Keys of the created object's definition (DHObject constructor): S(14264), S(5206), S(2658), S(28922).
@@ -19,33 +17,33 @@ namespace ValuesHere
         public const string boxes_eaten = "disposable";
         public const string edible = "created_by_player";
 
-        /// <summary>Number set to -10 on the created object: S(5290) (x), as in the twins.</summary>
+        // Number set to -10 on the created object: S(5290) (x), as in the twins.
         public const string weight = "x";
 
         // Values of the created object.
         public const string noodles_item = "noodles";
         public const string noodles_image = "noodles.png";
-        /// <summary>Type of created food: S(28838).</summary>
+        // Type of created food: S(28838).
         public const string food_type = "food_item_";
-        /// <summary>Sound of created food: S(28892).</summary>
+        // Sound of created food: S(28892).
         public const string noodles_sound = "generic_touch";
-        /// <summary>State of the created food: S(22060).</summary>
+        // State of the created food: S(22060).
         public const string has_noodles = "full";
 
-        /// <summary>String key copied from the box to the food (flavour): S(25766).</summary>
+        // String key copied from the box to the food (flavour): S(25766).
         public const string noodles = "contents_flavor_id_";
 
-        /// <summary>Hold slot (and type) of the fork/chopsticks tip: S(27974), where Eat looks for the bite.</summary>
+        // Hold slot (and type) of the fork/chopsticks tip: S(27974), where Eat looks for the bite.
         public const string chopsticks_stick = "tip_";
 
         // States of the noodle box.
         public const string box_empty = "box_empty";
         public const string box_open = "box_open";
 
-        /// <summary>5-character state prefix followed by the bite count (State.Substring(5, 1)); the same prefix as S(22972) in Eat.</summary>
+        // 5-character state prefix followed by the bite count (State.Substring(5, 1)); the same prefix as S(22972) in Eat.
         public const string noodle_tipped = "bites";
 
-        /// <summary>String key of the box naming the setting reported when noodles are taken.</summary>
+        // String key of the box naming the setting reported when noodles are taken.
         public const string noodle_setting = "noodle_setting";
     }
 }

@@ -1,13 +1,11 @@
 namespace BriroVia
 {
-    /// <summary>
-    /// Keys, names, types and states of the hospital interactions
-    /// (BriroViaAndroid/Assets/objectinteractions.cs). Values are the member names,
-    /// except where the same key is read through the string table elsewhere (noted).
-    /// </summary>
+    // Keys, names, types and states of the hospital interactions
+    // (BriroViaAndroid/Assets/objectinteractions.cs). Values are the member names,
+    // except where the same key is read through the string table elsewhere (noted).
     internal static class k
     {
-        /// <summary>Person type excluded from beds: S(14802), as in Eat.</summary>
+        // Person type excluded from beds: S(14802), as in Eat.
         public const string pet = "Pet";
 
         // Hold slots

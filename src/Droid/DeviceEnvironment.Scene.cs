@@ -8,21 +8,17 @@ using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace App.Sync
 {
-    /// <summary>
-    /// The session's links to the game scene (the touches GameLayer hands over for the objects),
-    /// the progress view that may cover the game, the background save and this app's part of the
-    /// suite handshake.
-    /// </summary>
+    // The session's links to the game scene (the touches GameLayer hands over for the objects),
+    // the progress view that may cover the game, the background save and this app's part of the
+    // suite handshake.
     partial class DeviceEnvironment
     {
-        /// <summary>A view shown over the game while work goes on (null when none is showing).</summary>
+        // A view shown over the game while work goes on (null when none is showing).
         private static ProgressView progressView;
 
-        /// <summary>
-        /// A view covering the game while something runs (a save before another app of the suite is
-        /// started): while it shows and takes touches, GameLayer passes no touch to the game.
-        /// Making one shows it; Dismiss takes it away.
-        /// </summary>
+        // A view covering the game while something runs (a save before another app of the suite is
+        // started): while it shows and takes touches, GameLayer passes no touch to the game.
+        // Making one shows it; Dismiss takes it away.
         internal sealed class ProgressView
         {
             private readonly ViewSprite view;
@@ -51,13 +47,13 @@ namespace App.Sync
             }
         }
 
-        /// <summary>The progress view now showing, or null.</summary>
+        // The progress view now showing, or null.
         public static ProgressView GetProgressView()
         {
             return progressView;
         }
 
-        /// <summary>A finger went down on an object: the scene picks it up (tap actions, drag start).</summary>
+        // A finger went down on an object: the scene picks it up (tap actions, drag start).
         public void TouchesBegan(TouchEvent touches)
         {
             GamePlacement.GameScene scene = Options;
@@ -67,7 +63,7 @@ namespace App.Sync
             }
         }
 
-        /// <summary>A finger that holds an object moved: the scene drags it.</summary>
+        // A finger that holds an object moved: the scene drags it.
         public void TouchesMoved(TouchEvent touches)
         {
             GamePlacement.GameScene scene = Options;
@@ -77,7 +73,7 @@ namespace App.Sync
             }
         }
 
-        /// <summary>A finger that holds an object went up: the scene drops it.</summary>
+        // A finger that holds an object went up: the scene drops it.
         public void TouchesEnded(TouchEvent touches)
         {
             GamePlacement.GameScene scene = Options;
@@ -87,12 +83,10 @@ namespace App.Sync
             }
         }
 
-        /// <summary>
-        /// This app's side of the suite handshake (HandleForeground, and the setup activity another app
-        /// of the suite starts): the marker files the other apps look for in this app's folder of the
-        /// packages directory, ".nomedia" (installed and set up) and ".version_and_date" (when it last
-        /// ran, and its build).
-        /// </summary>
+        // This app's side of the suite handshake (HandleForeground, and the setup activity another app
+        // of the suite starts): the marker files the other apps look for in this app's folder of the
+        // packages directory, ".nomedia" (installed and set up) and ".version_and_date" (when it last
+        // ran, and its build).
         public static void Prepare()
         {
             try
@@ -108,10 +102,8 @@ namespace App.Sync
             }
         }
 
-        /// <summary>
-        /// The save of StartBackgroundThread (the app leaves the screen and may be ended): the play state,
-        /// whenever the last save was, and the family choice.
-        /// </summary>
+        // The save of StartBackgroundThread (the app leaves the screen and may be ended): the play state,
+        // whenever the last save was, and the family choice.
         private static void RunBackgroundWork()
         {
             try
@@ -126,7 +118,7 @@ namespace App.Sync
             }
         }
 
-        /// <summary>A value of the settings (the family choice and the like); the missing-key marker when unset.</summary>
+        // A value of the settings (the family choice and the like); the missing-key marker when unset.
         public ObjectItem GetSetting(string key)
         {
             if (dataStore == null)
@@ -136,7 +128,7 @@ namespace App.Sync
             return dataStore[key];
         }
 
-        /// <summary>Length in seconds of the last microphone recording (0 when there was none).</summary>
+        // Length in seconds of the last microphone recording (0 when there was none).
         public double getLastRecordingDuration()
         {
             return PlaybackRate > 0f ? FrameCount / (double)PlaybackRate : 0.0;

@@ -27,10 +27,11 @@ namespace ExtensionMethods
         }
 
         // The same test as a plain static method: `using static ExtensionMethods.MyExtensions` makes only
-        // methods that are not extensions callable by their bare name, as in IsEqualToString(name, "fridge").
-        public static bool IsEqualToString(string a, string b, StringComparison comparison = StringComparison.Ordinal)
+        // methods that are not extensions callable by their bare name, as in IsEqualToString(name, "fridge");
+        // its object parameter only sets it apart from the extension.
+        public static bool IsEqualToString(string a, object b)
         {
-            return a != null && b != null && string.Equals(a, b, comparison);
+            return IsEqualToString(a, b as string);
         }
 
         public static float FloatValue(this object o)

@@ -5,11 +5,9 @@ using CocosSharp;
 
 namespace Frames
 {
-    /// <summary>
-    /// A named image (UIImage imageNamed:): its size comes from DeviceEnvironment.GetImageSize (the
-    /// image list, the PNG header or the sprite frame cache); its sprite is made by the engine on
-    /// first use and kept.
-    /// </summary>
+    // A named image (UIImage imageNamed:): its size comes from DeviceEnvironment.GetImageSize (the
+    // image list, the PNG header or the sprite frame cache); its sprite is made by the engine on
+    // first use and kept.
     internal class SpriteCache
     {
         // Names whose size is being looked up on this thread: GetImageSize falls back on
@@ -27,7 +25,7 @@ namespace Frames
             this.imageName = imageName;
         }
 
-        /// <summary>The image of that name (an asset path such as "s/kira1.png", or a sprite frame name); null for no name.</summary>
+        // The image of that name (an asset path such as "s/kira1.png", or a sprite frame name); null for no name.
         public static SpriteCache CreateFromName(string name)
         {
             if (name == null)
@@ -37,13 +35,13 @@ namespace Frames
             return new SpriteCache(name);
         }
 
-        /// <summary>A new sprite showing the named image (the image file, else the sprite frame of that name).</summary>
+        // A new sprite showing the named image (the image file, else the sprite frame of that name).
         public static CCSprite CreateSprite(string name)
         {
             return new CCSprite(name);
         }
 
-        /// <summary>The sprite frame of that name in the engine's frame cache, or null.</summary>
+        // The sprite frame of that name in the engine's frame cache, or null.
         public static CCSpriteFrame GetSpriteFrame(string name)
         {
             if (name == null)
@@ -58,7 +56,7 @@ namespace Frames
             return imageName;
         }
 
-        /// <summary>Size of the image in points; zero when there is no such image.</summary>
+        // Size of the image in points; zero when there is no such image.
         public CCSize GetContentSize()
         {
             if (sizeKnown)
@@ -89,7 +87,7 @@ namespace Frames
             return contentSize;
         }
 
-        /// <summary>The image's sprite, made on first use.</summary>
+        // The image's sprite, made on first use.
         public CCSprite GetOrLoadSprite()
         {
             if (sprite == null)

@@ -74,7 +74,7 @@ namespace GamePlacement {
 			ButtonRotate.ConfigureSprite(rotateImage, Layout.TextAlignment.Left);
 			zoom.AddSubview(ButtonRotate);
 			ButtonRotate.SetLogicalPosition(new CCPoint(160f, 40f));
-			ButtonRotate.RegisterAction(ReturnToTitle, Input.TouchFlags.TouchUpInside);
+			ButtonRotate.RegisterAction(RotateSelected, Input.TouchFlags.TouchUpInside);
 
 			if( UseFastAnimation()) {
 				ButtonUp.SetFrameRect(BriroVia.CGRect.Make(-10f, 260f, 79f, 80f));

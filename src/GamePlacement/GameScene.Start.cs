@@ -18,10 +18,8 @@ namespace GamePlacement
 {
 	internal partial class GameScene
 	{
-		/// <summary>
-		/// Builds the scene (house picture, navigation buttons, tray, weather picker) and loads the house
-		/// from the asset S(10064) (HouseLoadSequence), restoring the saved play state over it.
-		/// </summary>
+		// Builds the scene (house picture, navigation buttons, tray, weather picker) and loads the house
+		// from the asset S(10064) (HouseLoadSequence), restoring the saved play state over it.
 		public void Initialize()
 		{
 			SetupScene ();
@@ -29,14 +27,27 @@ namespace GamePlacement
 			load.Owner = this;
 			load.HouseName = ResourceStrings.ReadResourceString (10064);
 			load.Load ();
+			Inventory.Schedule (ShowRequestedRoom);
 		}
 
-		/// <summary>
-		/// Shows the house's room: when no room is shown (first start, or after ReleaseSelection) the room
-		/// of the preferences S(6568)/S(6588)/S(6604) or else the start room (101,100) is placed.
-		/// A room already shown only brings its views up to date with the house, unless reload is set
-		/// and the house was loaded again: then the new house's room at the same place is shown.
-		/// </summary>
+		// A room asked for from outside (HandleLaunchExtra writes it into the preferences S(6568)/S(6588)/S(6604)
+		// and sets IsEnabled) is shown once the house is still, unless it is the room shown.
+		void ShowRequestedRoom(float dt)
+		{
+			if (!IsEnabled || IsBusy || Inventory.IsAnimating ()) {
+				return;
+			}
+			IsEnabled = false;
+			Room2 room = DeviceEnvironment.GetInstance ().FindFloorByLevel (AppHelper.GetInt (ResourceStrings.ReadResourceString (6568)), AppHelper.GetInt (ResourceStrings.ReadResourceString (6588)));
+			if (room != null && room != SelectedTile) {
+				PlaceTileAt (room, AppHelper.GetInt (ResourceStrings.ReadResourceString (6604)), false);
+			}
+		}
+
+		// Shows the house's room: when no room is shown (first start, or after ReleaseSelection) the room
+		// of the preferences S(6568)/S(6588)/S(6604) or else the start room (101,100) is placed.
+		// A room already shown only brings its views up to date with the house, unless reload is set
+		// and the house was loaded again: then the new house's room at the same place is shown.
 		public void Refresh(bool reload)
 		{
 			if (Inventory == null) {
@@ -67,10 +78,8 @@ namespace GamePlacement
 			HudLayer.RequestRedraw ();
 		}
 
-		/// <summary>
-		/// The app goes to the background (after ReleaseSelection): remembers the room and page shown,
-		/// which ReplaceTileMap and ClearSelectedNode place again.
-		/// </summary>
+		// The app goes to the background (after ReleaseSelection): remembers the room and page shown,
+		// which ReplaceTileMap and ClearSelectedNode place again.
 		public void Suspend()
 		{
 			if (SelectedTile == null) {
@@ -81,7 +90,7 @@ namespace GamePlacement
 			AppHelper.SetInt (ResourceStrings.ReadResourceString (6604), Inventory.GetPageIndex ());
 		}
 
-		/// <summary>Puts down whatever the fingers hold, clears the drag markers and the selection.</summary>
+		// Puts down whatever the fingers hold, clears the drag markers and the selection.
 		public void EndSelection()
 		{
 			ApplyToGroup (currentRoom);
@@ -91,28 +100,24 @@ namespace GamePlacement
 			DeviceEnvironment.SelectedObject = null;
 		}
 
-		/// <summary>The button at the top left of the room: back to the title screen.</summary>
-		public void ReturnToTitle()
+		// The button at the top left of the room: back to the title screen.
+		public void RotateSelected()
 		{
 			if (CurrentMode != null) {
 				CurrentMode.ShowOverlay ();
 			}
 		}
 
-		/// <summary>
-		/// The information about the app and the suite (installed apps, version, device) in a dialog:
-		/// the title's info button, shown when the apps of the suite do not match.
-		/// </summary>
+		// The information about the app and the suite (installed apps, version, device) in a dialog:
+		// the title's info button, shown when the apps of the suite do not match.
 		public static void Trace()
 		{
 			AppHelper.ShowDialog (DeviceEnvironment.BuildDiagnosticInfo ());
 		}
 
-		/// <summary>
-		/// What the title's parent gate opens once held long enough: a dialog for the parents, with the
-		/// diagnostics (the long hold of over 10 s, which also sets S(9286), shows the version only).
-		/// Closing it gives the title its play and gate buttons back.
-		/// </summary>
+		// What the title's parent gate opens once held long enough: a dialog for the parents, with the
+		// diagnostics (the long hold of over 10 s, which also sets S(9286), shows the version only).
+		// Closing it gives the title its play and gate buttons back.
 		public void OpenParentMenu(bool withDiagnostics)
 		{
 			string text;
@@ -129,10 +134,8 @@ namespace GamePlacement
 			});
 		}
 
-		/// <summary>
-		/// One icon of the weather / time-of-day picker: day or night, with rain or snow or neither.
-		/// The first tap opens the picker, a tap on an icon then chooses it (ShowItemDetails).
-		/// </summary>
+		// One icon of the weather / time-of-day picker: day or night, with rain or snow or neither.
+		// The first tap opens the picker, a tap on an icon then chooses it (ShowItemDetails).
 		ItemData CreateAnchor(bool day, bool rain, bool snow)
 		{
 			ItemData item = new ItemData (day, rain, snow);
@@ -146,12 +149,10 @@ namespace GamePlacement
 			return item;
 		}
 
-		/// <summary>
-		/// The end of a touch on an object (DispatchCommand), also made up by ApplyToGroup for objects
-		/// still held: the drop. A custom drag ends itself; swinging and sliding things stop where they
-		/// are; anything else interacts with what it is dropped on and is put down (PutDown), or, over
-		/// the tray, goes back to the storage room.
-		/// </summary>
+		// The end of a touch on an object (DispatchCommand), also made up by ApplyToGroup for objects
+		// still held: the drop. A custom drag ends itself; swinging and sliding things stop where they
+		// are; anything else interacts with what it is dropped on and is put down (PutDown), or, over
+		// the tray, goes back to the storage room.
 		public void UpdatePlacement(TouchEvent touchEvent)
 		{
 			TouchHandler touch = touchEvent.OANEsFI1i0 () as TouchHandler;

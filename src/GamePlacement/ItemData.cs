@@ -2,11 +2,9 @@ using TouchInput;
 
 namespace Items
 {
-    /// <summary>
-    /// An icon of the weather / time-of-day picker (GameScene.CreateAnchor): a button standing for
-    /// one choice. The flags are named as DeviceEnvironment names the settings they set:
-    /// IsMuted = day (night when false), IsRecording = rain, IsDebug = snow.
-    /// </summary>
+    // An icon of the weather / time-of-day picker (GameScene.CreateAnchor): a button standing for
+    // one choice. The flags are named as DeviceEnvironment names the settings they set:
+    // IsMuted = day (night when false), IsRecording = rain, IsDebug = snow.
     internal class ItemData : GestureNode
     {
         private readonly bool isMuted;
@@ -20,19 +18,19 @@ namespace Items
             this.isDebug = isDebug;
         }
 
-        /// <summary>Day (true) or night (false).</summary>
+        // Day (true) or night (false).
         public bool IsMuted
         {
             get { return isMuted; }
         }
 
-        /// <summary>Rain.</summary>
+        // Rain.
         public bool IsRecording
         {
             get { return isRecording; }
         }
 
-        /// <summary>Snow.</summary>
+        // Snow.
         public bool IsDebug
         {
             get { return isDebug; }

@@ -8,12 +8,10 @@ using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace VmQ7FPDlUUjZeJxM0fw
 {
-    /// <summary>
-    /// Process set-up for an activity that another app of the suite may start before (or without)
-    /// the game's MainActivity: the culture the game formats with, and AppCenter, which the
-    /// activity reports to. MainActivity.OnCreate does the same for the game itself, so AppCenter
-    /// is left alone when an activity of the app already runs.
-    /// </summary>
+    // Process set-up for an activity that another app of the suite may start before (or without)
+    // the game's MainActivity: the culture the game formats with, and AppCenter, which the
+    // activity reports to. MainActivity.OnCreate does the same for the game itself, so AppCenter
+    // is left alone when an activity of the app already runs.
     internal static class AppBootstrap
     {
         private static bool appCenterStarted;

@@ -1,10 +1,8 @@
 namespace i0na6E9AVTIP0SmEyk
 {
-    /// <summary>
-    /// Binary plist writer handle passed to ObjectItem.ToBinary (plist-cil's BinaryPropertyListWriter).
-    /// Nothing in the program writes binary plists: it writes XML (ObjectItem.ToXmlPropertyList), and
-    /// reads binary ones through DataSerializer, so the handle carries no state.
-    /// </summary>
+    // Binary plist writer handle passed to ObjectItem.ToBinary (plist-cil's BinaryPropertyListWriter).
+    // Nothing in the program writes binary plists: it writes XML (ObjectItem.ToXmlPropertyList), and
+    // reads binary ones through DataSerializer, so the handle carries no state.
     public class BinaryOutput
     {
     }

@@ -6,7 +6,7 @@ using Lbis1SdFoarcsgxxJj;
 
 namespace lAnkUYRQmg1S2wxIBc
 {
-    /// <summary>Date value of the plist model (NSDate). Plists keep dates in UTC to the second.</summary>
+    // Date value of the plist model (NSDate). Plists keep dates in UTC to the second.
     public class ClockSource : ObjectItem
     {
         private readonly DateTime date;
@@ -59,16 +59,6 @@ namespace lAnkUYRQmg1S2wxIBc
         internal override void ToBinary(BinaryOutput w)
         {
             throw BinaryNotSupported();
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            ascii.Append('"').Append(ToString()).Append('"');
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            ascii.Append("<*D").Append(ToString()).Append('>');
         }
     }
 }

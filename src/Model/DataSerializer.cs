@@ -14,11 +14,9 @@ using vb3oF3Q8KlAUi6Ut9R;
 
 namespace AppUtilities
 {
-    /// <summary>
-    /// Reads property lists (XML, binary or OpenStep/GnuStep ASCII, plain or gzip'd) into the
-    /// program's model: the parsing is plist-cil's, the result is converted into PropertyBag,
-    /// ObjectList, ItemValue, DiffEntry, ClockSource and ImageData.
-    /// </summary>
+    // Reads property lists (XML, binary or OpenStep/GnuStep ASCII, plain or gzip'd) into the
+    // program's model: the parsing is plist-cil's, the result is converted into PropertyBag,
+    // ObjectList, ItemValue, DiffEntry, ClockSource and ImageData.
     public static class DataSerializer
     {
         public static ObjectItem Deserialize(byte[] data)
@@ -41,7 +39,7 @@ namespace AppUtilities
             return FromPlist(PropertyListParser.Parse(data));
         }
 
-        /// <summary>Reads the stream to its end and closes it (callers hand over freshly opened assets).</summary>
+        // Reads the stream to its end and closes it (callers hand over freshly opened assets).
         public static ObjectItem Deserialize(Stream stream)
         {
             if (stream == null)

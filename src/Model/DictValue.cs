@@ -4,7 +4,7 @@ using qMiglTloP2Mgj3wnET;
 
 namespace Lbis1SdFoarcsgxxJj
 {
-    /// <summary>A value kept in a plist as the dict of its numbers (PointValue, RectValue): written as that dict in every format.</summary>
+    // A value kept in a plist as the dict of its numbers (PointValue, RectValue): written as that dict in every format.
     public abstract class DictValue : ObjectItem
     {
         public abstract PropertyBag Plist();
@@ -17,16 +17,6 @@ namespace Lbis1SdFoarcsgxxJj
         internal override void ToBinary(BinaryOutput w)
         {
             Plist().ToBinary(w);
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            Plist().ToASCII(ascii, level);
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            Plist().ToASCIIGnuStep(ascii, level);
         }
     }
 }

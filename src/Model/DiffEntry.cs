@@ -5,7 +5,7 @@ using Lbis1SdFoarcsgxxJj;
 
 namespace Slots
 {
-    /// <summary>Number or boolean value of the plist model (NSNumber): an integer, a real or a boolean.</summary>
+    // Number or boolean value of the plist model (NSNumber): an integer, a real or a boolean.
     public class DiffEntry : ObjectItem
     {
         private enum Kind
@@ -48,14 +48,6 @@ namespace Slots
             }
         }
 
-        public bool IsInteger
-        {
-            get
-            {
-                return kind == Kind.Integer;
-            }
-        }
-
         public bool IsReal
         {
             get
@@ -64,21 +56,16 @@ namespace Slots
             }
         }
 
-        /// <summary>True for a true boolean and for any number other than zero.</summary>
+        // True for a true boolean and for any number other than zero.
         public bool ToBool()
         {
             return doubleValue != 0;
         }
 
-        /// <summary>The value as an integer (a real is truncated, a boolean gives 1 or 0).</summary>
+        // The value as an integer (a real is truncated, a boolean gives 1 or 0).
         public long ToLong()
         {
             return longValue;
-        }
-
-        public int ToInt()
-        {
-            return (int)longValue;
         }
 
         public double ToDouble()
@@ -160,38 +147,6 @@ namespace Slots
         internal override void ToBinary(BinaryOutput w)
         {
             throw BinaryNotSupported();
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            switch (kind)
-            {
-                case Kind.Boolean:
-                    ascii.Append(ToBool() ? "YES" : "NO");
-                    break;
-                case Kind.Integer:
-                    ascii.Append(longValue.ToString(CultureInfo.InvariantCulture));
-                    break;
-                default:
-                    ascii.Append(RealText());
-                    break;
-            }
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            switch (kind)
-            {
-                case Kind.Boolean:
-                    ascii.Append(ToBool() ? "<*BY>" : "<*BN>");
-                    break;
-                case Kind.Integer:
-                    ascii.Append("<*I").Append(longValue.ToString(CultureInfo.InvariantCulture)).Append('>');
-                    break;
-                default:
-                    ascii.Append("<*R").Append(RealText()).Append('>');
-                    break;
-            }
         }
 
         private string RealText()

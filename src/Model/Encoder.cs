@@ -1,6 +1,6 @@
 namespace hBs1EDt0JNp1gZIgUf
 {
-    /// <summary>NSCoder-style archive handle taken by DeviceEnvironment(Encoder) and OnStateChanged(Encoder); nothing reads from it.</summary>
+    // NSCoder-style archive handle taken by DeviceEnvironment(Encoder) and OnStateChanged(Encoder); nothing reads from it.
     public class Encoder
     {
     }

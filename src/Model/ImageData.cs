@@ -6,7 +6,7 @@ using Lbis1SdFoarcsgxxJj;
 
 namespace vb3oF3Q8KlAUi6Ut9R
 {
-    /// <summary>Raw bytes of the plist model (NSData), e.g. the pixels a RenderCanvas keeps.</summary>
+    // Raw bytes of the plist model (NSData), e.g. the pixels a RenderCanvas keeps.
     public class ImageData : ObjectItem
     {
         private readonly byte[] bytes;
@@ -49,25 +49,6 @@ namespace vb3oF3Q8KlAUi6Ut9R
         internal override void ToBinary(BinaryOutput w)
         {
             throw BinaryNotSupported();
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            ascii.Append('<');
-            for (int i = 0; i < bytes.Length; i++)
-            {
-                if (i > 0 && i % 4 == 0)
-                {
-                    ascii.Append(' ');
-                }
-                ascii.Append(bytes[i].ToString("x2"));
-            }
-            ascii.Append('>');
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            ToASCII(ascii, level);
         }
     }
 }

@@ -5,7 +5,7 @@ using Lbis1SdFoarcsgxxJj;
 
 namespace Keys2
 {
-    /// <summary>String value of the plist model (NSString).</summary>
+    // String value of the plist model (NSString).
     public class ItemValue : ObjectItem
     {
         private readonly string content;
@@ -55,16 +55,6 @@ namespace Keys2
         internal override void ToBinary(BinaryOutput w)
         {
             throw BinaryNotSupported();
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-            AppendQuoted(ascii, content);
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
-        {
-            AppendQuoted(ascii, content);
         }
     }
 }

@@ -13,12 +13,10 @@ using vb3oF3Q8KlAUi6Ut9R;
 
 namespace Lbis1SdFoarcsgxxJj
 {
-    /// <summary>
-    /// Root of the program's property-list model (NSObject). Plist values are PropertyBag (dict),
-    /// ObjectList (array), ItemValue (string), DiffEntry (number or bool), ClockSource (date) and
-    /// ImageData (data); ObjectMarker stands for "no value" (what a lookup of a missing key returns).
-    /// The game's DHObject, Room2, RenderCanvas and TouchHandler derive from it as well.
-    /// </summary>
+    // Root of the program's property-list model (NSObject). Plist values are PropertyBag (dict),
+    // ObjectList (array), ItemValue (string), DiffEntry (number or bool), ClockSource (date) and
+    // ImageData (data); ObjectMarker stands for "no value" (what a lookup of a missing key returns).
+    // The game's DHObject, Room2, RenderCanvas and TouchHandler derive from it as well.
     public abstract class ObjectItem
     {
         internal const string XmlHeader = "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n"
@@ -29,9 +27,14 @@ namespace Lbis1SdFoarcsgxxJj
 
         internal abstract void ToBinary(BinaryOutput w);
 
-        internal abstract void ToASCII(StringBuilder ascii, int level);
+        // The ASCII writers the game's own subclasses override; the model itself writes no ASCII property lists.
+        internal virtual void ToASCII(StringBuilder ascii, int level)
+        {
+        }
 
-        internal abstract void ToASCIIGnuStep(StringBuilder ascii, int level);
+        internal virtual void ToASCIIGnuStep(StringBuilder ascii, int level)
+        {
+        }
 
         public abstract bool Equals(ObjectItem o);
 
@@ -46,10 +49,8 @@ namespace Lbis1SdFoarcsgxxJj
             return RuntimeHelpers.GetHashCode(this);
         }
 
-        /// <summary>
-        /// References compare as usual, except that "no value" (null or an ObjectMarker) equals
-        /// "no value": callers test lookups both with <c>is ObjectMarker</c> and with <c>== null</c>.
-        /// </summary>
+        // References compare as usual, except that "no value" (null or an ObjectMarker) equals
+        // "no value": callers test lookups both with is ObjectMarker and with == null.
         public static bool operator ==(ObjectItem a, ObjectItem b)
         {
             if (ReferenceEquals(a, b))
@@ -69,7 +70,7 @@ namespace Lbis1SdFoarcsgxxJj
             return o is null || o is ObjectMarker;
         }
 
-        /// <summary>The value as a plain CLR object (string, long/int, double, bool, DateTime, byte[], object[], Dictionary); game objects return themselves.</summary>
+        // The value as a plain CLR object (string, long/int, double, bool, DateTime, byte[], object[], Dictionary); game objects return themselves.
         public virtual object ToObject()
         {
             return this;
@@ -109,7 +110,7 @@ namespace Lbis1SdFoarcsgxxJj
             return new ClockSource(value);
         }
 
-        /// <summary>Wraps a CLR value: null gives the ObjectMarker, model objects are kept as they are.</summary>
+        // Wraps a CLR value: null gives the ObjectMarker, model objects are kept as they are.
         public static ObjectItem FromValue(object value)
         {
             if (value == null)
@@ -165,31 +166,13 @@ namespace Lbis1SdFoarcsgxxJj
             throw new ArgumentException("A " + value.GetType().FullName + " cannot be stored in a property list.");
         }
 
-        /// <summary>The XML property list of this value (UTF-8 declared; every non-ASCII character written as a character reference).</summary>
+        // The XML property list of this value (UTF-8 declared; every non-ASCII character written as a character reference).
         public string ToXmlPropertyList()
         {
             StringBuilder xml = new StringBuilder(XmlHeader);
             ToXml(xml, 0);
             xml.Append("\n</plist>\n");
             return xml.ToString();
-        }
-
-        /// <summary>The OpenStep ASCII property list of this value.</summary>
-        public string ToASCIIPropertyList()
-        {
-            StringBuilder ascii = new StringBuilder();
-            ToASCII(ascii, 0);
-            ascii.Append('\n');
-            return ascii.ToString();
-        }
-
-        /// <summary>The GnuStep ASCII property list of this value (keeps numbers, booleans and dates typed).</summary>
-        public string ToGnuStepASCIIPropertyList()
-        {
-            StringBuilder ascii = new StringBuilder();
-            ToASCIIGnuStep(ascii, 0);
-            ascii.Append('\n');
-            return ascii.ToString();
         }
 
         internal static ObjectItem DeepCopyOf(ObjectItem item)
@@ -207,7 +190,7 @@ namespace Lbis1SdFoarcsgxxJj
 
         internal static NotSupportedException BinaryNotSupported()
         {
-            return new NotSupportedException("The model writes XML and ASCII property lists; binary ones are only read (DataSerializer).");
+            return new NotSupportedException("The model writes XML property lists; binary ones are only read (DataSerializer).");
         }
 
         internal static void Indent(StringBuilder text, int level)
@@ -247,44 +230,6 @@ namespace Lbis1SdFoarcsgxxJj
                     xml.Append("&#x").Append(code.ToString("X")).Append(';');
                 }
             }
-        }
-
-        internal static void AppendQuoted(StringBuilder ascii, string text)
-        {
-            ascii.Append('"');
-            foreach (char c in text)
-            {
-                switch (c)
-                {
-                    case '"':
-                        ascii.Append("\\\"");
-                        break;
-                    case '\\':
-                        ascii.Append("\\\\");
-                        break;
-                    case '\n':
-                        ascii.Append("\\n");
-                        break;
-                    case '\r':
-                        ascii.Append("\\r");
-                        break;
-                    case '\t':
-                        ascii.Append("\\t");
-                        break;
-                    default:
-                        // non-ASCII text is kept as it is (plist-cil's reader takes it as UTF-8, not as \U escapes)
-                        if (c < ' ' || c == 0x7F || char.IsSurrogate(c))
-                        {
-                            ascii.Append("\\U").Append(((int)c).ToString("x4"));
-                        }
-                        else
-                        {
-                            ascii.Append(c);
-                        }
-                        break;
-                }
-            }
-            ascii.Append('"');
         }
     }
 }

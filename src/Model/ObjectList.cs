@@ -6,10 +6,8 @@ using Lbis1SdFoarcsgxxJj;
 
 namespace FFSfZwiZ2YPCeakbbT
 {
-    /// <summary>
-    /// Ordered list of the plist model (NSMutableArray): holders, pending entries, trails.
-    /// Values added are wrapped by ObjectItem.FromValue (null becomes the ObjectMarker).
-    /// </summary>
+    // Ordered list of the plist model (NSMutableArray): holders, pending entries, trails.
+    // Values added are wrapped by ObjectItem.FromValue (null becomes the ObjectMarker).
     public class ObjectList : ObjectCollection, IEnumerable<ObjectItem>
     {
         private readonly List<ObjectItem> items;
@@ -66,7 +64,7 @@ namespace FFSfZwiZ2YPCeakbbT
             items.RemoveAt(index);
         }
 
-        /// <summary>Removes the first element equal to the value.</summary>
+        // Removes the first element equal to the value.
         public bool Remove(ObjectItem value)
         {
             int index = IndexOf(value);
@@ -100,16 +98,10 @@ namespace FFSfZwiZ2YPCeakbbT
             items.Clear();
         }
 
-        /// <summary>The first element, or the ObjectMarker when the list is empty.</summary>
+        // The first element, or the ObjectMarker when the list is empty.
         public ObjectItem FirstObject()
         {
             return items.Count > 0 ? items[0] : ObjectMarker.Missing;
-        }
-
-        /// <summary>The last element, or the ObjectMarker when the list is empty.</summary>
-        public ObjectItem LastObject()
-        {
-            return items.Count > 0 ? items[items.Count - 1] : ObjectMarker.Missing;
         }
 
         public ObjectItem[] GetArray()
@@ -117,7 +109,7 @@ namespace FFSfZwiZ2YPCeakbbT
             return items.ToArray();
         }
 
-        /// <summary>A new list holding the same elements.</summary>
+        // A new list holding the same elements.
         public ObjectList Copy()
         {
             ObjectList copy = new ObjectList(items.Count);
@@ -125,7 +117,7 @@ namespace FFSfZwiZ2YPCeakbbT
             return copy;
         }
 
-        /// <summary>A copy whose nested bags and lists are copies too; other values are shared.</summary>
+        // A copy whose nested bags and lists are copies too; other values are shared.
         public ObjectList MutableDeepCopy()
         {
             ObjectList copy = new ObjectList(items.Count);
@@ -184,38 +176,13 @@ namespace FFSfZwiZ2YPCeakbbT
             xml.Append("<array>\n");
             foreach (ObjectItem item in items)
             {
-                if (WriteElement(xml, xml.Length, item, level + 1, TextFormat.Xml))
+                if (WriteElement(xml, xml.Length, item, level + 1))
                 {
                     xml.Append('\n');
                 }
             }
             Indent(xml, level);
             xml.Append("</array>");
-        }
-
-        internal override void WriteASCII(StringBuilder ascii, int level, TextFormat format)
-        {
-            ascii.Append("(\n");
-            int written = 0;
-            foreach (ObjectItem item in items)
-            {
-                int start = ascii.Length;
-                if (written > 0)
-                {
-                    ascii.Append(",\n");
-                }
-                Indent(ascii, level + 1);
-                if (WriteElement(ascii, start, item, level + 1, format))
-                {
-                    written++;
-                }
-            }
-            if (written > 0)
-            {
-                ascii.Append('\n');
-            }
-            Indent(ascii, level);
-            ascii.Append(')');
         }
     }
 }

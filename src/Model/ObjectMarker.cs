@@ -4,11 +4,9 @@ using Lbis1SdFoarcsgxxJj;
 
 namespace Attachments
 {
-    /// <summary>
-    /// "No value" of the plist model: what a lookup of a missing key (or an empty list's first
-    /// element) returns, so that callers can test <c>is ObjectMarker</c>. Its text is null, it
-    /// equals null under ==, and it is never stored in a bag nor written to a plist.
-    /// </summary>
+    // "No value" of the plist model: what a lookup of a missing key (or an empty list's first
+    // element) returns, so that callers can test is ObjectMarker. Its text is null, it
+    // equals null under ==, and it is never stored in a bag nor written to a plist.
     public class ObjectMarker : ObjectItem
     {
         public static readonly ObjectMarker Missing = new ObjectMarker();
@@ -38,14 +36,6 @@ namespace Attachments
         }
 
         internal override void ToBinary(BinaryOutput w)
-        {
-        }
-
-        internal override void ToASCII(StringBuilder ascii, int level)
-        {
-        }
-
-        internal override void ToASCIIGnuStep(StringBuilder ascii, int level)
         {
         }
     }

@@ -7,7 +7,7 @@ using Slots;
 
 namespace BriroVia.Points
 {
-    /// <summary>A CCPoint kept in a plist (NSValue of a CGPoint); written as the dict {x, y}.</summary>
+    // A CCPoint kept in a plist (NSValue of a CGPoint); written as the dict {x, y}.
     public class PointValue : DictValue
     {
         private CCPoint point;
@@ -39,7 +39,7 @@ namespace BriroVia.Points
             point = new CCPoint(NumberIn(plist, "x"), NumberIn(plist, "y"));
         }
 
-        /// <summary>The number under a key of a geometry dict (a number or a numeric string; 0 when missing).</summary>
+        // The number under a key of a geometry dict (a number or a numeric string; 0 when missing).
         internal static float NumberIn(PropertyBag plist, string key)
         {
             ObjectItem value = plist[key];

@@ -6,10 +6,8 @@ using Lbis1SdFoarcsgxxJj;
 
 namespace qMiglTloP2Mgj3wnET
 {
-    /// <summary>
-    /// String-keyed dictionary of the plist model (NSMutableDictionary): object state, save files,
-    /// plist payloads. A missing key reads as the ObjectMarker; storing null or an ObjectMarker removes the key.
-    /// </summary>
+    // String-keyed dictionary of the plist model (NSMutableDictionary): object state, save files,
+    // plist payloads. A missing key reads as the ObjectMarker; storing null or an ObjectMarker removes the key.
     public class PropertyBag : ObjectCollection, IEnumerable<KeyValuePair<string, ObjectItem>>
     {
         private readonly Dictionary<string, ObjectItem> dict;
@@ -44,7 +42,7 @@ namespace qMiglTloP2Mgj3wnET
             }
         }
 
-        /// <summary>A copy of the keys (like allKeys), so the bag may change while they are walked.</summary>
+        // A copy of the keys (like allKeys), so the bag may change while they are walked.
         public ICollection<string> Keys
         {
             get
@@ -71,7 +69,7 @@ namespace qMiglTloP2Mgj3wnET
             return ObjectMarker.Missing;
         }
 
-        /// <summary>Stores a value (wrapped by ObjectItem.FromValue) under a key; null or an ObjectMarker removes the key.</summary>
+        // Stores a value (wrapped by ObjectItem.FromValue) under a key; null or an ObjectMarker removes the key.
         public void SetObjectForKey(object value, string key)
         {
             ObjectItem item = FromValue(value);
@@ -100,7 +98,7 @@ namespace qMiglTloP2Mgj3wnET
             dict.Clear();
         }
 
-        /// <summary>A copy whose nested bags and lists are copies too; other values are shared.</summary>
+        // A copy whose nested bags and lists are copies too; other values are shared.
         public PropertyBag MutableDeepCopy()
         {
             PropertyBag copy = new PropertyBag(dict.Count);
@@ -165,31 +163,13 @@ namespace qMiglTloP2Mgj3wnET
                 xml.Append("<key>");
                 AppendXmlText(xml, entry.Key);
                 xml.Append("</key>\n");
-                if (WriteElement(xml, start, entry.Value, level + 1, TextFormat.Xml))
+                if (WriteElement(xml, start, entry.Value, level + 1))
                 {
                     xml.Append('\n');
                 }
             }
             Indent(xml, level);
             xml.Append("</dict>");
-        }
-
-        internal override void WriteASCII(StringBuilder ascii, int level, TextFormat format)
-        {
-            ascii.Append("{\n");
-            foreach (KeyValuePair<string, ObjectItem> entry in dict)
-            {
-                int start = ascii.Length;
-                Indent(ascii, level + 1);
-                AppendQuoted(ascii, entry.Key);
-                ascii.Append(" = ");
-                if (WriteElement(ascii, start, entry.Value, level + 1, format))
-                {
-                    ascii.Append(";\n");
-                }
-            }
-            Indent(ascii, level);
-            ascii.Append('}');
         }
     }
 }

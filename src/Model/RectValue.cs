@@ -5,7 +5,7 @@ using qMiglTloP2Mgj3wnET;
 
 namespace BriroVia.Wrappers
 {
-    /// <summary>A CGRect kept in a plist (NSValue of a CGRect), e.g. an object's part rectangles; written as the dict {x, y, w, h}.</summary>
+    // A CGRect kept in a plist (NSValue of a CGRect), e.g. an object's part rectangles; written as the dict {x, y, w, h}.
     internal class RectValue : DictValue
     {
         private CGRect rect;

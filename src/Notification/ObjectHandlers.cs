@@ -5,26 +5,24 @@ using BriroVia;
 
 namespace Notification
 {
-    /// <summary>
-    /// The change hub: every DHObject mutation, re-parenting and removal, and every change of an
-    /// object view's look, is passed on to the handlers listening here (the shared-play session
-    /// mirrors them to other devices). IsActive tells the object code that this device is following
-    /// another device's house, so local set-up (stacks, physics) must be left to that device.
-    /// </summary>
+    // The change hub: every DHObject mutation, re-parenting and removal, and every change of an
+    // object view's look, is passed on to the handlers listening here (the shared-play session
+    // mirrors them to other devices). IsActive tells the object code that this device is following
+    // another device's house, so local set-up (stacks, physics) must be left to that device.
     internal class ObjectHandlers
     {
         private static ObjectHandlers shared;
 
-        /// <summary>A value of the object changed (after DHObject.Updated and the value setters).</summary>
+        // A value of the object changed (after DHObject.Updated and the value setters).
         public event Action<DHObject> ObjectChanged;
 
-        /// <summary>The object was put back, dropped, worn or taken off: its holder and place changed.</summary>
+        // The object was put back, dropped, worn or taken off: its holder and place changed.
         public event Action<DHObject> ObjectReset;
 
-        /// <summary>The object with this uuid was destroyed.</summary>
+        // The object with this uuid was destroyed.
         public event Action<string> ObjectRemoved;
 
-        /// <summary>The view's look (image, clothes tried on) changed.</summary>
+        // The view's look (image, clothes tried on) changed.
         public event Action<ObjectView> ViewChanged;
 
         private ObjectHandlers()
@@ -40,7 +38,7 @@ namespace Notification
             return shared;
         }
 
-        /// <summary>True while this device follows the house of another device in a shared session.</summary>
+        // True while this device follows the house of another device in a shared session.
         public bool IsActive
         {
             get { return DeviceEnvironment.GetSyncSession().IsFollowing; }
@@ -85,7 +83,7 @@ namespace Notification
             }
         }
 
-        /// <summary>Reports the removal of the object with this uuid (log and handlers).</summary>
+        // Reports the removal of the object with this uuid (log and handlers).
         public static void LogMessage(string uuid)
         {
             AppHelper.InitLogging("Object removed " + uuid);

@@ -88,7 +88,7 @@ namespace BriroVia
 			ViewSprite sprite = new ViewSprite(board.GetContentBounds());
 			board.AddSubview(sprite);
 			sprite.ScaleY = -1f;
-			sprite.Presenter.Sprite.Texture = canvas.CaptureTexture();
+			sprite.Presenter.SetContent(canvas.CaptureTexture());
 			board.AnchorPoint = board.AnchorPoint;
 			sprite.ScaleY = -0.5f;
 			sprite.ScaleX = 0.5f;
@@ -103,7 +103,7 @@ namespace BriroVia
 			{
 				return;
 			}
-			board.GetSubviews()[0].Presenter.Sprite.Texture = board2.CaptureTexture();
+			board.GetSubviews()[0].Presenter.SetContent(board2.CaptureTexture());
         }
 
         public static void Init_oscilloscope(ObjectView view)
@@ -177,7 +177,7 @@ namespace BriroVia
 					}
 					canvas.DrawLine(cCPoint.X, cCPoint.Y, cCPoint2.X, cCPoint2.Y);
 				}
-				view.GetSubviews()[0].Presenter.Sprite.Texture = canvas.CaptureTexture();
+				view.GetSubviews()[0].Presenter.SetContent(canvas.CaptureTexture());
 			}
 			else
 			{

@@ -42,8 +42,6 @@ namespace BriroVia
         {
             var targetObject = (ObjectView)touch.TargetView;
             b2Body groundBody = targetObject.B2Body;
-            if (groundBody == null)
-                return false;
             b2World world = groundBody.World;
             CCPoint location = touch.GetLocationInView(targetObject.RoomView);
 
@@ -125,7 +123,7 @@ namespace BriroVia
                 RenderCanvas ld = targetObject.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14312)) as RenderCanvas;
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
 
-                targetObject.GetSubviews()[0].Presenter.Sprite.Texture = ld.CaptureTexture();
+                targetObject.GetSubviews()[0].Presenter.SetContent(ld.CaptureTexture());
 
             } else if (touch.GetPhase() == TouchPhase.Ended || touch.GetPhase() == TouchPhase.Cancelled)
             {
@@ -135,7 +133,7 @@ namespace BriroVia
                 RenderCanvas ld = (RenderCanvas)targetObject.Object.ObjectValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(14312));
                 ld.DrawThickSegment(location2.X, location2.Y, location1.X, location1.Y);
 
-                targetObject.GetSubviews()[0].Presenter.Sprite.Texture = ld.CaptureTexture();
+                targetObject.GetSubviews()[0].Presenter.SetContent(ld.CaptureTexture());
             }
 
             return true;

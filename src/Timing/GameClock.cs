@@ -10,16 +10,14 @@ using Rooms;
 
 namespace Timing
 {
-    /// <summary>
-    /// The frame clock. HomeLayer.UpdateRefresh hands it every engine frame (Tick); it keeps the
-    /// frame's length for the per-frame code (GetDeltaTime: seconds, the code's nominal frame is
-    /// 0.02 s), runs the per-object animators (the objects' animator_method, an Animations method
-    /// found by name) and the continuous interactions, then steps the rooms' physics and their
-    /// repeating interactions.
-    /// </summary>
+    // The frame clock. HomeLayer.UpdateRefresh hands it every engine frame (Tick); it keeps the
+    // frame's length for the per-frame code (GetDeltaTime: seconds, the code's nominal frame is
+    // 0.02 s), runs the per-object animators (the objects' animator_method, an Animations method
+    // found by name) and the continuous interactions, then steps the rooms' physics and their
+    // repeating interactions.
     internal class GameClock
     {
-        /// <summary>Longest frame passed on: after a stall the world moves at most this much at once.</summary>
+        // Longest frame passed on: after a stall the world moves at most this much at once.
         private const double MaxDeltaTime = 0.1;
 
         private sealed class AnimatorEntry
@@ -43,7 +41,6 @@ namespace Timing
         private readonly List<InteractionEntry> interactions = new List<InteractionEntry>();
         private double deltaTime = 1.0 / 60.0;
 
-        private static DateTime frameNow = DateTime.Now;
         private bool suspended;
 
         private GameClock()
@@ -59,22 +56,13 @@ namespace Timing
             return instance;
         }
 
-        /// <summary>
-        /// The game's clock: the start time plus the frames run since (each at most MaxDeltaTime), which
-        /// on the phone keeps with the wall clock. Drag speeds are measured with it.
-        /// </summary>
-        public static DateTime FrameNow
-        {
-            get { return frameNow; }
-        }
-
-        /// <summary>Length of the current frame in seconds (the engine's frame time, at most MaxDeltaTime).</summary>
+        // Length of the current frame in seconds (the engine's frame time, at most MaxDeltaTime).
         public static double GetDeltaTime()
         {
             return GetInstance().deltaTime;
         }
 
-        /// <summary>The animation method Animations.Xxx(ObjectView) named by the house data, or null.</summary>
+        // The animation method Animations.Xxx(ObjectView) named by the house data, or null.
         public static Action<ObjectView> GetAnimationByName(string name)
         {
             if (string.IsNullOrEmpty(name))
@@ -84,13 +72,13 @@ namespace Timing
             return Animations.GetAction(name);
         }
 
-        /// <summary>True between EndDrop (the room views were released) and EndDrag (a room is placed again).</summary>
+        // True between EndDrop (the room views were released) and EndDrag (a room is placed again).
         public bool IsSuspended
         {
             get { return suspended; }
         }
 
-        /// <summary>Runs the named animator on the view once per frame from now on (one animator per view).</summary>
+        // Runs the named animator on the view once per frame from now on (one animator per view).
         public void RunAnimator(ObjectView view, string methodName)
         {
             if (view == null || string.IsNullOrEmpty(methodName))
@@ -110,7 +98,7 @@ namespace Timing
             animatorByView[view] = entry;
         }
 
-        /// <summary>Checks the view's continuous interaction against the objects it overlaps every frame.</summary>
+        // Checks the view's continuous interaction against the objects it overlaps every frame.
         public void PingInteraction(ObjectView view, ConfigData interaction)
         {
             if (view == null || interaction == null || interaction.GetName() == null)
@@ -130,7 +118,7 @@ namespace Timing
             interactions.Add(entry);
         }
 
-        /// <summary>Forgets the per-frame work of the view and of the views inside it.</summary>
+        // Forgets the per-frame work of the view and of the views inside it.
         public void Detach(ObjectView view)
         {
             if (view == null)
@@ -156,7 +144,7 @@ namespace Timing
             }
         }
 
-        /// <summary>Drops the work of views that were destroyed or are no longer in a room.</summary>
+        // Drops the work of views that were destroyed or are no longer in a room.
         public void Refresh()
         {
             for (int i = animators.Count - 1; i >= 0; i--)
@@ -176,7 +164,7 @@ namespace Timing
             }
         }
 
-        /// <summary>A new scene starts: forget everything and run again.</summary>
+        // A new scene starts: forget everything and run again.
         public void Reset()
         {
             ClearAll();
@@ -184,24 +172,23 @@ namespace Timing
             deltaTime = 1.0 / 60.0;
         }
 
-        /// <summary>The room views were released (the app goes to the background): forget their work and pause.</summary>
+        // The room views were released (the app goes to the background): forget their work and pause.
         public void EndDrop()
         {
             ClearAll();
             suspended = true;
         }
 
-        /// <summary>A room is placed again: run again.</summary>
+        // A room is placed again: run again.
         public void EndDrag()
         {
             suspended = false;
         }
 
-        /// <summary>One engine frame of dt seconds; rooms are the room views (PhysicsLayer) shown by the layer.</summary>
+        // One engine frame of dt seconds; rooms are the room views (PhysicsLayer) shown by the layer.
         public void Tick(HomeLayer rooms, float dt)
         {
             deltaTime = dt > MaxDeltaTime ? MaxDeltaTime : (dt < 0f ? 0.0 : dt);
-            frameNow = frameNow.AddSeconds(deltaTime);
             if (suspended)
             {
                 return;

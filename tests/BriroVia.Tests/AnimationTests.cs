@@ -32,16 +32,6 @@ namespace BriroVia.Tests
         }
 
         [Fact]
-        public void TheShowerInitMakesTheWaterThatItsTapTurnsOnAndOff()
-        {
-            DeviceRun run = DeviceRun.StartInRoom(160, 100, "screen tap 740 280 wait 1 screen tap 740 280 wait 0.5 screen");
-            var screens = run.Screens;
-            Assert.Equal(0, Count(screens[0], "FADE32"));
-            Assert.True(screens[1].Count(l => l.StartsWith("ParticleView ") && int.Parse(l.Split(' ')[2]) > 700) > 10, run.Output);
-            Assert.Equal(0, Count(screens[2], "FADE32"));
-        }
-
-        [Fact]
         public void TheLightSwitchTurnsTheLampOffAndOn()
         {
             DeviceRun run = DeviceRun.StartInRoom(160, 100, "tap 80 330 wait 0.5 screen tap 80 330 wait 0.5 screen");

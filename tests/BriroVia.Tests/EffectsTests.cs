@@ -45,20 +45,14 @@ namespace BriroVia.Tests
         }
 
         [Fact]
-        public void TurningTheShowerOnEmitsWater()
+        public void TurningTheShowerOnEmitsWaterAndOffStopsIt()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + TapFaucet + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen " + TapFaucet + "wait 1 screen " + TapFaucet + "wait 2 screen");
             var screens = run.Screens;
             Assert.Empty(Sprites(screens[0], "ParticleView"));
             // The faucet's splash emitter spans 350 x 380 px around it (760, 160, 80 x 80).
             Assert.True(Sprites(screens[1], "ParticleView").Count(r => Overlaps(r, 560, 0, 464, 640)) >= 20, string.Join("\n", screens[1]));
-        }
-
-        [Fact]
-        public void TurningTheShowerOffStopsTheWater()
-        {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, TapFaucet + "wait 1 " + TapFaucet + "wait 2 screen");
-            Assert.Empty(Sprites(run.LastScreen, "ParticleView"));
+            Assert.Empty(Sprites(screens[2], "ParticleView"));
         }
 
         [Fact]

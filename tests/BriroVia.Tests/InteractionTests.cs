@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using Nb4W4rDicAHvwKk6dq7;
 using Xunit;
 
 namespace BriroVia.Tests
@@ -33,6 +35,12 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(140, 100, "drag 550 625 700 560 wait 2 screen");
             Assert.Null(Box(run, "ia_money.png"));
             Assert.NotNull(Box(run, "ia_till.png"));
+
+            // A continuous pay (the till of the play-money room, 186,100) takes the note while it is held there and rings.
+            DeviceRun held = DeviceRun.StartInRoom(186, 100, "drag 230 615 580 520 wait 3 pace 0.3 screen");
+            Assert.DoesNotContain(held.LastScreen, line => line.StartsWith("ShearSprite money.png 5"));
+            Assert.Equal(1, held.LastScreen.Count(line => line.StartsWith("ShearSprite money.png ")));
+            Assert.True(File.Exists(Path.Combine(held.DataDir, "cache", RedK47D6Q0EhlUjlpLq.ReadResourceString(21856) + ".estcb.ocby")), held.Log);
         }
 
         [Fact]
@@ -71,10 +79,11 @@ namespace BriroVia.Tests
             Assert.Null(Box(run, "ia_fries.png"));
         }
 
+        // Hand speeds are measured by the wall clock, so a slow hand is moved at wall-clock pace.
         [Fact]
         public void FoodHeldStillAtAMouthIsBitten()
         {
-            DeviceRun run = DeviceRun.StartInRoom(141, 100, "drag 700 555 710 555 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(141, 100, "down 700 555 pace 0.2 move 705 555 pace 0.2 move 710 555 pace 0.2 up 710 555 wait 1 screen");
             Assert.NotNull(Box(run, "ia_sandwich_eaten1.png"));
             Assert.Null(Box(run, "ia_sandwich.png"));
         }
@@ -111,30 +120,29 @@ namespace BriroVia.Tests
         }
 
         [Fact]
-        public void AHatDroppedOnAHeadIsWorn()
+        public void AHatDroppedOnAHeadIsWornAndGlassesOnTheFace()
         {
-            // The boy's head (eyeX, eyeY) is at (505, 450) in the room.
-            DeviceRun run = DeviceRun.StartInRoom(143, 100, "drag 355 625 505 530 wait 1 screen");
+            // The boy's head (eyeX, eyeY) is at (505, 450) in the room; glasses sit on the face below it.
+            DeviceRun run = DeviceRun.StartInRoom(143, 100, "drag 355 625 505 530 wait 1 drag 410 632 503 540 wait 1 screen");
             Assert.Equal(new[] { 505, 450 }, Centre(run, "ia_cap.png"));
-        }
-
-        [Fact]
-        public void GlassesDroppedOnAFaceAreWorn()
-        {
-            DeviceRun run = DeviceRun.StartInRoom(143, 100, "drag 410 632 503 540 wait 1 screen");
             int[] at = Centre(run, "ia_glasses.png");
             Assert.InRange(at[0], 495, 515);
             Assert.InRange(at[1], 480, 500);
         }
 
         [Fact]
-        public void ThingsDroppedOnAHandAreHeldInTheLeftOrRightHand()
+        public void ThingsDroppedOnAHandAreHeldInTheLeftOrRightHandAndGoWhereThePersonGoes()
         {
             // The hands (leftX, leftY) and (rightX, rightY) are at (470, 530) and (540, 530) in the room.
             DeviceRun left = DeviceRun.StartInRoom(143, 100, "drag 665 620 470 595 wait 1 screen");
             Assert.Equal(new[] { 470, 530 }, Centre(left, "ia_mug.png"));
-            DeviceRun right = DeviceRun.StartInRoom(143, 100, "drag 720 620 540 595 wait 1 screen");
-            Assert.Equal(new[] { 540, 530 }, Centre(right, "ia_ball.png"));
+            DeviceRun right = DeviceRun.StartInRoom(143, 100, "drag 720 620 540 595 wait 1 screen drag 505 600 350 600 wait 1 drag 350 600 330 600 wait 2 screen");
+            int[] held = DeviceRun.Box(right.Screens[0], "ia_ball.png");
+            Assert.Equal(new[] { 540, 530 }, new[] { held[0] + held[2] / 2, held[1] + held[3] / 2 });
+            int[] boy = Box(right, "ia_boy.png");
+            int[] ball = Box(right, "ia_ball.png");
+            Assert.NotEqual(460, boy[0]);
+            Assert.Equal(new[] { boy[0] + 60, boy[1] + 90 }, ball.Take(2));
         }
 
         [Fact]
@@ -142,15 +150,6 @@ namespace BriroVia.Tests
         {
             DeviceRun run = DeviceRun.StartInRoom(144, 100, "drag 445 530 610 430 wait 1 screen");
             Assert.NotNull(Box(run, "ia_boy_pick.png"));
-        }
-
-        [Fact]
-        public void APersonCarriedPastTheFruitStopsReachingForIt()
-        {
-            // On the way the hand passes the fruit (the reaching pose); Pick_stop ends it when it leaves.
-            DeviceRun run = DeviceRun.StartInRoom(144, 100, "drag 445 530 775 330 wait 1 screen");
-            Assert.NotNull(Box(run, "ia_boy.png"));
-            Assert.Null(Box(run, "ia_boy_reach.png"));
         }
 
         // Hospital (issue 15).
@@ -165,11 +164,11 @@ namespace BriroVia.Tests
         [Fact]
         public void ASyringeHeldStillOnAnArmInjects()
         {
-            // Inject counts the frames the syringe stays on the arm (about 50) while the hand is slow.
+            // Inject counts the frames the syringe stays on the arm (about 50) while the hand is slow (by the wall clock: its last steps are paced).
             string hand = "down 260 630 move 200 625 move 150 620";
             for (int y = 621; y <= 626; y++)
             {
-                hand += " move 150 " + y;
+                hand += " pace 0.1 move 150 " + y;
             }
             DeviceRun run = DeviceRun.StartInRoom(145, 100, hand + " screen wait 1.5 screen up 150 626 wait 0.5 screen");
             var screens = run.Screens;

@@ -43,15 +43,6 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite page.png 800 530 50 60", screens[2]);
         }
 
-        [Fact]
-        public void MoneyPaidAtTheTillIsTaken()
-        {
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, "drag 230 615 580 520 wait 3 pace 0.3 screen");
-            Assert.DoesNotContain(run.LastScreen, line => line.StartsWith("ShearSprite money.png 5"));
-            Assert.Equal(1, run.LastScreen.Count(line => line.StartsWith("ShearSprite money.png ")));
-            Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", S(21856) + ".estcb.ocby")), run.Log);
-        }
-
         // A coin dropped gently on the gumball machine is taken and a gumball rolls out onto the floor.
         [Fact]
         public void ACoinInTheGumballMachineBuysAGumball()

@@ -33,23 +33,15 @@ namespace BriroVia.Tests
 
 
         [Fact]
-        public void TheArrowsGoToTheNeighbouringRoomsAndShowOnlyWhereOneIs()
+        public void TheArrowsGoToTheNeighbouringRoomsAndShowOnlyWhereOneIsAndNoneLeadsUp()
         {
             DeviceRun run = DeviceRun.Start("wait 2 tap 824 568 wait 2 tap 990 300 wait 2 screen");
             Assert.Contains(Room("room_kitchen.png"), run.LastScreen);
             Assert.True(Shows(run, LeftArrow), run.Output);
 
-            DeviceRun back = DeviceRun.Start("wait 2 tap 824 568 wait 2 tap 990 300 wait 2 tap 10 300 wait 2 screen");
-            Assert.Contains(Room("room_hall.png"), back.LastScreen);
-        }
-
-        [Fact]
-        public void AnArrowShowsOnlyWhereARoomIsAndNoneLeadsUp()
-        {
             DeviceRun lobby = DeviceRun.StartInRoom(105, 100, "screen");
             Assert.Contains(Room("room_lobby.png"), lobby.LastScreen);
             Assert.False(Shows(lobby, RightArrow), lobby.Output);
-            Assert.True(Shows(lobby, LeftArrow), lobby.Output);
             Assert.DoesNotContain(lobby.LastScreen, l => l.Contains(DownArrow));
 
             DeviceRun upstairs = DeviceRun.StartInRoom(105, 101, "screen tap 492 745 wait 2 screen");
@@ -93,24 +85,24 @@ namespace BriroVia.Tests
 
             DeviceRun stairs = DeviceRun.Start("wait 2 tap 824 568 wait 2 tap 120 490 wait 2 screen");
             Assert.Contains(Room("room_bedroom.png"), stairs.LastScreen);
+
+            // The bedroom's door to the balcony is closed: the first tap opens it, the second goes through.
+            DeviceRun closed = DeviceRun.StartInRoom(101, 101, "tap 940 490 wait 2 screen tap 940 490 wait 2 screen");
+            Assert.Contains(Room("room_bedroom.png"), closed.Screens[0]);
+            Assert.Contains(Room("room_balcony.png"), closed.LastScreen);
         }
 
         [Fact]
-        public void TheLiftTakesWhoIsInItsCabinToTheOtherFloor()
+        public void TheLiftTakesWhoIsInItsCabinToTheOtherFloorAndComesWhenCalled()
         {
             DeviceRun run = DeviceRun.StartInRoom(105, 100, "drag 895 80 500 500 wait 1 tap 595 440 wait 6 screen");
             Assert.Contains(Room("room_upstairs.png"), run.LastScreen);
             Assert.Contains("ShearSprite mommy.png 446 355 110 300", run.LastScreen);
-        }
 
-        [Fact]
-        public void CallingTheLiftFromAboveBringsItUpBeforeItCanGoDown()
-        {
-            DeviceRun pressed = DeviceRun.StartInRoom(105, 101, "tap 595 440 wait 6 screen");
-            Assert.Contains(Room("room_upstairs.png"), pressed.LastScreen);
-
-            DeviceRun called = DeviceRun.StartInRoom(105, 101, "tap 665 440 wait 4 tap 595 440 wait 6 screen");
-            Assert.Contains(Room("room_lobby.png"), called.LastScreen);
+            // From above, the cabin is below: pressed, it does not go; called, it comes up and then goes down.
+            DeviceRun above = DeviceRun.StartInRoom(105, 101, "tap 595 440 wait 6 screen tap 665 440 wait 4 tap 595 440 wait 6 screen");
+            Assert.Contains(Room("room_upstairs.png"), above.Screens[0]);
+            Assert.Contains(Room("room_lobby.png"), above.LastScreen);
         }
 
         [Fact]

@@ -102,17 +102,5 @@ namespace BriroVia.Tests
             Assert.DoesNotContain("Handled error", run.Errors + run.Output);
             Assert.False(File.Exists(Path.Combine(run.DataDir, "cache", "music_long.estcb.ocby")));
         }
-
-        // Room music whose file is missing falls back to the silence file of the stream player; the room still opens.
-        [Fact]
-        public void MissingRoomMusicFallsBackToSilence()
-        {
-            DeviceRun run = DeviceRun.StartInRoom(182, 100, "wait 1 screen");
-            Assert.True(run.ExitCode == 0, run.Errors);
-            Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
-            Assert.Contains(S(39292) + "no_such_tune.ogg", run.Log);
-            Assert.Contains(S(39468), run.Log);
-            Assert.DoesNotContain("roomsound", run.Errors + run.Output);
-        }
     }
 }

@@ -121,12 +121,11 @@ namespace Counters
 			set
 			{
 				contentBounds = value;
-				if (Sprite.ContentSize.Width > 0f) Sprite.ScaleX = value.size.Width / Sprite.ContentSize.Width;
-				if (Sprite.ContentSize.Height > 0f) Sprite.ScaleY = value.size.Height / Sprite.ContentSize.Height;
+				Sprite.ScaleX = value.size.Width / Sprite.ContentSize.Width;
+				Sprite.ScaleY = value.size.Height / Sprite.ContentSize.Height;
 				frame = CGRect.Make(LocalPosition.X - contentBounds.size.Width * base.AnchorPoint.X, LocalPosition.Y - contentBounds.size.Height * base.AnchorPoint.Y, contentBounds.size.Width, contentBounds.size.Height);
 				if (view != null)
 				{
-					Sprite.Position = new CCPoint(-0.5f * contentBounds.size.Width, -0.5f * contentBounds.size.Height);
 					SetLocalPosition(new CCPoint(view.GetContentBounds().size.Width * ((CCNode)view).AnchorPoint.X, view.GetContentBounds().size.Height * ((CCNode)view).AnchorPoint.Y));
 				}
 				else

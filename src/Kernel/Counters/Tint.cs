@@ -1,6 +1,6 @@
 namespace Rendering
 {
-    /// <summary>A colour multiplier of a sprite node, each channel 0..1 (white = no tint).</summary>
+    // A colour multiplier of a sprite node, each channel 0..1 (white = no tint).
     internal struct Tint
     {
         public float R;

@@ -87,7 +87,7 @@ namespace BriroVia
 					canvas.ClearCanvas();
 				canvas.DrawLineWidth((c - 1) / 4, last / 4f, c / 4, r / 4f, 1f);
 			}
-			view.GetSubviews()[0].Presenter.Sprite.Texture = canvas.CaptureTexture();
+			view.GetSubviews()[0].Presenter.SetContent(canvas.CaptureTexture());
 		}
 
 		public static bool _return_to_mask_holderHolder(ObjectView mask, string holder)

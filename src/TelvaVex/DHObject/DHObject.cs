@@ -173,7 +173,7 @@ namespace BriroVia
 			if (positionTrail.Count > 0)
 			{
 				Collections2.ObjectList last = positionTrail[positionTrail.Count - 1];
-				TimeSpan elapsed = Timing.GameClock.FrameNow.Subtract(((Clocks.ClockSource)last[1]).GetTime());
+				TimeSpan elapsed = DateTime.Now.Subtract(((Clocks.ClockSource)last[1]).GetTime());
 				if (elapsed.TotalSeconds == 0) return;
 
 				CCPoint p1 = ((PointValue)last[0]).GetPoint();

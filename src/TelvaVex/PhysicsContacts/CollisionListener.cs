@@ -36,22 +36,25 @@ namespace PhysicsContacts
 
             objA = (ObjectView)a.GetFixtureA().Body.UserData;
             objB = (ObjectView)a.GetFixtureB().Body.UserData;
-            Collide(objA, a, impulse);
-            Collide(objB, a, impulse);
-        }
+            if (objA == null || objB == null) return;
 
-        // Each body's own collision interactions, Interactions.Name(view, contact, impulse); the room's walls have no view.
-        private static void Collide(ObjectView obj, b2Contact contact, float impulse)
-        {
-            if (obj == null || obj.Object == null) return;
-
-            foreach (var interaction in obj.Object.Interactions)
+            foreach (var interaction in objA.Object.Interactions)
             {
-                if (!interaction.GetIsDirty()) continue;
-                var method = typeof(Interactions).GetMethod(interaction.GetName().Substring(0, 1).ToUpper() + interaction.GetName().Substring(1), new Type[] { typeof(ObjectView), typeof(b2Contact), typeof(float) });
-                if (method != null)
+                if (interaction.GetIsDirty())
                 {
-                    method.Invoke(null, new object[] { obj, contact, impulse });
+                    var methodA = typeof(Interactions).GetMethod(interaction.GetName().Substring(0, 1).ToUpper() + interaction.GetName().Substring(1));
+                    if (methodA != null)
+                    {
+                        methodA.Invoke(null, new object[] { objA, a, impulse });
+                    }
+                }
+
+                foreach (var otherInteraction in objB.Object.Interactions)
+                {
+                    if (!otherInteraction.GetIsDirty()) continue;
+                    var methodB = typeof(Interactions).GetMethod(otherInteraction.GetName().Substring(0, 1).ToUpper() + otherInteraction.GetName().Substring(1));
+                    if (methodB == null) continue;
+                    methodB.Invoke(null, new object[] { objB, a, impulse });
                 }
             }
         }

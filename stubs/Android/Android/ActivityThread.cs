@@ -22,8 +22,6 @@ namespace Android.App
 
         public static event Action<Activity> Paused;
 
-        public static IReadOnlyList<Activity> Activities => stack.ToList();
-
         public static Activity Top => stack.Count > 0 ? stack[stack.Count - 1] : null;
 
         // Intents that went to another app (they start nothing here).
@@ -106,14 +104,6 @@ namespace Android.App
                 {
                     tickers.Add(tick);
                 }
-            }
-        }
-
-        internal static void RemoveTicker(Action tick)
-        {
-            lock (tickers)
-            {
-                tickers.Remove(tick);
             }
         }
 

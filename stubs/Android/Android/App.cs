@@ -76,8 +76,6 @@ namespace Android.App
 
         internal bool IsFinishing { get; private set; }
 
-        internal View ContentView { get; private set; }
-
         internal bool Resumed { get; private set; }
 
         internal Activity ResultTo { get; set; }
@@ -115,7 +113,6 @@ namespace Android.App
 
         public void SetContentView(View view)
         {
-            ContentView = view;
         }
 
         public void SetResult(Result resultCode, Intent data)

@@ -14,14 +14,11 @@ namespace Android.Views
 
         public Context Context { get; }
 
-        // No system bars here, so the listener is kept but visibility never changes by itself.
+        // No system bars here, so visibility never changes by itself and the listener is never called.
         public StatusBarVisibility SystemUiVisibility { get; set; }
-
-        internal IOnSystemUiVisibilityChangeListener SystemUiVisibilityChangeListener { get; private set; }
 
         public void SetOnSystemUiVisibilityChangeListener(IOnSystemUiVisibilityChangeListener l)
         {
-            SystemUiVisibilityChangeListener = l;
         }
 
         public interface IOnSystemUiVisibilityChangeListener

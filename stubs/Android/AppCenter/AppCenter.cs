@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.AppCenter, .Analytics and .Crashes: no network; events and error reports are kept in memory and written to the log (stderr and the app's Serilog log).
+// Stand-in for Microsoft.AppCenter, .Analytics and .Crashes: no network; events and error reports are written to the log (stderr and the app's Serilog log).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -29,26 +29,8 @@ namespace Microsoft.AppCenter.Analytics
 {
     public static class Analytics
     {
-        private static readonly List<KeyValuePair<string, IDictionary<string, string>>> events = new List<KeyValuePair<string, IDictionary<string, string>>>();
-
-        // Every event tracked so far, in order.
-        public static IReadOnlyList<KeyValuePair<string, IDictionary<string, string>>> Events
-        {
-            get
-            {
-                lock (events)
-                {
-                    return events.ToList();
-                }
-            }
-        }
-
         public static void TrackEvent(string name, IDictionary<string, string> properties = null)
         {
-            lock (events)
-            {
-                events.Add(new KeyValuePair<string, IDictionary<string, string>>(name, properties == null ? null : new Dictionary<string, string>(properties)));
-            }
             AppCenter.Log("Analytics event " + name + AppCenter.Describe(properties));
         }
     }
@@ -64,19 +46,16 @@ namespace Microsoft.AppCenter.Crashes
 
     public class ErrorAttachmentLog
     {
-        private ErrorAttachmentLog(string text, string fileName)
+        private ErrorAttachmentLog(string fileName)
         {
-            Text = text;
             FileName = fileName;
         }
-
-        public string Text { get; }
 
         public string FileName { get; }
 
         public static ErrorAttachmentLog AttachmentWithText(string text, string fileName)
         {
-            return new ErrorAttachmentLog(text, fileName);
+            return new ErrorAttachmentLog(fileName);
         }
     }
 
@@ -98,7 +77,6 @@ namespace Microsoft.AppCenter.Crashes
 
     public class SentErrorReportEventArgs : EventArgs
     {
-        public ErrorReport Report { get; internal set; }
     }
 
     public class FailedToSendErrorReportEventArgs : EventArgs
@@ -107,8 +85,6 @@ namespace Microsoft.AppCenter.Crashes
 
     public static class Crashes
     {
-        private static readonly List<ErrorReport> reports = new List<ErrorReport>();
-
         public static GetErrorAttachmentsCallback GetErrorAttachments { get; set; }
 
         // A crash report counts as sent once written to the log; writing to the log does not fail, so FailedToSendErrorReport never fires.
@@ -118,21 +94,9 @@ namespace Microsoft.AppCenter.Crashes
         public static event FailedToSendErrorReportEventHandler FailedToSendErrorReport;
 #pragma warning restore CS0067
 
-        // Handled errors (TrackError) and crashes (ReportCrash) so far, in order.
-        public static IReadOnlyList<ErrorReport> Reports
-        {
-            get
-            {
-                lock (reports)
-                {
-                    return reports.ToList();
-                }
-            }
-        }
-
         public static void TrackError(Exception exception, IDictionary<string, string> properties = null, params ErrorAttachmentLog[] attachments)
         {
-            Keep(new ErrorReport(exception, properties == null ? null : new Dictionary<string, string>(properties), attachments ?? new ErrorAttachmentLog[0]), "Handled error");
+            Write(new ErrorReport(exception, properties == null ? null : new Dictionary<string, string>(properties), attachments ?? new ErrorAttachmentLog[0]), "Handled error");
         }
 
         // What AppCenter does when the app dies of an exception: a crash report, with the attachments the app supplies.
@@ -144,16 +108,12 @@ namespace Microsoft.AppCenter.Crashes
             {
                 report.Attachments = (callback(report) ?? Enumerable.Empty<ErrorAttachmentLog>()).ToList();
             }
-            Keep(report, "Crash");
-            SentErrorReport?.Invoke(null, new SentErrorReportEventArgs { Report = report });
+            Write(report, "Crash");
+            SentErrorReport?.Invoke(null, new SentErrorReportEventArgs());
         }
 
-        private static void Keep(ErrorReport report, string kind)
+        private static void Write(ErrorReport report, string kind)
         {
-            lock (reports)
-            {
-                reports.Add(report);
-            }
             AppCenter.Log(kind + " " + report.Exception?.GetType().FullName + ": " + report.Exception?.Message + AppCenter.Describe(report.Properties)
                 + (report.Attachments.Count > 0 ? " attachments: " + string.Join(", ", report.Attachments.Select(a => a.FileName)) : ""));
         }

@@ -79,15 +79,6 @@ namespace CocosSharp
             SetPaused(target, false);
         }
 
-        internal int RunningActionCount(CCNode target)
-        {
-            lock (sync)
-            {
-                Element element;
-                return targets.TryGetValue(target, out element) ? element.States.Count : 0;
-            }
-        }
-
         internal void Update(float dt)
         {
             Element[] elements;

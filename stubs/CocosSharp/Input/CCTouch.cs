@@ -11,7 +11,6 @@ namespace CocosSharp
             Id = id;
             LocationOnScreen = locationOnScreen;
             PreviousLocationOnScreen = locationOnScreen;
-            StartLocationOnScreen = locationOnScreen;
             Location = location;
             PreviousLocation = location;
         }
@@ -22,8 +21,6 @@ namespace CocosSharp
         public CCPoint LocationOnScreen { get; private set; }
 
         public CCPoint PreviousLocationOnScreen { get; private set; }
-
-        internal CCPoint StartLocationOnScreen { get; private set; }
 
         // World (design) coordinates, origin bottom-left.
         public CCPoint Location { get; private set; }
@@ -41,12 +38,9 @@ namespace CocosSharp
 
     public class CCEvent
     {
-        internal CCEvent(CCNode currentTarget)
+        internal CCEvent()
         {
-            CurrentTarget = currentTarget;
         }
-
-        internal CCNode CurrentTarget { get; set; }
 
         internal bool IsStopped { get; set; }
     }
@@ -120,7 +114,7 @@ namespace CocosSharp
                     continue;
                 }
 
-                CCEvent touchEvent = new CCEvent(node);
+                CCEvent touchEvent = new CCEvent();
                 foreach (CCEventListener listener in listeners.ToArray())
                 {
                     CCEventListenerTouchAllAtOnce allAtOnce = listener as CCEventListenerTouchAllAtOnce;

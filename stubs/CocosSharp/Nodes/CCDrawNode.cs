@@ -14,11 +14,6 @@ namespace CocosSharp
 
         public CCBlendFunc BlendFunc { get; set; }
 
-        internal int PrimitiveCount
-        {
-            get { return primitives.Count; }
-        }
-
         public void Clear()
         {
             primitives.Clear();

@@ -33,8 +33,6 @@ namespace CocosSharp
 
         internal List<CCDrawRecord> Draws { get; private set; }
 
-        internal int DrawCount { get; private set; }
-
         // Set by a render texture: draws a visited sprite or draw node into its pixels.
         internal System.Action<CCNode, CCAffineTransform> Painter;
 
@@ -54,7 +52,6 @@ namespace CocosSharp
                 return;
             }
 
-            target.DrawCount++;
             if (target.keepsDraws)
             {
                 target.Draws.Add(new CCDrawRecord(sprite, worldTransform));
@@ -66,7 +63,6 @@ namespace CocosSharp
             if (clear)
             {
                 Draws.Clear();
-                DrawCount = 0;
             }
 
             if (active)

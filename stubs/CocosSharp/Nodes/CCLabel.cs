@@ -1,4 +1,4 @@
-// Stand-in for CocosSharp 1.6: CCLabel keeps its text, font and alignment, and sizes itself with a simple font metric (no glyphs are drawn).
+// Stand-in for CocosSharp 1.6: CCLabel keeps its text and alignment, and sizes itself with a simple font metric (no glyphs are drawn).
 using System;
 using System.Collections.Generic;
 
@@ -6,17 +6,14 @@ namespace CocosSharp
 {
     public sealed class CCLabelFormat
     {
-        private CCLabelFormat(bool systemFont)
+        private CCLabelFormat()
         {
-            IsSystemFont = systemFont;
         }
 
         public static CCLabelFormat SystemFont
         {
-            get { return new CCLabelFormat(true); }
+            get { return new CCLabelFormat(); }
         }
-
-        internal bool IsSystemFont { get; private set; }
     }
 
     public class CCLabel : CCNode
@@ -32,7 +29,6 @@ namespace CocosSharp
 
         public CCLabel(string str, string fntFile, float size)
         {
-            FontName = fntFile;
             systemFontSize = size;
             text = str ?? string.Empty;
             InitAnchorPoint(new CCPoint(0.5f, 0.5f), false);
@@ -40,17 +36,11 @@ namespace CocosSharp
 
         public CCLabel(string str, string fntFile, CCSize dimensions, CCLabelFormat labelFormat)
         {
-            FontName = fntFile;
             systemFontSize = 12f;
             this.dimensions = dimensions;
-            LabelFormat = labelFormat;
             text = str ?? string.Empty;
             InitAnchorPoint(new CCPoint(0.5f, 0.5f), false);
         }
-
-        internal string FontName { get; private set; }
-
-        internal CCLabelFormat LabelFormat { get; private set; }
 
         public virtual string Text
         {

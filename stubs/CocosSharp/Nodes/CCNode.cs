@@ -130,11 +130,6 @@ namespace CocosSharp
             }
         }
 
-        internal CCPoint AnchorPointInPoints
-        {
-            get { return anchorPointInPoints; }
-        }
-
         // Constructors of engine nodes set these without calling the virtual properties a subclass may override.
         internal void InitAnchorPoint(CCPoint value, bool ignoreForPosition)
         {

@@ -4,7 +4,6 @@ namespace CocosSharp
     public class CCScene : CCNode
     {
         private static CCSize? defaultDesignResolution;
-        private static CCSceneResolutionPolicy defaultResolutionPolicy = CCSceneResolutionPolicy.ExactFit;
 
         private readonly CCWindow sceneWindow;
 
@@ -32,7 +31,6 @@ namespace CocosSharp
         public static void SetDefaultDesignResolution(float width, float height, CCSceneResolutionPolicy resPolicy)
         {
             defaultDesignResolution = new CCSize(width, height);
-            defaultResolutionPolicy = resPolicy;
         }
 
         // World (design) units per window pixel, per axis (ExactFit stretches both axes).
@@ -44,11 +42,6 @@ namespace CocosSharp
             }
 
             return window != null ? window.WindowSizeInPixels : new CCSize(DeviceHost.ScreenWidth, DeviceHost.ScreenHeight);
-        }
-
-        internal static CCSceneResolutionPolicy ResolutionPolicy
-        {
-            get { return defaultResolutionPolicy; }
         }
     }
 

@@ -42,15 +42,7 @@ namespace CocosSharp
 
         public CCSprite(string fileName, CCRect? texRectInPixels = null)
         {
-            CCTexture2D loaded = CCTextureCache.SharedTextureCache.AddImage(fileName);
-            if (!loaded.HasImage && CCSpriteFrameCache.SharedSpriteFrameCache.Contains(fileName))
-            {
-                InitWithTexture(null, null, false);
-                SpriteFrame = CCSpriteFrameCache.SharedSpriteFrameCache[fileName];
-                return;
-            }
-
-            InitWithTexture(loaded, texRectInPixels, false);
+            InitWithTexture(CCTextureCache.SharedTextureCache.AddImage(fileName), texRectInPixels, false);
         }
 
         public static CCSize DefaultTexelToContentSizeRatios
@@ -157,16 +149,7 @@ namespace CocosSharp
             set { base.Visible = value; }
         }
 
-        public override void UpdateColor()
-        {
-            CCColor4B color = new CCColor4B(DisplayedColor.R, DisplayedColor.G, DisplayedColor.B, DisplayedOpacity);
-            quads[0].BottomLeft.Colors = color;
-            quads[0].BottomRight.Colors = color;
-            quads[0].TopLeft.Colors = color;
-            quads[0].TopRight.Colors = color;
-        }
-
-        // Rebuilds the quad: vertex positions over the content size, texture coordinates of the texture rect, colours.
+        // Rebuilds the quad: vertex positions over the content size.
         protected virtual void UpdateSpriteTextureQuadsCallback(ref CCV3F_C4B_T2F_Quad[] quads)
         {
             float width = ContentSize.Width;
@@ -175,36 +158,6 @@ namespace CocosSharp
             quads[0].BottomRight.Vertices = new CCVertex3F(width, 0f, 0f);
             quads[0].TopLeft.Vertices = new CCVertex3F(0f, height, 0f);
             quads[0].TopRight.Vertices = new CCVertex3F(width, height, 0f);
-
-            float left = 0f;
-            float right = 1f;
-            float top = 0f;
-            float bottom = 1f;
-            if (texture != null && texture.PixelsWide > 0 && texture.PixelsHigh > 0)
-            {
-                left = textureRectInPixels.Origin.X / texture.PixelsWide;
-                right = (textureRectInPixels.Origin.X + textureRectInPixels.Size.Width) / texture.PixelsWide;
-                top = textureRectInPixels.Origin.Y / texture.PixelsHigh;
-                bottom = (textureRectInPixels.Origin.Y + textureRectInPixels.Size.Height) / texture.PixelsHigh;
-            }
-
-            if (flipY)
-            {
-                float swap = top;
-                top = bottom;
-                bottom = swap;
-            }
-
-            quads[0].BottomLeft.TexCoords = new CCTex2F(left, bottom);
-            quads[0].BottomRight.TexCoords = new CCTex2F(right, bottom);
-            quads[0].TopLeft.TexCoords = new CCTex2F(left, top);
-            quads[0].TopRight.TexCoords = new CCTex2F(right, top);
-            UpdateColor();
-        }
-
-        internal CCV3F_C4B_T2F_Quad Quad
-        {
-            get { return quads[0]; }
         }
 
         protected override void VisitRenderer(ref CCAffineTransform worldTransform)

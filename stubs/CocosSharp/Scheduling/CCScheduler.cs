@@ -159,28 +159,6 @@ namespace CocosSharp
             SetPaused(target, false);
         }
 
-        internal bool IsScheduled(Action<float> selector, ICCUpdatable target)
-        {
-            lock (sync)
-            {
-                Entry entry;
-                if (!entries.TryGetValue(target, out entry))
-                {
-                    return false;
-                }
-
-                foreach (Timer timer in entry.Timers)
-                {
-                    if (timer.Selector == selector)
-                    {
-                        return true;
-                    }
-                }
-
-                return false;
-            }
-        }
-
         // One frame: the actions first, then the timers of every target that is not paused.
         internal void Update(float dt)
         {

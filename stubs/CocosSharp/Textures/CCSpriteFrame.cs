@@ -1,6 +1,4 @@
-// Stand-in for CocosSharp 1.6: sprite frames (a texture region and its content size) and the shared frame cache.
-using System;
-using System.Collections.Generic;
+// Stand-in for CocosSharp 1.6: sprite frames (a texture region and its content size) and the shared frame cache, which holds none.
 
 namespace CocosSharp
 {
@@ -30,8 +28,6 @@ namespace CocosSharp
     {
         private static readonly CCSpriteFrameCache shared = new CCSpriteFrameCache();
 
-        private readonly Dictionary<string, CCSpriteFrame> frames = new Dictionary<string, CCSpriteFrame>(StringComparer.Ordinal);
-
         internal CCSpriteFrameCache()
         {
         }
@@ -45,25 +41,9 @@ namespace CocosSharp
         {
             get
             {
-                CCSpriteFrame frame;
-                if (name != null && frames.TryGetValue(name, out frame))
-                {
-                    return frame;
-                }
-
                 CCLog.Log("CCSpriteFrameCache: frame '{0}' not found", name);
                 return null;
             }
-        }
-
-        internal bool Contains(string name)
-        {
-            return name != null && frames.ContainsKey(name);
-        }
-
-        internal void AddSpriteFrame(CCSpriteFrame frame, string name)
-        {
-            frames[name] = frame;
         }
     }
 }

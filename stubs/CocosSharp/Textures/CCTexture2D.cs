@@ -1,8 +1,9 @@
-// Stand-in for CocosSharp 1.6: textures (size from the PNG header, pixels decoded into an in-memory Texture2D on demand) and the texture cache.
+// Stand-in for CocosSharp 1.6: textures (size from the image header, pixels decoded by StbImageSharp into an in-memory Texture2D on demand) and the texture cache.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using Microsoft.Xna.Framework.Graphics;
+using StbImageSharp;
 
 namespace CocosSharp
 {
@@ -38,17 +39,16 @@ namespace CocosSharp
         public CCTexture2D(byte[] data, CCSurfaceFormat pixelFormat = CCSurfaceFormat.Color, bool mipMap = false)
         {
             IsAntialiased = true;
-            int width;
-            int height;
-            if (PngReader.TryReadSize(data, out width, out height))
+            ImageInfo? info = data == null ? null : ImageInfo.FromStream(new MemoryStream(data, false));
+            if (info.HasValue)
             {
-                PixelsWide = width;
-                PixelsHigh = height;
+                PixelsWide = info.Value.Width;
+                PixelsHigh = info.Value.Height;
                 encodedData = data;
             }
             else
             {
-                CCLog.Log("CCTexture2D: the image data is not a PNG ({0} bytes); the texture is empty", data == null ? 0 : data.Length);
+                CCLog.Log("CCTexture2D: the data is not an image ({0} bytes); the texture is empty", data == null ? 0 : data.Length);
             }
         }
 
@@ -70,8 +70,6 @@ namespace CocosSharp
             IsAntialiased = true;
             Name = name;
             sourcePath = path;
-            int width;
-            int height;
             if (path == null)
             {
                 return;
@@ -79,15 +77,21 @@ namespace CocosSharp
 
             try
             {
-                if (PngReader.TryReadSize(path, out width, out height))
+                ImageInfo? info;
+                using (FileStream stream = File.OpenRead(path))
                 {
-                    PixelsWide = width;
-                    PixelsHigh = height;
+                    info = ImageInfo.FromStream(stream);
+                }
+
+                if (info.HasValue)
+                {
+                    PixelsWide = info.Value.Width;
+                    PixelsHigh = info.Value.Height;
                 }
                 else
                 {
                     sourcePath = null;
-                    CCLog.Log("CCTexture2D: {0} is not a PNG; the texture is empty", path);
+                    CCLog.Log("CCTexture2D: {0} is not an image; the texture is empty", path);
                 }
             }
             catch (IOException e)
@@ -117,16 +121,6 @@ namespace CocosSharp
 
         // Made from pixels (a Texture2D or a render target) rather than from an image file or image data.
         internal bool MadeFromPixels { get; private set; }
-
-        internal bool HasImage
-        {
-            get { return xnaTexture != null || encodedData != null || sourcePath != null; }
-        }
-
-        internal CCSize ContentSizeInPixels
-        {
-            get { return new CCSize(PixelsWide, PixelsHigh); }
-        }
 
         public Texture2D XNATexture
         {
@@ -158,12 +152,14 @@ namespace CocosSharp
             }
 
             Texture2D texture = new Texture2D(CCApplication.XnaDeviceManager.GraphicsDevice, PixelsWide, PixelsHigh, false, SurfaceFormat.Color);
-            int width;
-            int height;
-            byte[] pixels = PngReader.Decode(data, out width, out height);
-            if (pixels == null)
+            byte[] pixels;
+            try
             {
-                CCLog.Log("CCTexture2D: cannot decode {0}; its pixels stay transparent", Name ?? sourcePath ?? "image data");
+                pixels = ImageResult.FromMemory(data, ColorComponents.RedGreenBlueAlpha).Data;
+            }
+            catch (Exception e)
+            {
+                CCLog.Log("CCTexture2D: cannot decode {0}: {1}; its pixels stay transparent", Name ?? sourcePath ?? "image data", e.Message);
                 return texture;
             }
 

@@ -17,24 +17,9 @@ namespace CocosSharp
         public float Z { get; set; }
     }
 
-    internal struct CCTex2F
-    {
-        internal float U;
-        internal float V;
-
-        internal CCTex2F(float u, float v)
-        {
-            U = u;
-            V = v;
-        }
-    }
-
     public struct CCV3F_C4B_T2F
     {
         public CCVertex3F Vertices;
-
-        internal CCColor4B Colors;
-        internal CCTex2F TexCoords;
     }
 
     public struct CCV3F_C4B_T2F_Quad

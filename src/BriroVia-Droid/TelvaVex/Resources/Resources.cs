@@ -113,8 +113,8 @@ namespace GameApp
 			InitializeAll(application, mainWindow);
 			if (firstLaunch)
 			{
-				HandleLaunchExtra();
 				DeviceEnvironment.Options.Refresh(false);
+				HandleLaunchExtra();
 			}
 			DeviceEnvironment.StartAsyncSync();
 		}
@@ -139,10 +139,6 @@ namespace GameApp
 					}
 					handlingExtra = true;
 					session.IsEnabled = true;
-					if (session.CurrentRoom == null)
-					{
-						session.Refresh(false);
-					}
 				}
 				DeviceEnvironment.CurrentActivity.Intent.RemoveExtra(ReadResourceString(6628));
 			}
@@ -274,10 +270,6 @@ namespace GameApp
 				return;
 			}
 
-			if (session != null)
-			{
-				HandleLaunchExtra();
-			}
 			Tuple<string, int> latest = DeviceEnvironment.FindLatestLogFile(0);
 			string logFile = latest?.Item1;
 			if (logFile != null && !logFile.Equals(ReadResourceString(7156)))
@@ -305,6 +297,10 @@ namespace GameApp
 				}
 			}
 			GC.Collect();
+			if (session != null)
+			{
+				HandleLaunchExtra();
+			}
 		}
 
 		private void OnDelayedResume()
@@ -318,12 +314,12 @@ namespace GameApp
 					splash.PlayIntro();
 				}
 			}
-			HandleLaunchExtra();
 			GameScene current = DeviceEnvironment.Options;
 			if (current != null)
 			{
 				current.ClearSelectedNode();
 			}
+			HandleLaunchExtra();
 		}
 
 		private void ResumeWorker()

@@ -266,7 +266,7 @@ namespace BriroVia
 
             holding_view.DrawShadowSegment(temp.Value.X, temp.Value.Y, point.X, point.Y);
             eraser.Object.TempObject("eraser_temp_coord", point);
-            boardView.GetSubviews()[0].Presenter.Sprite.Texture = holding_view.CaptureTexture();
+            boardView.GetSubviews()[0].Presenter.SetContent(holding_view.CaptureTexture());
 
             if (eraser.Object.Name.IsEqualToString("blackboard_rag"))
             {

@@ -8,11 +8,9 @@ namespace App.Sync
 {
     internal partial class DeviceEnvironment
     {
-        /// <summary>
-        /// This app's own play state, as ArchiveLogs writes it (FilesDir + S(6954) / S(38856), a gzip
-        /// plist): what RestoreHouseFromDiff applies when no app of the suite offers a newer one.
-        /// Null when there is none or it cannot be read.
-        /// </summary>
+        // This app's own play state, as ArchiveLogs writes it (FilesDir + S(6954) / S(38856), a gzip
+        // plist): what RestoreHouseFromDiff applies when no app of the suite offers a newer one.
+        // Null when there is none or it cannot be read.
         private static string ReadOwnSave()
         {
             string path = Path.Combine(AppHelper.GetFilesDirPath() + StringTable.ReadResourceString(6954), StringTable.ReadResourceString(38856));

@@ -82,7 +82,7 @@ internal partial class DeviceEnvironment
 		}
 		catch (Exception ex)
 		{
-			if (!(ex is Java.IO.FileNotFoundException))
+			if (ex is Java.IO.FileNotFoundException)
 			{
 				AppHelper.InitLogging(RedK47D6Q0EhlUjlpLq.ReadResourceString(35574));
 			}

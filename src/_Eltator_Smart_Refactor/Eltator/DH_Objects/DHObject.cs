@@ -41,7 +41,7 @@ namespace BriroVia {
 					dho.UpdateImage(dho.CurrentImageFile());
 
 					RectValue r = GetRectForFetcher(key, false);
-					if(key.IsEqualToString("InReceptacle") && r != null) {
+					if(key.IsEqualToString("InReceptacle")) {
 						dho.Center = new CCPoint(CGRect.GetMidX(r.GetRect()), CGRect.GetMinY(r.GetRect()) + dho.Height / 2.0f);
 					}
 					else if(r != null && r.GetRect().size.Width > 0.0f) {

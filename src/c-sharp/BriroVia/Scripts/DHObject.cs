@@ -128,8 +128,8 @@ namespace BriroVia
 			}
 			else
 			{
-				// or the game's clock
-				return Timing.GameClock.FrameNow;
+				// or the current time
+				return DateTime.Now;
 			}
 		}
 

@@ -64,7 +64,7 @@ namespace Audio
 			{
 				if ((int)Android.OS.Build.VERSION.SdkInt > 26)
 				{
-					isSmallFile[path] = AssetLength(path) < 100000L;
+					isSmallFile[path] = AppUtilities.AppHelper.GetAssetLength("file:///android_asset/" + path) < 100000L;
 				}
 				else
 				{
@@ -86,20 +86,6 @@ namespace Audio
 			}
 
 			player.LoadFile(path);
-        }
-
-        // Length of the music asset (where the players open it, S(32232)+file); a missing one counts as large, so the
-        // stream player plays its silence instead.
-        private static long AssetLength(string path)
-        {
-            try
-            {
-                return AppUtilities.AppHelper.GetAssetLength(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(32232) + path);
-            }
-            catch (Exception)
-            {
-                return long.MaxValue;
-            }
         }
 
         public float GetCurrentTime()

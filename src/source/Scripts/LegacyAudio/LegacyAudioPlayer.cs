@@ -10,12 +10,10 @@ using Nb4W4rDicAHvwKk6dq7;
 
 namespace LegacyAudio
 {
-    /// <summary>
-    /// The music/long-sound player of Audio.SoundEffect2 on Android 4.2 and older (API 17 and
-    /// lower): one MediaPlayer on the asset, started again when it completes, so the sound loops
-    /// until stopped like the gapless player used on newer systems. A file that cannot be opened
-    /// plays the silence asset instead.
-    /// </summary>
+    // The music/long-sound player of Audio.SoundEffect2 on Android 4.2 and older (API 17 and
+    // lower): one MediaPlayer on the asset, started again when it completes, so the sound loops
+    // until stopped like the gapless player used on newer systems. A file that cannot be opened
+    // plays the silence asset instead.
     internal class LegacyAudioPlayer : Java.Lang.Object, IAudioPlayer, MediaPlayer.IOnCompletionListener
     {
         private readonly SoundEffect2 owner;
@@ -116,7 +114,7 @@ namespace LegacyAudio
             }
         }
 
-        /// <summary>Length in seconds (1 when the file could not be loaded).</summary>
+        // Length in seconds (1 when the file could not be loaded).
         public float Duration
         {
             get
