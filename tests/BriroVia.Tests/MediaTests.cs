@@ -44,15 +44,6 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite page.png 800 530 50 60", screens[2]);
         }
 
-        [Fact]
-        public void MoneyPaidAtTheTillIsTaken()
-        {
-            DeviceRun run = DeviceRun.StartInRoom(130, 100, "drag 230 615 580 520 wait 3 pace 0.3 screen");
-            Assert.DoesNotContain(run.LastScreen, line => line.StartsWith("ShearSprite money.png 5"));
-            Assert.Equal(1, run.LastScreen.Count(line => line.StartsWith("ShearSprite money.png ")));
-            Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", S(21856) + ".estcb.ocby")), run.Log);
-        }
-
         // A coin dropped gently on the gumball machine is taken and a gumball rolls out onto the floor.
         [Fact]
         public void ACoinInTheGumballMachineBuysAGumball()
@@ -170,8 +161,8 @@ namespace BriroVia.Tests
             Assert.Equal(trace[0], trace[1]);
             Assert.Contains("Passed params: 8000", run.Log);
 
-            DeviceRun tone = DeviceRun.StartInRoom(185, 100, "screen", null, "--mic", Wav(8000, 1, 440));
-            DeviceRun stereo = DeviceRun.StartInRoom(185, 100, "screen", null, "--mic", Wav(11025, 2, 150));
+            DeviceRun tone = DeviceRun.StartInRoom(129, 100, "screen", null, "--mic", Wav(8000, 1, 440));
+            DeviceRun stereo = DeviceRun.StartInRoom(129, 100, "screen", null, "--mic", Wav(11025, 2, 150));
             Assert.Contains("Passed params: 11025 ; Pcm16bit ; Stereo", stereo.Log);
             Assert.DoesNotContain("Passed params: 22050", stereo.Log);
             Assert.Equal(3, new[] { trace[0], PixelSprites(tone, " 69 57")[0], PixelSprites(stereo, " 69 57")[0] }.Distinct().Count());

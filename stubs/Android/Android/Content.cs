@@ -370,7 +370,8 @@ namespace Android.Content
         }
     }
 
-    // Content URIs answer only what was published on the device (DeviceSettings.PutContent); anything else is not found.
+    // Content URIs answer only what was published on the device (DeviceSettings.PutContent); anything else is not found, or
+    // for another app's external-storage document, not granted.
     public class ContentResolver : Java.Lang.Object
     {
         internal ContentResolver()
@@ -381,6 +382,10 @@ namespace Android.Content
         {
             string text = uri?.ToString() ?? "";
             byte[] data = text.StartsWith("content://", StringComparison.Ordinal) ? DeviceSettings.GetContent(text) : null;
+            if (data == null && text.StartsWith("content://com.android.externalstorage.documents/", StringComparison.Ordinal))
+            {
+                throw new Java.Lang.SecurityException("Permission Denial: no access granted to " + text);
+            }
             if (data == null)
             {
                 throw new Java.IO.FileNotFoundException("No content provider: " + text);

@@ -50,6 +50,13 @@ namespace Java.Lang
         {
         }
     }
+
+    public class SecurityException : RuntimeException
+    {
+        public SecurityException(string message) : base(message)
+        {
+        }
+    }
 }
 
 namespace Java.Util
