@@ -139,6 +139,76 @@ namespace BriroVia.Tests
             Assert.Equal(6, Count(run.LastScreen, "an_rope_link.png"));
         }
 
+        // The handlers of the other animation files (issue 32), each named by an object of a room that fits
+        // it; a run goes through several rooms, opened as another app opens one (grid places as noted).
+
+        private static string OpenRoom(int x, int y)
+        {
+            return " open launchData=room/" + x + "/" + y + " wait 2 tap 824 568 wait 2 ";
+        }
+
+        [Fact]
+        public void FoodCourtStacksFillTheBurgerScreenChangesAndTheShopBasketFills()
+        {
+            // Food court (162,100): Init_stack, Init_fork_stack, Init_fries_stack, Burgerscreens; shop (161,100): Init_lollipops.
+            DeviceRun run = DeviceRun.StartInRoom(162, 100, "screen wait 12 screen" + OpenRoom(161, 100) + "screen");
+            var screens = run.Screens;
+            Assert.Equal(10, Count(screens[0], "an_hotdog_bun.png"));
+            Assert.Equal(9, Count(screens[0], "an_fork.png"));
+            Assert.Equal(15, Count(screens[0], "an_fries_box.png"));
+            Assert.InRange(Enumerable.Range(1, 5).Sum(i => Count(screens[1], "an_burger_picture" + i + ".png")), 1, 2);
+            Assert.Equal(8, Count(screens[2], "an_lollipop.png"));
+        }
+
+        [Fact]
+        public void KitchenAndHospitalThingsAnswerATap()
+        {
+            // Kitchen (102,100): Stoveinit and Stove, Microwave; hospital (163,100): Toggle_lightbox.
+            DeviceRun run = DeviceRun.StartInRoom(102, 100, "tap 930 540 wait 1 screen tap 630 245 wait 0.5 screen" + OpenRoom(163, 100) + "tap 120 120 wait 0.5 screen");
+            var screens = run.Screens;
+            Assert.Contains(screens[0], l => l.StartsWith("RainParticle "));
+            Assert.NotNull(DeviceRun.Box(screens[1], "an_microknob_on.png"));
+            Assert.NotNull(DeviceRun.Box(screens[2], "an_lightbox_on.png"));
+        }
+
+        [Fact]
+        public void BedroomLightsLampAndBlankets()
+        {
+            // Bedroom (101,101): Bed_light, Blanket_init_blue; living room (103,100): Lamp; bedroom (142,100): Blanket_top_bunk.
+            DeviceRun run = DeviceRun.StartInRoom(101, 101, "tap 485 350 wait 0.5 screen" + OpenRoom(103, 100) + "tap 230 560 wait 0.5 screen" + OpenRoom(142, 100) + "screen");
+            var screens = run.Screens;
+            Assert.NotNull(DeviceRun.Box(screens[0], "an_ceiling_light_on.png"));
+            Assert.Equal(new[] { 475, 585, 80, 30 }, DeviceRun.Box(screens[0], "an_blanket_blue.png"));
+            Assert.NotNull(DeviceRun.Box(screens[1], "an_lamp_shade_on.png"));
+            Assert.Equal(new[] { 880, 306, 140, 48 }, DeviceRun.Box(screens[2], "an_bunk.png"));
+        }
+
+        [Fact]
+        public void GardenPlayroomAndPlaygroundAnimatorsRun()
+        {
+            // Garden (144,100): Flag, Create_footprints, Snowball; playroom (130,100): Bouncer; playground (147,100): ApplyCarBlend.
+            DeviceRun run = DeviceRun.StartInRoom(144, 100, "screen wait 0.1 screen wait 0.1 screen wait 0.1 screen" + OpenRoom(130, 100) + "screen" + OpenRoom(147, 100) + "wait 1");
+            var screens = run.Screens;
+            Assert.True(screens.Take(4).Select(screen => screen.Single(l => l.Contains(" an_flag")).Split(' ')[1]).Distinct().Count() > 1);
+            Assert.Contains(screens[0], l => l.Split(' ')[1].StartsWith("footprint_"));
+            Assert.Null(DeviceRun.Box(screens[0], "an_snowball.png"));
+            Assert.Equal(590, DeviceRun.Box(screens[4], "an_bouncy_ball.png")[1]);
+            Assert.Contains("Playing sound effect: car.estcb", run.Log);
+        }
+
+        [Fact]
+        public void BathroomOfficeAndStreetMachines()
+        {
+            // Bathroom (170,100): Washing_machine, Hairdryer; copy room (183,100): Printer_init, Change_monitor; street (165,100): Car_init.
+            DeviceRun run = DeviceRun.StartInRoom(170, 100, "tap 80 600 wait 0.55 screen" + OpenRoom(183, 100) + "tap 850 390 wait 0.3 screen" + OpenRoom(165, 100) + "screen");
+            var screens = run.Screens;
+            Assert.NotEqual(new[] { 110, 520, 80, 60 }, DeviceRun.Box(screens[0], "an_washing_drum.png"));
+            Assert.NotNull(DeviceRun.Box(screens[0], "an_hairdryer_on.png"));
+            Assert.Null(DeviceRun.Box(screens[1], "an_label_page.png"));
+            Assert.NotNull(DeviceRun.Box(screens[1], "an_monitor2.png"));
+            Assert.Equal(new[] { 560, 578, 951, 577 }, screens[2].Where(l => l.Contains(" an_car_wheel.png ")).SelectMany(l => l.Split(' ').Skip(2).Take(2).Select(int.Parse)));
+        }
+
         // Dispatch rules.
 
         [Fact]
