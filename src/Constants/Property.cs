@@ -17,7 +17,7 @@ namespace BriroVia
         public const string ToiletRollStateComplete = "";
 
         /// <summary>Hold slot of a clothes rail: S(29366), as in CustomDrags.Hanger_rail_helper.</summary>
-        public const string Hook = "on_rail";
+        public const string Hook = "rail";
 
         /// <summary>Position_state of a towel hung on the wall; the room loader leaves it in place: S(8234).</summary>
         public const string WallHang = "hanging";

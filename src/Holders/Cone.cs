@@ -5,7 +5,7 @@ namespace BriroVia
 {
 	using CocosSharp;
 
-	class Holders
+	partial class Holders
 	{
 		public static void Cone (ObjectView cone)
 		{

@@ -8,10 +8,16 @@ namespace BriroVia.Tests
     // Interactions method found by name and run while a thing is dragged over its partner or dropped on it.
     // The rooms are in the house data at grid x 140-147, y 100: shop, food court, bedroom, living room,
     // garden, hospital, school, playground. A dragged thing rides with its bottom 45 px above the finger
-    // (a person with its centre on the finger); a drag moves it in 10 frames.
+    // (a person with its centre on the finger); a drag moves it in 10 frames. Issue 32 adds one object a
+    // file (and its partner) to the living room, food court, balcony (102,101), bathroom (170,100), school and shop.
     public class InteractionTests
     {
-
+        // A thing carried to (x2, y2) and let go there when it has come to rest.
+        private static string Put(int x1, int y1, int x2, int y2)
+        {
+            string end = " move " + x2 + " " + y2;
+            return "down " + x1 + " " + y1 + " move " + (x1 + x2) / 2 + " " + (y1 + y2) / 2 + end + end + end + " up " + x2 + " " + y2 + " ";
+        }
 
         private static int[] Box(DeviceRun run, string image)
         {
@@ -199,6 +205,66 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(147, 100, "drag 425 530 630 530 wait 1 screen");
             int[] at = Centre(run, "ia_girl_ride.png");
             Assert.Equal(new[] { 640, 520 }, at);
+        }
+
+        // Issue 32: one handler a file.
+
+        [Fact]
+        public void TheVaseTheBookshelfAndTheBinTakeWhatIsPutOnThem()
+        {
+            // Vase (Android/Classes), Open_book (milatix), Bin (TelvaVex/src/BriroVia).
+            DeviceRun run = DeviceRun.StartInRoom(143, 100, Put(215, 610, 890, 640) + Put(265, 625, 110, 380) + Put(790, 632, 970, 660) + "wait 1 screen");
+            Assert.Equal(new[] { 875, 540 }, Box(run, "ia_flower_in_vase.png").Take(2));
+            Assert.NotNull(Box(run, "ia_book_open.png"));
+            Assert.Null(Box(run, "ia_banana_peel.png"));
+        }
+
+        [Fact]
+        public void ChopsticksRestingOnSushiPickItUpAndTheCanteenBasketTakesFruit()
+        {
+            // Stick_sushi (BriroViaS/Food.cs) wants the tips slow on the sushi; Canteen_place_in_basket (CSFood) is a surface rule.
+            string slow = "";
+            for (int x = 151; x <= 158; x++)
+            {
+                slow += " move " + x + " 730";
+            }
+            DeviceRun run = DeviceRun.StartInRoom(141, 100, "down 60 620 move 100 680 move 140 720" + slow + " move 300 600 up 300 600 " + Put(220, 620, 930, 560) + "wait 1 screen");
+            Assert.InRange(Box(run, "ia_sushi.png")[0] - Box(run, "ia_chopsticks.png")[0], -10, 10);
+            Assert.Null(Box(run, "ia_apple.png"));
+        }
+
+        [Fact]
+        public void AChildHeldOverTheHammockLiesDown()
+        {
+            // Sleep_hover (NativeContentProject).
+            DeviceRun run = DeviceRun.StartInRoom(102, 101, "down 245 530 move 450 525 move 660 520 move 660 520 screen up 660 520");
+            Assert.NotNull(DeviceRun.Box(run.Screens[0], "ia_boy_lying.png"));
+        }
+
+        [Fact]
+        public void ANewToiletRollFillsTheEmptyHolder()
+        {
+            // Replace_toilet_roll (PelneTix, bathroom).
+            DeviceRun run = DeviceRun.StartInRoom(170, 100, Put(320, 620, 300, 465) + "wait 1 screen");
+            Assert.NotNull(Box(run, "ia_roll_holder.png"));
+        }
+
+        [Fact]
+        public void TheCrayonGoesBackInItsBoxAndThePaperIntoTheInTray()
+        {
+            // Return_pencil (Projects/TelvaVex/Models); Intray (Zallafen), where the tray lays the paper.
+            DeviceRun run = DeviceRun.StartInRoom(146, 100, Put(660, 630, 800, 670) + Put(525, 632, 930, 670) + "wait 1 screen");
+            Assert.Null(Box(run, "ia_crayon.png"));
+            Assert.Equal(new[] { 893, 608 }, Box(run, "ia_paper.png").Take(2));
+        }
+
+        [Fact]
+        public void ShoppingPutOnTheConveyorStandsOnItsBelt()
+        {
+            // Sm_conveyer_place (TelvaVex/Assets/interactions.cs): on the belt, up to 19 px into it.
+            DeviceRun run = DeviceRun.StartInRoom(140, 100, Put(340, 610, 110, 660) + "wait 1 screen");
+            int[] milk = Box(run, "ia_milk.png");
+            Assert.InRange(milk[1] + milk[3], 560, 579);
         }
     }
 }
