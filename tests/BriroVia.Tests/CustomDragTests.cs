@@ -126,21 +126,21 @@ namespace BriroVia.Tests
             string pull = "";
             for (int y = 600; y >= 330; y -= 30)
             {
-                pull += " move 165 " + y;
+                pull += " move 345 " + y;
             }
-            DeviceRun run = DeviceRun.StartInRoom(144, 100, "down 165 630" + pull + " move 200 300 up 200 300 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(144, 100, "down 345 630" + pull + " move 380 300 up 380 300 wait 1 screen");
             List<int[]> flowers = Sprites(run, "ia_flower.png")[0];
             Assert.Equal(2, flowers.Count);
-            Assert.Contains(flowers, f => f[0] == 160 && f[2] == 9);
+            Assert.Contains(flowers, f => f[0] == 340 && f[2] == 9);
         }
 
         [Fact]
         public void ASliceTakenFromThePizzaBoxLeavesTheNextInIt()
         {
             // Pizza (1.1.2-26-gf28e6e9cf-repo): the box counts down and holds a new slice.
-            DeviceRun run = DeviceRun.StartInRoom(162, 100, "down 930 620 move 930 580 move 800 500 move 700 450 up 700 450 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(162, 100, "down 470 620 move 470 580 move 350 500 move 250 450 up 250 450 wait 1 screen");
             Assert.NotNull(DeviceRun.Box(run.LastScreen, "ia_pizza_box_3.png"));
-            Assert.Equal(new[] { 905, 675 }, Sprites(run, "ia_pizza_slice.png")[0].Select(s => s[0]).OrderByDescending(x => x));
+            Assert.Equal(new[] { 445, 225 }, Sprites(run, "ia_pizza_slice.png")[0].Select(s => s[0]).OrderByDescending(x => x));
         }
 
         [Fact]

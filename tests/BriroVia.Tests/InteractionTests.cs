@@ -213,7 +213,7 @@ namespace BriroVia.Tests
         public void TheVaseTheBookshelfAndTheBinTakeWhatIsPutOnThem()
         {
             // Vase (Android/Classes), Open_book (milatix), Bin (TelvaVex/src/BriroVia).
-            DeviceRun run = DeviceRun.StartInRoom(143, 100, Put(215, 610, 890, 640) + Put(265, 625, 110, 380) + Put(790, 632, 970, 660) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(143, 100, Put(215, 610, 890, 640) + Put(265, 625, 670, 360) + Put(790, 632, 970, 660) + "wait 1 screen");
             Assert.Equal(new[] { 875, 540 }, Box(run, "ia_flower_in_vase.png").Take(2));
             Assert.NotNull(Box(run, "ia_book_open.png"));
             Assert.Null(Box(run, "ia_banana_peel.png"));
@@ -245,7 +245,7 @@ namespace BriroVia.Tests
         public void ANewToiletRollFillsTheEmptyHolder()
         {
             // Replace_toilet_roll (PelneTix, bathroom).
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, Put(320, 620, 300, 465) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(170, 100, Put(360, 620, 300, 465) + "wait 1 screen");
             Assert.NotNull(Box(run, "ia_roll_holder.png"));
         }
 
@@ -253,9 +253,9 @@ namespace BriroVia.Tests
         public void TheCrayonGoesBackInItsBoxAndThePaperIntoTheInTray()
         {
             // Return_pencil (Projects/TelvaVex/Models); Intray (Zallafen), where the tray lays the paper.
-            DeviceRun run = DeviceRun.StartInRoom(146, 100, Put(660, 630, 800, 670) + Put(525, 632, 930, 670) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(146, 100, Put(660, 630, 850, 670) + Put(585, 632, 950, 670) + "wait 1 screen");
             Assert.Null(Box(run, "ia_crayon.png"));
-            Assert.Equal(new[] { 893, 608 }, Box(run, "ia_paper.png").Take(2));
+            Assert.Equal(new[] { 913, 608 }, Box(run, "ia_paper.png").Take(2));
         }
 
         [Fact]
