@@ -15,7 +15,7 @@ namespace BriroVia
         public const string ToiletRollStateComplete = "";
 
         // Hold slot of a clothes rail: S(29366), as in CustomDrags.Hanger_rail_helper.
-        public const string Hook = "on_rail";
+        public const string Hook = "rail";
 
         // Position_state of a towel hung on the wall; the room loader leaves it in place: S(8234).
         public const string WallHang = "hanging";
