@@ -366,7 +366,7 @@ namespace Levels
 			{
 				if (item.BoolValue(ReadResourceString(5126)) && !item.IsHeld)
 				{
-					BriroVia.DHObject item2 = item.Copy();
+					BriroVia.DHObject item2 = item.CopyWithChildren(false);
 					this.SavedHeldObjects.Add(item2);
 					item2.Room.RemoveObject(item2);
 				}

@@ -268,11 +268,11 @@ double deltaa,curra, angle, previous, RotationAngleSnapRadius=0.12;
 			curra = touch.Y-hinge.Y;
 			if (curra == 0)
 				curra = 0.00001;
-			angle = -Math.Atan(deltaa / curra) + Object.NumberValue("Rotation");
+			angle = -Math.Atan(deltaa / curra) + Object.NumberValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(10994));
 			if (curra < 0)
 				angle += Math.PI;
-			previous = Object.NumberValue("Rotation");
-			Object.NumberValue("Rotation", angle);
+			previous = Object.NumberValue("angle");
+			Object.NumberValue("angle", angle);
 			deltaa = (angle-previous);
 			if (deltaa > RotationAngleSnapRadius)
 				deltaa = RotationAngleSnapRadius;

@@ -27,7 +27,7 @@ namespace BriroVia
             var M = 5000d;
             var dF = 0.004d;
             double phi = dhObject.Value("angle"); //текущий угол качелей, рад
-            double vt = dhObject.Value("x");
+            double vt = dhObject.Value(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11036));
             double lastA = dhObject.Value("y");
             if (System.Math.Abs(phi) < 0.01)
                 dF = 0d;
@@ -46,7 +46,7 @@ namespace BriroVia
             phi += vt * dt;
 
             dhObject.ValueValue("angle", phi);
-            dhObject.ValueValue("x", vt);
+            dhObject.ValueValue(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(11036), vt);
             dhObject.ValueValue("y", a);
             objectView.Presenter.ApplyAnchor(new CCPoint(0.5f, 0f));
             objectView.SetRotationAngle((float)(phi * 180d / System.Math.PI));

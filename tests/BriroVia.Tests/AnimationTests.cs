@@ -172,5 +172,36 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(101, 100, "tap 940 490 wait 3 screen");
             Assert.Contains("ShearSprite room_kitchen.png 0 0 1024 768", run.LastScreen);
         }
+
+        // Named elsewhere (issue 31). The bedroom (142,100): both curtains drawn (Curtain_parents) and the
+        // room's dark layer and the window background go.
+        [Fact]
+        public void DrawingBothCurtainsLightsTheRoom()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(142, 100, "screen drag 420 100 700 100 wait 1 screen drag 420 250 700 250 wait 1 screen");
+            Assert.Equal(1, Count(run.Screens[0], "big_curtain_layer.png"));
+            Assert.Equal(1, Count(run.Screens[1], "background_base.png"));
+            Assert.Equal(0, Count(run.LastScreen, "big_curtain_layer.png"));
+            Assert.Equal(0, Count(run.LastScreen, "background_base.png"));
+        }
+
+        // The playroom (130,100) shade darkens as its two blinds come down (Classroom_darkness).
+        [Fact]
+        public void LoweringTheBlindsDarkensThePlayroom()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(130, 100, "screen drag 880 238 880 500 wait 1 drag 660 238 660 500 wait 1 screen");
+            Assert.Equal(0, Count(run.Screens[0], "classroom_shade.png"));
+            Assert.Equal(1, Count(run.LastScreen, "classroom_shade.png"));
+        }
+
+        // The shop (186,100) is shaded by day with its light off; tapping the light (Flourescentswitch)
+        // takes the shade away (Storesdaynight).
+        [Fact]
+        public void TheShopLightTakesAwayTheShade()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(186, 100, "screen tap 520 40 wait 1 screen");
+            Assert.Equal(1, Count(run.Screens[0], "shop_shade.png"));
+            Assert.Equal(0, Count(run.LastScreen, "shop_shade.png"));
+        }
     }
 }

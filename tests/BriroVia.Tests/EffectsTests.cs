@@ -89,5 +89,36 @@ namespace BriroVia.Tests
             Assert.DoesNotContain(DeviceRun.StartInRoom(172, 100, "screen").LastScreen, l => l.Contains(" weather_"));
             Assert.Contains(DeviceRun.StartInRoom(170, 100, "screen").LastScreen, l => l.Contains(" weather_day.png "));
         }
+
+        // Emitters (issue 31). The bathroom's toilet flushes when tapped (Flush: a jet of water).
+        [Fact]
+        public void TheToiletFlushesWhenTapped()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen tap 260 560 wait 1 screen");
+            Assert.Empty(Sprites(run.Screens[0], "FountainJet"));
+            Assert.NotEmpty(Sprites(run.LastScreen, "FountainJet"));
+        }
+
+        // The garden (144,100) fountain plays (Fountain_init) and soaks the boy put in it, who then drips (Drip).
+        [Fact]
+        public void TheFountainSoaksTheBoyAndHeDrips()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(144, 100, "screen drag 445 530 200 600 wait 2 screen");
+            Assert.NotEmpty(Sprites(run.Screens[0], "FallView"));
+            Assert.Empty(Sprites(run.Screens[0], "RainDrop"));
+            Assert.NotEmpty(Sprites(run.LastScreen, "RainDrop"));
+        }
+
+        // The running car in the playground (147,100) smokes from its exhaust pipe (Exhaust_init, Exhaust);
+        // the fish tank in the living room (143,100) bubbles (TankBubbles).
+        [Fact]
+        public void TheCarsExhaustSmokesAndTheFishTankBubbles()
+        {
+            DeviceRun street = DeviceRun.StartInRoom(147, 100, "wait 2 screen");
+            Assert.Contains(Sprites(street.LastScreen, "ReverseFadeParticle"), r => Overlaps(r, 690, 620, 80, 60));
+
+            DeviceRun living = DeviceRun.StartInRoom(143, 100, "wait 2 screen");
+            Assert.Contains(Sprites(living.LastScreen, "SnowFlake"), r => Overlaps(r, 100, 300, 160, 120));
+        }
     }
 }

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -199,6 +200,24 @@ namespace BriroVia.Tests
             DeviceRun run = DeviceRun.StartInRoom(147, 100, "drag 425 530 630 530 wait 1 screen");
             int[] at = Centre(run, "ia_girl_ride.png");
             Assert.Equal(new[] { 640, 520 }, at);
+        }
+
+        // Scribble (issue 31): in the school (146,100), the pencil taken from its pot and moved about over the
+        // exercise book scribbles: after a few strokes it makes its sound (chalk). Away from the book it does not.
+        [Fact]
+        public void ThePencilScribblesOnlyOverTheBook()
+        {
+            string over = "", away = "";
+            for (int i = 1; i <= 12; i++)
+            {
+                over += " move " + (470 + i * 4) + " 680 move " + (520 - i * 4) + " 680";
+                away += " move " + (270 + i * 4) + " 680 move " + (320 - i * 4) + " 680";
+            }
+            DeviceRun book = DeviceRun.StartInRoom(146, 100, "drag 625 590 600 560 wait 1 down 600 640" + over + " up 480 680 wait 1");
+            Assert.True(File.Exists(Path.Combine(book.DataDir, "cache", "chalk.estcb.ocby")), book.Output);
+
+            DeviceRun floor = DeviceRun.StartInRoom(146, 100, "drag 625 590 600 560 wait 1 down 600 640" + away + " up 280 680 wait 1");
+            Assert.False(File.Exists(Path.Combine(floor.DataDir, "cache", "chalk.estcb.ocby")));
         }
     }
 }

@@ -52,11 +52,13 @@ namespace BriroVia.Tests
             Assert.True(File.Exists(Path.Combine(run.DataDir, "cache", S(21856) + ".estcb.ocby")), run.Log);
         }
 
-        // A coin dropped gently on the gumball machine is taken and a gumball rolls out onto the floor.
+        // A coin dropped gently on the gumball machine is taken and a gumball rolls out onto the floor. The
+        // machine shows its balls at half size, the one waiting to fall hidden (Holders.Gumball).
         [Fact]
         public void ACoinInTheGumballMachineBuysAGumball()
         {
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, "drag 190 610 120 540 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(186, 100, "screen drag 190 610 120 540 wait 2 screen");
+            Assert.Single(run.Screens[0], line => line.StartsWith("ShearSprite gumball.png ") && line.EndsWith(" 10 10"));
             Assert.DoesNotContain(run.LastScreen, line => line.StartsWith("ShearSprite coin.png "));
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite gumball.png 3"));
         }
@@ -140,6 +142,15 @@ namespace BriroVia.Tests
             Assert.DoesNotContain("#0 ", trace[0]);
             Assert.Equal(trace[0], trace[1]);
             Assert.Contains("Passed params: 8000", run.Log);
+        }
+
+        // The concert hall's (187,100) microphone records an announcement when tapped (Record_announcement).
+        [Fact]
+        public void TheMicrophoneRecordsWhenTapped()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(187, 100, "screen tap 500 540 wait 1 screen");
+            Assert.Contains("ShearSprite microphone.png 480 440 40 200", run.Screens[0]);
+            Assert.Contains("ShearSprite microphone_on.png 480 440 40 200", run.LastScreen);
         }
     }
 }

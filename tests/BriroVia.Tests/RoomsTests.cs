@@ -148,5 +148,29 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite mommy.png 869 10 55 150", screens[1]);
             Assert.Contains("ShearSprite mommy.png 546 355 110 300", screens[2]);
         }
+
+        // Arrows to the other apps (issue 31): the hall's arrow to the school (100,100) and the one to the
+        // house app's room below (101,99) show, when tapped, whether that app is there.
+        [Fact]
+        public void AnArrowToAnotherAppShowsWhetherThatAppIsInstalled()
+        {
+            DeviceRun alone = DeviceRun.Start("wait 2 tap 824 568 wait 2 screen tap 30 180 wait 1 tap 640 720 wait 1 screen");
+            Assert.Contains("ShearSprite arrow.png 0 150 80 60", alone.Screens[0]);
+            Assert.Contains("ShearSprite arrow_normal.png 0 150 80 60", alone.LastScreen);
+            Assert.Contains("ShearSprite arrow_normal.png 600 690 80 60", alone.LastScreen);
+
+            DeviceRun withSchool = DeviceRun.Start("wait 2 tap 824 568 wait 2 tap 30 180 wait 1 screen", null, "--install", "com.brirovia.school,1,1.0.0.15980");
+            Assert.Contains("ShearSprite arrow_down.png 0 150 80 60", withSchool.LastScreen);
+        }
+
+        // The street arrows of the playground (147,100): tapped, the one to the street rises to the menu's
+        // height and the one to the mall's street goes below the room.
+        [Fact]
+        public void TheStreetArrowsMoveToTheirPlaces()
+        {
+            DeviceRun run = DeviceRun.StartInRoom(147, 100, "tap 40 760 wait 1 tap 984 730 wait 1 screen");
+            Assert.Contains("ShearSprite arrow.png 0 718 80 60", run.LastScreen);
+            Assert.Contains("ShearSprite arrow.png 944 770 80 60", run.LastScreen);
+        }
     }
 }
