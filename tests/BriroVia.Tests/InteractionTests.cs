@@ -265,5 +265,23 @@ namespace BriroVia.Tests
             int[] milk = Box(run, "ia_milk.png");
             Assert.InRange(milk[1] + milk[3], 560, 579);
         }
+
+        // Scribble (issue 31): in the school (146,100), the pencil taken from its pot and moved about over the
+        // exercise book scribbles: after a few strokes it makes its sound (chalk). Away from the book it does not.
+        [Fact]
+        public void ThePencilScribblesOnlyOverTheBook()
+        {
+            string over = "", away = "";
+            for (int i = 1; i <= 12; i++)
+            {
+                over += " move " + (470 + i * 4) + " 680 move " + (520 - i * 4) + " 680";
+                away += " move " + (270 + i * 4) + " 680 move " + (320 - i * 4) + " 680";
+            }
+            DeviceRun book = DeviceRun.StartInRoom(146, 100, "drag 625 590 600 560 wait 1 down 600 640" + over + " up 480 680 wait 1");
+            Assert.True(File.Exists(Path.Combine(book.DataDir, "cache", "chalk.estcb.ocby")), book.Output);
+
+            DeviceRun floor = DeviceRun.StartInRoom(146, 100, "drag 625 590 600 560 wait 1 down 600 640" + away + " up 280 680 wait 1");
+            Assert.False(File.Exists(Path.Combine(floor.DataDir, "cache", "chalk.estcb.ocby")));
+        }
     }
 }
