@@ -151,8 +151,8 @@ namespace BriroVia.Tests
         [Fact]
         public void FoodCourtStacksFillTheBurgerScreenChangesAndTheShopBasketFills()
         {
-            // Food court (162,100): Init_stack, Init_fork_stack, Init_fries_stack, Burgerscreens; shop (161,100): Init_lollipops.
-            DeviceRun run = DeviceRun.StartInRoom(162, 100, "screen wait 12 screen" + OpenRoom(161, 100) + "screen");
+            // Food court (120,100): Init_stack, Init_fork_stack, Init_fries_stack, Burgerscreens; shop (119,100): Init_lollipops.
+            DeviceRun run = DeviceRun.StartInRoom(120, 100, "screen wait 12 screen" + OpenRoom(119, 100) + "screen");
             var screens = run.Screens;
             Assert.Equal(10, Count(screens[0], "an_hotdog_bun.png"));
             Assert.Equal(9, Count(screens[0], "an_fork.png"));
@@ -164,8 +164,8 @@ namespace BriroVia.Tests
         [Fact]
         public void KitchenAndHospitalThingsAnswerATap()
         {
-            // Kitchen (102,100): Stoveinit and Stove, Microwave; hospital (163,100): Toggle_lightbox.
-            DeviceRun run = DeviceRun.StartInRoom(102, 100, "tap 930 540 wait 1 screen tap 630 245 wait 0.5 screen" + OpenRoom(163, 100) + "tap 120 120 wait 0.5 screen");
+            // Kitchen (102,100): Stoveinit and Stove, Microwave; hospital (121,100): Toggle_lightbox.
+            DeviceRun run = DeviceRun.StartInRoom(102, 100, "tap 930 540 wait 1 screen tap 630 245 wait 0.5 screen" + OpenRoom(121, 100) + "tap 120 120 wait 0.5 screen");
             var screens = run.Screens;
             Assert.Contains(screens[0], l => l.StartsWith("RainParticle "));
             Assert.NotNull(DeviceRun.Box(screens[1], "an_microknob_on.png"));
@@ -175,8 +175,8 @@ namespace BriroVia.Tests
         [Fact]
         public void BedroomLightsLampAndBlankets()
         {
-            // Bedroom (101,101): Bed_light, Blanket_init_blue; living room (103,100): Lamp; bedroom (142,100): Blanket_top_bunk.
-            DeviceRun run = DeviceRun.StartInRoom(101, 101, "tap 485 350 wait 0.5 screen" + OpenRoom(103, 100) + "tap 230 560 wait 0.5 screen" + OpenRoom(142, 100) + "screen");
+            // Bedroom (101,101): Bed_light, Blanket_init_blue; living room (103,100): Lamp; bedroom (112,100): Blanket_top_bunk.
+            DeviceRun run = DeviceRun.StartInRoom(101, 101, "tap 485 350 wait 0.5 screen" + OpenRoom(103, 100) + "tap 230 560 wait 0.5 screen" + OpenRoom(112, 100) + "screen");
             var screens = run.Screens;
             Assert.NotNull(DeviceRun.Box(screens[0], "an_ceiling_light_on.png"));
             Assert.Equal(new[] { 475, 585, 80, 30 }, DeviceRun.Box(screens[0], "an_blanket_blue.png"));
@@ -187,8 +187,8 @@ namespace BriroVia.Tests
         [Fact]
         public void GardenPlayroomAndPlaygroundAnimatorsRun()
         {
-            // Garden (144,100): Flag, Create_footprints, Snowball; playroom (130,100): Bouncer; playground (147,100): ApplyCarBlend.
-            DeviceRun run = DeviceRun.StartInRoom(144, 100, "screen wait 0.1 screen wait 0.1 screen wait 0.1 screen" + OpenRoom(130, 100) + "screen" + OpenRoom(147, 100) + "wait 1");
+            // Garden (114,100): Flag, Create_footprints, Snowball; playroom (106,100): Bouncer; playground (117,100): ApplyCarBlend.
+            DeviceRun run = DeviceRun.StartInRoom(114, 100, "screen wait 0.1 screen wait 0.1 screen wait 0.1 screen" + OpenRoom(106, 100) + "screen" + OpenRoom(117, 100) + "wait 1");
             var screens = run.Screens;
             Assert.True(screens.Take(4).Select(screen => screen.Single(l => l.Contains(" an_flag")).Split(' ')[1]).Distinct().Count() > 1);
             Assert.Contains(screens[0], l => l.Split(' ')[1].StartsWith("footprint_"));
@@ -200,8 +200,8 @@ namespace BriroVia.Tests
         [Fact]
         public void BathroomOfficeAndStreetMachines()
         {
-            // Bathroom (170,100): Washing_machine, Hairdryer; copy room (183,100): Printer_init, Change_monitor; street (165,100): Car_init.
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "tap 80 600 wait 0.55 screen" + OpenRoom(183, 100) + "tap 850 390 wait 0.3 screen" + OpenRoom(165, 100) + "screen");
+            // Bathroom (107,100): Washing_machine, Hairdryer; copy room (127,100): Printer_init, Change_monitor; street (123,100): Car_init.
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, "tap 80 600 wait 0.55 screen" + OpenRoom(127, 100) + "tap 850 390 wait 0.3 screen" + OpenRoom(123, 100) + "screen");
             var screens = run.Screens;
             Assert.NotEqual(new[] { 110, 520, 80, 60 }, DeviceRun.Box(screens[0], "an_washing_drum.png"));
             Assert.NotNull(DeviceRun.Box(screens[0], "an_hairdryer_on.png"));
@@ -253,33 +253,33 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite room_kitchen.png 0 0 1024 768", run.LastScreen);
         }
 
-        // Named elsewhere (issue 31). The bedroom (142,100): both curtains drawn (Curtain_parents) and the
+        // Named elsewhere (issue 31). The bedroom (112,100): both curtains drawn (Curtain_parents) and the
         // room's dark layer and the window background go.
         [Fact]
         public void DrawingBothCurtainsLightsTheRoom()
         {
-            DeviceRun run = DeviceRun.StartInRoom(142, 100, "screen drag 420 100 700 100 wait 1 screen drag 420 250 700 250 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(112, 100, "screen drag 420 100 700 100 wait 1 screen drag 420 250 700 250 wait 1 screen");
             Assert.Equal(1, Count(run.Screens[0], "big_curtain_layer.png"));
             Assert.Equal(1, Count(run.Screens[1], "background_base.png"));
             Assert.Equal(0, Count(run.LastScreen, "big_curtain_layer.png"));
             Assert.Equal(0, Count(run.LastScreen, "background_base.png"));
         }
 
-        // The playroom (130,100) shade darkens as its two blinds come down (Classroom_darkness).
+        // The playroom (106,100) shade darkens as its two blinds come down (Classroom_darkness).
         [Fact]
         public void LoweringTheBlindsDarkensThePlayroom()
         {
-            DeviceRun run = DeviceRun.StartInRoom(130, 100, "screen drag 880 238 880 500 wait 1 drag 660 238 660 500 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(106, 100, "screen drag 880 238 880 500 wait 1 drag 660 238 660 500 wait 1 screen");
             Assert.Equal(0, Count(run.Screens[0], "classroom_shade.png"));
             Assert.Equal(1, Count(run.LastScreen, "classroom_shade.png"));
         }
 
-        // The shop (186,100) is shaded by day with its light off; tapping the light (Flourescentswitch)
+        // The shop (130,100) is shaded by day with its light off; tapping the light (Flourescentswitch)
         // takes the shade away (Storesdaynight).
         [Fact]
         public void TheShopLightTakesAwayTheShade()
         {
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, "screen tap 520 40 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(130, 100, "screen tap 520 40 wait 1 screen");
             Assert.Equal(1, Count(run.Screens[0], "shop_shade.png"));
             Assert.Equal(0, Count(run.LastScreen, "shop_shade.png"));
         }

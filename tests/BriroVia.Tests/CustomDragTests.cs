@@ -8,8 +8,8 @@ namespace BriroVia.Tests
     // Custom drags (issue 13): CustomDrags.DoDrag runs, for the whole drag, the handler an object's data
     // names under "drag", found by name. The playroom at grid (130,100) holds a trolley, a drawer
     // (po_drawer), blinds whose bottom slat drags them (blinds) and a girl riding a seesaw (seesaw). Issue 32 adds
-    // one drag a file: a doll there, a dress on a rail in the shop (140,100), a flower in the garden (144,100), a
-    // pizza box (162,100), a syringe in the hospital (145,100), a car in the street (148,100), a mop in the bathroom.
+    // one drag a file: a doll there, a dress on a rail in the shop (110,100), a flower in the garden (114,100), a
+    // pizza box (120,100), a syringe in the hospital (115,100), a car in the street (132,100), a mop in the bathroom.
     public class CustomDragTests
     {
         // The rectangles (x, y, w, h) of every sprite showing `image` on each screen the run printed.
@@ -115,7 +115,7 @@ namespace BriroVia.Tests
         public void ADressSlidesAlongTheClothesRail()
         {
             // Hanger_rail (Game/BriroVia): the dress hangs from the rail and follows the finger along it only.
-            DeviceRun run = DeviceRun.StartInRoom(140, 100, "down 110 340 move 130 340 move 150 342 move 180 340 screen up 180 340");
+            DeviceRun run = DeviceRun.StartInRoom(110, 100, "down 110 340 move 130 340 move 150 342 move 180 340 screen up 180 340");
             Assert.Equal(new[] { 150, 297 }, Only(Sprites(run, "ia_dress.png")[0]).Take(2));
         }
 
@@ -128,7 +128,7 @@ namespace BriroVia.Tests
             {
                 pull += " move 345 " + y;
             }
-            DeviceRun run = DeviceRun.StartInRoom(144, 100, "down 345 630" + pull + " move 380 300 up 380 300 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(114, 100, "down 345 630" + pull + " move 380 300 up 380 300 wait 1 screen");
             List<int[]> flowers = Sprites(run, "ia_flower.png")[0];
             Assert.Equal(2, flowers.Count);
             Assert.Contains(flowers, f => f[0] == 340 && f[2] == 9);
@@ -138,7 +138,7 @@ namespace BriroVia.Tests
         public void ASliceTakenFromThePizzaBoxLeavesTheNextInIt()
         {
             // Pizza (1.1.2-26-gf28e6e9cf-repo): the box counts down and holds a new slice.
-            DeviceRun run = DeviceRun.StartInRoom(162, 100, "down 470 620 move 470 580 move 350 500 move 250 450 up 250 450 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(120, 100, "down 470 620 move 470 580 move 350 500 move 250 450 up 250 450 wait 1 screen");
             Assert.NotNull(DeviceRun.Box(run.LastScreen, "ia_pizza_box_3.png"));
             Assert.Equal(new[] { 445, 225 }, Sprites(run, "ia_pizza_slice.png")[0].Select(s => s[0]).OrderByDescending(x => x));
         }
@@ -147,7 +147,7 @@ namespace BriroVia.Tests
         public void ATouchedSyringeComesToTheFinger()
         {
             // Syringe (Assets/Scripts): its middle 25 px above the finger.
-            DeviceRun run = DeviceRun.StartInRoom(145, 100, "down 350 630 screen up 350 630");
+            DeviceRun run = DeviceRun.StartInRoom(115, 100, "down 350 630 screen up 350 630");
             Assert.Contains(Sprites(run, "ia_syringe.png")[0], s => s[0] == 320 && s[1] == 595);
         }
 
@@ -155,7 +155,7 @@ namespace BriroVia.Tests
         public void ACarDrivesAlongTheRoadAndStaysOnIt()
         {
             // ProcessTouch (Assets/Interactions): the street is 1024 high, shown at 0.75.
-            DeviceRun run = DeviceRun.StartInRoom(148, 100, "down 300 610 move 320 610 move 340 610 move 360 610 move 400 500 up 400 500 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(132, 100, "down 300 610 move 320 610 move 340 610 move 360 610 move 400 500 up 400 500 wait 1 screen");
             Assert.Equal(new[] { 270, 570 }, Only(Sprites(run, "ia_toy_car.png")[0]).Take(2));
         }
 
@@ -163,7 +163,7 @@ namespace BriroVia.Tests
         public void TheMopLeansTheWayItIsPushed()
         {
             // Mop (TelvaVex/SpecificCode).
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "down 580 600 move 590 600 move 600 600 move 610 600 screen move 600 600 move 590 600 move 580 600 screen up 580 600");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, "down 580 600 move 590 600 move 600 600 move 610 600 screen move 600 600 move 590 600 move 580 600 screen up 580 600");
             Assert.Single(Sprites(run, "ia_mop_right.png")[0]);
             Assert.Single(Sprites(run, "ia_mop_left.png")[1]);
         }
@@ -172,7 +172,7 @@ namespace BriroVia.Tests
         public void ACarriedDollLooksAbout()
         {
             // Doll (TelvaVex/Assets/Bookworm): "neutral" away from the dressing corner.
-            DeviceRun run = DeviceRun.StartInRoom(130, 100, "down 260 600 move 280 580 move 300 560 move 320 540 screen up 320 540");
+            DeviceRun run = DeviceRun.StartInRoom(106, 100, "down 260 600 move 280 580 move 300 560 move 320 540 screen up 320 540");
             Assert.Single(Sprites(run, "ia_doll_neutral.png")[0]);
         }
     }

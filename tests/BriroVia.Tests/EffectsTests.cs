@@ -88,30 +88,30 @@ namespace BriroVia.Tests
         [Fact]
         public void TheToiletFlushesWhenTapped()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "screen tap 260 560 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, "screen tap 260 560 wait 1 screen");
             Assert.Empty(Sprites(run.Screens[0], "FountainJet"));
             Assert.NotEmpty(Sprites(run.LastScreen, "FountainJet"));
         }
 
-        // The garden (144,100) fountain plays (Fountain_init) and soaks the boy put in it, who then drips (Drip).
+        // The garden (114,100) fountain plays (Fountain_init) and soaks the boy put in it, who then drips (Drip).
         [Fact]
         public void TheFountainSoaksTheBoyAndHeDrips()
         {
-            DeviceRun run = DeviceRun.StartInRoom(144, 100, "screen drag 445 530 200 600 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(114, 100, "screen drag 445 530 200 600 wait 2 screen");
             Assert.NotEmpty(Sprites(run.Screens[0], "FallView"));
             Assert.Empty(Sprites(run.Screens[0], "RainDrop"));
             Assert.NotEmpty(Sprites(run.LastScreen, "RainDrop"));
         }
 
-        // The running car in the playground (147,100) smokes from its exhaust pipe (Exhaust_init, Exhaust);
-        // the fish tank in the living room (143,100) bubbles (TankBubbles).
+        // The running car in the playground (117,100) smokes from its exhaust pipe (Exhaust_init, Exhaust);
+        // the fish tank in the living room (113,100) bubbles (TankBubbles).
         [Fact]
         public void TheCarsExhaustSmokesAndTheFishTankBubbles()
         {
-            DeviceRun street = DeviceRun.StartInRoom(147, 100, "wait 2 screen");
+            DeviceRun street = DeviceRun.StartInRoom(117, 100, "wait 2 screen");
             Assert.Contains(Sprites(street.LastScreen, "ReverseFadeParticle"), r => Overlaps(r, 690, 620, 80, 60));
 
-            DeviceRun living = DeviceRun.StartInRoom(143, 100, "wait 2 screen");
+            DeviceRun living = DeviceRun.StartInRoom(113, 100, "wait 2 screen");
             Assert.Contains(Sprites(living.LastScreen, "SnowFlake"), r => Overlaps(r, 100, 300, 160, 120));
         }
     }

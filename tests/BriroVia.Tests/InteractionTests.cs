@@ -11,7 +11,7 @@ namespace BriroVia.Tests
     // The rooms are in the house data at grid x 110-117, y 100: shop, food court, bedroom, living room,
     // garden, hospital, school, playground. A dragged thing rides with its bottom 45 px above the finger
     // (a person with its centre on the finger); a drag moves it in 10 frames. Issue 32 adds one object a
-    // file (and its partner) to the living room, food court, balcony (102,101), bathroom (170,100), school and shop.
+    // file (and its partner) to the living room, food court, balcony (102,101), bathroom (107,100), school and shop.
     public class InteractionTests
     {
         // A thing carried to (x2, y2) and let go there when it has come to rest.
@@ -212,7 +212,7 @@ namespace BriroVia.Tests
         public void TheVaseTheBookshelfAndTheBinTakeWhatIsPutOnThem()
         {
             // Vase (Android/Classes), Open_book (milatix), Bin (TelvaVex/src/BriroVia).
-            DeviceRun run = DeviceRun.StartInRoom(143, 100, Put(215, 610, 890, 640) + Put(265, 625, 670, 360) + Put(790, 632, 970, 660) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(113, 100, Put(215, 610, 890, 640) + Put(265, 625, 670, 360) + Put(790, 632, 970, 660) + "wait 1 screen");
             Assert.Equal(new[] { 875, 540 }, Box(run, "ia_flower_in_vase.png").Take(2));
             Assert.NotNull(Box(run, "ia_book_open.png"));
             Assert.Null(Box(run, "ia_banana_peel.png"));
@@ -227,7 +227,7 @@ namespace BriroVia.Tests
             {
                 slow += " move " + x + " 730";
             }
-            DeviceRun run = DeviceRun.StartInRoom(141, 100, "down 60 620 move 100 680 move 140 720" + slow + " move 300 600 up 300 600 " + Put(220, 620, 930, 560) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(111, 100, "down 60 620 move 100 680 move 140 720" + slow + " move 300 600 up 300 600 " + Put(220, 620, 930, 560) + "wait 1 screen");
             Assert.InRange(Box(run, "ia_sushi.png")[0] - Box(run, "ia_chopsticks.png")[0], -10, 10);
             Assert.Null(Box(run, "ia_apple.png"));
         }
@@ -244,7 +244,7 @@ namespace BriroVia.Tests
         public void ANewToiletRollFillsTheEmptyHolder()
         {
             // Replace_toilet_roll (PelneTix, bathroom).
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, Put(360, 620, 300, 465) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, Put(360, 620, 300, 465) + "wait 1 screen");
             Assert.NotNull(Box(run, "ia_roll_holder.png"));
         }
 
@@ -252,7 +252,7 @@ namespace BriroVia.Tests
         public void TheCrayonGoesBackInItsBoxAndThePaperIntoTheInTray()
         {
             // Return_pencil (Projects/TelvaVex/Models); Intray (Zallafen), where the tray lays the paper.
-            DeviceRun run = DeviceRun.StartInRoom(146, 100, Put(660, 630, 850, 670) + Put(585, 632, 950, 670) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(116, 100, Put(660, 630, 850, 670) + Put(585, 632, 950, 670) + "wait 1 screen");
             Assert.Null(Box(run, "ia_crayon.png"));
             Assert.Equal(new[] { 913, 608 }, Box(run, "ia_paper.png").Take(2));
         }
@@ -261,12 +261,12 @@ namespace BriroVia.Tests
         public void ShoppingPutOnTheConveyorStandsOnItsBelt()
         {
             // Sm_conveyer_place (TelvaVex/Assets/interactions.cs): on the belt, up to 19 px into it.
-            DeviceRun run = DeviceRun.StartInRoom(140, 100, Put(340, 610, 110, 660) + "wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(110, 100, Put(340, 610, 110, 660) + "wait 1 screen");
             int[] milk = Box(run, "ia_milk.png");
             Assert.InRange(milk[1] + milk[3], 560, 579);
         }
 
-        // Scribble (issue 31): in the school (146,100), the pencil taken from its pot and moved about over the
+        // Scribble (issue 31): in the school (116,100), the pencil taken from its pot and moved about over the
         // exercise book scribbles: after a few strokes it makes its sound (chalk). Away from the book it does not.
         [Fact]
         public void ThePencilScribblesOnlyOverTheBook()
@@ -277,10 +277,10 @@ namespace BriroVia.Tests
                 over += " move " + (470 + i * 4) + " 680 move " + (520 - i * 4) + " 680";
                 away += " move " + (270 + i * 4) + " 680 move " + (320 - i * 4) + " 680";
             }
-            DeviceRun book = DeviceRun.StartInRoom(146, 100, "drag 625 590 600 560 wait 1 down 600 640" + over + " up 480 680 wait 1");
+            DeviceRun book = DeviceRun.StartInRoom(116, 100, "drag 625 590 600 560 wait 1 down 600 640" + over + " up 480 680 wait 1");
             Assert.True(File.Exists(Path.Combine(book.DataDir, "cache", "chalk.estcb.ocby")), book.Output);
 
-            DeviceRun floor = DeviceRun.StartInRoom(146, 100, "drag 625 590 600 560 wait 1 down 600 640" + away + " up 280 680 wait 1");
+            DeviceRun floor = DeviceRun.StartInRoom(116, 100, "drag 625 590 600 560 wait 1 down 600 640" + away + " up 280 680 wait 1");
             Assert.False(File.Exists(Path.Combine(floor.DataDir, "cache", "chalk.estcb.ocby")));
         }
     }

@@ -49,7 +49,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ACoinInTheGumballMachineBuysAGumball()
         {
-            DeviceRun run = DeviceRun.StartInRoom(186, 100, "screen drag 190 610 120 540 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(130, 100, "screen drag 190 610 120 540 wait 2 screen");
             Assert.Single(run.Screens[0], line => line.StartsWith("ShearSprite gumball.png ") && line.EndsWith(" 10 10"));
             Assert.DoesNotContain(run.LastScreen, line => line.StartsWith("ShearSprite coin.png "));
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite gumball.png 3"));
@@ -170,11 +170,11 @@ namespace BriroVia.Tests
             Assert.Equal(3, new[] { trace[0], PixelSprites(tone, " 69 57")[0], PixelSprites(stereo, " 69 57")[0] }.Distinct().Count());
         }
 
-        // The concert hall's (187,100) microphone records an announcement when tapped (Record_announcement).
+        // The concert hall's (131,100) microphone records an announcement when tapped (Record_announcement).
         [Fact]
         public void TheMicrophoneRecordsWhenTapped()
         {
-            DeviceRun run = DeviceRun.StartInRoom(187, 100, "screen tap 500 540 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(131, 100, "screen tap 500 540 wait 1 screen");
             Assert.Contains("ShearSprite microphone.png 480 440 40 200", run.Screens[0]);
             Assert.Contains("ShearSprite microphone_on.png 480 440 40 200", run.LastScreen);
         }

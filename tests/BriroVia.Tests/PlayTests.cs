@@ -45,12 +45,12 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite girl.png 185 440 90 220", run.LastScreen);
         }
 
-        // Drag variants (issue 31). The playground (147,100) swing hangs from its top (on_rails): dragged,
+        // Drag variants (issue 31). The playground (117,100) swing hangs from its top (on_rails): dragged,
         // it turns about its top toward the finger, and let go it swings from there to the other side.
         [Fact]
         public void TheSwingTurnsAboutItsTopTowardTheFingerAndSwingsOn()
         {
-            DeviceRun run = DeviceRun.StartInRoom(147, 100, "drag 170 450 260 440 wait 0.1 screen wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(117, 100, "drag 170 450 260 440 wait 0.1 screen wait 1 screen");
             int[] dragged = DeviceRun.Box(run.Screens[0], "swing.png");
             Assert.InRange(dragged[2], 150, 260);
             Assert.InRange(dragged[1], 75, 100);
@@ -58,12 +58,12 @@ namespace BriroVia.Tests
             Assert.True(DeviceRun.Box(run.LastScreen, "swing.png")[0] < 60, run.Output);
         }
 
-        // The bathroom (170,100) shower curtain is hinged on its left side: its right edge follows the finger
+        // The bathroom (107,100) shower curtain is hinged on its left side: its right edge follows the finger
         // and it keeps its place.
         [Fact]
         public void TheShowerCurtainFoldsToItsHingedSide()
         {
-            DeviceRun run = DeviceRun.StartInRoom(170, 100, "drag 590 300 450 300 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(107, 100, "drag 590 300 450 300 wait 1 screen");
             Assert.Contains("ShearSprite shower_curtain.png 380 100 100 380", run.LastScreen);
         }
 
@@ -90,43 +90,43 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite spice_jar.png 610 200 40 60", closed.LastScreen);
         }
 
-        // The bedroom's (142,100) wardrobe doors are linked: the left one opens the right one too, and the
+        // The bedroom's (112,100) wardrobe doors are linked: the left one opens the right one too, and the
         // dress behind the right one can be taken out.
         [Fact]
         public void TheWardrobeDoorsOpenTogether()
         {
-            DeviceRun run = DeviceRun.StartInRoom(142, 100, "tap 910 450 wait 1 drag 989 455 700 600 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(112, 100, "tap 910 450 wait 1 drag 989 455 700 600 wait 1 screen");
             Assert.True(DeviceRun.Box(run.LastScreen, "dress.png")[0] < 900, run.Output);
         }
 
-        // The shop's (140,100) door sweeps open; open, it lets the tap through (style toggle) to the way out,
+        // The shop's (110,100) door sweeps open; open, it lets the tap through (style toggle) to the way out,
         // which leads to the room on its right, the food court.
         [Fact]
         public void TheShopDoorSweepsOpenOntoTheWayOut()
         {
-            DeviceRun run = DeviceRun.StartInRoom(140, 100, "tap 940 450 wait 1 tap 940 450 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(110, 100, "tap 940 450 wait 1 tap 940 450 wait 2 screen");
             Assert.Contains("ShearSprite ia_room_foodcourt.png 0 0 1024 768", run.LastScreen);
         }
 
         // Holders (issue 31): a part named after a layout of Holders lays out what it holds. The hospital bed
-        // (163,100) lays its patient on it at 0.8; the playroom (130,100) trolley draws its blocks front to back.
+        // (121,100) lays its patient on it at 0.8; the playroom (106,100) trolley draws its blocks front to back.
         [Fact]
         public void TheHospitalBedAndTheTrolleyLayOutWhatTheyHold()
         {
-            DeviceRun bed = DeviceRun.StartInRoom(163, 100, "screen");
+            DeviceRun bed = DeviceRun.StartInRoom(121, 100, "screen");
             Assert.Contains("ShearSprite patient.png 400 492 72 176", bed.LastScreen);
 
-            List<string> images = DeviceRun.StartInRoom(130, 100, "screen").LastScreen.Select(l => l.Split(' ')[1]).ToList();
+            List<string> images = DeviceRun.StartInRoom(106, 100, "screen").LastScreen.Select(l => l.Split(' ')[1]).ToList();
             Assert.True(images.IndexOf("toy_block_b.png") < images.IndexOf("trolley.png") && images.IndexOf("trolley.png") < images.IndexOf("toy_block_a.png"), string.Join("\n", images));
         }
 
-        // The canteen cart (162,100) holds a double cone, a stack of cups and one of trays; each, taken from
+        // The canteen cart (120,100) holds a double cone, a stack of cups and one of trays; each, taken from
         // the cart, lays out what it holds (Holders.Cone, Cupstack, Traystack): scoops 13 px apart, cups 4 px,
         // trays 7 px.
         [Fact]
         public void AStackTakenFromTheCartLaysOutWhatItHolds()
         {
-            DeviceRun run = DeviceRun.StartInRoom(162, 100, "drag 680 510 200 600 wait 1 drag 785 510 400 600 wait 1 drag 910 506 620 620 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(120, 100, "drag 680 510 200 600 wait 1 drag 785 510 400 600 wait 1 drag 910 506 620 620 wait 1 screen");
             foreach (var stack in new[] { ("ia_ic_ball.png", 13), ("stack_cup.png", 4), ("stack_tray.png", 7) })
             {
                 List<int> ys = run.LastScreen.Where(l => l.Split(' ')[1] == stack.Item1).Select(l => int.Parse(l.Split(' ')[3])).ToList();
@@ -135,13 +135,13 @@ namespace BriroVia.Tests
             }
         }
 
-        // Restocking (issue 31): the school's (146,100) pencil pot keeps its pencil (keep). At the start it
+        // Restocking (issue 31): the school's (116,100) pencil pot keeps its pencil (keep). At the start it
         // shows the one pencil it holds; taken out and left, the pencil is back in the pot once the room is
         // shown again after more than 30 s. The school bag shows what it holds at 0.68 (Holders.Schoolbag).
         [Fact]
         public void ThePencilPotGetsItsPencilBackWhenTheRoomIsShownAgainLater()
         {
-            DeviceRun run = DeviceRun.StartInRoom(146, 100, "screen drag 625 590 300 560 wait 1 screen tap 10 300 wait 2 pace 31 tap 990 300 wait 2 screen");
+            DeviceRun run = DeviceRun.StartInRoom(116, 100, "screen drag 625 590 300 560 wait 1 screen tap 10 300 wait 2 pace 31 tap 990 300 wait 2 screen");
             Assert.Single(run.Screens[0], l => l.Split(' ')[1] == "pencil.png");
             Assert.Contains("ShearSprite pencil.png 620 560 10 60", run.Screens[0]);
             Assert.Contains("ShearSprite school_book.png 723 580 54 41", run.Screens[0]);

@@ -8,7 +8,7 @@ namespace BriroVia.Tests
     // character tray (issue 11). House: hall (101,100), kitchen (102,100), bedroom (101,101), living
     // room (103,100) two screens wide, lift lobby (105,100) and upstairs (105,101), school (100,100)
     // of another app, storage (1000,1000) behind the tray; the street of rooms goes on right of the
-    // lobby from (106,100) to the concert hall (131,100). The arrows lead left, right and down; the
+    // lobby from (106,100) to the street (132,100). The arrows lead left, right and down; the
     // stairs, doors and the lift lead up.
     public class RoomsTests
     {
@@ -41,8 +41,8 @@ namespace BriroVia.Tests
             Assert.Contains(Room("room_kitchen.png"), run.LastScreen);
             Assert.True(Shows(run, LeftArrow), run.Output);
 
-            DeviceRun end = DeviceRun.StartInRoom(131, 100, "screen");
-            Assert.Contains(Room("room_music.png"), end.LastScreen);
+            DeviceRun end = DeviceRun.StartInRoom(132, 100, "screen");
+            Assert.Contains(Room("ia_room_road.png"), end.LastScreen);
             Assert.False(Shows(end, RightArrow), end.Output);
             Assert.True(Shows(end, LeftArrow), end.Output);
             Assert.DoesNotContain(end.LastScreen, l => l.Contains(DownArrow));
@@ -66,7 +66,8 @@ namespace BriroVia.Tests
                 "fx_room_bathroom", "fx_room_lab", "fx_room_cellar", "ia_room_shop", "ia_room_foodcourt", "ia_room_house",
                 "ia_room_living", "ia_room_garden", "ia_room_hospital", "ia_room_school", "ia_room_street", "an_room_house",
                 "an_room_shop", "an_room_foodcourt", "an_room_hospital", "an_room_school", "an_room_street", "room_music",
-                "room_music", "room_music", "room_office", "room_office", "room_office", "room_shop", "room_music" };
+                "room_music", "room_music", "room_office", "room_office", "room_office", "room_shop", "room_music",
+                "ia_room_road" };
             DeviceRun right = DeviceRun.Start("wait 2 tap 824 568 wait 2 " + string.Concat(Enumerable.Repeat("tap 990 300 wait 2 screen ", street.Length)));
             Assert.Equal(street.Length, right.Screens.Count);
             for (int i = 0; i < street.Length; i++)
@@ -190,12 +191,12 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite arrow_down.png 0 150 80 60", withSchool.LastScreen);
         }
 
-        // The street arrows of the playground (147,100): tapped, the one to the street rises to the menu's
+        // The street arrows of the playground (117,100): tapped, the one to the street rises to the menu's
         // height and the one to the mall's street goes below the room.
         [Fact]
         public void TheStreetArrowsMoveToTheirPlaces()
         {
-            DeviceRun run = DeviceRun.StartInRoom(147, 100, "tap 40 760 wait 1 tap 984 730 wait 1 screen");
+            DeviceRun run = DeviceRun.StartInRoom(117, 100, "tap 40 760 wait 1 tap 984 730 wait 1 screen");
             Assert.Contains("ShearSprite arrow.png 0 718 80 60", run.LastScreen);
             Assert.Contains("ShearSprite arrow.png 944 770 80 60", run.LastScreen);
         }
