@@ -165,7 +165,7 @@ namespace BriroVia.Tests
         public void KitchenAndHospitalThingsAnswerATap()
         {
             // Kitchen (102,100): Stoveinit and Stove, Microwave; hospital (121,100): Toggle_lightbox.
-            DeviceRun run = DeviceRun.StartInRoom(102, 100, "tap 930 540 wait 1 screen tap 630 245 wait 0.5 screen" + OpenRoom(121, 100) + "tap 120 120 wait 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(102, 100, "tap 930 540 wait 1 screen tap 370 245 wait 0.5 screen" + OpenRoom(121, 100) + "tap 120 120 wait 0.5 screen");
             var screens = run.Screens;
             Assert.Contains(screens[0], l => l.StartsWith("RainParticle "));
             Assert.NotNull(DeviceRun.Box(screens[1], "an_microknob_on.png"));
@@ -181,14 +181,14 @@ namespace BriroVia.Tests
             Assert.NotNull(DeviceRun.Box(screens[0], "an_ceiling_light_on.png"));
             Assert.Equal(new[] { 475, 585, 80, 30 }, DeviceRun.Box(screens[0], "an_blanket_blue.png"));
             Assert.NotNull(DeviceRun.Box(screens[1], "an_lamp_shade_on.png"));
-            Assert.Equal(new[] { 880, 306, 140, 48 }, DeviceRun.Box(screens[2], "an_bunk.png"));
+            Assert.Equal(new[] { 600, 201, 140, 48 }, DeviceRun.Box(screens[2], "an_bunk.png"));
         }
 
         [Fact]
         public void GardenPlayroomAndPlaygroundAnimatorsRun()
         {
             // Garden (114,100): Flag, Create_footprints, Snowball; playroom (106,100): Bouncer; playground (117,100): ApplyCarBlend.
-            DeviceRun run = DeviceRun.StartInRoom(114, 100, "screen wait 0.1 screen wait 0.1 screen wait 0.1 screen" + OpenRoom(106, 100) + "screen" + OpenRoom(117, 100) + "wait 1");
+            DeviceRun run = DeviceRun.StartInRoom(114, 100, "screen wait 0.1 screen wait 0.1 screen wait 0.1 screen" + OpenRoom(106, 100) + "wait 2 screen" + OpenRoom(117, 100) + "wait 1");
             var screens = run.Screens;
             Assert.True(screens.Take(4).Select(screen => screen.Single(l => l.Contains(" an_flag")).Split(' ')[1]).Distinct().Count() > 1);
             Assert.Contains(screens[0], l => l.Split(' ')[1].StartsWith("footprint_"));

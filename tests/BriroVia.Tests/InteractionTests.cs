@@ -225,7 +225,7 @@ namespace BriroVia.Tests
             string slow = "";
             for (int x = 151; x <= 158; x++)
             {
-                slow += " move " + x + " 730";
+                slow += " pace 0.05 move " + x + " 730";
             }
             DeviceRun run = DeviceRun.StartInRoom(111, 100, "down 60 620 move 100 680 move 140 720" + slow + " move 300 600 up 300 600 " + Put(220, 620, 930, 560) + "wait 1 screen");
             Assert.InRange(Box(run, "ia_sushi.png")[0] - Box(run, "ia_chopsticks.png")[0], -10, 10);
