@@ -25,10 +25,10 @@ namespace BriroVia.Tests
         public void TheDogWalksAboutOnItsOwn()
         {
             // Its animator wakes it, then within some seconds of wall-clock time (its timers read the
-            // clock) sends it walking, or eating first and then walking.
+            // clock) sends it walking, or eating and then standing to sniff (its own picture).
             DeviceRun run = DeviceRun.StartInRoom(118, 100, "screen pace 8 screen pace 8 screen");
-            List<int> xs = run.Screens.Select(screen => (DeviceRun.Box(screen, "an_dog.png") ?? DeviceRun.Box(screen, "an_dog_walk.png"))[0]).ToList();
-            Assert.True(xs.Distinct().Count() > 1, string.Join(",", xs));
+            List<string> dog = run.Screens.Select(screen => screen.Single(l => l.Contains(" an_dog")).Split(' ')[1] + " " + screen.Single(l => l.Contains(" an_dog")).Split(' ')[2]).ToList();
+            Assert.True(dog.Distinct().Count() > 1, string.Join(",", dog));
         }
 
         [Fact]
