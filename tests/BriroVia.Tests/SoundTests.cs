@@ -67,7 +67,7 @@ namespace BriroVia.Tests
         [Fact]
         public void MovingToAnotherRoomSwitchesTheBackgroundMusic()
         {
-            DeviceRun run = DeviceRun.StartInRoom(124, 100, "tap 940 490 wait 3 pace 0.5 screen");
+            DeviceRun run = DeviceRun.StartInRoom(124, 100, "pace 1 tap 940 490 wait 3 pace 0.5 screen");
             Assert.True(run.ExitCode == 0, run.Errors);
             Assert.Contains(run.LastScreen, line => line.StartsWith("ShearSprite speaker.png "));
             string log = run.Log;
