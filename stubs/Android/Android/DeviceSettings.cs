@@ -58,25 +58,12 @@ namespace Android
             PackageManager.Install(new InstalledPackage(packageName, versionCode, versionName, actions, false));
         }
 
-        public static void UninstallPackage(string packageName)
-        {
-            PackageManager.Uninstall(packageName);
-        }
-
         // Publishes bytes at a content:// URI (what an installed provider would serve).
         public static void PutContent(string uri, byte[] data)
         {
             lock (content)
             {
                 content[ContentKey(uri)] = data;
-            }
-        }
-
-        public static void RemoveContent(string uri)
-        {
-            lock (content)
-            {
-                content.Remove(ContentKey(uri));
             }
         }
 

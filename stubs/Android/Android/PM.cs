@@ -120,14 +120,6 @@ namespace Android.Content.PM
             }
         }
 
-        internal static void Uninstall(string packageName)
-        {
-            lock (others)
-            {
-                others.Remove(packageName);
-            }
-        }
-
         internal static void Reset()
         {
             lock (others)
