@@ -128,8 +128,8 @@ namespace Device
         {
             int rate = 0;
             int channels = 0;
-            int at = 12;
-            while (at + 8 <= wav.Length && Encoding.ASCII.GetString(wav, 0, 4) == "RIFF")
+            int at = wav.Length >= 12 && Encoding.ASCII.GetString(wav, 0, 4) == "RIFF" ? 12 : wav.Length;
+            while (at + 8 <= wav.Length)
             {
                 string chunk = Encoding.ASCII.GetString(wav, at, 4);
                 int size = (int)Math.Min(BitConverter.ToUInt32(wav, at + 4), wav.Length - at - 8);

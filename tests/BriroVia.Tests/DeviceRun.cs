@@ -83,12 +83,17 @@ namespace BriroVia.Tests
         // A gzip file of `text` (the suite's shared play states and family files).
         public static byte[] Gzip(string text)
         {
-            var data = new MemoryStream();
-            using (var gzip = new GZipStream(data, CompressionMode.Compress))
+            return Gzip(Encoding.UTF8.GetBytes(text));
+        }
+
+        public static byte[] Gzip(byte[] data)
+        {
+            var output = new MemoryStream();
+            using (var gzip = new GZipStream(output, CompressionMode.Compress))
             {
-                gzip.Write(Encoding.UTF8.GetBytes(text));
+                gzip.Write(data, 0, data.Length);
             }
-            return data.ToArray();
+            return output.ToArray();
         }
 
         // Starts the app with the room at grid (x, y) as the one to open (the preferences the game keeps

@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Text;
 using Attachments;
 using AppUtilities;
@@ -15,16 +14,6 @@ namespace BriroVia.Tests
     // DataSerializer and written back by the model reading back equal.
     public class ModelTests
     {
-        private static byte[] Gzip(byte[] data)
-        {
-            var output = new MemoryStream();
-            using (var gzip = new GZipStream(output, CompressionMode.Compress))
-            {
-                gzip.Write(data, 0, data.Length);
-            }
-            return output.ToArray();
-        }
-
         [Fact]
         public void TheShippedHouseReadsBackEqualAfterWritingAndGzip()
         {
@@ -34,7 +23,7 @@ namespace BriroVia.Tests
             Assert.True(rooms.Count >= 2);
 
             byte[] written = Encoding.UTF8.GetBytes(house.ToXmlPropertyList());
-            var again = (PropertyBag)DataSerializer.Deserialize(Gzip(written));
+            var again = (PropertyBag)DataSerializer.Deserialize(DeviceRun.Gzip(written));
             Assert.True(house.Equals(again));
             Assert.Equal(rooms.Count, ((ObjectList)again.ObjectForKey("rooms")).Count);
         }
