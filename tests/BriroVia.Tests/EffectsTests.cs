@@ -8,8 +8,8 @@ namespace BriroVia.Tests
     // Particle effects and the weather / time-of-day picker (issue 19), in the bathroom at grid (107, 100):
     // a window with the rain layer outside it (rain_init / rain), a shower (faucet + bath, showerinit2 /
     // showerinit, tap handler shower) and the night shade (daynight) that a lamp's flourescent animator
-    // darkens. The picker's icons sit in two rows of three from (198, 8), 75 px apart; the chosen one
-    // moves to the front.
+    // darkens, and a speaker with the room's sound (roomsound) that the rain's end plays again. The
+    // picker's icons sit in two rows of three from (198, 8), 75 px apart; the chosen one moves to the front.
     public class EffectsTests
     {
         private const string OpenPicker = "tap 230 37 wait 1 ";
@@ -74,6 +74,7 @@ namespace BriroVia.Tests
             Assert.Contains(screens[0], l => l.Contains(" fx_night_shade.png "));
             Assert.Empty(Sprites(screens[1], "SlideView"));
             Assert.DoesNotContain(screens[1], l => l.Contains(" fx_night_shade.png "));
+            Assert.DoesNotContain("Handled error", run.Log);
         }
 
         [Fact]
