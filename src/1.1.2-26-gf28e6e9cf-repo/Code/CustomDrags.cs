@@ -204,7 +204,7 @@ namespace BriroVia
 				parent.AddSubview(view);
 				return true;
 			}
-			if (phase != TouchPhase.TouchPhase.Moved || basket == null)
+			if (phase != TouchPhase.TouchPhase.Ended || basket == null)
 				return false;
 			var superview = view.FindParentView();
 			view.RemoveFromSuperview();
