@@ -151,6 +151,8 @@ namespace AudioPlayback4
 
             int channels, sampleRate;
             byte[] pcm;
+            try
+            {
             using (NVorbis.VorbisReader vorbis = new NVorbis.VorbisReader(buffer, true))
             {
                 channels = vorbis.Channels;
@@ -177,17 +179,27 @@ namespace AudioPlayback4
                     pcm[k * 2 + 1] = sampleBytes[1];
                 }
             }
+            }
+            catch
+            {
+                filesInProgress.TryRemove(fileName, out removed);
+                return null;
+            }
 
             Microsoft.Xna.Framework.Audio.SoundEffect effect = new Microsoft.Xna.Framework.Audio.SoundEffect(pcm, sampleRate, channels == 1 ?
                Microsoft.Xna.Framework.Audio.AudioChannels.Mono : Microsoft.Xna.Framework.Audio.AudioChannels.Stereo);
             buffer.Dispose();
 
+            try
+            {
             using (BinaryWriter writer = new BinaryWriter(new System.IO.Compression.GZipStream(File.Open(cachePath + ".ocby",
                 FileMode.Create), System.IO.Compression.CompressionMode.Compress)))
             {
                 writer.Write((uint)sampleRate); writer.Write((uint)pcm.Length); writer.Write((byte)channels);
                 writer.Write(pcm);
             }
+            }
+            catch { }
             filesInProgress.TryRemove(fileName, out removed);
             return effect;
         }
