@@ -81,6 +81,7 @@ balloonBody.SetTransform(balloonBody.Position, 0.0f);
 return true;
 case TouchPhase.TouchPhase.Moved:
 Box2D.Dynamics.Joints.b2MouseJoint joint_mouse_balloon1 = (Box2D.Dynamics.Joints.b2MouseJoint)balloonView.Object.TempObject("mouseJoint_mouse");
+if (joint_mouse_balloon1 == null) return false;
 float wpos_X_balloon1 = location.X / 90.0f;
 float wpos_Y_balloon1 = (balloonView.RoomView.GetContentBounds().Size.Height - location.Y + 40) / 90.0f;
 Box2D.Common.b2Vec2 position_balloon1 = new b2Vec2(wpos_X_balloon1, wpos_Y_balloon1);
@@ -89,7 +90,7 @@ return false;
 case TouchPhase.TouchPhase.Ended:
 case TouchPhase.TouchPhase.Cancelled:
 Box2D.Dynamics.Joints.b2MouseJoint joint_mouse_balloon2 = (Box2D.Dynamics.Joints.b2MouseJoint)balloonView.Object.TempObject("mouseJoint_mouse");
-joint_mouse_balloon2.SetMaxForce(0);
+if (joint_mouse_balloon2 != null) joint_mouse_balloon2.SetMaxForce(0);
 balloonBody.SetFixedRotation(false);
 balloonView.Object.StopMoving();
 return false;
