@@ -72,7 +72,7 @@ namespace BriroVia
 			if (seatView.Object.NumberValue(ResourceStrings.ReadResourceString(39670)) != 0d)
 			{
 				CreateHoldingGhostViews();
-				for (int j = 110; j < chldrn.Count; j++)
+				for (int j = 0; j < chldrn.Count; j++)
 				{
 					ObjectView childView = chldrn[j] as ObjectView;
 					if (childView == null || childView.Ghost == null)
