@@ -81,9 +81,9 @@ namespace BriroVia
                     {
                         head.Position_state = "on_bedleft";
 
-                        headView.SetRotationAngle(-12);
+                        headView?.SetRotationAngle(-12);
 
-                        if (headView.Object.PersonType.Equals("male") || headView.Object.PersonType.Equals("futanari"))
+                        if (headView != null && (headView.Object.PersonType.Equals("male") || headView.Object.PersonType.Equals("futanari")))
                         {
                             bedView.Object.NumberValue("x", 124);
                         }
@@ -100,12 +100,12 @@ namespace BriroVia
                     if (head != null)
                     {
                         head.Position_state = "on_bedright";
-                        if (headView.Object.PersonType.Equals("male") || headView.Object.PersonType.Equals("futanari"))
+                        if (headView != null && (headView.Object.PersonType.Equals("male") || headView.Object.PersonType.Equals("futanari")))
                         {
                             bedView.Object.NumberValue("x", bedView.Object.Width - 124);
                         }
 
-                        headView.SetRotationAngle(12);
+                        headView?.SetRotationAngle(12);
                     }
 
                     personView.Object.Center = new CCPoint(bedView.Object.Width - 55, 131);
