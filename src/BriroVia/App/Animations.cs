@@ -42,7 +42,7 @@ namespace BriroVia
             DHObject d = stream.Object.GetObjectOn("slurpee_fluid");
             bool p = d != null ? d.Value("slurpee_level") < 85 : false;
             if (o != p) {
-                stream.Object.BoolValue("slurpee_finished", o);
+                stream.Object.BoolValue("slurpee_finished", p);
                 Ic_slurpee(stream);
             }
             foreach (Effects2.ViewSprite n in stream.GetSubviews()) {
