@@ -32,6 +32,7 @@ namespace BriroVia
                 }
             }
 
+            StopBackgroundSound();
             BackgroundSoundFile = file;
             var audio = new SoundEffect2();
             audio.LoadFile(file);
