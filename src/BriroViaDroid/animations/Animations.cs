@@ -64,7 +64,7 @@ namespace BriroVia
         }
         public static void Iv_bag_drip(ObjectView bag)
         {
-            if (bag.Object.Held_by.Held)
+            if (bag.Object.Held_by != null && bag.Object.Held_by.Held)
             {
                 string name = bag.Object.Held_by.Held_by.String("ID");
                 if (name != null)
