@@ -43,6 +43,7 @@ namespace Rooms
         protected b2ContactListener ContactListener;
         private bool _disposed;
         private double _scale;
+        private Dictionary<string, float> _effectBaseVolumes = new Dictionary<string, float>();
 
         public double Scale { get => _scale; set => _scale = value; }
         public Room2 Target { get => _target; }
@@ -328,8 +329,10 @@ namespace Rooms
 
             foreach (var name in Effects.Keys)
             {
-                if (Effects[name].Volume > 0 && aVol < 1)
-                    Effects[name].Volume = Effects[name].Volume * (float)(1 - aVol);
+                if (!_effectBaseVolumes.ContainsKey(name))
+                    _effectBaseVolumes[name] = Effects[name].Volume;
+                if (_effectBaseVolumes[name] > 0 && aVol < 1)
+                    Effects[name].Volume = _effectBaseVolumes[name] * (float)(1 - aVol);
             }
 
             if (Sound == null)
@@ -353,6 +356,7 @@ namespace Rooms
 
         public SoundEffect2 GetOrLoadSound(string aName)
         {
+            StopSound();
             SoundEffect2 sound = new SoundEffect2();
             sound.LoadFile(aName);
             sound.SetNumberOfLoops(-1f);
