@@ -59,6 +59,8 @@ namespace BriroVia
                 food = (ObjectView)food.FindParentView();
             }
 
+            ObjectView portionView = null;
+            float portionAmount = 0f;
             if (food.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(16998)))
             {
                 float amount = food.Object.Value(RedK47D6Q0EhlUjlpLq.ReadResourceString(13824));
@@ -67,7 +69,8 @@ namespace BriroVia
                 amount--;
                 if (amount < 0)
                     amount = 0;
-                food.Object.ValueValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(13824), amount);
+                portionView = food;
+                portionAmount = amount;
             }
 
             if (food.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(27944)))
@@ -146,6 +149,8 @@ namespace BriroVia
                     {
                         if (food.Object.Bool(RedK47D6Q0EhlUjlpLq.ReadResourceString(28068)))
                             return false;
+                        if (portionView != null)
+                            portionView.Object.ValueValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(13824), portionAmount);
 
                         person.ChangeSound(food.Object.SoundFile);
                         person.Object.BoolValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(28110), true);
@@ -189,6 +194,8 @@ namespace BriroVia
                 }
             }
 
+            if (portionView != null)
+                portionView.Object.ValueValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(13824), portionAmount);
             food.UpdateImage();
             if (food.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(28230)))
             {
