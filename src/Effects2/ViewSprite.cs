@@ -952,7 +952,7 @@ namespace Effects2
                 targetChain.Add(ancestor);
             }
 
-            ViewSprite commonAncestor = null;
+            ViewSprite commonAncestor = targetChain.Contains(this) ? this : null;
             ViewSprite current = this;
             while (current != null && current.FindParentView() != null)
             {
@@ -1284,7 +1284,6 @@ namespace Effects2
                     PairTweens.PairTween skewBack = new PairTweens.PairTween((float)duration, view.OriginalSkewX, view.OriginalSkewY);
                     view.SkewAction = ApplyOptions(skewTo, options, skewBack);
                     view.SkewState = view.RunAction(view.SkewAction);
-                    view.RunAction(skewTo);
                 }
 
                 if (view.IsFading)
