@@ -46,7 +46,7 @@ namespace BriroVia
 
             // Finds the view of the last object placed before this straw
             ObjectView strawBelow = null;
-            for (int i = 1; i < filledStrawsInFridge.Count; i++)
+            for (int i = 0; i < filledStrawsInFridge.Count; i++)
             {
                 var objectOnFridge = filledStrawsInFridge[i] as DHObject;
 
