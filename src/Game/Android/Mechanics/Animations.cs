@@ -216,8 +216,8 @@ namespace BriroVia
                                 bool suited = (aView.Object.GetObjectOn(Localization.ReadResourceString(11394))?.IsType(Localization.ReadResourceString(26628)) ?? false)
                                     || (aView.Object.GetObjectOn(Localization.ReadResourceString(11414))?.IsType(Localization.ReadResourceString(26628)) ?? false);
                                 if (aView.Object.Held && aView.Object.Held_by.IsType(Localization.ReadResourceString(5042)))
-                                    suited = aView.Object.Held_by.GetObjectOn(Localization.ReadResourceString(11394)).IsType(Localization.ReadResourceString(26628))
-                                        || aView.Object.Held_by.GetObjectOn(Localization.ReadResourceString(11414)).IsType(Localization.ReadResourceString(26628));
+                                    suited = (aView.Object.Held_by.GetObjectOn(Localization.ReadResourceString(11394))?.IsType(Localization.ReadResourceString(26628)) ?? false)
+                                        || (aView.Object.Held_by.GetObjectOn(Localization.ReadResourceString(11414))?.IsType(Localization.ReadResourceString(26628)) ?? false);
                                 if (!suited)
                                 {
                                     if (!aView.Object.Held
