@@ -64,7 +64,7 @@ namespace BriroVia
             }
             if (obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(40310)] != null)
             {
-                Vector_x = obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(40310)].FloatValue();
+                Vector_y = obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(40310)].FloatValue();
             }
             if (obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(40318)] != null)
             {
@@ -103,7 +103,7 @@ namespace BriroVia
                 }
             }
 
-            if (obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(40346)].BoolValue())
+            if (obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(40346)] != null)
             {
                 bool ex;
                 ex = obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(40346)].BoolValue();
