@@ -89,9 +89,9 @@ namespace GamePlacement
 		public bool CanAddPiece()
 		{
 			if (IsBusy) {
-				return true;
+				return false;
 			}
-			return Inventory.IsAnimating();
+			return !Inventory.IsAnimating();
 		}
 
 		public bool CanRemovePiece()
