@@ -146,7 +146,7 @@ namespace GamePlacement
             }
             
             c.Node = null;
-            int d = 0;
+            int d = -1;
             
             foreach (ViewSprite r in PreviousSprite.GetSubviews())
             {
@@ -157,9 +157,9 @@ namespace GamePlacement
                 c.Node = r;
             }
 
-            if (d == 0)
+            if (d == -1)
             {
-                for (int s = 0; s < 20 && d == 0; s++)
+                for (int s = 0; s < 20 && d == -1; s++)
                 {
                     if (ViewReferences[s]?.Target == null)
                     {
@@ -169,7 +169,7 @@ namespace GamePlacement
                     
                     foreach (ViewSprite x in PreviousSprite.GetSubviews())
                     {
-                        if (x.GetChildIndex () == d)
+                        if (x.GetChildIndex () == (d < 0 ? 0 : d))
                             c.Node = x;
                     }
                 }
