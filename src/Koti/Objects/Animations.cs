@@ -101,7 +101,18 @@ namespace BriroVia
         public static void Lightswitch_back2(ObjectView objectView)
         {
             ObjectView car = objectView.RoomView.FindObjectViewByName("a_11_outdoor_main_car_002_000_001");
-            Lightswitch_back(car);
+            car.Object.BoolValue("on_off", !car.Object.Bool("on_off"));
+            if (car.Object.Bool("on_off"))
+            {
+                objectView.SetNormalizedOpacity(1);
+                car.Object.State = "carlight";
+            }
+            else
+            {
+                objectView.SetNormalizedOpacity(0);
+                car.Object.State = "";
+            }
+            car.UpdateImage();
         }
         public static void Ship_wheel(ObjectView objectView)
         {
