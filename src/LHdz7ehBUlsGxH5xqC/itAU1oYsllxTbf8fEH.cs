@@ -280,6 +280,11 @@ namespace BriroVia
             ((CocosSharp.CCNode)tv).AnchorPoint = ((CocosSharp.CCNode)tv).AnchorPoint;
             brush.ZOrder = -1000;
 
+            if (video == null)
+            {
+                return;
+            }
+
             var layout = video.GetLayout();
             if (layout.IsValid)
             {
