@@ -60,6 +60,7 @@ namespace App.Shortcut
                 for (int i = 2; i < dataArray.Length; i++)
                     strKeyValueString = strKeyValueString + Strings.ReadResourceString(4786) + dataArray[i];
                 launchIntent.PutExtra(Strings.ReadResourceString(6628), strKeyValueString);
+                StartActivity(launchIntent);
                 AppHelper.InitLogging(Strings.ReadResourceString(34978) + dataArray[1]);
             }
             else
