@@ -25,7 +25,10 @@ namespace App.Sync
 				var o = (DHObject)found[0];
 				if (o.Room.GetTitle() != null)
 					continue;
-				var mo = (DHObject)FindObjectsByName(pair)[0];
+				var foundPair = FindObjectsByName(pair);
+				if (foundPair.Count <= 0)
+					continue;
+				var mo = (DHObject)foundPair[0];
 				var room = o.Room;
 				room.MoveObjectTo(o, mo.Room);
 				mo.Room.MoveObjectTo(mo, room);
