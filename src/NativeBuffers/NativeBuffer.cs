@@ -21,6 +21,9 @@ internal class NativeBuffer
       System.IntPtr data = Status.NativeBridge.OxpNiVpQL (handle.Handle, out width, out height, out stride);
       int length = GetColumnBytes () * GetRowBytes () * 3 / 2;
       byte [] result = new byte [length];
+      if (data == System.IntPtr.Zero) {
+        return result;
+      }
       System.Runtime.InteropServices.Marshal.Copy (data, result, 0, length);
       return result;
     }
