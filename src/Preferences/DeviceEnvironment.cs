@@ -147,7 +147,7 @@ namespace App.Sync
             {
                 _prefixe.Insert(_prefixe.Count - 5, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37914));
             }
-            if (IsEnabled(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7046)))
+            if (IsEnabled(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9550)))
             {
                 _prefixe.Insert(_prefixe.Count - 3, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(37914));
             }
