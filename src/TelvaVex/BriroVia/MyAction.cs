@@ -48,7 +48,7 @@ namespace BriroVia
 				float r = AppHelper.NextRandomValue() % 10 + 10f;
 				if (helper != null)
 				{
-					picMax += (int)helper.Value("Ticks");
+					picMax = (int)nh.Object.Value("Ticks") + (int)helper.Value("Ticks");
 					if (count_ecg % picMax == 0)
 					{
 						light.SetNormalizedOpacity(1f);
