@@ -42,7 +42,7 @@ namespace BriroVia
         {
             var targetObject = (ObjectView)touch.TargetView;
             b2Body groundBody = targetObject.B2Body;
-            b2World world = groundBody.World;
+            b2World world = groundBody != null ? groundBody.World : null;
             CCPoint location = touch.GetLocationInView(targetObject.RoomView);
 
             switch(touch.GetPhase())
@@ -83,7 +83,7 @@ namespace BriroVia
 
                     b2Vec2 measurex = new b2Vec2(x, y);
 
-                    m.SetTarget(measurex);
+                    m?.SetTarget(measurex);
 
                     break;
 
@@ -92,7 +92,7 @@ namespace BriroVia
 
                     var joint = (b2MouseJoint)targetObject.Object.TempObject("mouseJoint");
 
-                    world.DestroyJoint(joint);
+                    world?.DestroyJoint(joint);
 
                     targetObject.Object.ObjectValue("mouseJoint", null);
                     targetObject.Object.StopMoving();
