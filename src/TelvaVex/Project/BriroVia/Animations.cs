@@ -97,7 +97,7 @@ namespace BriroVia {
             ob.BoolValue("filling", false);
             particleEmitter.Stop();
             DHObject o = App.Sync.DeviceEnvironment.ObjectIndex["juice"];
-            o.TempObject("emitter_juicer", particleEmitter);
+            ob.TempObject("emitter_juicer", particleEmitter);
         }
         public static void Fs_juicer(ObjectView juicer)
         {
