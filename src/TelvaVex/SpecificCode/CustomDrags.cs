@@ -31,7 +31,7 @@ namespace BriroVia
             switch (touch.GetPhase())
             {
                 case TouchPhase.TouchPhase.Start:
-                    string p_state = obj.Object.String("food");
+                    string p_state = obj.Object.State;
                     if (p_state != null)
                     {
                         obj.Object.StringValue("food", p_state);
@@ -82,7 +82,8 @@ namespace BriroVia
                     string stored = obj.Object.String("food");
                     if (stored != null)
                     {
-                        obj.Object.StringValue("food", stored);
+                        obj.Object.State = stored;
+                        obj.UpdateImage();
                     }
                     obj.Object.StringValue("food", null);
                     return false;
