@@ -26,6 +26,7 @@ namespace AudioPlayback6
                 players[i].SetDataSource(descriptor.FileDescriptor, descriptor.StartOffset, descriptor.Length);
                 players[i].Prepare();
                 players[i].SetOnCompletionListener(this);
+                players[i].SetVolume(volume, volume);
             }
             players[0].SetNextMediaPlayer(players[1]);
             players[1].SetNextMediaPlayer(players[2]);
@@ -43,6 +44,7 @@ namespace AudioPlayback6
             {
                 players[i] = MediaPlayer.Create(context, resourceId);
                 players[i].SetOnCompletionListener(this);
+                players[i].SetVolume(volume, volume);
             }
             players[0].SetNextMediaPlayer(players[1]);
             players[1].SetNextMediaPlayer(players[2]);
