@@ -143,7 +143,7 @@ namespace BriroVia {
 
 			startValues = null;
 			if(!(p.ObjectForKey(ResourceStrings.ReadResourceString(40732)) is ObjectMarker)) {
-				startValues = (PropertyBag)DeviceEnvironment.FromPlistValue(p.ObjectForKey(ResourceStrings.ReadResourceString(40758)));
+				startValues = (PropertyBag)DeviceEnvironment.FromPlistValue(p.ObjectForKey(ResourceStrings.ReadResourceString(40732)));
 			}
 
 			if(startValues == null) {
