@@ -46,6 +46,7 @@ namespace BriroVia
                 {
                     PropertyBag Wearing = ExtensionMethods.MyExtensions.Copy(Object.Wearing) as PropertyBag;
                     if (!fetcher) ExtensionMethods.MyExtensions.AddEntriesFromDictionary(Wearing, TryWearing);
+                    List<CCNode> clothes = new List<CCNode>();
                     if (Wearing != null)
                         foreach (string key in Wearing.Keys)
                         {
@@ -61,6 +62,7 @@ namespace BriroVia
                                 CurrentSilhouette = CurrentSilhouette.Replace("PERSON", Object.PersonType);
                                 SpriteCache ccsprite = DeviceEnvironment.LoadTexture(CurrentSilhouette);
                                 Clothing = ccsprite.GetOrLoadSprite();
+                                clothes.Add(Clothing);
                                 Clothing.Position = new CCPoint(DeviceEnvironment.GetOriginOffset() + Clothing.ContentSize.Width / 2, DeviceEnvironment.GetOriginOffset() + Clothing.ContentSize.Height / 2);
 
                                 if (Object.Bool("clothing_scaling") == false) continue;
@@ -91,7 +93,7 @@ namespace BriroVia
                         spr.Position = new CCPoint(DeviceEnvironment.GetOriginOffset() + spr.ContentSize.Width / 2, DeviceEnvironment.GetOriginOffset() + spr.ContentSize.Height / 2);
 
                         spr.Visit();
-                        if (Clothing != null) Clothing.Visit();
+                        foreach (CCNode c in clothes) c.Visit();
 
                         rt.End();
                         rt.ForceRender();
@@ -122,9 +124,9 @@ namespace BriroVia
             }
 
 
-            if ((Object.ObjectValue("hotspots") is ObjectMarker) == false)
+            if ((Object.ObjectValue("hotspots") is ObjectMarker) == false && tex != null)
             {
-                GetContentTarget().RemoveFromParent();
+                GetContentTarget()?.RemoveFromParent();
                 SetContentTarget(null);
                 SpriteNode container = new SpriteNode();
                 container.SetContent(tex.GetOrLoadSprite());
@@ -135,13 +137,13 @@ namespace BriroVia
                 ObjectList array = (ObjectList)Object.ObjectValue("hotspots");
                 foreach (ObjectItem hotspot in array)
                 {
-                    DeviceEnvironment.LoadTexture(hotspot.ToString());
+                    SpriteCache hotspotTex = DeviceEnvironment.LoadTexture(hotspot.ToString());
                     SpriteNode overlay = new SpriteNode();
-                    overlay.SetContent(tex.GetOrLoadSprite());
+                    overlay.SetContent(hotspotTex.GetOrLoadSprite());
                     overlay.ContentBounds = GetContentBounds();
                     if (Object.BoolValue("loop_sound")) { overlay.Selected = true; }
-                    container.Hidden = true;
-                    Presenter.AddChildNode(container);
+                    overlay.Hidden = true;
+                    Presenter.AddChildNode(overlay);
                 }
             }
 
