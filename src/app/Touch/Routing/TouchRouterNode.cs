@@ -137,7 +137,7 @@ namespace App.Touch.Routing
                     this.touchStarts[handler.GetTouch()] = location;
                 }
             }
-            else
+            else if (target != null && target != this)
             {
                 this.touchTargets[handler.GetTouch()] = target;
                 this.touchResolved[handler.GetTouch()] = true;
@@ -181,7 +181,7 @@ namespace App.Touch.Routing
                 return;
             }
 
-            if (pending != null)
+            if (pending != null && !this.touchResolved[handler.GetTouch()])
             {
                 target.TouchesBegan(new TouchEvent(new ObjectItem[] {pending}));
             }
