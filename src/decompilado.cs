@@ -47,7 +47,7 @@ namespace BriroVia
 
             foreach (ViewSprite subview in car.GetSubviews())
             {
-                var view = (ObjectView) (object) subview;
+                var view = (object) subview as ObjectView;
                 if (view == null)
                 {
                     continue;
