@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using CocosSharp;
 
 using FFSfZwiZ2YPCeakbbT;
@@ -220,7 +221,7 @@ namespace BriroVia
         }
         public static bool Replace_iv_bag(ObjectView bag, ObjectView holder)
         {
-            ObjectView temp = holder.GetSubviews()[0] as ObjectView;
+            ObjectView temp = holder.GetSubviews().FirstOrDefault() as ObjectView;
             if (temp != null)
             {
                 holder.Drop(temp);
