@@ -106,7 +106,7 @@ namespace BriroVia
                     rope_room.UpdateObjectViews();
                 }
             }
-            if (rope_room.FindObjectViewByObject(rope_list[0]) == null)
+            if (rope_list.Count == 0 || rope_room.FindObjectViewByObject(rope_list[0]) == null)
             {
                 AppHelper.InitLogging(RedK47D6Q0EhlUjlpLq.ReadResourceString(18566));
                 return false;
