@@ -77,7 +77,7 @@ namespace BriroVia
 				return;
 			}
 
-			b2MouseJoint rope_joint = (b2MouseJoint)rope_end.Object.TempObject("RopeEnd");
+			b2MouseJoint rope_joint = (b2MouseJoint)balloon.Object.TempObject("RopeEnd");
 			if (rope_end.Object.Held && !balloon.Object.Moving)
 			{
 				rope_joint.SetMaxForce(3000f);
