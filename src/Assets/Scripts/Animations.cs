@@ -27,6 +27,8 @@ namespace BriroVia
 			}
 			int fi = (int)tv.Object.NumberValue("file.i");
 			NativeBuffer buffer = tv.Object.TempObject(ResourceStrings.ReadResourceString(12994)) as NativeBuffer;
+			if (buffer == null)
+				return;
 			byte[] b = tv.Object.TempObject("file.b") as byte[];
 			uint fd = (uint)tv.Object.NumberValue("file.d");
 			ClockSource clock
