@@ -46,6 +46,12 @@ namespace BriroVia.Tests
             DeviceRun bare = DeviceRun.Start("wait 1", null, "--activity", "App.Setup.SetupActivity");
             Assert.True(bare.ExitCode == 0, bare.Errors);
             Assert.Contains(finished, bare.Errors);
+
+            // A chain that names a further sibling starts that sibling's setup activity.
+            string hospital = Sibling(35858);
+            DeviceRun further = DeviceRun.Start("wait 1", null, "--activity", "App.Setup.SetupActivity", "--extra", S(6628) + "=" + S(7394) + "/" + hospital + S(7408),
+                "--install", hospital + ",1,1.0.0.15980," + hospital + S(7540));
+            Assert.Contains("START (another app: nothing runs here) Intent { act=" + hospital + S(7540) + " (has extras) }", further.Errors);
         }
 
         [Fact]
@@ -69,6 +75,11 @@ namespace BriroVia.Tests
             Assert.False(Shows(DeviceRun.Start(sixthPage), "grandma.png"));
             DeviceRun withMall = DeviceRun.Start(sixthPage, null, "--install", Sibling(35878) + ",1,1.0.0.15980");
             Assert.True(Shows(withMall, "grandma.png"), withMall.Output);
+
+            // The pages' names follow the mall's page too: the ninth and last page is still the pets'.
+            string ninthPage = "wait 2 tap 824 568 wait 2" + string.Concat(Enumerable.Repeat(" tap 992 42 wait 1", 8)) + " screen";
+            DeviceRun lastPage = DeviceRun.Start(ninthPage, null, "--install", Sibling(35878) + ",1,1.0.0.15980");
+            Assert.True(Shows(lastPage, S(38016) + S(11892)), lastPage.Output);
         }
 
         [Fact]
