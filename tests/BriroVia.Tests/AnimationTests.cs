@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Object animations (issues 16-18): an object's data names an init animation ("animation", run when
+    // Object animations: an object's data names an init animation ("animation", run when
     // its view is made), a per-frame animator ("animator_method", run by the GameClock every frame) and
     // a touch handler ("drag_handler_id", run on a tap), each an Animations method found by name. The
     // rooms are in the house data at grid x 118-123, y 100.
@@ -19,7 +19,7 @@ namespace BriroVia.Tests
         }
 
 
-        // House (issue 16).
+        // House.
 
         [Fact]
         public void TheDogWalksAboutOnItsOwn()
@@ -54,7 +54,7 @@ namespace BriroVia.Tests
             Assert.Equal(2, Count(screens[2], "an_toast.png"));
         }
 
-        // Shops and food court (issue 17).
+        // Shops and food court.
 
         [Fact]
         public void TheConveyorBeltRunsFrameByFrame()
@@ -95,7 +95,7 @@ namespace BriroVia.Tests
             Assert.NotNull(DeviceRun.Box(screens[2], "an_pizza_baked.png"));
         }
 
-        // Hospital, school, street (issue 18).
+        // Hospital, school, street.
 
         [Fact]
         public void TheSchoolBellSwingsWhenTapped()
@@ -140,7 +140,7 @@ namespace BriroVia.Tests
             Assert.Equal(6, Count(run.LastScreen, "an_rope_link.png"));
         }
 
-        // The handlers of the other animation files (issue 32), each named by an object of a room that fits
+        // The handlers of the other animation files, each named by an object of a room that fits
         // it; a run goes through several rooms, opened as another app opens one (grid places as noted).
 
         private static string OpenRoom(int x, int y)
@@ -253,7 +253,7 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite room_kitchen.png 0 0 1024 768", run.LastScreen);
         }
 
-        // Named elsewhere (issue 31). The bedroom (112,100): both curtains drawn (Curtain_parents) and the
+        // Named elsewhere. The bedroom (112,100): both curtains drawn (Curtain_parents) and the
         // room's dark layer and the window background go.
         [Fact]
         public void DrawingBothCurtainsLightsTheRoom()

@@ -5,10 +5,10 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Custom drags (issue 13): CustomDrags.DoDrag runs, for the whole drag, the handler an object's data
+    // Custom drags: CustomDrags.DoDrag runs, for the whole drag, the handler an object's data
     // names under "drag", found by name. The playroom at grid (130,100) holds a trolley, a drawer
-    // (po_drawer), blinds whose bottom slat drags them (blinds) and a girl riding a seesaw (seesaw). Issue 32 adds
-    // one drag a file: a doll there, a dress on a rail in the shop (110,100), a flower in the garden (114,100), a
+    // (po_drawer), blinds whose bottom slat drags them (blinds) and a girl riding a seesaw (seesaw). More rooms
+    // hold one drag a file: a doll there, a dress on a rail in the shop (110,100), a flower in the garden (114,100), a
     // pizza box (120,100), a syringe in the hospital (115,100), a car in the street (132,100), a mop in the bathroom.
     public class CustomDragTests
     {
@@ -109,7 +109,7 @@ namespace BriroVia.Tests
             Assert.True(midX(rider) - midX(seat) > 150, far.Output);
         }
 
-        // Issue 32: one handler a file.
+        // One handler a file.
 
         [Fact]
         public void ADressSlidesAlongTheClothesRail()

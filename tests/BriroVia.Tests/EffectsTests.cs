@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Particle effects and the weather / time-of-day picker (issue 19), in the bathroom at grid (107, 100):
+    // Particle effects and the weather / time-of-day picker, in the bathroom at grid (107, 100):
     // a window with the rain layer outside it (rain_init / rain), a shower (faucet + bath, showerinit2 /
     // showerinit, tap handler shower) and the night shade (daynight) that a lamp's flourescent animator
     // darkens, and a speaker with the room's sound (roomsound) that the rain's end plays again. The
@@ -85,7 +85,7 @@ namespace BriroVia.Tests
             Assert.Contains(DeviceRun.StartInRoom(107, 100, "screen").LastScreen, l => l.Contains(" weather_day.png "));
         }
 
-        // Emitters (issue 31). The bathroom's toilet flushes when tapped (Flush: a jet of water).
+        // Emitters. The bathroom's toilet flushes when tapped (Flush: a jet of water).
         [Fact]
         public void TheToiletFlushesWhenTapped()
         {

@@ -6,12 +6,12 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Object-on-object interactions (issues 14 and 15): an object's data lists its interactions, each an
+    // Object-on-object interactions: an object's data lists its interactions, each an
     // Interactions method found by name and run while a thing is dragged over its partner or dropped on it.
     // The rooms are in the house data at grid x 110-117, y 100: shop, food court, bedroom, living room,
     // garden, hospital, school, playground. A dragged thing rides with its bottom 45 px above the finger
-    // (a person with its centre on the finger); a drag moves it in 10 frames. Issue 32 adds one object a
-    // file (and its partner) to the living room, food court, balcony (102,101), bathroom (107,100), school and shop.
+    // (a person with its centre on the finger); a drag moves it in 10 frames. One object a
+    // file (and its partner) is in the living room, food court, balcony (102,101), bathroom (107,100), school and shop.
     public class InteractionTests
     {
         // A thing carried to (x2, y2) and let go there when it has come to rest.
@@ -33,7 +33,7 @@ namespace BriroVia.Tests
             return new[] { box[0] + box[2] / 2, box[1] + box[3] / 2 };
         }
 
-        // Shop (issue 14).
+        // Shop.
 
         [Fact]
         public void MoneyDroppedOnTheTillIsPaidAndGoesIntoIt()
@@ -66,7 +66,7 @@ namespace BriroVia.Tests
             Assert.InRange(box[1] + box[3], 520, 580);
         }
 
-        // Food court (issue 14).
+        // Food court.
 
         [Fact]
         public void TheScoopLowersItsIceCreamOntoTheCone()
@@ -107,7 +107,7 @@ namespace BriroVia.Tests
             Assert.Equal(640, box[1] + box[3]);
         }
 
-        // House (issue 15).
+        // House.
 
         [Fact]
         public void APersonLaidOnTheBedSleeps()
@@ -158,7 +158,7 @@ namespace BriroVia.Tests
             Assert.NotNull(Box(run, "ia_boy_pick.png"));
         }
 
-        // Hospital (issue 15).
+        // Hospital.
 
         [Fact]
         public void APatientPutOnTheXrayBedLiesDown()
@@ -183,7 +183,7 @@ namespace BriroVia.Tests
             Assert.NotNull(DeviceRun.Box(screens[2], "ia_syringe_used.png"));
         }
 
-        // School (issue 15).
+        // School.
 
         [Fact]
         public void TheEraserRubsOnTheBlackboardAndStopsWhenTakenOff()
@@ -196,7 +196,7 @@ namespace BriroVia.Tests
             Assert.Null(DeviceRun.Box(screens[1], "ia_eraser_box.png"));
         }
 
-        // Playground (issue 15).
+        // Playground.
 
         [Fact]
         public void AChildPutOnTheRockingHorseRidesIt()
@@ -206,7 +206,7 @@ namespace BriroVia.Tests
             Assert.Equal(new[] { 640, 520 }, at);
         }
 
-        // Issue 32: one handler a file.
+        // One handler a file.
 
         [Fact]
         public void TheVaseTheBookshelfAndTheBinTakeWhatIsPutOnThem()
@@ -266,7 +266,7 @@ namespace BriroVia.Tests
             Assert.InRange(milk[1] + milk[3], 560, 579);
         }
 
-        // Scribble (issue 31): in the school (116,100), the pencil taken from its pot and moved about over the
+        // Scribble: in the school (116,100), the pencil taken from its pot and moved about over the
         // exercise book scribbles: after a few strokes it makes its sound (chalk). Away from the book it does not.
         [Fact]
         public void ThePencilScribblesOnlyOverTheBook()

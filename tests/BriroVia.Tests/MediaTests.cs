@@ -9,7 +9,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // The photocopier, the TV, play money and drawing (issue 24): rooms at grid (127..130, 100) of the house data.
+    // The photocopier, the TV, play money and drawing: rooms at grid (127..130, 100) of the house data.
     public class MediaTests
     {
 

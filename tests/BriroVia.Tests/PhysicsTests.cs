@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Physics (issue 21), in the lab at grid (108, 100): a ball (ignores_floor, circle, drag physics) resting
+    // Physics, in the lab at grid (108, 100): a ball (ignores_floor, circle, drag physics) resting
     // on the room's bottom edge with its centre at (200, 743) (the circle's radius is w / 1.6 / 2 = 25 px),
     // and a Newton's cradle (newtons_cradle_init) whose five balls hang from (563..636, 310) with their
     // centres on y = 400.

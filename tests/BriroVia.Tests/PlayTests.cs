@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Drag and drop, and a person seated (issue 12). The hall (101,100) has a table with a cup and a
+    // Drag and drop, and a person seated. The hall (101,100) has a table with a cup and a
     // shelf with two stacked plates; the kitchen (102,100) a girl and a chair.
     // A device drag moves in ten even steps, so a long one is a throw (no drop interactions): things
     // are taken near their goal first and then put down with a short drag.
@@ -45,7 +45,7 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite girl.png 185 440 90 220", run.LastScreen);
         }
 
-        // Drag variants (issue 31). The playground (117,100) swing hangs from its top (on_rails): dragged,
+        // Drag variants. The playground (117,100) swing hangs from its top (on_rails): dragged,
         // it turns about its top toward the finger, and let go it swings from there to the other side.
         [Fact]
         public void TheSwingTurnsAboutItsTopTowardTheFingerAndSwingsOn()
@@ -78,7 +78,7 @@ namespace BriroVia.Tests
             Assert.True(DeviceRun.Box(run.LastScreen, "beach_ball.png")[0] > 860, run.Output);
         }
 
-        // Doors (issue 31). The kitchen's (102,100) two wall cupboard flaps (style horizontal) are paired:
+        // Doors. The kitchen's (102,100) two wall cupboard flaps (style horizontal) are paired:
         // opening one closes the other, so the jar behind the first can no more be taken.
         [Fact]
         public void OpeningOneCupboardFlapClosesThePairedOne()
@@ -108,7 +108,7 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite ia_room_foodcourt.png 0 0 1024 768", run.LastScreen);
         }
 
-        // Holders (issue 31): a part named after a layout of Holders lays out what it holds. The hospital bed
+        // Holders: a part named after a layout of Holders lays out what it holds. The hospital bed
         // (121,100) lays its patient on it at 0.8; the playroom (106,100) trolley draws its blocks front to back.
         [Fact]
         public void TheHospitalBedAndTheTrolleyLayOutWhatTheyHold()
@@ -135,7 +135,7 @@ namespace BriroVia.Tests
             }
         }
 
-        // Restocking (issue 31): the school's (116,100) pencil pot keeps its pencil (keep). At the start it
+        // Restocking: the school's (116,100) pencil pot keeps its pencil (keep). At the start it
         // shows the one pencil it holds; taken out and left, the pencil is back in the pot once the room is
         // shown again after more than 30 s. The school bag shows what it holds at 0.68 (Holders.Schoolbag).
         [Fact]

@@ -5,7 +5,7 @@ using Xunit;
 namespace BriroVia.Tests
 {
     // Moving between rooms: the arrows, wide rooms, doors, the lift, rooms of other apps and the
-    // character tray (issue 11). House: hall (101,100), kitchen (102,100), bedroom (101,101), living
+    // character tray. House: hall (101,100), kitchen (102,100), bedroom (101,101), living
     // room (103,100) two screens wide, lift lobby (105,100) and upstairs (105,101), school (100,100)
     // of another app, storage (1000,1000) behind the tray; the street of rooms goes on right of the
     // lobby from (106,100) to the street (132,100). The arrows lead left, right and down; the
@@ -177,7 +177,7 @@ namespace BriroVia.Tests
             Assert.Contains("ShearSprite mommy.png 546 355 110 300", screens[2]);
         }
 
-        // Arrows to the other apps (issue 31): the hall's arrow to the school (100,100) and the one to the
+        // Arrows to the other apps: the hall's arrow to the school (100,100) and the one to the
         // house app's room below (101,99) show, when tapped, whether that app is there.
         [Fact]
         public void AnArrowToAnotherAppShowsWhetherThatAppIsInstalled()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Saving and restoring the play state (issue 22): the changes against the base house are written
+    // Saving and restoring the play state: the changes against the base house are written
     // under FilesDir when the app leaves the screen, and the next start applies them to the base house.
     public class SaveTests
     {

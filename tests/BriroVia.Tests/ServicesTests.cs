@@ -8,7 +8,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Analytics and crash reports, the remote banner and the log (issue 25).
+    // Analytics and crash reports, the remote banner and the log.
     public class ServicesTests
     {
         private static string S(int id) => RedK47D6Q0EhlUjlpLq.ReadResourceString(id);

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // Sound effects and music (issue 20): the music rooms at grid (124,100) and (125,100) of the house data.
+    // Sound effects and music: the music rooms at grid (124,100) and (125,100) of the house data.
     public class SoundTests
     {
         private const string Room = "tap 340 600 wait 1 pace 0.3";

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // The start: the launcher activity, the title screen and its buttons (issue 10).
+    // The start: the launcher activity, the title screen and its buttons.
     public class StartTests
     {
         private static bool Shows(DeviceRun run, int imageId)

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace BriroVia.Tests
 {
-    // The app suite: launch extras, the setup activity, sibling apps and their flags (issue 23).
+    // The app suite: launch extras, the setup activity, sibling apps and their flags.
     public class SuiteTests
     {
         private static string S(int id) => RedK47D6Q0EhlUjlpLq.ReadResourceString(id);
