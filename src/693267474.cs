@@ -8,7 +8,7 @@ using static Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace Levels
 {
-	internal class Room2 : Lbis1SdFoarcsgxxJj.ObjectItem
+	internal class Room2 : Conversion.ObjectItem
 	{
 		protected System.Collections.Generic.List<BriroVia.DHObject> AllObjects;
 
@@ -22,7 +22,7 @@ namespace Levels
 
 		protected string Title;
 
-		protected FFSfZwiZ2YPCeakbbT.ObjectList SavedHeldObjects;
+		protected Collections2.ObjectList SavedHeldObjects;
 
 		protected App.Sync.DeviceEnvironment Config;
 
@@ -46,11 +46,11 @@ namespace Levels
 
 		private string label;
 
-		private lAnkUYRQmg1S2wxIBc.ClockSource template;
+		private Clocks.ClockSource template;
 
 		private int capacity;
 
-		private qMiglTloP2Mgj3wnET.PropertyBag source;
+		private Storage.PropertyBag source;
 
 		private double scale;
 
@@ -88,7 +88,7 @@ namespace Levels
 				{
 					return this.VisibleObjects;
 				}
-				FFSfZwiZ2YPCeakbbT.ObjectList dictionary = new FFSfZwiZ2YPCeakbbT.ObjectList(new Lbis1SdFoarcsgxxJj.ObjectItem[0]);
+				Collections2.ObjectList dictionary = new Collections2.ObjectList(new Conversion.ObjectItem[0]);
 				using (System.Collections.Generic.List<BriroVia.DHObject>.Enumerator enumerator = this.AllObjects.GetEnumerator())
 				{
 					while (enumerator.MoveNext())
@@ -221,12 +221,12 @@ namespace Levels
 			return this.Height;
 		}
 
-		public lAnkUYRQmg1S2wxIBc.ClockSource GetTemplate()
+		public Clocks.ClockSource GetTemplate()
 		{
 			return this.template;
 		}
 
-		public void SetTemplate(lAnkUYRQmg1S2wxIBc.ClockSource value)
+		public void SetTemplate(Clocks.ClockSource value)
 		{
 			this.template = value;
 		}
@@ -241,12 +241,12 @@ namespace Levels
 			this.capacity = value;
 		}
 
-		public qMiglTloP2Mgj3wnET.PropertyBag GetSource()
+		public Storage.PropertyBag GetSource()
 		{
 			return this.source;
 		}
 
-		private void SetSource(qMiglTloP2Mgj3wnET.PropertyBag value)
+		private void SetSource(Storage.PropertyBag value)
 		{
 			this.source = value;
 		}
@@ -345,15 +345,15 @@ namespace Levels
 		{
 		}
 
-		public Room2(qMiglTloP2Mgj3wnET.PropertyBag plist, App.Sync.DeviceEnvironment config)
+		public Room2(Storage.PropertyBag plist, App.Sync.DeviceEnvironment config)
 		{
 			this.SetSource(plist);
 			this.Config = config;
 			this.LoadSettings();
 			this.AllObjects = new System.Collections.Generic.List<BriroVia.DHObject>();
-			foreach (Lbis1SdFoarcsgxxJj.ObjectItem objectItem in (FFSfZwiZ2YPCeakbbT.ObjectList)plist.ObjectForKey(ReadResourceString(5108)))
+			foreach (Conversion.ObjectItem objectItem in (Collections2.ObjectList)plist.ObjectForKey(ReadResourceString(5108)))
 			{
-				qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)objectItem;
+				Storage.PropertyBag info = (Storage.PropertyBag)objectItem;
 				BriroVia.DHObject dhobject = new BriroVia.DHObject(info, this);
 				this.AddObject(dhobject);
 			}
@@ -361,7 +361,7 @@ namespace Levels
 			{
 				dhobject2.initHeldObjects();
 			}
-			this.SavedHeldObjects = new FFSfZwiZ2YPCeakbbT.ObjectList(new Lbis1SdFoarcsgxxJj.ObjectItem[0]);
+			this.SavedHeldObjects = new Collections2.ObjectList(new Conversion.ObjectItem[0]);
 			foreach (BriroVia.DHObject item in new System.Collections.Generic.List<BriroVia.DHObject>(this.GetAllObjects()))
 			{
 				if (item.BoolValue(ReadResourceString(5126)) && !item.IsHeld)
@@ -378,10 +378,10 @@ namespace Levels
 
 		private void LoadSettings()
 		{
-			qMiglTloP2Mgj3wnET.PropertyBag info = this.GetSource();
+			Storage.PropertyBag info = this.GetSource();
 			this.ShowAll = false;
 			this.SetTemplate(null);
-			ShoHi3zfJgNkYT9S2h.SlotPosition position = this.ReadPosition(ReadResourceString(5138));
+			Grid.SlotPosition position = this.ReadPosition(ReadResourceString(5138));
 			this.SetOffsetX(position.m3W1AkegEp);
 			this.SetOffsetY(position.z7J1QAt2Qm);
 			this.SetIndex(ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5174))));
@@ -404,11 +404,11 @@ namespace Levels
 			this.Width = (float)((double)this.GetWidth() / this.GetScale());
 			this.Height = (float)((double)this.GetHeight() / this.GetScale());
 			this.ExtraRects = new System.Collections.Generic.List<BriroVia.Wrappers.RectValue>();
-			using (System.Collections.Generic.IEnumerator<Lbis1SdFoarcsgxxJj.ObjectItem> enumerator = ((FFSfZwiZ2YPCeakbbT.ObjectList)info.ObjectForKey(ReadResourceString(5264))).GetEnumerator())
+			using (System.Collections.Generic.IEnumerator<Conversion.ObjectItem> enumerator = ((Collections2.ObjectList)info.ObjectForKey(ReadResourceString(5264))).GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
-					qMiglTloP2Mgj3wnET.PropertyBag info2 = (qMiglTloP2Mgj3wnET.PropertyBag)enumerator.Current;
+					Storage.PropertyBag info2 = (Storage.PropertyBag)enumerator.Current;
 					BriroVia.CGRect rect = BriroVia.CGRect.Make(ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5290))), ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5296))), ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5220))), ExtensionMethods.MyExtensions.FloatValue(info2.ObjectForKey(ReadResourceString(5302))));
 					this.ExtraRects.Add(new BriroVia.Wrappers.RectValue(rect));
 				}
@@ -429,10 +429,10 @@ namespace Levels
 			this.SetShaded(ExtensionMethods.MyExtensions.BoolValue(info.ObjectForKey(ReadResourceString(5546))));
 		}
 
-		public ShoHi3zfJgNkYT9S2h.SlotPosition ReadPosition(string key)
+		public Grid.SlotPosition ReadPosition(string key)
 		{
-			ShoHi3zfJgNkYT9S2h.SlotPosition result = default(ShoHi3zfJgNkYT9S2h.SlotPosition);
-			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)this.GetSource().ObjectForKey(key).Unwrap();
+			Grid.SlotPosition result = default(Grid.SlotPosition);
+			Storage.PropertyBag info = (Storage.PropertyBag)this.GetSource().ObjectForKey(key).Unwrap();
 			if (info != null)
 			{
 				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5566)));
@@ -446,9 +446,9 @@ namespace Levels
 			return result;
 		}
 
-		public qMiglTloP2Mgj3wnET.PropertyBag Plist()
+		public Storage.PropertyBag Plist()
 		{
-			qMiglTloP2Mgj3wnET.PropertyBag info = new qMiglTloP2Mgj3wnET.PropertyBag();
+			Storage.PropertyBag info = new Storage.PropertyBag();
 			foreach (string text in this.GetSource().Keys)
 			{
 				if (!text.IsEqualToString(ReadResourceString(5108)))
@@ -456,9 +456,9 @@ namespace Levels
 					info.SetObjectForKey(this.GetSource().ObjectForKey(text).Unwrap(), text);
 				}
 			}
-			qMiglTloP2Mgj3wnET.PropertyBag info2 = new qMiglTloP2Mgj3wnET.PropertyBag();
+			Storage.PropertyBag info2 = new Storage.PropertyBag();
 			info2[ReadResourceString(5622)] = info;
-			info2[ReadResourceString(5108)] = new FFSfZwiZ2YPCeakbbT.ObjectList(this.AllObjects.ToArray());
+			info2[ReadResourceString(5108)] = new Collections2.ObjectList(this.AllObjects.ToArray());
 			if (this.SavedHeldObjects != null)
 			{
 				info2[ReadResourceString(5634)] = this.SavedHeldObjects;
@@ -491,7 +491,7 @@ namespace Levels
 				{
 					list.Add(dhobject);
 				}
-				foreach (BriroVia.DHObject dhobject2 in (dhobject.GetObjectsOn(ReadResourceString(5660)) as FFSfZwiZ2YPCeakbbT.ObjectList))
+				foreach (BriroVia.DHObject dhobject2 in (dhobject.GetObjectsOn(ReadResourceString(5660)) as Collections2.ObjectList))
 				{
 					if (dhobject2.Name.IsEqualToString(name) && !dhobject2.Destroyed)
 					{
@@ -543,7 +543,7 @@ namespace Levels
 			{
 				foreach (string text in obj.Holding.Keys)
 				{
-					Lbis1SdFoarcsgxxJj.ObjectItem objectItem = obj.Holding[text];
+					Conversion.ObjectItem objectItem = obj.Holding[text];
 					if (objectItem is BriroVia.DHObject)
 					{
 						BriroVia.DHObject dhobject = (BriroVia.DHObject)objectItem;
@@ -892,8 +892,8 @@ namespace Levels
 			List<BriroVia.DHObject> items = new System.Collections.Generic.List<BriroVia.DHObject>(this.GetAllObjects());
 			foreach (BriroVia.DHObject dhobject in this.GetAllObjects())
 			{
-				FFSfZwiZ2YPCeakbbT.ObjectList objectsOn = dhobject.GetObjectsOn(ReadResourceString(5660)) as FFSfZwiZ2YPCeakbbT.ObjectList;
-				foreach (Lbis1SdFoarcsgxxJj.ObjectItem objectItem in objectsOn)
+				Collections2.ObjectList objectsOn = dhobject.GetObjectsOn(ReadResourceString(5660)) as Collections2.ObjectList;
+				foreach (Conversion.ObjectItem objectItem in objectsOn)
 				{
 					items.Add((BriroVia.DHObject)objectItem);
 				}
@@ -904,7 +904,7 @@ namespace Levels
 				{
 					if (item.GetOriginalRoom() == this)
 					{
-						FFSfZwiZ2YPCeakbbT.ObjectList result = new FFSfZwiZ2YPCeakbbT.ObjectList(new Lbis1SdFoarcsgxxJj.ObjectItem[0]);
+						Collections2.ObjectList result = new Collections2.ObjectList(new Conversion.ObjectItem[0]);
 						foreach (BriroVia.DHObject dhobject3 in item.AllHeldObjects())
 						{
 							if (dhobject3.BoolValue(ReadResourceString(5826)))
@@ -927,7 +927,7 @@ namespace Levels
 								}
 							}
 						}
-						foreach (Lbis1SdFoarcsgxxJj.ObjectItem objectItem2 in result)
+						foreach (Conversion.ObjectItem objectItem2 in result)
 						{
 							((BriroVia.DHObject)objectItem2).initHeldObjects();
 						}
@@ -949,13 +949,13 @@ namespace Levels
 			{
 				return;
 			}
-			FFSfZwiZ2YPCeakbbT.ObjectList copies = new FFSfZwiZ2YPCeakbbT.ObjectList(this.SavedHeldObjects.Count);
-			foreach (Lbis1SdFoarcsgxxJj.ObjectItem objectItem in this.SavedHeldObjects)
+			Collections2.ObjectList copies = new Collections2.ObjectList(this.SavedHeldObjects.Count);
+			foreach (Conversion.ObjectItem objectItem in this.SavedHeldObjects)
 			{
 				BriroVia.DHObject saved = (BriroVia.DHObject)objectItem;
 				copies.Add(saved.Copy());
 			}
-			foreach (Lbis1SdFoarcsgxxJj.ObjectItem objectItem2 in copies)
+			foreach (Conversion.ObjectItem objectItem2 in copies)
 			{
 				((BriroVia.DHObject)objectItem2).initHeldObjects();
 			}
@@ -971,16 +971,16 @@ namespace Levels
 			return result;
 		}
 
-		public void InitWithPlist(qMiglTloP2Mgj3wnET.PropertyBag p)
+		public void InitWithPlist(Storage.PropertyBag p)
 		{
-			FFSfZwiZ2YPCeakbbT.ObjectList injections = (FFSfZwiZ2YPCeakbbT.ObjectList)App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5108)));
-			qMiglTloP2Mgj3wnET.PropertyBag info = (qMiglTloP2Mgj3wnET.PropertyBag)App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5622)));
+			Collections2.ObjectList injections = (Collections2.ObjectList)App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5108)));
+			Storage.PropertyBag info = (Storage.PropertyBag)App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5622)));
 			this.SetSource(ExtensionMethods.MyExtensions.Copy(info));
 			this.Config = App.Sync.DeviceEnvironment.GetInstance();
 			this.AllObjects = new System.Collections.Generic.List<BriroVia.DHObject>();
-			this.SavedHeldObjects = App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5634))) as FFSfZwiZ2YPCeakbbT.ObjectList;
+			this.SavedHeldObjects = App.Sync.DeviceEnvironment.FromPlistValue(p.ObjectForKey(ReadResourceString(5634))) as Collections2.ObjectList;
 			this.LoadSettings();
-			using (System.Collections.Generic.IEnumerator<Lbis1SdFoarcsgxxJj.ObjectItem> enumerator = injections.GetEnumerator())
+			using (System.Collections.Generic.IEnumerator<Conversion.ObjectItem> enumerator = injections.GetEnumerator())
 			{
 				while (enumerator.MoveNext())
 				{
@@ -994,7 +994,7 @@ namespace Levels
 		{
 		}
 
-		internal override void ToBinary(i0na6E9AVTIP0SmEyk.BinaryOutput output)
+		internal override void ToBinary(BinaryPlist.BinaryOutput output)
 		{
 		}
 
@@ -1006,7 +1006,7 @@ namespace Levels
 		{
 		}
 
-		public override bool Equals(Lbis1SdFoarcsgxxJj.ObjectItem other)
+		public override bool Equals(Conversion.ObjectItem other)
 		{
 			return this == other;
 		}

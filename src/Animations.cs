@@ -1,7 +1,7 @@
 using System;
 using App.Sync;
 using AppUtilities;
-using lAnkUYRQmg1S2wxIBc;
+using Clocks;
 using CocosSharp;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;

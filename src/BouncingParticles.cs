@@ -3,7 +3,6 @@ using AppUtilities;
 using CocosSharp;
 using Frames;
 using BriroVia;
-using Clocks = lAnkUYRQmg1S2wxIBc;
 
 namespace BouncingParticles
 {

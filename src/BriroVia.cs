@@ -14,7 +14,7 @@ namespace BriroVia
         public static void Init_fork_stack(ObjectView view)
         {
             
-            var it = (FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn("FORKINK");
+            var it = (Collections2.ObjectList)view.Object.GetObjectsOn("FORKINK");
             
             DHObject first = (DHObject)it[0];
             
@@ -165,7 +165,7 @@ namespace BriroVia
             {
                 foreach(DHObject o in new List<DHObject>(objlist))
                 {
-                    if(((FFSfZwiZ2YPCeakbbT.ObjectList)o.GetObjectsOn("TABLE")).Count>0)
+                    if(((Collections2.ObjectList)o.GetObjectsOn("TABLE")).Count>0)
                     {
                         objlist.Remove(o);
                     }
@@ -200,7 +200,7 @@ namespace BriroVia
 
         public static void Canteen_init_basket(ObjectView view)
         {
-            var items = (FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn(DH.RecipeDatabase.TABLE);
+            var items = (Collections2.ObjectList)view.Object.GetObjectsOn(DH.RecipeDatabase.TABLE);
             
             if(items.Count==0) return;
             
@@ -212,7 +212,7 @@ namespace BriroVia
             }
             
             // Fill the basket up to eight
-            for(int i=((FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn(DH.RecipeDatabase.BASKET)).Count; i<8; i++)
+            for(int i=((Collections2.ObjectList)view.Object.GetObjectsOn(DH.RecipeDatabase.BASKET)).Count; i<8; i++)
             {
                 DHObject sprite = (DHObject)items[AppUtilities.AppHelper.NextRandomValue()%items.Count];
             
@@ -305,10 +305,10 @@ namespace BriroVia
             
             DHObject top = view.Object;
             
-            var list = ((FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK)).Copy();
+            var list = ((Collections2.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK)).Copy();
             
             // Leave out moving items
-            foreach(DHObject item in (FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK))
+            foreach(DHObject item in (Collections2.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.TRAYSTACK))
             {
                 if(item.Moving)
                 {
@@ -372,10 +372,10 @@ namespace BriroVia
             
             var top = view.Object;
             
-            var list = ((FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.PLATE)).Copy();
+            var list = ((Collections2.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.PLATE)).Copy();
             
             // Leave out moving items
-            foreach(DHObject item in (FFSfZwiZ2YPCeakbbT.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.PLATE))
+            foreach(DHObject item in (Collections2.ObjectList)top.GetObjectsOn(DH.RecipeDatabase.PLATE))
             {
                 if(item.Moving)
                 {

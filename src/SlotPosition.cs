@@ -1,4 +1,4 @@
-namespace ShoHi3zfJgNkYT9S2h
+namespace Grid
 {
     // Grid slot (x, y) of a room in the house, read by Room2.ReadPosition.
     internal struct SlotPosition

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using App.Sync;
 using Attachments;
 using CocosSharp;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 

@@ -1,6 +1,6 @@
 using ExtensionMethods;
-using Lbis1SdFoarcsgxxJj;
-using qMiglTloP2Mgj3wnET;
+using Conversion;
+using Storage;
 
 namespace Actions
 {

@@ -7,15 +7,15 @@ using AppUtilities;
 using Behaviors;
 using CocosSharp;
 using Effects2;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Timing;
 using Input;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using Microsoft.AppCenter.Crashes;
 using Nb4W4rDicAHvwKk6dq7;
 using Notification;
 using BriroVia;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using Easing;
 using Events;
 

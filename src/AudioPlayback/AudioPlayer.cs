@@ -5,7 +5,7 @@ namespace AudioPlayback
 {
     class AudioPlayer : IDisposable
     {
-        QnIJHXHyM8V8VdFR2IR.AudioPlayerBase player;
+        AudioPlayback.AudioPlayerBase player;
 
         public float Volume
         {

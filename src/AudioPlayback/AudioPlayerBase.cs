@@ -2,7 +2,7 @@ using System;
 using AudioPlayback3;
 using AudioPlayback4;
 
-namespace QnIJHXHyM8V8VdFR2IR
+namespace AudioPlayback
 {
     // A sound effect player as AudioPlayback.AudioPlayer uses it: AudioPlayback4.SoundPlayer (XNA
     // sound effects, API 26 and later) or AudioPlayback3.SoundEffect2 (SoundPool). The two declare

@@ -30,7 +30,7 @@ namespace BriroVia
 			string surface = ReadResourceString (19142);
 			if (m.Object.Name.IsEqualToString (ReadResourceString (31382)))
 				surface = ReadResourceString (27676);
-			int count = ((FFSfZwiZ2YPCeakbbT.ObjectList)m.Object.GetObjectsOn (surface)).Count;
+			int count = ((Collections2.ObjectList)m.Object.GetObjectsOn (surface)).Count;
 			int minimum = (int)m.Object.Value (ReadResourceString (33436));
 			int maximum = (int)m.Object.Value (ReadResourceString (27736));
 			if (touch.GetPhase () == Phase.Moved && count >= minimum && count < maximum) {
@@ -51,7 +51,7 @@ namespace BriroVia
 			}
 			if (m.Object.Moving)
 				return false;
-			if (((FFSfZwiZ2YPCeakbbT.ObjectList)m.Object.GetObjectsOn (surface)).Count < maximum)
+			if (((Collections2.ObjectList)m.Object.GetObjectsOn (surface)).Count < maximum)
 				return false;
 			if (m.Object.Held)
 				return false;

@@ -11,7 +11,7 @@ using App.Sync;
 using Values;
 using Palette;
 using TextLabels;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using ExtensionMethods;

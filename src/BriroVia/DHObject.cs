@@ -5,11 +5,11 @@ using CocosSharp;
 using ExtensionMethods;
 using BriroVia;
 using App.Sync;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using Keys2;
 using Levels;
 using Slots;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 using static Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 

@@ -1,7 +1,3 @@
-using b6ltOP1R8u5bMLCpNtK = Input;
-using oPmqfv1Qym4USQU1fV8 = TextLayout;
-using sduPJoHk1QUkKI3DNG = Easing;
-using Yw2A8J1sLORIOpV44UJ = TextLabels;
 
 namespace SplashScreens
 {
@@ -39,7 +35,7 @@ namespace SplashScreens
 
 		private Actions2.SequenceNode bannerNode;
 
-		private Yw2A8J1sLORIOpV44UJ.LabelView bannerLabel;
+		private TextLabels.LabelView bannerLabel;
 
 		private Effects2.ViewSprite sceneRoot;
 
@@ -55,7 +51,7 @@ namespace SplashScreens
 
 		private Effects2.ViewSprite dimmingView;
 
-		private Yw2A8J1sLORIOpV44UJ.LabelView statusLabel;
+		private TextLabels.LabelView statusLabel;
 
 		private System.Nullable<System.DateTime> holdStartTime;
 
@@ -198,9 +194,9 @@ namespace SplashScreens
 			this.MainLayer = new Effects2.ViewSprite(new BriroVia.CGRect(0f, 0f, 1024f, 768f));
 			this.playButton = new TouchInput.GestureNode();
 			Frames.SpriteCache playSprite = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8720));
-			this.playButton.ConfigureSprite(playSprite, oPmqfv1Qym4USQU1fV8.TextAlignment.Normal);
+			this.playButton.ConfigureSprite(playSprite, TextLayout.TextAlignment.Normal);
 			this.sceneRoot.AddSubview(this.playButton);
-			this.playButton.RegisterAction(new System.Action(this.HidePanel), b6ltOP1R8u5bMLCpNtK.TouchFlags.TouchUpInside);
+			this.playButton.RegisterAction(new System.Action(this.HidePanel), Input.TouchFlags.TouchUpInside);
 			this.playButton.SetFrameRect(new BriroVia.CGRect(0f, 0f, playSprite.GetContentSize().Width, playSprite.GetContentSize().Height));
 			this.playButton.SetLogicalPosition(new CocosSharp.CCPoint(width - 200f, height - 200f));
 			this.sceneRoot.AddSubview(this.MainLayer);
@@ -231,7 +227,7 @@ namespace SplashScreens
 		{
 			this.parentGateButton.SetIsHidden(false);
 			this.playButton.SetIsHidden(false);
-			Effects2.ViewSprite.RunAnimationCore(1.0, 0.25, sduPJoHk1QUkKI3DNG.EaseType.CurveEaseInOut, new System.Action(this.OnIntroStep), new System.Action<bool>(this.OnIntroCompleted));
+			Effects2.ViewSprite.RunAnimationCore(1.0, 0.25, Easing.EaseType.CurveEaseInOut, new System.Action(this.OnIntroStep), new System.Action<bool>(this.OnIntroCompleted));
 		}
 
 		private void OnIntroFinished()
@@ -287,7 +283,7 @@ namespace SplashScreens
 				float delay = 0f;
 				this.IsBusy = true;
 				this.IsActive = false;
-				Effects2.ViewSprite.RunAnimationCore(1.0, delay, sduPJoHk1QUkKI3DNG.EaseType.CurveEaseInOut, new System.Action(this.AnimatePanelIn), new System.Action<bool>(this.OnPanelShown));
+				Effects2.ViewSprite.RunAnimationCore(1.0, delay, Easing.EaseType.CurveEaseInOut, new System.Action(this.AnimatePanelIn), new System.Action<bool>(this.OnPanelShown));
 				return;
 			}
 			if (this.UseWideLayout())
@@ -369,7 +365,7 @@ namespace SplashScreens
 			if (!immediately)
 			{
 				this.IsBusy = true;
-				Effects2.ViewSprite.RunAnimationCore(0.5, 0.0, sduPJoHk1QUkKI3DNG.EaseType.CurveEaseOut | sduPJoHk1QUkKI3DNG.EaseType.AllowUserInteraction, new System.Action(this.AnimatePanelOut), new System.Action<bool>(this.OnPanelHidden));
+				Effects2.ViewSprite.RunAnimationCore(0.5, 0.0, Easing.EaseType.CurveEaseOut | Easing.EaseType.AllowUserInteraction, new System.Action(this.AnimatePanelOut), new System.Action<bool>(this.OnPanelHidden));
 				return;
 			}
 			if (this.UseWideLayout())
@@ -418,13 +414,13 @@ namespace SplashScreens
 			}
 			this.OnPanelClosed();
 			this.playButton.ResetTransform();
-			Effects2.ViewSprite.RunAnimationCore(0.9, 2.0, sduPJoHk1QUkKI3DNG.EaseType.AllowUserInteraction | sduPJoHk1QUkKI3DNG.EaseType.Repeat | sduPJoHk1QUkKI3DNG.EaseType.Autoreverse, new System.Action(this.PulsePlayButton), null);
+			Effects2.ViewSprite.RunAnimationCore(0.9, 2.0, Easing.EaseType.AllowUserInteraction | Easing.EaseType.Repeat | Easing.EaseType.Autoreverse, new System.Action(this.PulsePlayButton), null);
 			if (this.secondHintNode != null)
 			{
 				this.secondHintNode.SetLogicalPosition(new CocosSharp.CCPoint(this.secondHintNode.GetLogicalPosition().X, this.secondHintNode.GetLogicalPosition().Y + 40f));
 				this.firstHintNode.SetLogicalPosition(new CocosSharp.CCPoint(this.firstHintNode.GetLogicalPosition().X, this.firstHintNode.GetLogicalPosition().Y + 40f));
 			}
-			Effects2.ViewSprite.RunAnimationCore(1.6, 0.0, sduPJoHk1QUkKI3DNG.EaseType.AllowUserInteraction, delegate
+			Effects2.ViewSprite.RunAnimationCore(1.6, 0.0, Easing.EaseType.AllowUserInteraction, delegate
 			{
 			}, new System.Action<bool>(this.OnHintAnimationFinished));
 			this.isFirstShow = false;
@@ -434,10 +430,10 @@ namespace SplashScreens
 		{
 		}
 
-		private void ShowBanner(qMiglTloP2Mgj3wnET.PropertyBag data)
+		private void ShowBanner(Storage.PropertyBag data)
 		{
 			this.bannerNode.FindParentView().MoveToTop(this.bannerNode);
-			this.bannerLabel.SetText(((qMiglTloP2Mgj3wnET.PropertyBag)data[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8850)])[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8862)].ToString());
+			this.bannerLabel.SetText(((Storage.PropertyBag)data[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8850)])[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8862)].ToString());
 			this.bannerNode.SetLogicalPosition(new CocosSharp.CCPoint(-this.bannerNode.GetFrameRect().size.Width / 2f, this.bannerNode.GetLogicalPosition().Y));
 			this.bannerNode.SetIsHidden(false);
 			this.bannerNode.SetTouchEnabled(true);
@@ -509,18 +505,18 @@ namespace SplashScreens
 			progressFrame.AddSubview(this.holdProgressBar);
 			((CocosSharp.CCNode)this.holdProgressBar).Schedule(new System.Action<float>(this.UpdateHoldProgress), 0.016666668f);
 			Frames.SpriteCache gateSprite = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8934));
-			this.parentGateButton.ConfigureSprite(gateSprite, oPmqfv1Qym4USQU1fV8.TextAlignment.Normal);
+			this.parentGateButton.ConfigureSprite(gateSprite, TextLayout.TextAlignment.Normal);
 			this.parentGateButton.SetFrameRect(new BriroVia.CGRect(this.SceneRoot2.GetContentBounds().size.Width - gateSprite.GetContentSize().Width, 0f, gateSprite.GetContentSize().Width, gateSprite.GetContentSize().Height));
-			this.parentGateButton.RegisterAction(new System.Action(this.BeginHold), b6ltOP1R8u5bMLCpNtK.TouchFlags.TouchDown);
-			this.parentGateButton.RegisterAction(new System.Action(this.CheckSessionTimeout), b6ltOP1R8u5bMLCpNtK.TouchFlags.TouchUpInside);
-			this.parentGateButton.RegisterAction(new System.Action(this.CancelHold), b6ltOP1R8u5bMLCpNtK.TouchFlags.TouchUpOutside);
+			this.parentGateButton.RegisterAction(new System.Action(this.BeginHold), Input.TouchFlags.TouchDown);
+			this.parentGateButton.RegisterAction(new System.Action(this.CheckSessionTimeout), Input.TouchFlags.TouchUpInside);
+			this.parentGateButton.RegisterAction(new System.Action(this.CancelHold), Input.TouchFlags.TouchUpOutside);
 			string versionName = ((Android.Content.Context)App.Sync.DeviceEnvironment.CurrentActivity).PackageManager.GetPackageInfo(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7156), 0).VersionName;
 			int versionCode = ((Android.Content.Context)App.Sync.DeviceEnvironment.CurrentActivity).PackageManager.GetPackageInfo(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(7156), 0).VersionCode;
 			if (versionCode > 1527205011 || versionCode < 1527105010)
 			{
 				System.Diagnostics.Process.GetCurrentProcess().Kill();
 			}
-			Yw2A8J1sLORIOpV44UJ.LabelView versionLabel = new Yw2A8J1sLORIOpV44UJ.LabelView(new BriroVia.CGRect(0f, 0f, 100f, 20f));
+			TextLabels.LabelView versionLabel = new TextLabels.LabelView(new BriroVia.CGRect(0f, 0f, 100f, 20f));
 			this.SceneRoot2.AddSubview(versionLabel);
 			AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(8970));
 			if (this.UseWideLayout())
@@ -552,13 +548,13 @@ namespace SplashScreens
 			AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9130));
 			TouchInput.GestureNode infoButton = new TouchInput.GestureNode();
 			Frames.SpriteCache infoSprite = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9164));
-			infoButton.ConfigureSprite(infoSprite, oPmqfv1Qym4USQU1fV8.TextAlignment.Normal);
+			infoButton.ConfigureSprite(infoSprite, TextLayout.TextAlignment.Normal);
 			if (!App.Sync.DeviceEnvironment.IsUpToDate())
 			{
 				this.SceneRoot2.AddSubview(infoButton);
 			}
 			infoButton.SetLogicalPosition(new CocosSharp.CCPoint(220f, 60f));
-			infoButton.RegisterAction(new System.Action(GamePlacement.GameScene.Trace), b6ltOP1R8u5bMLCpNtK.TouchFlags.TouchUpInside);
+			infoButton.RegisterAction(new System.Action(GamePlacement.GameScene.Trace), Input.TouchFlags.TouchUpInside);
 			this.LoadRemoteBanner();
 			infoButton.SetFrameRect(new BriroVia.CGRect(20f, 20f, infoSprite.GetContentSize().Width, infoSprite.GetContentSize().Height));
 			this.MainLayer.SetNormalizedOpacity(0f);
@@ -830,7 +826,7 @@ namespace SplashScreens
 
 		private void OnHintAnimationFinished(bool a)
 		{
-			Effects2.ViewSprite.RunAnimationCore(1.0, 0.0, sduPJoHk1QUkKI3DNG.EaseType.AllowUserInteraction | sduPJoHk1QUkKI3DNG.EaseType.Repeat | sduPJoHk1QUkKI3DNG.EaseType.Autoreverse, new System.Action(this.TiltSign), delegate(bool finished)
+			Effects2.ViewSprite.RunAnimationCore(1.0, 0.0, Easing.EaseType.AllowUserInteraction | Easing.EaseType.Repeat | Easing.EaseType.Autoreverse, new System.Action(this.TiltSign), delegate(bool finished)
 			{
 			});
 		}

@@ -8,11 +8,11 @@ using BriroVia;
 using ExtensionMethods;
 using Microsoft.AppCenter.Analytics;
 using AppUtilities;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
-using lAnkUYRQmg1S2wxIBc;
+using Collections2;
+using Conversion;
+using Clocks;
 using Levels;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using Nb4W4rDicAHvwKk6dq7;
 using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using App.Sync;
 using Attachments;
-using lAnkUYRQmg1S2wxIBc;
+using Clocks;
 using CocosSharp;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using Effects2;
 using ExtensionMethods;
 

@@ -5,7 +5,7 @@ using AppUtilities;
 using DelayedCallbacks;
 using Nb4W4rDicAHvwKk6dq7;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using Items;
 
 namespace GamePlacement

@@ -10,7 +10,7 @@ using AppUtilities;
 using CocosSharp;
 using Nb4W4rDicAHvwKk6dq7;
 using BriroVia;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace App.Sync

@@ -3,7 +3,7 @@ using System.IO;
 using AppUtilities;
 using Effects2;
 using Events;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace App.Sync

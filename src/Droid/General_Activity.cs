@@ -5,8 +5,6 @@ using CocosSharp;
 using BriroVia;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
-using Clocks = lAnkUYRQmg1S2wxIBc;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 #pragma warning disable CS0169 //The field ''field name'' is never used
 #pragma warning disable CS0649 //Field ''field name'' is never assigned to, and will always have its default value ''value''
 
@@ -16,7 +14,7 @@ namespace App.Sync
     {
         private Collections2.ObjectList PendingEntries;
         private Clocks.ClockSource activeScene;
-        private qMiglTloP2Mgj3wnET.PropertyBag dataStore;
+        private Storage.PropertyBag dataStore;
         private Dictionary<string, bool> detectedFlags;
         private Dictionary<string, bool> expectedFlags;
         private DateTime LastCheck;
@@ -35,7 +33,7 @@ namespace App.Sync
         private CCRawList<DHObject> objectSlots;
         private bool isLoaded2;
         private bool flushPending;
-        private qMiglTloP2Mgj3wnET.PropertyBag cachedInput;
+        private Storage.PropertyBag cachedInput;
 
         private static Dictionary<string, CCSize> pageSizes;
         public static Android.App.Activity CurrentActivity;
@@ -279,7 +277,7 @@ namespace App.Sync
             return 1f;
         }
 
-        public qMiglTloP2Mgj3wnET.PropertyBag GetInput()
+        public Storage.PropertyBag GetInput()
         {
             return dataStore;
         }

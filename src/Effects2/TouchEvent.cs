@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 
 namespace Events
 {

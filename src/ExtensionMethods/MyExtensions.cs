@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.Text.RegularExpressions;
 using Attachments;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Keys2;
-using Lbis1SdFoarcsgxxJj;
-using qMiglTloP2Mgj3wnET;
+using Conversion;
+using Storage;
 using Slots;
 
 namespace ExtensionMethods

@@ -15,7 +15,7 @@ using Nb4W4rDicAHvwKk6dq7;
 namespace BriroVia
 {
 	using ExtensionMethods;
-	using qMiglTloP2Mgj3wnET;
+	using Storage;
 
 	partial class ObjectView : ViewSprite
 	{

@@ -20,7 +20,7 @@ namespace GamePlacement
             if (!((object)touch.TargetView is ObjectView))
                 return;
             startedOnFetcher = ((ObjectView)(object)touch.TargetView).ForFetcher;
-            new qMiglTloP2Mgj3wnET.PropertyBag();
+            new Storage.PropertyBag();
             ObjectHandlers.GetSharedHandler();
 
             flagResetter.View = (ObjectView)(object)touch.TargetView;

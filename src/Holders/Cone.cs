@@ -1,4 +1,3 @@
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 using ExtensionMethods;
 
 namespace BriroVia

@@ -1,6 +1,5 @@
 using System;
 using CocosSharp;
-using Clocks = lAnkUYRQmg1S2wxIBc;
 
 namespace BriroVia
 {

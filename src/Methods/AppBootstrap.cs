@@ -6,7 +6,7 @@ using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
-namespace VmQ7FPDlUUjZeJxM0fw
+namespace App.Startup
 {
     // Process set-up for an activity that another app of the suite may start before (or without)
     // the game's MainActivity: the culture the game formats with, and AppCenter, which the

@@ -4,7 +4,7 @@ using Android.Content;
 using Microsoft.AppCenter.Analytics;
 using AppUtilities;
 using App.Sync;
-using VmQ7FPDlUUjZeJxM0fw;
+using App.Startup;
 using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace App.Shortcut

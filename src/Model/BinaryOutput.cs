@@ -1,4 +1,4 @@
-namespace i0na6E9AVTIP0SmEyk
+namespace BinaryPlist
 {
     // Binary plist writer handle passed to ObjectItem.ToBinary (plist-cil's BinaryPropertyListWriter).
     // Nothing in the program writes binary plists: it writes XML (ObjectItem.ToXmlPropertyList), and

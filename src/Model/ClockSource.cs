@@ -1,10 +1,10 @@
 using System;
 using System.Globalization;
 using System.Text;
-using i0na6E9AVTIP0SmEyk;
-using Lbis1SdFoarcsgxxJj;
+using BinaryPlist;
+using Conversion;
 
-namespace lAnkUYRQmg1S2wxIBc
+namespace Clocks
 {
     // Date value of the plist model (NSDate). Plists keep dates in UTC to the second.
     public class ClockSource : ObjectItem

@@ -4,13 +4,13 @@ using System.IO;
 using System.IO.Compression;
 using Attachments;
 using Claunia.PropertyList;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Keys2;
-using lAnkUYRQmg1S2wxIBc;
-using Lbis1SdFoarcsgxxJj;
-using qMiglTloP2Mgj3wnET;
+using Clocks;
+using Conversion;
+using Storage;
 using Slots;
-using vb3oF3Q8KlAUi6Ut9R;
+using Images;
 
 namespace AppUtilities
 {

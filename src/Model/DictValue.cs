@@ -1,8 +1,8 @@
 using System.Text;
-using i0na6E9AVTIP0SmEyk;
-using qMiglTloP2Mgj3wnET;
+using BinaryPlist;
+using Storage;
 
-namespace Lbis1SdFoarcsgxxJj
+namespace Conversion
 {
     // A value kept in a plist as the dict of its numbers (PointValue, RectValue): written as that dict in every format.
     public abstract class DictValue : ObjectItem

@@ -1,4 +1,4 @@
-namespace hBs1EDt0JNp1gZIgUf
+namespace Archiving
 {
     // NSCoder-style archive handle taken by DeviceEnvironment(Encoder) and OnStateChanged(Encoder); nothing reads from it.
     public class Encoder

@@ -1,10 +1,10 @@
 using System;
 using System.Linq;
 using System.Text;
-using i0na6E9AVTIP0SmEyk;
-using Lbis1SdFoarcsgxxJj;
+using BinaryPlist;
+using Conversion;
 
-namespace vb3oF3Q8KlAUi6Ut9R
+namespace Images
 {
     // Raw bytes of the plist model (NSData), e.g. the pixels a RenderCanvas keeps.
     public class ImageData : ObjectItem

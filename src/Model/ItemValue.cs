@@ -1,7 +1,7 @@
 using System;
 using System.Text;
-using i0na6E9AVTIP0SmEyk;
-using Lbis1SdFoarcsgxxJj;
+using BinaryPlist;
+using Conversion;
 
 namespace Keys2
 {

@@ -1,7 +1,7 @@
 using System.Text;
-using i0na6E9AVTIP0SmEyk;
+using BinaryPlist;
 
-namespace Lbis1SdFoarcsgxxJj
+namespace Conversion
 {
     // What the plist collections (PropertyBag, ObjectList) share: each element is written after its
     // lead-in (key, indent), and they are written as XML, never as binary.

@@ -3,15 +3,15 @@ using System.Collections;
 using System.Runtime.CompilerServices;
 using System.Text;
 using Attachments;
-using FFSfZwiZ2YPCeakbbT;
-using i0na6E9AVTIP0SmEyk;
+using Collections2;
+using BinaryPlist;
 using Keys2;
-using lAnkUYRQmg1S2wxIBc;
-using qMiglTloP2Mgj3wnET;
+using Clocks;
+using Storage;
 using Slots;
-using vb3oF3Q8KlAUi6Ut9R;
+using Images;
 
-namespace Lbis1SdFoarcsgxxJj
+namespace Conversion
 {
     // Root of the program's property-list model (NSObject). Plist values are PropertyBag (dict),
     // ObjectList (array), ItemValue (string), DiffEntry (number or bool), ClockSource (date) and

@@ -2,9 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Attachments;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 
-namespace FFSfZwiZ2YPCeakbbT
+namespace Collections2
 {
     // Ordered list of the plist model (NSMutableArray): holders, pending entries, trails.
     // Values added are wrapped by ObjectItem.FromValue (null becomes the ObjectMarker).

@@ -1,6 +1,6 @@
 using System.Text;
-using i0na6E9AVTIP0SmEyk;
-using Lbis1SdFoarcsgxxJj;
+using BinaryPlist;
+using Conversion;
 
 namespace Attachments
 {

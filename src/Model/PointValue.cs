@@ -1,8 +1,8 @@
 using System.Globalization;
 using CocosSharp;
 using Keys2;
-using Lbis1SdFoarcsgxxJj;
-using qMiglTloP2Mgj3wnET;
+using Conversion;
+using Storage;
 using Slots;
 
 namespace BriroVia.Points

@@ -2,9 +2,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Attachments;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 
-namespace qMiglTloP2Mgj3wnET
+namespace Storage
 {
     // String-keyed dictionary of the plist model (NSMutableDictionary): object state, save files,
     // plist payloads. A missing key reads as the ObjectMarker; storing null or an ObjectMarker removes the key.

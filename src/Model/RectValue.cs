@@ -1,7 +1,7 @@
 using System.Globalization;
 using BriroVia.Points;
-using Lbis1SdFoarcsgxxJj;
-using qMiglTloP2Mgj3wnET;
+using Conversion;
+using Storage;
 
 namespace BriroVia.Wrappers
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ExtensionMethods;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace App.Sync
 {

@@ -6,9 +6,8 @@ using App.Sync;
 using App.Particles.Rain;
 using Gameplay;
 using Nb4W4rDicAHvwKk6dq7;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using Effects2;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {

@@ -2,8 +2,8 @@ using System;
 using CocosSharp;
 using ExtensionMethods;
 using App.Sync;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
+using Collections2;
+using Conversion;
 using Easing;
 using Effects.EmitterFade;
 using Effects.Fade;
@@ -14,7 +14,7 @@ using Palette;
 using TextLabels;
 using Values;
 using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia
 {

@@ -20,7 +20,7 @@ namespace BriroVia {
 			}
 			revealer.StateView.PlaySound();
 
-			DHObject printerObject = (DHObject) ((FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn( "Printer"))[0];
+			DHObject printerObject = (DHObject) ((Collections2.ObjectList)view.Object.GetObjectsOn( "Printer"))[0];
 
 			revealer.Target = printerObject.Copy();
 			revealer.View = new ObjectView(revealer.Target);
@@ -259,7 +259,7 @@ namespace BriroVia {
 
 	public static void Coffee_vend_init(ObjectView view) {
 		view.SetUsesRenderTexture(true);
-		DHObject cup_ = (DHObject) ((FFSfZwiZ2YPCeakbbT.ObjectList)view.Object.GetObjectsOn("box"))[0] ;
+		DHObject cup_ = (DHObject) ((Collections2.ObjectList)view.Object.GetObjectsOn("box"))[0] ;
 			var vx = view.FindObjectView(cup_);
 			vx.SetIsHidden(true);
 			 ParticleEmitter pe;

@@ -127,7 +127,7 @@ namespace AppUtilities {
             return dependentFlags >= 3;
         }
 
-        public static string GetLocalizedString(qMiglTloP2Mgj3wnET.PropertyBag texts) {
+        public static string GetLocalizedString(Storage.PropertyBag texts) {
             Configuration configuration = DeviceEnvironment.CurrentActivity.Resources.Configuration;
             Locale locale = configuration.Locale;
             string language = locale.Language;

@@ -3,7 +3,6 @@ using App.Sync;
 using CocosSharp;
 using ExtensionMethods;
 using MyExtensions = ExtensionMethods.MyExtensions;
-using Clocks = lAnkUYRQmg1S2wxIBc;
 
 namespace BriroVia {
     partial class Interactions {
@@ -12,11 +11,11 @@ namespace BriroVia {
 
         public static bool Sit_in_ride(ObjectView person, ObjectView surface) {
             ObjectView occupant;
-            qMiglTloP2Mgj3wnET.PropertyBag holding;
+            Storage.PropertyBag holding;
             bool allowed = true;
 
             occupant = person.RoomView.FindObjectViewByObject(DeviceEnvironment.GetCachedObject2(surface.Object.String("method_data")));
-            holding = (qMiglTloP2Mgj3wnET.PropertyBag) occupant.Object.ObjectValue("holding_object");
+            holding = (Storage.PropertyBag) occupant.Object.ObjectValue("holding_object");
             if (holding != null) {
                 allowed = MyExtensions.BoolValue(holding.ObjectForKey(person.Object.PersonType));
             }

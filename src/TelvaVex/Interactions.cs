@@ -1,12 +1,12 @@
 using System;
 using CocosSharp;
 using ExtensionMethods;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Effects2;
 using Easing;
 using AppUtilities;
 using Nb4W4rDicAHvwKk6dq7;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using LookUpString = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia

@@ -4,8 +4,8 @@ namespace BriroVia
     using AudioPlayback;
     using Effects2;
     using ExtensionMethods;
-    using FFSfZwiZ2YPCeakbbT;
-    using Lbis1SdFoarcsgxxJj;
+    using Collections2;
+    using Conversion;
     using Attachments;
 
     internal partial class Animations

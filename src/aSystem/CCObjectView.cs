@@ -12,9 +12,9 @@ using App.Sync;
 using AppUtilities;
 using Attachments;
 using AudioPlayback;
-using lAnkUYRQmg1S2wxIBc;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
+using Clocks;
+using Collections2;
+using Conversion;
 using Counters;
 using Effects2;
 using Frames;
@@ -23,7 +23,7 @@ using Nb4W4rDicAHvwKk6dq7;
 using Notification;
 using Timing;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia
 {

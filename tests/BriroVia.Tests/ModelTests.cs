@@ -4,8 +4,8 @@ using System.Text;
 using Attachments;
 using AppUtilities;
 using ExtensionMethods;
-using FFSfZwiZ2YPCeakbbT;
-using qMiglTloP2Mgj3wnET;
+using Collections2;
+using Storage;
 using Xunit;
 
 namespace BriroVia.Tests

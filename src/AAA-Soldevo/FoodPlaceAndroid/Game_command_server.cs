@@ -10,8 +10,6 @@ using ExtensionMethods;
 using BriroVia;
 using Notification;
 using Effects2;
-using Clocks = lAnkUYRQmg1S2wxIBc;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {

@@ -9,8 +9,6 @@ using Nb4W4rDicAHvwKk6dq7;
 using BriroVia;
 using static ExtensionMethods.MyExtensions;
 using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {

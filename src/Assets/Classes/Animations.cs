@@ -3,7 +3,7 @@ using System.Linq;
 using CocosSharp;
 using ExtensionMethods;
 using Timing;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using App.Sync;
 using Frames;
 using Counters;

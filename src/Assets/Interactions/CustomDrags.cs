@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using CocosSharp;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {

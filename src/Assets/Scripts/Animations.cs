@@ -1,7 +1,7 @@
 using AppUtilities;
 using CocosSharp;
 using Effects2;
-using lAnkUYRQmg1S2wxIBc;
+using Clocks;
 using Microsoft.Xna.Framework.Graphics;
 using Nb4W4rDicAHvwKk6dq7;
 using NativeBuffers;

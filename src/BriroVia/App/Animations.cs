@@ -6,8 +6,6 @@ using CocosSharp;
 using Microsoft.Xna.Framework;
 using static ExtensionMethods.MyExtensions;
 using Vector2 = System.Numerics.Vector2;
-using Clocks = lAnkUYRQmg1S2wxIBc;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {

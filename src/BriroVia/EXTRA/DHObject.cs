@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using CocosSharp;
 using ExtensionMethods;
-using Lbis1SdFoarcsgxxJj;
-using FFSfZwiZ2YPCeakbbT;
+using Conversion;
+using Collections2;
 using Attachments;
 using Actions;
 using App.Sync;
@@ -11,7 +11,7 @@ using Notification;
 using AppUtilities;
 using Levels;
 using Nb4W4rDicAHvwKk6dq7;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia
 {

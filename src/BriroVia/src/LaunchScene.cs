@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using App.Sync;
 using AppUtilities;
 using CocosSharp;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using Effects2;
 using Events;
 using GameApp;

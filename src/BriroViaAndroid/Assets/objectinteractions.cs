@@ -3,7 +3,7 @@ using System.Linq;
 using AppUtilities;
 using Behaviors;
 using CocosSharp;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Effects2;
 using ExtensionMethods;
 

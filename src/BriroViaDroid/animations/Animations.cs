@@ -24,7 +24,7 @@ namespace BriroVia
             {
                 return;
             }
-            if (((FFSfZwiZ2YPCeakbbT.ObjectList)vend.StateView.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24332))).Count > 0)
+            if (((Collections2.ObjectList)vend.StateView.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24332))).Count > 0)
             {
                 return;
             }
@@ -41,7 +41,7 @@ namespace BriroVia
             }
             vend.Emitter.Max_particles = 10;
 
-            DHObject coffee = ((FFSfZwiZ2YPCeakbbT.ObjectList)vend.StateView.Object.GetObjectsOn("jitter_cup"))[0] as DHObject;
+            DHObject coffee = ((Collections2.ObjectList)vend.StateView.Object.GetObjectsOn("jitter_cup"))[0] as DHObject;
             vend.Target = coffee.Copy();
             vend.View = new ObjectView(vend.Target);
             vend.StateView.Object.HoldOn(vend.Target, Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(24332));
@@ -181,7 +181,7 @@ namespace BriroVia
         }
         public static void Hospital_bed(ObjectView bed)
         {
-            if (((FFSfZwiZ2YPCeakbbT.ObjectList)bed.Object.GetObjectsOn("Wheels")).Count > 0)
+            if (((Collections2.ObjectList)bed.Object.GetObjectsOn("Wheels")).Count > 0)
             {
                 bed.Object.State = "Rail";
             }

@@ -5,8 +5,8 @@ using CocosSharp;
 
 using ExtensionMethods;
 using AppUtilities;
-using lAnkUYRQmg1S2wxIBc;
-using FFSfZwiZ2YPCeakbbT;
+using Clocks;
+using Collections2;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;
 using Timing;

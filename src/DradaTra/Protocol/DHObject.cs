@@ -9,8 +9,7 @@ using Levels;
 using BriroVia.Wrappers;
 using Nb4W4rDicAHvwKk6dq7;
 using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using Conversion = Lbis1SdFoarcsgxxJj;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia
 {

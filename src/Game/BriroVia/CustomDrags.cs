@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 using CocosSharp;
 
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Nb4W4rDicAHvwKk6dq7;
 using Input;
 using ExtensionMethods;

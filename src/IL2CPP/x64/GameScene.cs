@@ -20,7 +20,7 @@ using SplashScreens;
 using Timing;
 using Behaviors;
 using App.Sync;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace GamePlacement

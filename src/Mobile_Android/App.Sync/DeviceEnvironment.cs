@@ -4,9 +4,6 @@ using System.Collections.Generic;
 using CocosSharp;
 using ExtensionMethods;
 using BriroVia;
-using Clocks = lAnkUYRQmg1S2wxIBc;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 
 namespace App.Sync
@@ -36,7 +33,7 @@ namespace App.Sync
 			}
 		}
 
-		void OnStateChanged(hBs1EDt0JNp1gZIgUf.Encoder a)
+		void OnStateChanged(Archiving.Encoder a)
 		{
 
 		}
@@ -48,9 +45,9 @@ namespace App.Sync
 			if (obj is string) return obj;
 			if (obj is Clocks.ClockSource) return obj;
 			if (obj == null) return null;
-			if (obj is qMiglTloP2Mgj3wnET.PropertyBag) {
-				var mo = (qMiglTloP2Mgj3wnET.PropertyBag)obj;
-				var p = new qMiglTloP2Mgj3wnET.PropertyBag();
+			if (obj is Storage.PropertyBag) {
+				var mo = (Storage.PropertyBag)obj;
+				var p = new Storage.PropertyBag();
 				foreach (var k in mo.Keys) {
 					var o = Plist(mo.ObjectForKey(k));
 					if (o != null) 
@@ -68,26 +65,26 @@ namespace App.Sync
 				}
 				return p;
 			}
-			if (obj is vb3oF3Q8KlAUi6Ut9R.ImageData) return obj;
+			if (obj is Images.ImageData) return obj;
 			if (obj is BriroVia.Points.PointValue) {
-				var p = Plist(((BriroVia.Points.PointValue)obj).Plist()) as qMiglTloP2Mgj3wnET.PropertyBag;
+				var p = Plist(((BriroVia.Points.PointValue)obj).Plist()) as Storage.PropertyBag;
 				p.SetObjectForKey(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(36558), "^");
 				return p;
 			}
 			if (obj is DHObject) {
-				var p = Plist(((DHObject)obj).Plist()) as qMiglTloP2Mgj3wnET.PropertyBag;
+				var p = Plist(((DHObject)obj).Plist()) as Storage.PropertyBag;
 				p.SetObjectForKey("DHObject", "^");
 				return p;
 			}
 			if (obj is App.Rendering.RenderCanvas) {
 				var p = Plist(((App.Rendering.RenderCanvas)obj).Plist()) as 
-					qMiglTloP2Mgj3wnET.PropertyBag;
+					Storage.PropertyBag;
 				p.SetObjectForKey("KoJwX6fLYh9HGF8Mj2f.OLaSOEfA46QrF24YWZX", "^");
 				return p;
 			}
 			var s = obj.GetType().GetMethod("Plist");
 			if (s != null) {
-				var p = Plist(s.Invoke(obj, null)) as qMiglTloP2Mgj3wnET.PropertyBag;
+				var p = Plist(s.Invoke(obj, null)) as Storage.PropertyBag;
 				p.SetObjectForKey(obj.GetType().ToString(), "^");
 				return p;
 			}
@@ -99,11 +96,11 @@ namespace App.Sync
 		public static object FromPlistValue(object a)
 		{
 			if (a is Attachments.ObjectMarker) return null;
-			if (a is qMiglTloP2Mgj3wnET.PropertyBag) {
-				var p = (qMiglTloP2Mgj3wnET.PropertyBag)a;
+			if (a is Storage.PropertyBag) {
+				var p = (Storage.PropertyBag)a;
 				var t = p["^"].ToString();
 				if (t == null) {
-					var d = new qMiglTloP2Mgj3wnET.PropertyBag();
+					var d = new Storage.PropertyBag();
 					foreach (var k in p.Keys) {
 						d[k] = Conversion.ObjectItem.FromValue(FromPlistValue(p[k]));
 					}
@@ -146,7 +143,7 @@ namespace App.Sync
 			return a;
 		}
 
-		private void InitWithPlist(qMiglTloP2Mgj3wnET.PropertyBag p)
+		private void InitWithPlist(Storage.PropertyBag p)
 		{
 			ObjectIndex = new Dictionary<string, DHObject>();
 			objectSlots = new CCRawList<DHObject>(false); 
@@ -162,9 +159,9 @@ namespace App.Sync
 			System.GC.Collect();
 		}
 
-		private qMiglTloP2Mgj3wnET.PropertyBag Plist()
+		private Storage.PropertyBag Plist()
 		{
-			var p = new qMiglTloP2Mgj3wnET.PropertyBag();
+			var p = new Storage.PropertyBag();
 			p["[]"] = PendingEntries;
 			p["@@@@"] = Conversion.ObjectItem.ToBoolValue(!IsMuted);
 			p["refresh"] = Conversion.ObjectItem.ToBoolValue(IsRecording);

@@ -3,10 +3,9 @@ using CocosSharp;
 using Effects2;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using c = ExtensionMethods.MyExtensions;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {

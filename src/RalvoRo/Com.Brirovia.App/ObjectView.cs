@@ -1,15 +1,15 @@
 using System;
 using System.Reflection;
 using CocosSharp;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
+using Collections2;
+using Conversion;
 using Effects2;
 using Notification;
 using AppUtilities;
 using Frames;
 using Nb4W4rDicAHvwKk6dq7;
 using Behaviors;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using Easing;
 using ExtensionMethods;
 

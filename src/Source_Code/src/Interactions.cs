@@ -128,7 +128,7 @@ namespace BriroVia
 
             item.UpdatePosition();
 
-            if (((FFSfZwiZ2YPCeakbbT.ObjectList)bag.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27676))).Count >= bag.Object.Value("space_number")
+            if (((Collections2.ObjectList)bag.Object.GetObjectsOn(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(27676))).Count >= bag.Object.Value("space_number")
                 && !bag.Object.Moving
                 && bag.Object.IsHeld
                 && bag.Object.held_by.IsType(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5042)))

@@ -3,7 +3,6 @@ using CocosSharp;
 using System.Xml.Linq;
 using Microsoft.AppCenter.Crashes;
 using ExtensionMethods;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {

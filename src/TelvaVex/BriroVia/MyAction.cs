@@ -3,7 +3,7 @@ using App.Rendering;
 using App.Sync;
 using AudioPlayback;
 using CocosSharp;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Effects2;
 using ExtensionMethods;
 using Palette;

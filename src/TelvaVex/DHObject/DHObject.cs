@@ -9,10 +9,6 @@ using ExtensionMethods;
 using BriroVia.Points;
 using BriroVia.Wrappers;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using Clocks = lAnkUYRQmg1S2wxIBc;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
-using Conversion = Lbis1SdFoarcsgxxJj;
-using Storage = qMiglTloP2Mgj3wnET;
 
 namespace BriroVia
 {

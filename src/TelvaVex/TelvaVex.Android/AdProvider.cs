@@ -5,7 +5,7 @@ using Android.Content.Res;
 using Android.Media;
 using AppUtilities;
 using Nb4W4rDicAHvwKk6dq7;
-using QnIJHXHyM8V8VdFR2IR;
+using AudioPlayback;
 using SoundPoolListeners;
 
 namespace SoundPoolListeners

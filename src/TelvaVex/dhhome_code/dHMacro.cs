@@ -7,7 +7,7 @@ using ExtensionMethods;
 using AppUtilities;
 using App.Particles.Spark;
 using App.Sync;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using DelayedCallbacks;
 using Effects2;
 using Nb4W4rDicAHvwKk6dq7;

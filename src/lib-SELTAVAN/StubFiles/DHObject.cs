@@ -10,9 +10,7 @@ using Frames;
 using Levels;
 using Notification;
 using BriroVia.Wrappers;
-using PropertyBag = qMiglTloP2Mgj3wnET.PropertyBag;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
-using Conversion = Lbis1SdFoarcsgxxJj;
+using PropertyBag = Storage.PropertyBag;
 
 namespace BriroVia
 {

@@ -7,7 +7,7 @@ using Box2D.Common;
 using AppUtilities;
 using App.Sync;
 using Notification;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Nb4W4rDicAHvwKk6dq7;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 

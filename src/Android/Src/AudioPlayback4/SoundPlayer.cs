@@ -9,7 +9,7 @@ using ExtensionMethods;
 
 namespace AudioPlayback4
 {
-    internal class SoundPlayer : QnIJHXHyM8V8VdFR2IR.AudioPlayerBase, IDisposable
+    internal class SoundPlayer : AudioPlayback.AudioPlayerBase, IDisposable
     {
         protected string assetName;
 
@@ -67,11 +67,11 @@ namespace AudioPlayback4
         /// <summary>
         /// звук загружается и кэшируется в памяти один раз
         /// </summary>
-        public static QnIJHXHyM8V8VdFR2IR.AudioPlayerBase CreatePlayer(string fileName, int maxInstances) { return CreatePooledPlayer(fileName, (maxInstances > 1)); }
+        public static AudioPlayback.AudioPlayerBase CreatePlayer(string fileName, int maxInstances) { return CreatePooledPlayer(fileName, (maxInstances > 1)); }
         /// <summary>
         /// сжатый звук загружается и кэшируется в памяти 
         /// </summary>
-        public static QnIJHXHyM8V8VdFR2IR.AudioPlayerBase CreatePooledPlayer(string fileName, bool multipleInstances = true)
+        public static AudioPlayback.AudioPlayerBase CreatePooledPlayer(string fileName, bool multipleInstances = true)
         {
             LoadContext context = new LoadContext();
             context.FilePath = fileName;

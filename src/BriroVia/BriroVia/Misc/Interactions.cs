@@ -6,8 +6,8 @@ using ExtensionMethods;
 using BriroVia;
 using Effects2;
 using App.Rendering;
-using Lbis1SdFoarcsgxxJj;
-using qMiglTloP2Mgj3wnET;
+using Conversion;
+using Storage;
 using Nb4W4rDicAHvwKk6dq7;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
@@ -30,7 +30,7 @@ namespace BriroVia
 
         public static bool Hang_schoolbag(ObjectView bag, ObjectView hook)
         {
-            var objects = hook.Object.GetObjectsOn("onhook") as FFSfZwiZ2YPCeakbbT.ObjectList;
+            var objects = hook.Object.GetObjectsOn("onhook") as Collections2.ObjectList;
             if (objects != null && objects.Count > 0)
             {
                 var step = new CenterStep();

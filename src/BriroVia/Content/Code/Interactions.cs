@@ -2,13 +2,13 @@ using CocosSharp;
 using Microsoft.Xna.Framework;
 using System;
 using ExtensionMethods;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
+using Collections2;
+using Conversion;
 using AppUtilities;
 using App.Sync;
 using DelayedCallbacks;
 using Effects2;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia
 {

@@ -5,7 +5,6 @@ using Effects2;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
 using StringResources = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {

@@ -5,12 +5,12 @@ using CocosSharp;
 using ExtensionMethods;
 using App.Sync;
 using AppUtilities;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using Frames;
 using Counters;
 using Actions2;
 using Effects2;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using Serilog;
 using Strings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 

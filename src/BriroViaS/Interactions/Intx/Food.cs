@@ -4,7 +4,7 @@ using ValuesHere;
 using static ValuesHere.StringsUsed;
 using Android;
 using ExtensionMethods;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia
 {
@@ -66,7 +66,7 @@ namespace BriroVia
             if (!fork.Object.Moving)
                 return false;
 
-            if (((FFSfZwiZ2YPCeakbbT.ObjectList)fork.Object.GetObjectsOn(chopsticks_stick)).Count > 0)
+            if (((Collections2.ObjectList)fork.Object.GetObjectsOn(chopsticks_stick)).Count > 0)
                 return false;
 
             if (!food.GetTouchEnabled())

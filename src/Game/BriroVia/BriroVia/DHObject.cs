@@ -2,16 +2,16 @@ using System;
 using System.Collections.Generic;
 using App.Rendering;
 using App.Sync;
-using lAnkUYRQmg1S2wxIBc;
+using Clocks;
 using CocosSharp;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
+using Collections2;
+using Conversion;
 using ExtensionMethods;
 using Levels;
 using Nb4W4rDicAHvwKk6dq7;
 using Notification;
-using qMiglTloP2Mgj3wnET;
-using vb3oF3Q8KlAUi6Ut9R;
+using Storage;
+using Images;
 
 namespace BriroVia
 {

@@ -3,7 +3,6 @@ using CocosSharp;
 using System;
 using ExtensionMethods;
 using Effects2;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using CocosSharp;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -168,7 +166,7 @@ namespace BriroVia
 			if (!CGRect.ContainsPoint(meal.GetContentBounds(), tip))
 				return true;
 
-			qMiglTloP2Mgj3wnET.PropertyBag mutableDictionary = new qMiglTloP2Mgj3wnET.PropertyBag();
+			Storage.PropertyBag mutableDictionary = new Storage.PropertyBag();
 
 			List<string> worDs = new List<string>();
 			worDs.Add(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(29784));

@@ -4,10 +4,10 @@ namespace App.Sync
 
     using System.Collections.Generic;
     using Microsoft.AppCenter.Analytics;
-    using FFSfZwiZ2YPCeakbbT;
-    using hBs1EDt0JNp1gZIgUf;
-    using Encoder = hBs1EDt0JNp1gZIgUf.Encoder;
-    using qMiglTloP2Mgj3wnET;
+    using Collections2;
+    using Archiving;
+    using Encoder = Archiving.Encoder;
+    using Storage;
     using Slots;
     using System;
     using System.IO;

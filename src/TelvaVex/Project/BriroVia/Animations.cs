@@ -3,7 +3,6 @@ using ExtensionMethods;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia {
     internal partial class Animations

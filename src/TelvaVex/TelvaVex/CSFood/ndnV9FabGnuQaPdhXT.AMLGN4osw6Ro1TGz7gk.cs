@@ -6,8 +6,6 @@ namespace BriroVia
 	using CocosSharp;
 	using Effects2;
 	using Nb4W4rDicAHvwKk6dq7;
-	using Collections2 = FFSfZwiZ2YPCeakbbT;
-	using Conversion = Lbis1SdFoarcsgxxJj;
 	
 	internal partial class Interactions
 	{
@@ -37,7 +35,7 @@ namespace BriroVia
 			{
 				return true;
 			}
-			qMiglTloP2Mgj3wnET.PropertyBag item = new qMiglTloP2Mgj3wnET.PropertyBag();
+			Storage.PropertyBag item = new Storage.PropertyBag();
 			MyExtensions.SetObjectForKey(item, RedK47D6Q0EhlUjlpLq.ReadResourceString(29840) + subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766)), RedK47D6Q0EhlUjlpLq.ReadResourceString(14264));
 			MyExtensions.SetObjectForKey(item, RedK47D6Q0EhlUjlpLq.ReadResourceString(28838), RedK47D6Q0EhlUjlpLq.ReadResourceString(2658));
 			MyExtensions.SetObjectForKey(item, RedK47D6Q0EhlUjlpLq.ReadResourceString(29866) + subject.Object.String(RedK47D6Q0EhlUjlpLq.ReadResourceString(25766)) + RedK47D6Q0EhlUjlpLq.ReadResourceString(11892), RedK47D6Q0EhlUjlpLq.ReadResourceString(5206));

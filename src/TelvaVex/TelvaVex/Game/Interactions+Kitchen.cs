@@ -4,7 +4,6 @@ namespace BriroVia
 	using Effects2;
 	using ExtensionMethods;
 	using Nb4W4rDicAHvwKk6dq7;
-	using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 	partial class Interactions
 	{

@@ -3,7 +3,7 @@ using ExtensionMethods;
 using CocosSharp;
 using Timing;
 using AppUtilities;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Nb4W4rDicAHvwKk6dq7;
 using LookUpString = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 

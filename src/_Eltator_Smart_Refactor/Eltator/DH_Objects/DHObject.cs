@@ -7,12 +7,12 @@ using BriroVia.Points;
 using BriroVia.Wrappers;
 using ResourceStrings = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 using Attachments;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Keys2;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using Slots;
-using hBs1EDt0JNp1gZIgUf;
-using qMiglTloP2Mgj3wnET;
+using Archiving;
+using Storage;
 
 namespace BriroVia {
 	internal partial class DHObject : ObjectItem {

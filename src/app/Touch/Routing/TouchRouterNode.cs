@@ -1,7 +1,7 @@
 using Effects2;
 using App.Scrolling;
 using Input;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using CocosSharp;
 using Events;
 using System.Collections.Generic;

@@ -1,13 +1,13 @@
 using System;
 using System.Text;
 using Motion;
-using Lbis1SdFoarcsgxxJj;
-using i0na6E9AVTIP0SmEyk;
+using Conversion;
+using BinaryPlist;
 using App.Sync;
 using Nb4W4rDicAHvwKk6dq7;
 using ExtensionMethods;
 using StringTable = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 
 namespace BriroVia
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CocosSharp;
 
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using ExtensionMethods;
 using Effects2;
 using Easing;

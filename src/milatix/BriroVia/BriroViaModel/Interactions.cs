@@ -4,7 +4,7 @@ using CocosSharp;
 using ExtensionMethods;
 using Effects2;
 using Easing;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Attachments;
 using App.Sync;
 

@@ -2,8 +2,6 @@ using System;
 using CocosSharp;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -29,7 +27,7 @@ namespace BriroVia
             }
             string flavorKey = RedK47D6Q0EhlUjlpLq.ReadResourceString(30584);
             string flavor = subject.Object.String(flavorKey);
-            qMiglTloP2Mgj3wnET.PropertyBag parameters = new qMiglTloP2Mgj3wnET.PropertyBag();
+            Storage.PropertyBag parameters = new Storage.PropertyBag();
             parameters.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30552) + flavor, RedK47D6Q0EhlUjlpLq.ReadResourceString(14264));
             parameters.SetObjectForKey("player", RedK47D6Q0EhlUjlpLq.ReadResourceString(2658));
             parameters.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30604) + flavor + RedK47D6Q0EhlUjlpLq.ReadResourceString(30642), RedK47D6Q0EhlUjlpLq.ReadResourceString(5206));
@@ -40,13 +38,13 @@ namespace BriroVia
             parameters.SetValueForKey(Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(28110));
             parameters.SetValueForKey(Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5290));
             parameters.SetValueForKey(Conversion.ObjectItem.ToNumberValue(-10L), RedK47D6Q0EhlUjlpLq.ReadResourceString(5296));
-            qMiglTloP2Mgj3wnET.PropertyBag parameters_1 = new qMiglTloP2Mgj3wnET.PropertyBag();
+            Storage.PropertyBag parameters_1 = new Storage.PropertyBag();
             parameters_1.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30604) + flavor + RedK47D6Q0EhlUjlpLq.ReadResourceString(11892), "filled");
             parameters_1.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30604) + flavor + RedK47D6Q0EhlUjlpLq.ReadResourceString(30682), RedK47D6Q0EhlUjlpLq.ReadResourceString(22636));
             parameters_1.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30604) + flavor + RedK47D6Q0EhlUjlpLq.ReadResourceString(30698), RedK47D6Q0EhlUjlpLq.ReadResourceString(22592));
             parameters_1.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30604) + flavor + RedK47D6Q0EhlUjlpLq.ReadResourceString(30714), RedK47D6Q0EhlUjlpLq.ReadResourceString(22060));
             parameters.SetObjectForKey(parameters_1, RedK47D6Q0EhlUjlpLq.ReadResourceString(29022));
-            qMiglTloP2Mgj3wnET.PropertyBag parameters_2 = new qMiglTloP2Mgj3wnET.PropertyBag();
+            Storage.PropertyBag parameters_2 = new Storage.PropertyBag();
             parameters_2.SetObjectForKey(RedK47D6Q0EhlUjlpLq.ReadResourceString(30730), RedK47D6Q0EhlUjlpLq.ReadResourceString(5868));
             parameters_2.SetObjectForKey("ic_scoop", RedK47D6Q0EhlUjlpLq.ReadResourceString(5978));
             parameters_2.SetValueForKey(Conversion.ObjectItem.ToBoolValue(true), RedK47D6Q0EhlUjlpLq.ReadResourceString(5902));

@@ -4,21 +4,21 @@ namespace App.Rendering
 	using System.Runtime.CompilerServices;
 	using System.Text;
 	using ExtensionMethods;
-	using Lbis1SdFoarcsgxxJj;
+	using Conversion;
 
-	internal class RenderCanvas : Lbis1SdFoarcsgxxJj.ObjectItem
+	internal class RenderCanvas : Conversion.ObjectItem
 	{
 		protected char Marker;
 		protected object Tag;
 		protected CocosSharp.CCColor4F DrawColor;
 
-		protected FFSfZwiZ2YPCeakbbT.ObjectList Items;
+		protected Collections2.ObjectList Items;
 		protected bool KeepPixels;
 		public CocosSharp.CCDrawNode Painter;
 		private CocosSharp.CCRenderTexture compositeTexture;
 		private CocosSharp.CCRenderTexture canvasTexture;
 		private CocosSharp.CCSprite sprite;
-		private vb3oF3Q8KlAUi6Ut9R.ImageData imageData;
+		private Images.ImageData imageData;
 		private byte[] pixels;
 		private string uuid;
 		private bool saveEnabled;
@@ -117,7 +117,7 @@ namespace App.Rendering
 			sprite = new CocosSharp.CCSprite();
 			Painter = new CocosSharp.CCDrawNode();
 			DrawColor = new CocosSharp.CCColor4F(1f, 1f, 1f, 1f);
-			Items = new FFSfZwiZ2YPCeakbbT.ObjectList(System.Array.Empty<Lbis1SdFoarcsgxxJj.ObjectItem>());
+			Items = new Collections2.ObjectList(System.Array.Empty<Conversion.ObjectItem>());
 			App.Sync.DeviceEnvironment a = App.Sync.DeviceEnvironment.GetInstance();
 			if (Uuid == null)
 			{
@@ -252,39 +252,39 @@ namespace App.Rendering
 		}
 
 
-		public qMiglTloP2Mgj3wnET.PropertyBag Plist()
+		public Storage.PropertyBag Plist()
 		{
-			qMiglTloP2Mgj3wnET.PropertyBag a = new qMiglTloP2Mgj3wnET.PropertyBag();
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(39978)] = Lbis1SdFoarcsgxxJj.ObjectItem.FromValue(Uuid);
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5220)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToNumberValue(Width);
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5302)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToNumberValue(Height);
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13928)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToBoolValue(GetSaveEnabled());
-			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13940)] = Lbis1SdFoarcsgxxJj.ObjectItem.ToBoolValue(KeepPixels);
+			Storage.PropertyBag a = new Storage.PropertyBag();
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(39978)] = Conversion.ObjectItem.FromValue(Uuid);
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5220)] = Conversion.ObjectItem.ToNumberValue(Width);
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5302)] = Conversion.ObjectItem.ToNumberValue(Height);
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13928)] = Conversion.ObjectItem.ToBoolValue(GetSaveEnabled());
+			a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13940)] = Conversion.ObjectItem.ToBoolValue(KeepPixels);
 			if (KeepPixels)
 			{
 				if (imageData != null)
 					a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)] = imageData;
 				else if (pixels != null)
-					a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)] = Lbis1SdFoarcsgxxJj.ObjectItem.FromValue(pixels);
+					a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)] = Conversion.ObjectItem.FromValue(pixels);
 			}
 			return a;
 		}
 
 
-		public void InitWithPlist(qMiglTloP2Mgj3wnET.PropertyBag p)
+		public void InitWithPlist(Storage.PropertyBag p)
 		{
 			Uuid = p[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(39978)].ToString();
 			Width = ExtensionMethods.MyExtensions.IntValue(p[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5220)]);
 			Height = ExtensionMethods.MyExtensions.IntValue(p[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(5302)]);
 			SetSaveEnabled(ExtensionMethods.MyExtensions.BoolValue(p[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13928)]));
 			KeepPixels = ExtensionMethods.MyExtensions.BoolValue(p[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13940)]);
-			imageData = ((object)p[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)]) as vb3oF3Q8KlAUi6Ut9R.ImageData;
+			imageData = ((object)p[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)]) as Images.ImageData;
 			Initialize();
 			SetPixelsDirty(true);
 		}
 
 
-		public RenderCanvas(qMiglTloP2Mgj3wnET.PropertyBag a)
+		public RenderCanvas(Storage.PropertyBag a)
 		{
 			AppUtilities.AppHelper.InitLogging(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40840));
 			Uuid = a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(39978)].ToString();
@@ -293,7 +293,7 @@ namespace App.Rendering
 			SetSaveEnabled(ExtensionMethods.MyExtensions.BoolValue(a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13928)]));
 			KeepPixels = ExtensionMethods.MyExtensions.BoolValue(a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13940)]);
 			Initialize();
-			imageData = (vb3oF3Q8KlAUi6Ut9R.ImageData)(object)a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)];
+			imageData = (Images.ImageData)(object)a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)];
 			SetPixelsDirty(true);
 		}
 
@@ -304,9 +304,9 @@ namespace App.Rendering
 		}
 
 
-		public FFSfZwiZ2YPCeakbbT.ObjectList CreateItems()
+		public Collections2.ObjectList CreateItems()
 		{
-			return new FFSfZwiZ2YPCeakbbT.ObjectList(System.Array.Empty<Lbis1SdFoarcsgxxJj.ObjectItem>());
+			return new Collections2.ObjectList(System.Array.Empty<Conversion.ObjectItem>());
 		}
 
 
@@ -321,7 +321,7 @@ namespace App.Rendering
 		}
 
 
-		internal override void ToBinary(i0na6E9AVTIP0SmEyk.BinaryOutput a)
+		internal override void ToBinary(BinaryPlist.BinaryOutput a)
 		{
 		}
 
@@ -336,7 +336,7 @@ namespace App.Rendering
 		}
 
 
-		public override bool Equals(Lbis1SdFoarcsgxxJj.ObjectItem a)
+		public override bool Equals(Conversion.ObjectItem a)
 		{
 			return (object)this == (object)a;
 		}

@@ -1,7 +1,7 @@
 using CocosSharp;
-using Lbis1SdFoarcsgxxJj;
+using Conversion;
 using Effects2;
-using i0na6E9AVTIP0SmEyk;
+using BinaryPlist;
 
 namespace Input
 {

@@ -2,7 +2,6 @@ using ExtensionMethods;
 using AppUtilities;
 using CocosSharp;
 using System;
-using Conversion = Lbis1SdFoarcsgxxJj;
 
 namespace BriroVia
 {
@@ -53,7 +52,7 @@ namespace BriroVia
             
             subject.PlaySound();
 
-            var dict = new qMiglTloP2Mgj3wnET.PropertyBag();
+            var dict = new Storage.PropertyBag();
             dict.SetObjectForKey("bubbles/bottle_full.png", "full_frame");
             dict.SetObjectForKey("bubbles/bottle_empty.png", "empty_frame");
             dict.SetObjectForKey("bubbles/soap_bubbles_500x400/bubbles0", "default_animation");

@@ -3,14 +3,14 @@ using System.Collections.Generic;
 using App.Sync;
 using AppUtilities;
 using Audio;
-using lAnkUYRQmg1S2wxIBc;
+using Clocks;
 using DelayedCallbacks;
 using Easing;
 using Effects2;
 using Events;
 using ExtensionMethods;
 using Levels;
-using ShoHi3zfJgNkYT9S2h;
+using Grid;
 using Rooms;
 using Timing;
 

@@ -10,8 +10,8 @@ using Box2D.Common;
 using Actions;
 using App.Sync;
 using Attachments;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
+using Collections2;
+using Conversion;
 using ExtensionMethods;
 using Keys2;
 using Nb4W4rDicAHvwKk6dq7;
@@ -19,7 +19,7 @@ using Notification;
 using BriroVia.Wrappers;
 using Slots;
 using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia {
 	partial class DHObject : ObjectItem {

@@ -4,13 +4,13 @@ using Actions;
 using Attachments;
 using Behaviors;
 using CocosSharp;
-using FFSfZwiZ2YPCeakbbT;
+using Collections2;
 using Effects2;
 using ExtensionMethods;
 using Keys2;
 using Rooms;
 using Slots;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 
 namespace BriroVia {
     partial class ObjectView : ViewSprite {

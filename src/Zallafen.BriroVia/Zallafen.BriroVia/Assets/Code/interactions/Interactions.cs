@@ -3,7 +3,6 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using ExtensionMethods;
 using Serilog;
-using Collections2 = FFSfZwiZ2YPCeakbbT;
 
 namespace BriroVia
 {

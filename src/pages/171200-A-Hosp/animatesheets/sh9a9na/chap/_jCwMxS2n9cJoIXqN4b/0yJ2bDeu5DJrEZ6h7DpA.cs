@@ -10,11 +10,11 @@ using App.Sync;
 using AppUtilities;
 using Audio;
 using Behaviors;
-using FFSfZwiZ2YPCeakbbT;
-using Lbis1SdFoarcsgxxJj;
+using Collections2;
+using Conversion;
 using ExtensionMethods;
 using Nb4W4rDicAHvwKk6dq7;
-using qMiglTloP2Mgj3wnET;
+using Storage;
 using Rooms;
 namespace BriroVia
 {
