@@ -382,8 +382,8 @@ namespace Levels
 			this.ShowAll = false;
 			this.SetTemplate(null);
 			Grid.SlotPosition position = this.ReadPosition(ReadResourceString(5138));
-			this.SetOffsetX(position.m3W1AkegEp);
-			this.SetOffsetY(position.z7J1QAt2Qm);
+			this.SetOffsetX(position.X);
+			this.SetOffsetY(position.Y);
 			this.SetIndex(ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5174))));
 			this.SetTag(this.GetSource().ObjectForKey(ReadResourceString(5180)).ToString());
 			this.SetLabel(this.GetSource().ObjectForKey(ReadResourceString(5190)).ToString());
@@ -435,13 +435,13 @@ namespace Levels
 			Storage.PropertyBag info = (Storage.PropertyBag)this.GetSource().ObjectForKey(key).Unwrap();
 			if (info != null)
 			{
-				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5566)));
-				result.z7J1QAt2Qm = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5592)));
+				result.X = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5566)));
+				result.Y = ExtensionMethods.MyExtensions.IntValue(info.ObjectForKey(ReadResourceString(5592)));
 			}
 			else
 			{
-				result.m3W1AkegEp = ExtensionMethods.MyExtensions.IntValue(this.GetSource().ObjectForKey(ReadResourceString(5566)));
-				result.z7J1QAt2Qm = ExtensionMethods.MyExtensions.IntValue(this.GetSource().ObjectForKey(ReadResourceString(5592)));
+				result.X = ExtensionMethods.MyExtensions.IntValue(this.GetSource().ObjectForKey(ReadResourceString(5566)));
+				result.Y = ExtensionMethods.MyExtensions.IntValue(this.GetSource().ObjectForKey(ReadResourceString(5592)));
 			}
 			return result;
 		}

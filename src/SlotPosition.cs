@@ -5,17 +5,5 @@ namespace Grid
     {
         public int X;
         public int Y;
-
-        public int m3W1AkegEp
-        {
-            get { return X; }
-            set { X = value; }
-        }
-
-        public int z7J1QAt2Qm
-        {
-            get { return Y; }
-            set { Y = value; }
-        }
     }
 }

@@ -27,7 +27,7 @@ namespace GamePlacement
         {
             DragState drag = new DragState();
             drag.Owner = this;
-            drag.Layout = touchEvent.OANEsFI1i0() as TouchHandler;
+            drag.Layout = touchEvent.GetTouch() as TouchHandler;
             if (!(drag.Layout.TargetView is ObjectView))
             {
                 return;

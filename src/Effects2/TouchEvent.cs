@@ -19,11 +19,6 @@ namespace Events
             return touches.Count > 0 ? touches[0] : null;
         }
 
-        public ObjectItem OANEsFI1i0()
-        {
-            return GetTouch();
-        }
-
         public void Add(ObjectItem touch)
         {
             touches.Add(touch);

@@ -15,7 +15,7 @@ namespace GamePlacement
         public void HandleTouchMoved(Events.TouchEvent touchEvent)
         {
             var flagResetter = new ObjectFlagResetter();
-            var touch = (object)touchEvent.OANEsFI1i0() as TouchHandler;
+            var touch = (object)touchEvent.GetTouch() as TouchHandler;
             bool startedOnFetcher = false;
             if (!((object)touch.TargetView is ObjectView))
                 return;

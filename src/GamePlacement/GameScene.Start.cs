@@ -155,7 +155,7 @@ namespace GamePlacement
 		// the tray, goes back to the storage room.
 		public void UpdatePlacement(TouchEvent touchEvent)
 		{
-			TouchHandler touch = touchEvent.OANEsFI1i0 () as TouchHandler;
+			TouchHandler touch = touchEvent.GetTouch() as TouchHandler;
 			if (touch == null || !(touch.TargetView is ObjectView)) {
 				return;
 			}

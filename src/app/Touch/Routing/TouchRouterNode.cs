@@ -114,7 +114,7 @@ namespace App.Touch.Routing
         public override void TouchesBegan(TouchEvent touchEvent)
         {
             CCPoint location = default;
-            TouchHandler handler = touchEvent.OANEsFI1i0() as TouchHandler;
+            TouchHandler handler = touchEvent.GetTouch() as TouchHandler;
             location = handler.GetLocationInView(this);
             ViewSprite target = base.HitTest(location);
             List<ViewSprite> hits = CollectHits(this, location);
@@ -157,7 +157,7 @@ namespace App.Touch.Routing
 
         public override void TouchesMoved(TouchEvent touchEvent)
         {
-            TouchHandler handler = touchEvent.OANEsFI1i0() as TouchHandler;
+            TouchHandler handler = touchEvent.GetTouch() as TouchHandler;
             ViewSprite target = null;
             this.touchTargets.TryGetValue(handler.GetTouch(), out target);
             if (target != null && this.touchResolved[handler.GetTouch()])
@@ -171,7 +171,7 @@ namespace App.Touch.Routing
 
         public override void TouchesEnded(TouchEvent touchEvent)
         {
-            TouchHandler handler = touchEvent.OANEsFI1i0() as TouchHandler;
+            TouchHandler handler = touchEvent.GetTouch() as TouchHandler;
             TouchHandler pending = null;
             ViewSprite target = null;
             this.touchTargets.TryGetValue(handler.GetTouch(), out target);
