@@ -30,7 +30,7 @@ namespace App.Sync
             GameScene scene = Send("previous page");
             if (scene != null)
             {
-                scene.CenterOnSelected();
+                scene.ShowPreviousTile();
             }
         }
 

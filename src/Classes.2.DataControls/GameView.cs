@@ -32,7 +32,7 @@ namespace Rooms
         protected bool IsSuspended2;
         protected Dictionary<string, AudioPlayer> Effects;
         protected SoundEffect2 Sound;
-        protected bool _isDragging;
+        protected bool _isSelected;
         protected double _relativeMuteLevel;
         protected bool NeedsLayout2;
         protected Dictionary<string, BriroVia.ObjectView> ObjectsByName;
@@ -48,14 +48,14 @@ namespace Rooms
         public double Scale { get => _scale; set => _scale = value; }
         public Room2 Target { get => _target; }
         public bool IsSuspended { get => IsSuspended2; set => IsSuspended2 = value; }
-        public bool IsDragging { get => _isDragging; }
+        public bool IsSelected { get => _isSelected; }
 
         public PhysicsLayer(CGRect frame)
             : base(frame)
         {
             CachedSprite = null;
             Effects = new Dictionary<string, AudioPlayer>();
-            _isDragging = false;
+            _isSelected = false;
             this.Scale = 0;
 
             ObjectsByName = null;
@@ -270,14 +270,14 @@ namespace Rooms
             }
         }
 
-        public void EndDragging()
+        public void MarkUnselected()
         {
-            _isDragging = false;
+            _isSelected = false;
         }
 
-        public void BeginDragging()
+        public void MarkSelected()
         {
-            _isDragging = true;
+            _isSelected = true;
         }
 
         public void ResetState()

@@ -13,7 +13,7 @@ namespace GamePlacement {
 			var upImage = Frames.SpriteCache.CreateFromName(Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(9688));
 			ButtonUp.ConfigureSprite(upImage, Layout.TextAlignment.Left);
 			zoom.AddSubview(ButtonUp);
-			ButtonUp.RegisterAction(CenterOnSelected, Input.TouchFlags.TouchUpInside);
+			ButtonUp.RegisterAction(ShowPreviousTile, Input.TouchFlags.TouchUpInside);
 			ButtonUp.SetNormalizedOpacity(0f);
 
 			ButtonDown = new TouchInput.GestureNode();

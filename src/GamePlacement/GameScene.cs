@@ -208,7 +208,7 @@ namespace GamePlacement
 			}
 		}
 
-		public void CenterOnSelected()
+		public void ShowPreviousTile()
 		{
 			if (!IsBusy) {
 				if (Inventory.IsAnimating ()) {

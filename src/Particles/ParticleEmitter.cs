@@ -168,8 +168,8 @@ namespace BriroVia {
 
 			if (parentObjectView != null) {
 				PhysicsLayer roomView = parentObjectView.RoomView;
-				bool dragging = roomView != null && roomView.IsDragging;
-				if (dragging == false) {
+				bool selected = roomView != null && roomView.IsSelected;
+				if (selected == false) {
 					if (roomView == null || DeviceEnvironment.Options.IsSlotOccupied(roomView.Target) == false) {
 						parentObjectView = null;
 					}

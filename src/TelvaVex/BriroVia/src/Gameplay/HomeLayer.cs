@@ -471,13 +471,13 @@ namespace Gameplay
 					layer.IsSuspended = true;
 					layer.MarkLayoutDirty();
 					state.ItemView = layer;
-					layer.BeginDragging();
+					layer.MarkSelected();
 					layer.ApplyTimeScale(0.0);
 				}
 				else
 				{
 					layer.IsSuspended = false;
-					layer.EndDragging();
+					layer.MarkUnselected();
 					layer.ApplyTimeScale(0.8);
 					foreach (ViewSprite descendant in layer.GetDescendantsList())
 					{
