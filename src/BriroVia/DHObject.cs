@@ -45,7 +45,7 @@ namespace BriroVia
             }
             if (d.ContainsKey(ReadResourceString(40168))) foreach (var a in (d[ReadResourceString(40168)] as PropertyBag).Keys)
                 {
-                    values[a] = (ObjectItem)DeviceEnvironment.FromPlistValue(((PropertyBag)(object)d[ReadResourceString(40168)])[a]);
+                    values[a] = (ObjectItem)DeviceEnvironment.FromPlistValue(((PropertyBag)d[ReadResourceString(40168)])[a]);
                     var p = values[a];
                     if (p is ItemValue && p.ToString().IsEqualToString(ReadResourceString(3714))) values.Remove(a);
                 }

@@ -19,11 +19,11 @@ namespace GamePlacement
             bool startedOnFetcher = false;
             if (!((object)touch.TargetView is ObjectView))
                 return;
-            startedOnFetcher = ((ObjectView)(object)touch.TargetView).ForFetcher;
+            startedOnFetcher = ((ObjectView)touch.TargetView).ForFetcher;
             new Storage.PropertyBag();
             ObjectHandlers.GetSharedHandler();
 
-            flagResetter.View = (ObjectView)(object)touch.TargetView;
+            flagResetter.View = (ObjectView)touch.TargetView;
             if (!flagResetter.View.Object.Movable)
                 return;
             if ((object)flagResetter.View.GhostOf != null)
@@ -93,7 +93,7 @@ namespace GamePlacement
                 {
                     var rotation = new RotationSync();
                     rotation.Owner = flagResetter;
-                    var holder = (ObjectView)(object)rotation.Owner.View.FindParentView();
+                    var holder = (ObjectView)rotation.Owner.View.FindParentView();
                     holder.SwingToPoint(touch.GetLocationInView(rotation.Owner.View.RoomView));
                     bool wasAttached = rotation.Owner.View.Object.BoolValue(Strings.ReadResourceString(10770));
 
@@ -180,7 +180,7 @@ namespace GamePlacement
 
                     foreach (ViewSprite child in view.GetSubviews())
                     {
-                        if ((object)child is ObjectView && ((ObjectView)(object)child).Object.Moving)
+                        if (child is ObjectView && ((ObjectView)child).Object.Moving)
                             child.SetLogicalPosition(new CCPoint(child.GetLogicalPosition().X - deltaX, child.GetLogicalPosition().Y - deltaY));
                     }
 
@@ -223,8 +223,8 @@ namespace GamePlacement
 
                     foreach (ViewSprite child in view.GetSubviews())
                     {
-                        if ((object)child is ObjectView)
-                            ((ObjectView)(object)child).Object.StoreMovingPosition(((ObjectView)(object)child).RoomView.ConvertPointFrom(child.GetLogicalPosition(), child.FindParentView()));
+                        if (child is ObjectView)
+                            ((ObjectView)child).Object.StoreMovingPosition(((ObjectView)child).RoomView.ConvertPointFrom(child.GetLogicalPosition(), child.FindParentView()));
                     }
 
                     if (view.Object.BoolValue(Strings.ReadResourceString(8252)) && view.Object.NumberValue(Strings.ReadResourceString(11324)) != 0d)
@@ -232,7 +232,7 @@ namespace GamePlacement
 
                     foreach (ViewSprite roomChild in CurrentRoom.GetSubviews())
                     {
-                        var neighbour = (ObjectView)(object)roomChild;
+                        var neighbour = (ObjectView)roomChild;
                         if ((object)neighbour == (object)view || neighbour.Object.Hidden)
                             continue;
                         string group = neighbour.Object.StringValue(Strings.ReadResourceString(11436));

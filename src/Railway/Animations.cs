@@ -138,7 +138,7 @@ namespace BriroVia
 				DeviceEnvironment oscilloscope = DeviceEnvironment.GetInstance();
 				oscilloscope.ListenMicrophone();
 				int num4 = 1;
-				RenderCanvas canvas = (RenderCanvas)(object)view.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312));
+				RenderCanvas canvas = (RenderCanvas)view.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14312));
 				canvas.ClearCanvas();
 				CCPoint cCPoint = new CCPoint(0f, 0f);
 				CCPoint cCPoint2 = new CCPoint(0f, 100f);
@@ -190,11 +190,11 @@ namespace BriroVia
             if (station.BoolValue("Use station background"))
             {
                 DHObject pizzeria = DeviceEnvironment.GetCachedObject2("Pizzeria");
-                Animations.Ps_stores_background(station.StringValue("Bg music"), pizzeria, (HomeLayer)(object)v.RoomView.FindParentView());
+                Animations.Ps_stores_background(station.StringValue("Bg music"), pizzeria, (HomeLayer)v.RoomView.FindParentView());
             }
             else
             {
-                ((HomeLayer)(object)v.RoomView.FindParentView()).ClearCurrentEntry();
+                ((HomeLayer)v.RoomView.FindParentView()).ClearCurrentEntry();
             }
         }
 
@@ -209,7 +209,7 @@ namespace BriroVia
 			DHObject dHObject = DeviceEnvironment.GetCachedObject2("Pizzeria");
 			if (dHObject != null)
 			{
-				Animations.Ps_stores_background(v.Object.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14414)), dHObject, (HomeLayer)(object)v.RoomView.FindParentView());
+				Animations.Ps_stores_background(v.Object.StringValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14414)), dHObject, (HomeLayer)v.RoomView.FindParentView());
 			}
 		}
 
@@ -222,7 +222,7 @@ namespace BriroVia
 				CCNode cCNode2 = cCNode;
 				if (cCNode2 is ParticleEmitter)
 				{
-					particleEmitter = (ParticleEmitter)(object)cCNode2;
+					particleEmitter = (ParticleEmitter)cCNode2;
 				}
 			}
 			if (particleEmitter == null)
@@ -250,7 +250,7 @@ namespace BriroVia
 				CCNode cCNode2 = cCNode;
 				if (cCNode2 is ParticleEmitter)
 				{
-					particleEmitter = (ParticleEmitter)(object)cCNode2;
+					particleEmitter = (ParticleEmitter)cCNode2;
 				}
 			}
 			if (particleEmitter != null)

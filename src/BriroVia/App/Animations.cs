@@ -19,7 +19,7 @@ namespace BriroVia
 
                 if (n is ParticleEmitter)
                 {
-                    p = (ParticleEmitter)(object)n;
+                    p = (ParticleEmitter)n;
                     break;
                 }
             }

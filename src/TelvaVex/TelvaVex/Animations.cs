@@ -113,9 +113,9 @@ namespace BriroVia
 
 			ObjectItem storedValue = car.Object.ObjectValue(ResourceStrings.ReadResourceString(14852));
 			ObjectList positions = null;
-			if ((object)storedValue is ObjectList)
+			if (storedValue is ObjectList)
 			{
-				positions = (ObjectList)(object)storedValue;
+				positions = (ObjectList)storedValue;
 			}
 			positions.Insert(0, ObjectItem.ToNumberValue((int)car.GetLogicalPosition().X));
 			if (positions.Count > 30)
@@ -173,7 +173,7 @@ namespace BriroVia
 				seat.ScaleY = Math.Abs(seat.ScaleX);
 				if (seat.GetSubviews().Count > 0)
 				{
-					ObjectView passengerView = (ObjectView)(object)seat.GetSubviews()[0];
+					ObjectView passengerView = (ObjectView)seat.GetSubviews()[0];
 					passengerView.Object.Position_state = position_state;
 					passengerView.UpdateImage();
 				}

@@ -40,7 +40,7 @@ namespace BriroVia
 
             if (obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(13916)] != null)
             {
-                Center = new CCPoint((float)((PropertyBag)(object)obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(13916)])[RedK47D6Q0EhlUjlpLq.ReadResourceString(5290)].FloatValue(), (float)((PropertyBag)(object)obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(13916)])[RedK47D6Q0EhlUjlpLq.ReadResourceString(5296)].FloatValue());
+                Center = new CCPoint((float)((PropertyBag)obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(13916)])[RedK47D6Q0EhlUjlpLq.ReadResourceString(5290)].FloatValue(), (float)((PropertyBag)obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(13916)])[RedK47D6Q0EhlUjlpLq.ReadResourceString(5296)].FloatValue());
             }
 
             if (obDict[RedK47D6Q0EhlUjlpLq.ReadResourceString(5174)] != null)

@@ -80,7 +80,7 @@ namespace BriroVia
 			var FO = holder.Object.GetObjectsOn("sushi2") as Collections2.ObjectList;
 			for (int i = 1; i < FO.Count; ++i)
 			{
-				if ((int)((DHObject)(object)FO[i]).Value("sushi") == sushi.Object.Value("sushi"))
+				if ((int)((DHObject)FO[i]).Value("sushi") == sushi.Object.Value("sushi"))
 				{
 					ViewSprite.RunAnimationCore(0.3, 0, Easing.EaseType.EaseOut, delegate { }, delegate { });
 					return true;
@@ -117,7 +117,7 @@ namespace BriroVia
 			if (! tray.Object.IsType("saucer_removable")) return false;
 			holder.Hold(tray, "plate");
 			tray.Object.Center = tray.GetLogicalPosition();
-			if (((Collections2.ObjectList)(object)holder.Object.GetObjectsOn("plate")).Count > 2)
+			if (((Collections2.ObjectList)holder.Object.GetObjectsOn("plate")).Count > 2)
 			{
 				tray.RoomView.GetOrCreateEffect("sushi_other", false);
 			}

@@ -115,7 +115,7 @@ namespace BriroVia
 
 			var dependentFood = plate.Object.Holding?[K.dependent_food];
 
-			if ((object)dependentFood is ObjectList dependents && dependents.Count > 0) return false;
+			if (dependentFood is ObjectList dependents && dependents.Count > 0) return false;
 
 			if (!plate.GetTouchEnabled()) return false;
 
@@ -144,7 +144,7 @@ namespace BriroVia
 
 			var heldProduct = plate.Object.Holding?.ObjectForKey(LookUpString.ReadResourceString(28700));
 
-			if (heldProduct == null || ((object)heldProduct is ObjectList heldProducts && heldProducts.Count == 0))
+			if (heldProduct == null || (heldProduct is ObjectList heldProducts && heldProducts.Count == 0))
 			{
 				churnedProductHolder = LookUpString.ReadResourceString(28700);
 			}

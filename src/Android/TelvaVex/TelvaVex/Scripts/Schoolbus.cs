@@ -38,9 +38,9 @@ namespace BriroVia
             // Position history decides the facing direction while dragged
             ObjectItem history = car.Object.ObjectValue(RedK47D6Q0EhlUjlpLq.ReadResourceString(14852));
             ObjectList positions = null;
-            if ((object)history is ObjectList)
+            if (history is ObjectList)
             {
-                positions = (ObjectList)(object)history;
+                positions = (ObjectList)history;
                 positions.Insert(0, ObjectItem.ToNumberValue((int)car.GetLogicalPosition().X));
                 if (positions.Count > 30)
                 {
@@ -95,7 +95,7 @@ namespace BriroVia
                 ((CCNode)part).ScaleY = Math.Abs(((CCNode)part).ScaleX);
                 if (part.GetSubviews().Count > 0)
                 {
-                    ObjectView image = (ObjectView)(object)part.GetSubviews()[0];
+                    ObjectView image = (ObjectView)part.GetSubviews()[0];
                     image.Object.Position_state = positionState;
                     image.UpdateImage();
                 }
@@ -111,7 +111,7 @@ namespace BriroVia
             {
                 if (descendant.GetSubviews().Count > 0 && (object)descendant.GetSubviews()[0] is ObjectView)
                 {
-                    ObjectView child = (ObjectView)(object)descendant.GetSubviews()[0];
+                    ObjectView child = (ObjectView)descendant.GetSubviews()[0];
                     if (child.Object.IsType(RedK47D6Q0EhlUjlpLq.ReadResourceString(10800)))
                     {
                         child.Object.Vector_x = facingLeft ? -0.1f : 0.1f;

@@ -293,7 +293,7 @@ namespace App.Rendering
 			SetSaveEnabled(ExtensionMethods.MyExtensions.BoolValue(a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13928)]));
 			KeepPixels = ExtensionMethods.MyExtensions.BoolValue(a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(13940)]);
 			Initialize();
-			imageData = (Images.ImageData)(object)a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)];
+			imageData = (Images.ImageData)a[Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(40834)];
 			SetPixelsDirty(true);
 		}
 
