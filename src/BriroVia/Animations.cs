@@ -1,525 +1,535 @@
 using System;
-using CocosSharp;
-
-using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
-using Android.Content.Res;
-using Actions;
 using App.Sync;
 using AppUtilities;
-using AudioPlayback;
-using Easing;
-using Effects2;
-using Timing;
+using Clocks;
+using CocosSharp;
+using ExtensionMethods;
+using Nb4W4rDicAHvwKk6dq7;
+using Localization = Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq;
 
 namespace BriroVia
 {
-    partial class Animations
+    internal partial class Animations
     {
-        static public void Gravity(ObjectView objectView)
+        public static void Dog(ObjectView dog)
         {
-            var objView = objectView;
-            DHObject obj = objView.Object;
-            GravityContext context = new GravityContext();
-            context.Target = objView;
-            context.Sprite = obj;
-
-            ObjectView personView = null;
-            ObjectView cursor3 = null;
-
-            ObjectView bedView = null;
-
-            bool changedHeadX = false;
-            bool with_view = false;
-            double time;
-
-            if (obj.IsType("bed"))
+            DeviceEnvironment.GetInstance();
+            double tick = DateTime.UtcNow.Ticks / (double)10000000.0;
+            tick = tick - Math.Floor(tick);
+            var center = dog.Object.Center;
+            bool neighbourHome = dog.Object.Room.GetSource().ObjectForKey("neighbour_home").BoolValue();
+            if (neighbourHome) dog.Object.ValueValue("guard_timer", 100d);
+            int guard = (int)dog.Object.Value("guard_timer");
+            if (guard > 0)
             {
-                bedView = objView;
-                with_view = true;
-                DHObject head = bedView.Object.GetObjectOn("head");
-                ObjectView headView = null;
-                foreach(ObjectView view in bedView.GetSubviews())
+                dog.Object.ValueValue("guard_timer", guard - 1);
+            }
+            var age = dog.Object.Value("age");
+            if (!dog.Object.Held && !dog.Object.Moving && age < 86 & age > 11)
+            {
+                var simulated_age = dog.Object.Value("age_simulated");
+                if ((int)(tick * 12) % 2 > 0)
                 {
-                    if(view == null)
-                    {
-                        continue;
-                    }
-                    if(view.Object == head)
-                    {
-                        headView = view;
-                    } 
-                    else if(view.Object.Name.Equals("head_cursor"))
-                    {
-                        personView = view;
-                    }
-                    else if(view.Object.Name.Equals("bottom_cursor"))
-                    {
-                        cursor3 = view;
-                    }
-                }
-                if (headView != null)
-                {
-                    headView.Object.Position_state = "on_bed_" + bedView.Object.StringValue("head");
-                    headView.UpdateImage();
-                }
-                if (bedView.Object.Vector_x < 0)
-                {
-                    bedView.Object.State = "left";
-                }
-                if (bedView.Object.Vector_x > 0)
-                {
-                    bedView.Object.State = "";
-                }
-                if (bedView.Object.State.Equals(""))
-                {
-                    //right
-                    bedView.Object.StringValue("head", "left");
-                    bedView.Object.NumberValue("x", 99);
-
-                    if(head != null)
-                    {
-                        head.Position_state = "on_bedleft";
-
-                        headView?.SetRotationAngle(-12);
-
-                        if (headView != null && (headView.Object.PersonType.Equals("male") || headView.Object.PersonType.Equals("futanari")))
-                        {
-                            bedView.Object.NumberValue("x", 124);
-                        }
-                    }
-                    
-                    personView.Object.Center = new CCPoint(55, 131);
-                    cursor3.Object.Center = new CCPoint(89, 102);
+                    dog.Object.Position_state = Localization.ReadResourceString(25992);
                 }
                 else
                 {
-                    //left
-                    bedView.Object.StringValue("head", "left");
-                    bedView.Object.NumberValue("x", bedView.Object.Width - 99);
-                    if (head != null)
-                    {
-                        head.Position_state = "on_bedright";
-                        if (headView != null && (headView.Object.PersonType.Equals("male") || headView.Object.PersonType.Equals("futanari")))
-                        {
-                            bedView.Object.NumberValue("x", bedView.Object.Width - 124);
-                        }
-
-                        headView?.SetRotationAngle(12);
-                    }
-
-                    personView.Object.Center = new CCPoint(bedView.Object.Width - 55, 131);
-                    cursor3.Object.Center = new CCPoint(bedView.Object.Width - 89, 102);
+                    dog.Object.Position_state = Localization.ReadResourceString(26008);
                 }
-                if(headView != null)
+                dog.UpdateImage();
+                dog.Object.ValueValue("age", age - 0.5);
+                dog.Object.BoolValue("__SLEEPING", true);
+                if (simulated_age > 5)
                 {
-                    headView.Object.Center = new CCPoint((float)bedView.Object.NumberValue("x"), headView.Object.Center.Y);
-                    headView.SetLogicalPosition(headView.Object.Center);
-                    headView.UpdateImage();
-
-                    headView.Presenter.Index = 0;
+                    dog.Object.ValueValue("age_simulated", simulated_age - 1);
                 }
-
-                bedView.UpdateImage();    
-
-                personView.SetLogicalPosition(personView.Object.Center);
-                cursor3.SetLogicalPosition(cursor3.Object.Center);
-
-                cursor3.SetUniformBaseScale(0.85f);
-                cursor3.Presenter.Index = -10;
-                personView.Presenter.Index = 1000;
-
-                foreach (ObjectView that in objView.FindParentView().GetSubviews())
-                {
-                    if (that != objView && that.Object.Height > 100 && that.Object.IsType("surface") && !that.Object.IsType("construction"))
-                    {
-                        if (!that.IntersectsWith(objView))
-                        {
-                            continue;
-                        }
-
-                        float headBot = objView.GetFrameRect().origin.Y + objView.GetFrameRect().size.Height;
-                        float thatBot = that.GetFrameRect().origin.Y + that.GetFrameRect().size.Height;
-
-                        int falloffDistance = (int)that.Object.NumberValue("falloff");
-                        int falloffUpperDistance = 80;
-
-                        if (falloffDistance == 0)
-                        {
-                            falloffDistance = 27;
-                        }
-                        
-                        if (headBot - thatBot < falloffUpperDistance && thatBot - headBot < falloffDistance)
-                        {
-                            if (bedView.Object.State.Equals("") && objView.GetFrameRect().origin.X > that.GetFrameRect().origin.X + that.GetFrameRect().size.Width / 2f)
-                            {
-                                //right
-                                if (!that.Object.Movable && obj.Vector_x < 0)
-                                {
-                                    obj.Vector_x = - 0.5f * obj.Vector_x;
-                                }
-                                if (that.Object.Vector_x >= 0 && obj.Vector_x >= 0 && obj.Vector_x < that.Object.Vector_x * 0.9)
-                                {
-                                    obj.Vector_x = that.Object.Vector_x * 1.5f;
-                                    changedHeadX = true;
-                                }
-                                if (that.Object.Vector_x >= 0 && obj.Vector_x < 0)
-                                {
-                                    obj.Vector_x = (4 * obj.Vector_x + that.Object.Vector_x) / 5;
-                                }
-                            }
-
-                            if (bedView.Object.State.Equals("left") && objView.GetFrameRect().origin.X + objView.GetFrameRect().size.Width / 2f < that.GetFrameRect().origin.X)
-                            {
-                                //left
-                                if (that.Object.Vector_x <= 0 && obj.Vector_x <= 0 && obj.Vector_x > that.Object.Vector_x * 0.9)
-                                {
-                                    obj.Vector_x = that.Object.Vector_x * 1.5f;
-                                    changedHeadX = true;
-                                }
-                                if (that.Object.Vector_x <= 0 && obj.Vector_x > 0)
-                                {
-                                    obj.Vector_x =  (4 * obj.Vector_x + that.Object.Vector_x) / 5;
-                                }
-                                if (that.Object.Movable)
-                                {
-                                    continue;
-                                }
-                                if (obj.Vector_x > 0)
-                                {
-                                    obj.Vector_x = - 0.5f * obj.Vector_x;
-                                }
-
-                            }
-                        }
-                    }
-                }
-            }
-            
-            if(!obj.Moving && (obj.IsHeld || obj.Hidden))
+                Gravity(dog);
                 return;
-
-            time = GameClock.GetDeltaTime() / (double)(1 / 60f);
-
-            if(with_view)
-            {
-                personView.SetRotationAngle((int)bedView.GetLogicalPosition().X % 360);
-                cursor3.SetRotationAngle((int)bedView.GetLogicalPosition().X % 360);
-            }
-
-            CCPoint oldCenter = obj.Center;
-
-            if(with_view)
-                obj.Center = new CCPoint(obj.Center.X, obj.Center.Y - 30);
-            DHObject surfaceObject = obj.MoveToSurface();
-            if (with_view)
-                obj.Center = new CCPoint(obj.Center.X, obj.Center.Y + 30);
-            float z = obj.Center.Y;
-            float minZ = (float)obj.NumberValue("minZ");
-            if (z < oldCenter.Y)
-            {
-                if (obj.BoolValue("held"))
-                {
-                    if (obj.IsType("tightwall"))
-                    {
-                        obj.Center = oldCenter;
-                        return;
-                    }
-                }
-            }
-            float alpha = 1;
-            int roomHeight = objView.RoomView.GetTopDepthAt(objView.GetLogicalPosition());
-            if (!obj.BoolValue("held") && roomHeight != 0 && obj.SurfaceElevation < roomHeight + 2)
-            {
-                if (with_view)
-                    obj.Center = new CCPoint(obj.Center.X, obj.Center.Y - 30);
-                obj.MoveToSurface(roomHeight);
-                if (with_view)
-                    obj.Center = new CCPoint(obj.Center.X, obj.Center.Y + 30);
-                z = obj.Center.Y + 3;
-
-                obj.SurfaceElevation = roomHeight + 2;
-
-                objView.Presenter.Index = (int)(obj.SurfaceElevation*200);
-            }
-
-            if (surfaceObject != null)
-            {
-                if (surfaceObject.NumberValue("alpha") != 0)
-                {
-                    float lowAlpha = (float)surfaceObject.NumberValue("alpha");
-                    float highAlpha = (float)surfaceObject.NumberValue("alpha2");
-                    float topOfSurface = surfaceObject.Center.Y - surfaceObject.Height / 2;
-                    alpha = lowAlpha + (obj.SurfaceElevation - topOfSurface) / surfaceObject.Height * (highAlpha - lowAlpha);
-                }
-            }
-
-
-            objView.SetUniformBaseScale(alpha);
-
-            obj.NumberValue("alpha", alpha);
-
-            if (surfaceObject == null)
-            {
-                if (minZ > 0 && minZ > z)
-                {
-                    z = (float)minZ;
-                    obj.SurfaceElevation = z;
-                }
-            }
-            else if (surfaceObject.Movable)
-            {
-                obj.SurfaceElevation = surfaceObject.SurfaceElevation + 1;
-            }
-
-
-
-            obj.Center = oldCenter;
-            obj.Vector_x = (float)(obj.Vector_x * Math.Pow (.95, time));
-            if (obj.Vector_x < .1 && obj.Vector_x > -.1)
-            {
-                obj.Vector_x = 0;
-            }
-
-            if (obj.Vector_y >= 0 && obj.Vector_y < 2 && obj.Center.Y + obj.Vector_y < z && (obj.Center.Y + obj.Vector_y > z -  2))
-            {
-                obj.Vector_y = 0;
-                obj.Center = new CCPoint(obj.Center.X, z);
-            }
-
-            if (obj.Center.Y + obj.Vector_y >= z)
-            {
-                if (surfaceObject != null && surfaceObject.BoolValue("bounce") && obj.Vector_y > 13f)
-                {
-                    float bounciness = (float)surfaceObject.NumberValue("bounciness");						
-                    if (bounciness == 0)
-                    {
-                        bounciness = .9f;
-                    }
-                    obj.Vector_y = -obj.Vector_y*bounciness;
-                    obj.Vector_x = AppHelper.NextRandomValue() % 10 - 5;
-                    AudioPlayer soundInteraction = objView.RoomView.GetOrCreateEffect("play_random_sound", false);
-                    soundInteraction.Volume = (float)Math.Sqrt(obj.Vector_squared)/50;
-                    soundInteraction.Position = 0.85f + (float)(AppHelper.NextRandomValue() % 10 / 200d);
-                    foreach (var interaction in surfaceObject.Interactions)
-                    {
-                        if (interaction.GetIsEnabled())
-                        {
-                            var a = typeof(BriroVia.Interactions)
-                            .GetMethod(interaction.GetName().Substring(0, 1).ToUpper() + interaction.GetName().Substring(1));
-
-                            if (a != null)
-                            {
-                                var result = (bool)(a
-                                        .Invoke(null, new[] { objView, objView.RoomView.FindObjectViewByObject(surfaceObject) }));
-                            }
-                        }
-                    }
-                    objView.Object.OnSurface = surfaceObject;
-                } else
-                {
-                    float landingSpeed = obj.Vector_y;
-                    obj.Center = new CCPoint(obj.Center.X, z);
-                    obj.Vector_y = 0;
-
-                    if (!obj.BoolValue("held"))
-                    {
-                        if (obj.StringValue("onSurfaceAudio") != null)
-                        {
-                            if(Math.Abs(landingSpeed) > 5) {
-                                objView.PlayDropSound();
-                            }
-                        }
-                        obj.BoolValue("held", true);
-
-                        if (surfaceObject != null)
-                        {
-
-
-                            foreach (var interaction in surfaceObject.Interactions)
-                            {
-                                if (interaction.GetIsEnabled())
-                                {
-                                    var a = typeof(BriroVia.Interactions)
-                                    .GetMethod(interaction.GetName().Substring(0, 1).ToUpper() + interaction.GetName().Substring(1));
-
-                                    if (a != null)
-                                    {
-                                        var result = (bool)(a
-                                                .Invoke(null, new[] { objView, objView.RoomView.FindObjectViewByObject(surfaceObject) }));
-                                        if (result)
-                                        {
-
-                                            if (objView.Object.IsHeld)
-                                            {
-                                                if (obj.Surface)
-                                                {
-                                                    obj.Room.UpdateStackedSurface(obj);
-                                                }
-                                                return;
-                                            }
-
-                                        }
-                                    }
-                                }
-                            }
-                            objView.Object.OnSurface = surfaceObject;
-
-                        }
-                        else
-                        {
-                            objView.Object.OnSurface = null;
-                        }
-                    }
-                }
-
-                float friction = bedView == null ? 0.8f : 0.98f;
-                if (obj.NumberValue("friction") != 0)
-                {
-                    friction = (float)obj.NumberValue("friction");
-                }
-
-                obj.Vector_x = (float)(obj.Vector_x * Math.Pow(friction, time));
             }
             else
             {
-                obj.Vector_y += (float)Math.Pow(1.3f, time);
-                obj.BoolValue("held", false);
-                objView.Object.OnSurface = null;
-            }
-
-            if (obj.Center.X + obj.Width / 2 > obj.Room.GetWidth())
-            {
-                if (changedHeadX && obj.Vector_x > 0 && DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, (int)(obj.Room.GetWidth() / 1024), 0) != null)
+                if (dog.Object.ObjectValue(Localization.ReadResourceString(25878)).ToObject() == null)
                 {
-                    objView.SetTouchEnabled(false);
-                    GameClock.GetInstance().Detach(objView);
-                    ViewSprite.RunAnimationCore(1d, 0d, EaseType.Linear, new Action(context.MoveOffRight), new Action<bool>(context.RemoveRight));
-                    obj.Room.MoveObjectTo(obj, DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, (int)(obj.Room.GetWidth() / 1024), 0));
-                    obj.Center = new CCPoint(obj.Width, obj.Center.Y);
+                    dog.Object.ObjectValue(Localization.ReadResourceString(25878), new ClockSource(DateTime.UtcNow));
+                }
+                if (dog.Object.Bool("__SLEEPING"))
+                {
+                    dog.Object.BoolValue("__SLEEPING", false);
+                    dog.Object.Position_state = "";
+                }
+            }
+            var sound_timeout = (int)dog.Object.Value("__DOGSOUNDTIMEOUT");
+            if (sound_timeout > 0)
+            {
+                dog.Object.ValueValue("__DOGSOUNDTIMEOUT", sound_timeout - 1);
+            }
+            //fixing
+            if (dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26046)))
+            {
+                dog.Object.Position_state = "";
+            }
+            //animation restoring
+            if (dog.Object.Position_state.Contains(Localization.ReadResourceString(26056)))
+            {
+                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue("__NOISETIMESTAMP").ToObject()).TotalSeconds < 0.3)
+                {
                     return;
                 }
-                else if (obj.Center.X > obj.Room.GetWidth() + 1)
-                {
-                    obj.Vector_x = obj.Vector_x - 3;
-                }
             }
-            if (obj.Center.X < obj.Width / 2)
+            if (!dog.Object.Moving && dog.Object.Position_state.Contains(Localization.ReadResourceString(5902)))
             {
-                if (changedHeadX && obj.Vector_x < 0 && DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, -1, 0) != null)
-                {
-                    objView.SetTouchEnabled(false);
-                    GameClock.GetInstance().Detach(objView);
-                    ViewSprite.RunAnimationCore(1d, 0d, EaseType.Linear, new Action(context.MoveOffLeft), new Action<bool>(context.RemoveLeft));
-                    obj.Room.MoveObjectTo(obj, DeviceEnvironment.GetInstance().FindNeighborTile(obj.Room, -1, 0));
-                    obj.Center = new CCPoint(obj.Room.GetWidth() - obj.Width, obj.Center.Y);
-                    return;
-                }
-                else if (obj.Center.X < 1)
-                {
-                    obj.Vector_x = obj.Vector_x + 3;
-                }
+                dog.Object.Position_state = "";
             }
-            if (obj.Center.Y > obj.Room.GetMenuHeight())
+            //animations timers
+            if (dog.Object.Held)
             {
-                obj.Vector_y = obj.Vector_y - 2;
-            }
-
-            if (obj.BoolValue("face_motion"))
-            {
-                if (obj.Vector_x < 0)
+                if (!dog.Object.Held_by.IsType(Localization.ReadResourceString(5042)) && !dog.Object.Held_by.IsType(Localization.ReadResourceString(26088)))
                 {
-                    objView.ScaleX = -Math.Abs(objView.ScaleX);
-                } else if (obj.Vector_x != 0)
-                {
-                    objView.ScaleX = Math.Abs(objView.ScaleX);
-                }
-            }
-
-            float oldX = obj.Center.X;
-            obj.Center = new CCPoint((float)(obj.Center.X + obj.Vector_x * time), (float)(obj.Center.Y + obj.Vector_y * time));
-            if (float.IsNaN(obj.Center.X))
-            {
-                obj.Center = new CCPoint(oldX, obj.Center.Y);
-            }
-
-            if (obj.Vector_squared == 0)
-            {
-                float xOff = 0f;
-                float yOff = 0f;
-                if(((int)obj.Width % 2)==1)
-                {
-                    xOff = 0.5f;
-                }
-                if (((int)obj.Height % 2) == 1)
-                {
-                    yOff = 0.5f;
-                }
-
-                obj.Center = new CCPoint((float)Math.Floor(obj.Center.X)+xOff, (float)Math.Floor(obj.Center.Y)+yOff);
-            }
-
-            bool moving = obj.Moving;
-            if (!moving)
-            {
-                foreach (DHObject otherObj in obj.AllHeldObjects())
-                {
-                    if (otherObj.Moving)
+                    if (!dog.Object.Position_state.Contains(Localization.ReadResourceString(25860)))
                     {
-                        moving = true;
+                        dog.Object.Position_state = Localization.ReadResourceString(25860);
+                    }
+                }
+            }
+            if (dog.Object.Position_state.Contains(Localization.ReadResourceString(25860)))
+            {
+                if (dog.Object.Position_state.Contains(Localization.ReadResourceString(13354)))
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(13446);
+                }
+                else
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(13394);
+                }
+            }
+            if (!dog.Object.Held)
+            {
+                dog.Presenter.Index -= 100;
+            }
+            if (dog.Object.Moving)
+            {
+                dog.Object.ObjectValue(Localization.ReadResourceString(25878), new ClockSource(DateTime.UtcNow));
+                dog.Object.StringValue(Localization.ReadResourceString(25820), "");
+                dog.Object.StringValue(Localization.ReadResourceString(25842), "");
+                if (dog.GetLogicalPosition().Y < 560)
+                {
+                    if (dog.Object.Position_state.Contains(Localization.ReadResourceString(25900)))
+                    {
+                        dog.Object.Position_state = Localization.ReadResourceString(5902);
+                    }
+                }
+                else if (dog.Object.Position_state.Contains(Localization.ReadResourceString(25900)) || dog.Object.Position_state.Contains(Localization.ReadResourceString(5902)))
+                {
+                    dog.Object.Position_state = (int)(dog.GetLogicalPosition().X / 80) % 2 == 0 ? Localization.ReadResourceString(26110) : Localization.ReadResourceString(25900);
+                }
+                if (dog.Object.Vector_x < -4)
+                {
+                    dog.Object.BoolValue("__DOGDIRECTION", true);
+                }
+                else if (dog.Object.Vector_x > 4)
+                {
+                    dog.Object.BoolValue("__DOGDIRECTION", false);
+                }
+                if (dog.Object.Bool("__DOGDIRECTION"))
+                {
+                    dog.Object.State = "1";
+                }
+                else
+                {
+                    dog.Object.State = "";
+                }
+                dog.UpdateImage();
+                return;
+            }
+            if (dog.Object.String(Localization.ReadResourceString(25842)).IsEqualToString(Localization.ReadResourceString(26174)))
+            {
+                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(26194)).ToObject()).TotalSeconds > 5)
+                {
+                    dog.Object.StringValue(Localization.ReadResourceString(25820), "");
+                    dog.Object.StringValue(Localization.ReadResourceString(25842), "");
+                    dog.Object.Position_state = "";
+                }
+            }
+            string sounding = dog.Object.String(Localization.ReadResourceString(25820));
+            bool hasSound = !string.IsNullOrEmpty(sounding);
+            //first - no sound
+            if (!hasSound)
+            {
+                if (dog.Object.Held && dog.Object.Held_by.IsType(Localization.ReadResourceString(26220)))
+                {
+                    if (dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(13446)))
+                    {
+                        dog.Object.ObjectValue(Localization.ReadResourceString(25912), new ClockSource(DateTime.UtcNow.AddSeconds(3 + AppHelper.NextRandomValue() % 5)));
+                        dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(13810));
+                        dog.Object.StringValue(Localization.ReadResourceString(25842), Localization.ReadResourceString(13810));
+                    }
+                }
+                if (!dog.Object.Held && dog.Object.Vector_squared == 0)
+                {
+                    if (dog.Object.Position_state.IsEqualToString(""))
+                    {
+                        if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(25878)).ToObject()).TotalSeconds > 2)
+                        {
+                            if (DeviceEnvironment.IsMuted)
+                            {
+                                if (AppHelper.NextRandomValue() % 10 > 5)
+                                {
+                                    dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(26244));
+                                }
+                                else
+                                {
+                                    dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(25900));
+                                }
+                            }
+                            else
+                            {
+                                if (AppHelper.NextRandomValue() % 10 > 7)
+                                {
+                                    dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(26244));
+                                }
+                                else
+                                {
+                                    dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(13810));
+                                }
+                            }
+                            if (dog.Object.String(Localization.ReadResourceString(25842)).IsEqualToString(Localization.ReadResourceString(26174)))
+                            {
+                                dog.Object.ObjectValue(Localization.ReadResourceString(25912), new ClockSource(DateTime.UtcNow));
+                            }
+                            else
+                            {
+                                if (guard < 50)
+                                {
+                                    dog.Object.ObjectValue(Localization.ReadResourceString(25912), new ClockSource(DateTime.UtcNow.AddSeconds(2 + AppHelper.NextRandomValue() % 90 / 30)));
+                                }
+                                else
+                                {
+                                    dog.Object.ObjectValue(Localization.ReadResourceString(25912), new ClockSource(DateTime.UtcNow.AddSeconds(0.4)));
+                                }
+                            }
+                        }
+                    }
+                }
+                if (!dog.Object.Held && dog.Object.Vector_squared == 0 && dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(13446)))
+                {
+                    dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(25900));
+                    if (guard <= 50)
+                    {
+                        dog.Object.ObjectValue(Localization.ReadResourceString(25912), new ClockSource(DateTime.UtcNow.AddSeconds(3 + AppHelper.NextRandomValue() % 5)));
+                    }
+                    else
+                    {
+                        dog.Object.ObjectValue(Localization.ReadResourceString(25912), new ClockSource(DateTime.UtcNow.AddSeconds(1)));
+                    }
+                }
+                //sound timeout
+                if (dog.Object.String(Localization.ReadResourceString(25842)).IsEqualToString(""))
+                {
+                    dog.Object.StringValue(Localization.ReadResourceString(25842), dog.Object.String(Localization.ReadResourceString(25820)));
+                    dog.Object.ObjectValue(Localization.ReadResourceString(26194), new ClockSource(DateTime.UtcNow));
+                }
+            }
+            //timeout
+            else
+            {
+                var timer = dog.Object.ObjectValue(Localization.ReadResourceString(25912)).ToObject() as DateTime?;
+                if (timer.HasValue && timer.Value < DateTime.UtcNow)
+                {
+                    if (dog.Object.String(Localization.ReadResourceString(25820)).IsEqualToString(Localization.ReadResourceString(26244)))
+                    {
+                        dog.Object.StringValue(Localization.ReadResourceString(25820), "");
+                        dog.Object.Position_state = Localization.ReadResourceString(13446);
+                    }
+                    if (dog.Object.String(Localization.ReadResourceString(25820)).IsEqualToString(Localization.ReadResourceString(13810)))
+                    {
+                        if (dog.Object.Held)
+                        {
+                            dog.Object.Position_state = Localization.ReadResourceString(13810);
+                            dog.Object.StringValue(Localization.ReadResourceString(25820), "");
+                        }
+                        else if (DeviceEnvironment.IsMuted | neighbourHome)
+                        {
+                            dog.Object.Position_state = "";
+                            dog.Object.StringValue(Localization.ReadResourceString(25820), "");
+                        }
+                        else
+                        {
+                            dog.Object.Position_state = Localization.ReadResourceString(13810);
+                            dog.Object.ObjectValue(Localization.ReadResourceString(25912), new ClockSource(DateTime.UtcNow.AddSeconds(3 + AppHelper.NextRandomValue() % 5)));
+                        }
+                    }
+                    if (!dog.Object.Held && dog.Object.String(Localization.ReadResourceString(25820)).IsEqualToString(Localization.ReadResourceString(25900)))
+                    {
+                        dog.Object.StringValue(Localization.ReadResourceString(25820), "");
+                        dog.Object.Position_state = Localization.ReadResourceString(25900);
+                        dog.Object.Position_state = dog.Object.String(Localization.ReadResourceString(25842)).IsEqualToString(Localization.ReadResourceString(22712)) ? Localization.ReadResourceString(22712) : Localization.ReadResourceString(25900);
+                        var food = FindFoodFor(Localization.ReadResourceString(26254), dog);
+                        if (!(food is null))
+                        {
+                            var food_object = food.Object;
+                            var food_point = food.FindParentView().ComputeConvertedPoint(food.GetLogicalPosition(), food.RoomView);
+                            var direct = dog.Object.Center.X + (dog.Object.Bool("__DOGDIRECTION") ? -dog.Object.Width / 2 + 20 : dog.Object.Width / 2 - 20);
+                            if (Math.Abs(direct - food_point.X) < food_object.Width / 2 && Math.Abs(dog.Object.SurfaceElevation - food_object.SurfaceElevation) < 7)
+                            {
+                                AppHelper.InitLogging(Localization.ReadResourceString(26272));
+                                if (Interactions.Eat(dog, dog.RoomView.FindObjectViewByObject(food_object)))
+                                {
+                                    dog.Object.Position_state = Localization.ReadResourceString(25992);
+                                    dog.UpdateImage();
+                                    dog.Object.StringValue(Localization.ReadResourceString(25842), Localization.ReadResourceString(25992));
+                                    dog.Object.ObjectValue(Localization.ReadResourceString(26194), new ClockSource(DateTime.UtcNow));
+                                }
+                                return;
+                            }
+                            else
+                            {
+                                var x = food_point.X;
+                                if (Math.Abs(direct - food_point.X) < 20)
+                                {
+                                    x = dog.Object.Bool("__DOGDIRECTION") ? direct - 20 - AppHelper.NextRandomValue() % 30 : direct + 20 + AppHelper.NextRandomValue() % 30;
+                                }
+                                else
+                                {
+                                    var x_offset = dog.Object.Width / 2 - 30;
+                                    x = x > dog.Object.Center.X ? x - x_offset : x + x_offset;
+                                    dog.Object.BoolValue("__DOGDIRECTION", x < dog.Object.Center.X);
+                                }
+                                dog.Object.ValueValue(Localization.ReadResourceString(26300), x);
+                                dog.Object.ValueValue(Localization.ReadResourceString(26316), food_object.SurfaceElevation - dog.Object.Height / 2 - 5);
+                                if (!dog.Object.String(Localization.ReadResourceString(25842)).IsEqualToString(Localization.ReadResourceString(26174)))
+                                {
+                                    dog.Object.StringValue(Localization.ReadResourceString(25842), Localization.ReadResourceString(26174));
+                                    dog.Object.ObjectValue(Localization.ReadResourceString(26194), new ClockSource(DateTime.UtcNow));
+                                }
+                            }
+                        }
+                        else
+                        {
+                            if (guard < 50)
+                            {
+                                dog.Object.StringValue(Localization.ReadResourceString(25842), Localization.ReadResourceString(25900));
+                            }
+                            else
+                            {
+                                dog.Object.StringValue(Localization.ReadResourceString(25842), Localization.ReadResourceString(22712));
+                            }
+                            dog.Object.ObjectValue(Localization.ReadResourceString(26194), new ClockSource(DateTime.UtcNow));
+                            if (AppHelper.NextRandomValue() % 100 < 40)
+                            {
+                                dog.Object.BoolValue("__DOGDIRECTION", !dog.Object.Bool("__DOGDIRECTION"));
+                            }
+                            var distance = AppHelper.NextRandomValue() % 200 + 50;
+                            dog.Object.ValueValue(Localization.ReadResourceString(26300), dog.Object.Center.Y);
+                            dog.Object.ValueValue(Localization.ReadResourceString(26316), guard < 50 ? 0 : AppHelper.NextRandomValue() % 10 - 5);
+                            if (!dog.Object.Bool("__DOGDIRECTION"))
+                            {
+                                var x = dog.Object.Center.X + distance;
+                                x = Math.Min(dog.Object.Room.GetWidth() - 100, x);
+                                dog.Object.ValueValue(Localization.ReadResourceString(26300), x);
+                            }
+                            else
+                            {
+                                var x = dog.Object.Center.X - distance;
+                                x = Math.Max(100, x);
+                                dog.Object.ValueValue(Localization.ReadResourceString(26300), x);
+                            }
+                        }
+                    }
+                }
+            }
+            if (dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(25992)) || dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26008)))
+            {
+                if ((int)(tick * 3) % 2 > 0)
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(25992);
+                }
+                else
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(26008);
+                }
+                if ((DateTime.UtcNow - (DateTime)dog.Object.ObjectValue(Localization.ReadResourceString(26194)).ToObject()).TotalSeconds > 2)
+                {
+                    dog.Object.Position_state = "";
+                    dog.Object.StringValue(Localization.ReadResourceString(25842), "");
+                }
+            }
+            if (dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(25900)) || dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26110)))
+            {
+                if ((int)(dog.GetLogicalPosition().X / 25) % 2 == 0)
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(25900);
+                }
+                else
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(26110);
+                }
+                var target = dog.Object.Value(Localization.ReadResourceString(26300));
+                if (dog.Object.Bool("__DOGDIRECTION"))
+                {
+                    dog.Object.Vector_x = -2;
+                    if (dog.Object.Center.X < target)
+                    {
+                        dog.Object.Position_state = "";
+                        dog.Object.Vector_x = 0;
+                    }
+                }
+                else
+                {
+                    dog.Object.Vector_x = 2;
+                    if (dog.Object.Center.X > target)
+                    {
+                        dog.Object.Position_state = "";
+                        dog.Object.Vector_x = 0;
+                    }
+                }
+                if (dog.Object.Position_state.IsEqualToString(""))
+                {
+                    if (dog.Object.Value(Localization.ReadResourceString(26316)) > 0)
+                    {
+                        if (Math.Abs(dog.Object.Center.Y - dog.Object.Value(Localization.ReadResourceString(26316))) > 2)
+                        {
+                            dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(25900));
+                        }
+                    }
+                }
+                if (dog.Object.Bool("__SPEEDING") && dog.Object.Value(Localization.ReadResourceString(26316)) > 0)
+                {
+                    if (dog.Object.Value(Localization.ReadResourceString(26316)) < dog.Object.Center.Y)
+                    {
+                        dog.Object.Center = new CCPoint(dog.Object.Center.X, dog.Object.Center.Y - 1);
+                    }
+                    else
+                    {
+                        dog.Object.Center = new CCPoint(dog.Object.Center.X, dog.Object.Center.Y + 1);
                     }
                 }
             }
 
-            if (!moving)
+            if (dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(22712)) || dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(26334)))
             {
-                objView.Presenter.Index = (int)(obj.SurfaceElevation*200);
+                if ((int)(dog.GetLogicalPosition().X / 35) % 2 == 0)
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(22712);
+                }
+                else
+                {
+                    dog.Object.Position_state = Localization.ReadResourceString(26334);
+                }
+                var target = dog.Object.Value(Localization.ReadResourceString(26300));
+                if (dog.Object.Bool("__DOGDIRECTION"))
+                {
+                    dog.Object.Vector_x = -5;
+                    if (dog.Object.Center.X < target)
+                    {
+                        dog.Object.Position_state = "";
+                        dog.Object.Vector_x = 0;
+                    }
+                }
+                else
+                {
+                    dog.Object.Vector_x = 5;
+                    if (dog.Object.Center.X > target)
+                    {
+                        dog.Object.Position_state = "";
+                        dog.Object.Vector_x = 0;
+                    }
+                }
+                if (dog.Object.Position_state.IsEqualToString(""))
+                {
+                    if (dog.Object.Value(Localization.ReadResourceString(26316)) > 0)
+                    {
+                        if (Math.Abs(dog.Object.Center.Y - dog.Object.Value(Localization.ReadResourceString(26316))) > 2)
+                        {
+                            dog.Object.StringValue(Localization.ReadResourceString(25820), Localization.ReadResourceString(25900));
+                        }
+                    }
+                }
+                if (dog.Object.Bool("__SPEEDING") && dog.Object.Value(Localization.ReadResourceString(26316)) > 0)
+                {
+                    if (dog.Object.Value(Localization.ReadResourceString(26316)) < dog.Object.Center.Y)
+                    {
+                        dog.Object.Center = new CCPoint(dog.Object.Center.X, dog.Object.Center.Y - 1);
+                    }
+                    else
+                    {
+                        dog.Object.Center = new CCPoint(dog.Object.Center.X, dog.Object.Center.Y + 1);
+                    }
+                }
             }
-
-            objView.SetLogicalPosition(new CCPoint(obj.Center.X, obj.Center.Y + (obj.Value("verticalOffset"))));
-
-            if (oldCenter.Equals(obj.Center))
+            //Direction changing
+            if (dog.Object.Vector_x < -4)
             {
-                return;
+                dog.Object.BoolValue("__DOGDIRECTION", true);
+            }
+            else if (dog.Object.Vector_x > 4)
+            {
+                dog.Object.BoolValue("__DOGDIRECTION", false);
+            }
+            if (dog.Object.Bool("__DOGDIRECTION"))
+            {
+                dog.Object.State = "1";
+            }
+            else
+            {
+                dog.Object.State = "";
+            }
+            //sleep anim
+            if (dog.Object.Position_state.IsEqualToString("") && (int)(tick * 6) % 2 > 0)
+            {
+                dog.Object.Position_state = Localization.ReadResourceString(26046);
+            }
+            var spem = !dog.SoundPlaying && AppHelper.NextRandomValue() % 1000 > 990 - sound_timeout * 2; // play on low chance
+            if (!dog.Object.Moving && dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(13446)) && (int)(tick * 4) % 2 > 0)
+            {
+                dog.Object.Position_state = spem ? Localization.ReadResourceString(26376) : Localization.ReadResourceString(26346);
+            }
+            if (!dog.Object.Moving && dog.Object.Position_state.IsEqualToString(Localization.ReadResourceString(13394)) && (int)(tick * 4) % 2 > 0)
+            {
+                dog.Object.Position_state = spem ? Localization.ReadResourceString(26444) : Localization.ReadResourceString(26412);
+            }
+            //sound
+            if (spem && dog.Object.Position_state.Contains(Localization.ReadResourceString(26056)))
+            {
+                dog.ChangeSound($"{Localization.ReadResourceString(26056)}{AppHelper.NextRandomValue() % 3 + 1}");
+                dog.PlaySound();
+                dog.Object.ObjectValue("__NOISETIMESTAMP", new ClockSource(DateTime.UtcNow));
             }
 
-            if (!moving && obj.Surface) {
-                obj.Room.UpdateStackedSurface (obj);
+            bool sopen = false;
+            var s_z = dog.Object.SurfaceElevation;
+            var s_r = dog.GetBaseScaleX();
+            var s_dot = dog.Object.OnSurface;
+            if (dog.Object.OnSurface != null && dog.Object.OnSurface.Bool("_is_bed"))
+            {
+                sopen = true;
             }
-
-            if (obj.GetObjectOn ("head")?.Surface ?? false) {
-                obj.Room.UpdateStackedSurface (obj.GetObjectOn ("head"));
+            Gravity(dog);
+            if (sopen)
+            {
+                if (dog.Object.OnSurface is null || !dog.Object.OnSurface.Bool("_is_bed"))
+                {
+                    dog.Object.SurfaceElevation = s_z;
+                    dog.Object.Center = center;
+                    dog.SetLogicalPosition(dog.Object.Center);
+                    dog.Presenter.Index = (int)s_z * 200;
+                    dog.Object.Position_state = "";
+                    dog.Object.Vector_x = 0;
+                    dog.Object.Vector_y = 0;
+                    dog.Object.OnSurface = s_dot;
+                    dog.Object.BoolValue("__SPEEDING", true);
+                    dog.SetUniformBaseScale(s_r);
+                }
             }
-
-            if (obj.GetObjectOn ("base")?.Surface ?? false) {
-                obj.Room.UpdateStackedSurface (obj.GetObjectOn ("base"));
+            int zzatik = (int)dog.Object.Value("__ZDOGTIMER");
+            if (zzatik > 0)
+            {
+                if (dog.Object.Position_state.Contains(Localization.ReadResourceString(13810)))
+                {
+                    dog.Presenter.Index = zzatik * 200;
+                    dog.Object.SurfaceElevation = zzatik;
+                }
             }
-        }
-
-        static public void Blanket_init_purple(ObjectView view)
-        {
-            ObjectView purple_blanket = view.RoomView.FindObjectViewByName ("blanket_purple");
-            if (purple_blanket != null) {
-                view.AddSubview (purple_blanket);
-                purple_blanket.SetLogicalPosition (new CCPoint (view.GetContentBounds().size.Width - purple_blanket.GetFrameRect().size.Width / 2,
-                    view.GetContentBounds().size.Height / 2));
-                view.Presenter.ApplyAnchor (new CCPoint(0.5f, 1.0f));
-                view.SetLogicalPosition (new CCPoint (view.GetLogicalPosition().X,
-                    view.GetLogicalPosition().Y + view.GetContentBounds().size.Height / 2));
-            }
-        }
-        
-        static public void Blanket_init_blue(ObjectView view)
-        {
-            ObjectView blue_blanket = view.RoomView.FindObjectViewByName ("blanket_blue");
-            if(blue_blanket != null) {
-                view.AddSubview (blue_blanket);
-                blue_blanket.SetLogicalPosition (new CCPoint (view.GetContentBounds().size.Width - blue_blanket.GetFrameRect().size.Width / 2,
-                    view.GetContentBounds().size.Height / 2));
-                view.Presenter.ApplyAnchor (new CCPoint (0.5f, 1.0f));
-                view.SetLogicalPosition (new CCPoint (view.GetLogicalPosition().X,
-                    view.GetLogicalPosition().Y + view.GetContentBounds().size.Height / 2));
-            }
+            dog.UpdateImage();
         }
     }
 }

@@ -23,7 +23,7 @@ namespace Nb4W4rDicAHvwKk6dq7
             {
                 return text;
             }
-            // Every id the program passes is in the table (decompilado.cs passes known ids through a
+            // Every id the program passes is in the table (BriroVia/Animations.SchoolbusInit.cs passes known ids through a
             // variable too), so an unknown id is a defect: fail loudly instead of returning a wrong key.
             throw new KeyNotFoundException("String id " + id + " is not in " + ResourceName + ".");
         }

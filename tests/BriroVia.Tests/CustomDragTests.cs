@@ -114,7 +114,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ADressSlidesAlongTheClothesRail()
         {
-            // Hanger_rail (Game/BriroVia): the dress hangs from the rail and follows the finger along it only.
+            // Hanger_rail (CustomDrags.HangerRail): the dress hangs from the rail and follows the finger along it only.
             DeviceRun run = DeviceRun.StartInRoom(110, 100, "down 110 340 move 130 340 move 150 342 move 180 340 screen up 180 340");
             Assert.Equal(new[] { 150, 297 }, Only(Sprites(run, "ia_dress.png")[0]).Take(2));
         }
@@ -122,7 +122,7 @@ namespace BriroVia.Tests
         [Fact]
         public void AFlowerPulledOutOfTheGardenLeavesANewOneGrowing()
         {
-            // Pick_flower (Classes/BriroViaCore/Flathead): it rises a tenth of the pull until it comes out.
+            // Pick_flower (CustomDrags.Garden): it rises a tenth of the pull until it comes out.
             string pull = "";
             for (int y = 600; y >= 330; y -= 30)
             {
@@ -146,7 +146,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ATouchedSyringeComesToTheFinger()
         {
-            // Syringe (Assets/Scripts): its middle 25 px above the finger.
+            // Syringe (CustomDrags.Stethoscope): its middle 25 px above the finger.
             DeviceRun run = DeviceRun.StartInRoom(115, 100, "down 350 630 screen up 350 630");
             Assert.Contains(Sprites(run, "ia_syringe.png")[0], s => s[0] == 320 && s[1] == 595);
         }
@@ -154,7 +154,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ACarDrivesAlongTheRoadAndStaysOnIt()
         {
-            // ProcessTouch (Assets/Interactions): the street is 1024 high, shown at 0.75.
+            // ProcessTouch (CustomDrags.ToyCar): the street is 1024 high, shown at 0.75.
             DeviceRun run = DeviceRun.StartInRoom(132, 100, "down 300 610 move 320 610 move 340 610 move 360 610 move 400 500 up 400 500 wait 1 screen");
             Assert.Equal(new[] { 270, 570 }, Only(Sprites(run, "ia_toy_car.png")[0]).Take(2));
         }
@@ -162,7 +162,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheMopLeansTheWayItIsPushed()
         {
-            // Mop (TelvaVex/SpecificCode).
+            // Mop (CustomDrags.IceCream).
             DeviceRun run = DeviceRun.StartInRoom(107, 100, "down 580 600 move 590 600 move 600 600 move 610 600 screen move 600 600 move 590 600 move 580 600 screen up 580 600");
             Assert.Single(Sprites(run, "ia_mop_right.png")[0]);
             Assert.Single(Sprites(run, "ia_mop_left.png")[1]);
@@ -171,7 +171,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ACarriedDollLooksAbout()
         {
-            // Doll (TelvaVex/Assets/Bookworm): "neutral" away from the dressing corner.
+            // Doll (CustomDrags.Spatula): "neutral" away from the dressing corner.
             DeviceRun run = DeviceRun.StartInRoom(106, 100, "down 260 600 move 280 580 move 300 560 move 320 540 screen up 320 540");
             Assert.Single(Sprites(run, "ia_doll_neutral.png")[0]);
         }

@@ -211,7 +211,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheVaseTheBookshelfAndTheBinTakeWhatIsPutOnThem()
         {
-            // Vase (Android/Classes), Open_book (milatix), Bin (TelvaVex/src/BriroVia).
+            // Vase (Interactions.FishFood), Open_book (Interactions.cs), Bin (Interactions.FryingPan).
             DeviceRun run = DeviceRun.StartInRoom(113, 100, Put(215, 610, 890, 640) + Put(265, 625, 670, 360) + Put(790, 632, 970, 660) + "wait 1 screen");
             Assert.Equal(new[] { 875, 540 }, Box(run, "ia_flower_in_vase.png").Take(2));
             Assert.NotNull(Box(run, "ia_book_open.png"));
@@ -221,7 +221,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ChopsticksRestingOnSushiPickItUpAndTheCanteenBasketTakesFruit()
         {
-            // Stick_sushi (BriroViaS/Food.cs) wants the tips slow on the sushi; Canteen_place_in_basket (CSFood) is a surface rule.
+            // Stick_sushi (Interactions.Food) wants the tips slow on the sushi; Canteen_place_in_basket (Interactions.Canteen) is a surface rule.
             string slow = "";
             for (int x = 151; x <= 158; x++)
             {
@@ -251,7 +251,7 @@ namespace BriroVia.Tests
         [Fact]
         public void TheCrayonGoesBackInItsBoxAndThePaperIntoTheInTray()
         {
-            // Return_pencil (Projects/TelvaVex/Models); Intray (Zallafen), where the tray lays the paper.
+            // Return_pencil (Interactions.Tableware); Intray (Interactions.Trays), where the tray lays the paper.
             DeviceRun run = DeviceRun.StartInRoom(116, 100, Put(660, 630, 850, 670) + Put(585, 632, 950, 670) + "wait 1 screen");
             Assert.Null(Box(run, "ia_crayon.png"));
             Assert.Equal(new[] { 913, 608 }, Box(run, "ia_paper.png").Take(2));
@@ -260,7 +260,7 @@ namespace BriroVia.Tests
         [Fact]
         public void ShoppingPutOnTheConveyorStandsOnItsBelt()
         {
-            // Sm_conveyer_place (TelvaVex/Assets/interactions.cs): on the belt, up to 19 px into it.
+            // Sm_conveyer_place (BriroVia/Interactions.Supermarket.cs): on the belt, up to 19 px into it.
             DeviceRun run = DeviceRun.StartInRoom(110, 100, Put(340, 610, 110, 660) + "wait 1 screen");
             int[] milk = Box(run, "ia_milk.png");
             Assert.InRange(milk[1] + milk[3], 560, 579);
