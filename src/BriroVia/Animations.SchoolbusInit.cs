@@ -47,7 +47,7 @@ namespace BriroVia
 
             foreach (ViewSprite subview in car.GetSubviews())
             {
-                var view = (object) subview as ObjectView;
+                var view = subview as ObjectView;
                 if (view == null)
                 {
                     continue;

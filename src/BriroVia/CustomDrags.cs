@@ -42,7 +42,7 @@ namespace BriroVia
         {
             var targetObject = (ObjectView)touch.TargetView;
             b2Body groundBody = targetObject.B2Body;
-            b2World world = groundBody != null ? groundBody.World : null;
+            b2World world = groundBody?.World;
             CCPoint location = touch.GetLocationInView(targetObject.RoomView);
 
             switch(touch.GetPhase())
