@@ -10,7 +10,7 @@ namespace Effects.FallingFade
 {
     class FallingFadeParticle : FadeParticle
     {
-		FallingFadeParticle(CCPoint a, ParticleEmitter b) : base(a, b)
+		public FallingFadeParticle(CCPoint a, ParticleEmitter b) : base(a, b)
 		{
 		}
 
