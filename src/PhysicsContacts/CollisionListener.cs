@@ -48,14 +48,14 @@ namespace PhysicsContacts
                         methodA.Invoke(null, new object[] { objA, a, impulse });
                     }
                 }
+            }
 
-                foreach (var otherInteraction in objB.Object.Interactions)
-                {
-                    if (!otherInteraction.GetIsDirty()) continue;
-                    var methodB = typeof(Interactions).GetMethod(otherInteraction.GetName().Substring(0, 1).ToUpper() + otherInteraction.GetName().Substring(1));
-                    if (methodB == null) continue;
-                    methodB.Invoke(null, new object[] { objB, a, impulse });
-                }
+            foreach (var otherInteraction in objB.Object.Interactions)
+            {
+                if (!otherInteraction.GetIsDirty()) continue;
+                var methodB = typeof(Interactions).GetMethod(otherInteraction.GetName().Substring(0, 1).ToUpper() + otherInteraction.GetName().Substring(1));
+                if (methodB == null) continue;
+                methodB.Invoke(null, new object[] { objB, a, impulse });
             }
         }
     }

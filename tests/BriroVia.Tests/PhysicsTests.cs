@@ -68,5 +68,19 @@ namespace BriroVia.Tests
             Assert.Contains(frames.Skip(1), f => f.Max(c => c.X) > 650);
             Assert.All(frames.Skip(1), f => Assert.InRange(f.Select(c => c.X).OrderBy(x => x).ElementAt(2), 596f, 608f));
         }
+
+        // A contact fires the collision interactions of both bodies, also when the other body has none:
+        // a plain ball falls onto a clacking ball (cradle_ball) in a room of the test's own copy of the assets.
+        [Fact]
+        public void ABallWithoutInteractionsFallingOnACradleBallClacksIt()
+        {
+            string[] physics = { "shape", "circle", "movable", "<true/>", "drag", "physics", "ignores_floor", "<true/>" };
+            string[] assets = DeviceRun.AssetsWithRoom("an_room_house.png", DeviceRun.Thing(4043, "plain_ball", "fx_ball.png", 460, 100, 80, 80, physics)
+                + DeviceRun.Thing(4044, "clack_ball", "fx_cradle_ball.png", 470, 650, 60, 60, physics.Concat(new[] { "sound", "fx_clack",
+                    "interactions", "<array><dict><key>name</key><string>cradle_ball</string><key>collision</key><true/></dict></array>" }).ToArray()));
+            DeviceRun run = DeviceRun.StartInRoom(166, 100, "wait 2 screen", null, assets);
+            Assert.True(run.ExitCode == 0, run.Errors);
+            Assert.Contains("Playing sound effect: fx_clack", run.Log);
+        }
     }
 }
