@@ -468,7 +468,7 @@ namespace BriroVia
 		public float GetHunger()
 		{
 			var hunger = (float)NumberValue("hunger");
-			float added = (float)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds - (float)NumberValue("hunger_updated");
+			float added = (float)((DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1)).TotalMilliseconds - NumberValue("hunger_updated")) / 1000);
 			
 			hunger += added;
 
