@@ -59,6 +59,17 @@ namespace BriroVia.Tests
             return line == null ? null : line.Split(' ').Skip(2).Select(int.Parse).ToArray();
         }
 
+        // The play state file the game saves (gzip XML plist); saves come at least 15 s apart.
+        public string SavedState()
+        {
+            string path = Path.Combine(DataDir, "files" + Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(6954), Nb4W4rDicAHvwKk6dq7.RedK47D6Q0EhlUjlpLq.ReadResourceString(38856));
+            using (var gzip = new GZipStream(File.OpenRead(path), CompressionMode.Decompress))
+            using (var reader = new StreamReader(gzip))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
         public static string NewDataDir()
         {
             string dir = Path.Combine(Path.GetTempPath(), "briro-test-" + Guid.NewGuid().ToString("N"));

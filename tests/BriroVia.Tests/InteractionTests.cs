@@ -101,11 +101,8 @@ namespace BriroVia.Tests
             string bite = "down 700 555 pace 0.2 move 705 555 pace 0.2 move 710 555 pace 0.2 up 710 555 wait 1 ";
             DeviceRun run = DeviceRun.StartInRoom(111, 100, bite + bite + "screen pause wait 1");
             Assert.NotNull(Box(run, "ia_sandwich_eaten2.png"));
-            using (var save = new StreamReader(new System.IO.Compression.GZipStream(File.OpenRead(Path.Combine(run.DataDir, "files", "packages", "savedata_")), System.IO.Compression.CompressionMode.Decompress)))
-            {
-                double hunger = double.Parse(System.Text.RegularExpressions.Regex.Match(save.ReadToEnd(), @"<key>hunger</key>\s*<real>([^<]*)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
-                Assert.InRange(hunger, 40.5, 45);
-            }
+            double hunger = double.Parse(System.Text.RegularExpressions.Regex.Match(run.SavedState(), @"<key>hunger</key>\s*<real>([^<]*)").Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
+            Assert.InRange(hunger, 40.5, 45);
         }
 
         [Fact]

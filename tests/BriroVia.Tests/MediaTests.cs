@@ -1,6 +1,5 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -77,17 +76,6 @@ namespace BriroVia.Tests
             Assert.Contains(screens[2].Split('\n'), line => line.StartsWith("ShearSprite snack.png ") && int.Parse(line.Split(' ')[3]) >= 550);
         }
 
-        // The play state file the game saves (gzip XML plist); saves come at least 15 s apart.
-        private static string SavedState(DeviceRun run)
-        {
-            string path = Path.Combine(run.DataDir, "files" + S(6954), S(38856));
-            using (var gzip = new GZipStream(File.OpenRead(path), CompressionMode.Decompress))
-            using (var reader = new StreamReader(gzip))
-            {
-                return reader.ReadToEnd();
-            }
-        }
-
         // The line of the first sprite drawn from pixels (a canvas, a TV frame) in each screen the run printed.
         private static string[] PixelSprites(DeviceRun run, string at)
         {
@@ -103,9 +91,9 @@ namespace BriroVia.Tests
             string[] board = PixelSprites(run, " 200 390 400 250");
             Assert.Equal("CCSprite #0 200 390 400 250", board[0]);
             Assert.NotEqual(board[0], board[1]);
-            Match saved = Regex.Match(SavedState(run), "<key>" + S(14312) + "</key>\\s*<dict>(.*?)</dict>", RegexOptions.Singleline);
+            Match saved = Regex.Match(run.SavedState(), "<key>" + S(14312) + "</key>\\s*<dict>(.*?)</dict>", RegexOptions.Singleline);
             Match pixels = Regex.Match(saved.Groups[1].Value, "<key>" + S(40834) + "</key>\\s*<data>([^<]*)</data>");
-            Assert.True(pixels.Success, SavedState(run));
+            Assert.True(pixels.Success, run.SavedState());
             byte[] data = Convert.FromBase64String(Regex.Replace(pixels.Groups[1].Value, "\\s", ""));
             Assert.Equal(800 * 500 * 4, data.Length);
             Assert.Contains(data, b => b != 0);
